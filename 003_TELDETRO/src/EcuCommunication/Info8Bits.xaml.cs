@@ -1,0 +1,52 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Navigation;
+using Microsoft.Win32;
+
+namespace EcuCommunication
+{
+    public sealed partial class Info8Bits : Window
+    {
+        // Methods
+        public Info8Bits()
+        {
+            InitializeComponent();
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            RegistryKey key = Registry.CurrentUser;
+            // Opened writable. If the subkey is missing it is created and then opened again,
+            // because the key returned by CreateSubKey is not kept.
+            RegistryKey key2 = key.OpenSubKey(StringTable.Get(-1675259278), true);
+            if (key2 == null)
+            {
+                key.CreateSubKey(StringTable.Get(-1675259278));
+                key2 = key.OpenSubKey(StringTable.Get(-1675259278), true);
+            }
+            bool? isChecked = this.DontShowAgainCheckBox.IsChecked;
+            bool flag = true;
+            // IsChecked is nullable, so only a definite true stores the first value. False and
+            // null store the other. A value is written on every OK, so unticking replaces an
+            // earlier choice.
+            if ((isChecked.GetValueOrDefault() == flag) && isChecked.HasValue)
+            {
+                key2.SetValue(StringTable.Get(-1675245663), StringTable.Get(-1675245647));
+            }
+            else
+            {
+                key2.SetValue(StringTable.Get(-1675245663), StringTable.Get(-1675245634));
+            }
+            this.Close();
+        }
+
+        private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        {
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            // Marking the event handled stops WPF's own navigation once the URL has been given to
+            // the shell.
+            e.Handled = true;
+        }
+    }
+}

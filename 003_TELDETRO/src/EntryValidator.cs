@@ -1,0 +1,53 @@
+using System;
+using System.Security.Cryptography;
+
+public sealed partial class EntryValidator : HashAlgorithm
+{
+    private readonly ulong widthMask;
+
+    private readonly ulong[] lookupTable = new ulong[256];
+
+    private ulong currentValue;
+
+    private FileEntry parameters;
+
+    public sealed class HashContext
+    {
+        private FileEntry parameters;
+
+        private ulong[] table;
+    }
+
+    public override bool CanTransformMultipleBlocks => base.CanTransformMultipleBlocks;
+
+    public override int HashSize => ek().apy();
+
+    public EntryValidator(FileEntry model)
+    {
+        if (model == null)
+        {
+            throw new ArgumentNullException(StringTable.lo(-1675254071));
+        }
+        ek(model);
+        // This mask keeps the low HashSize bits. A width of 16 gives 0xFFFF, and a width of 64
+        // shifts by zero and keeps every bit.
+        widthMask = ulong.MaxValue >> 64 - HashSize;
+        apa();
+    }
+
+    public override void Initialize()
+    {
+        currentValue = (ek().aqa() ? BitUtil.ReverseBits(ek().ob(), HashSize) : ek().ob());
+    }
+
+    protected override void HashCore(byte[] array, int ibStart, int cbSize)
+    {
+        currentValue = ek(currentValue, array, ibStart, cbSize);
+    }
+
+    protected override byte[] HashFinal()
+    {
+        // GetBytes always yields eight bytes in machine byte order, whatever HashSize is.
+        return BitConverter.GetBytes(currentValue ^ ek().od());
+    }
+}

@@ -1,0 +1,45 @@
+using System.Windows;
+using System.Windows.Controls;
+using TELDETRO.IniParser;
+
+namespace TELDETRO {
+    /// <summary>
+    /// Logique d'interaction pour DialogCrash.xaml
+    /// </summary>
+    public sealed partial class DialogCrash : Window {
+        #region Membres
+        /// <summary>
+        /// Records which button closed the dialog: 0 is continue, 1 is restart, 2 is quit. It stays
+        /// 0 if the window is closed from the title bar.
+        /// </summary>
+        public int ResultCode;
+        #endregion
+
+        #region Constructeur
+        /// <summary>
+        /// Constructeur par défaut
+        /// </summary>
+        public DialogCrash() {
+            InitializeComponent();
+        }
+        #endregion
+
+        #region Methodes
+        private void Yes_Click(object e, RoutedEventArgs @as) {
+            ResultCode = 0;
+            DialogResult = true;
+        }
+        /// <summary>
+        /// Restart and quit both return false, so callers must read ResultCode to tell them apart.
+        /// </summary>
+        private void No_Click(object e, RoutedEventArgs @as) {
+            ResultCode = 1;
+            DialogResult = false;
+        }
+        private void Cancel_Click(object e, RoutedEventArgs @as) {
+            ResultCode = 2;
+            DialogResult = false;
+        }
+        #endregion
+    }
+}

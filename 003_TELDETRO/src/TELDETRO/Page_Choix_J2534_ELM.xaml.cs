@@ -1,0 +1,160 @@
+using Microsoft.Win32;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+using System.Windows.Navigation;
+using System.Windows.Threading;
+using J2534DotNet;
+
+using System.Windows.Media.Animation;
+using System.Data.SQLite;
+
+
+
+
+namespace TELDETRO
+{
+    /// <summary>
+    /// Logique d'interaction pour Page_Choix_J2534_ELM.xaml
+    /// </summary>
+    public sealed partial class Page_Choix_J2534_ELM : Page
+    {
+
+        /// <summary>
+        /// Yellow marks the selected adapter button and white marks the other.
+        /// </summary>
+        SolidColorBrush couleurcarre_Espace_perso = new SolidColorBrush(Colors.Yellow);
+        SolidColorBrush couleurcarre_Autres = new SolidColorBrush(Colors.White);
+        public Page_Choix_J2534_ELM()
+        {
+            this.InitializeComponent();
+
+            bt_usb_mvci.Background = couleurcarre_Autres;
+            bt_usb_stn1110.Background = couleurcarre_Autres;
+
+            // Initialisation avec la valeur par défaut, si une autre est choisie elle sera changée
+
+           
+            Donneesdiag.fo = GetTypeInterface();
+            Donneesdiag.Log(Dico._528 + Donneesdiag.fo.ToString(),false);
+            switch (Donneesdiag.fo)
+            {
+
+            case Interface.MVCI_32bits:
+                bt_Valider_Type_Interface.IsEnabled = true;
+                bt_usb_stn1110.Background = couleurcarre_Autres;
+                bt_usb_mvci.Background = couleurcarre_Espace_perso;
+                break;
+            case Interface.STN_Usb_16_bits:
+                bt_Valider_Type_Interface.IsEnabled = true;
+                bt_usb_mvci.Background = couleurcarre_Autres;
+                bt_usb_stn1110.Background = couleurcarre_Espace_perso;
+                break;
+
+                // A stored ELM choice is shown on the STN button, since this page has only the two
+                // adapter buttons.
+                case Interface.ELM_Usb_8bits:
+                    bt_Valider_Type_Interface.IsEnabled = true;
+                    bt_usb_mvci.Background = couleurcarre_Autres;
+                    bt_usb_stn1110.Background = couleurcarre_Espace_perso;
+                    break;
+
+                // Nothing is highlighted, and Donneesdiag.fo keeps the value read until a button
+                // is clicked.
+                default:
+                bt_usb_mvci.Background = couleurcarre_Autres;
+                bt_usb_stn1110.Background = couleurcarre_Autres;
+                Donneesdiag.Log(Dico._529, false);
+                break;
+
+            }
+
+
+        }
+
+        private void Page_écran_perso_Loaded(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        private void Bt_Valider_Type_Interface_Click(object sender, RoutedEventArgs e)
+        {
+
+            RegistryKey rkAdvanced = Registry.CurrentUser;
+            // Registry errors are ignored, so navigation to the first USB step still happens.
+            try
+            {
+                RegistryKey rkAjustementsStn = rkAdvanced.OpenSubKey(@"Software\ReproTeldeTro", true);
+
+                if (rkAjustementsStn == null)
+                    rkAjustementsStn = rkAdvanced.CreateSubKey(@"Software\ReproTeldeTro");
+
+
+                // The enum is boxed and is neither an int nor a string, so SetValue stores its
+                // name as a registry string. GetTypeInterface depends on this when it casts the
+                // value to string and parses it back.
+                rkAjustementsStn.SetValue("Interface_choisie", Donneesdiag.fo);
+            }
+            catch
+            {
+                
+            }
+            finally
+            {
+                rkAdvanced.Close();
+            }
+
+    
+            UsbEtape0 Usb_etape0 = new UsbEtape0();
+            NavigationService.Navigate(Usb_etape0);
+        }
+
+
+        private void Bt_usb_mvci_Click(object sender, RoutedEventArgs e)
+        {
+            // The choice stays in memory only until the validate button writes it to the registry.
+            Donneesdiag.fo = Interface.MVCI_32bits;
+            Com.Content = Dico._530;
+            bt_usb_stn1110.Background = couleurcarre_Autres;
+            bt_usb_mvci.Background = couleurcarre_Espace_perso;
+            bt_Valider_Type_Interface.IsEnabled = true;
+                
+        }
+
+        private void Bt_usb_stn1110_Click(object sender, RoutedEventArgs e)
+        {
+            Donneesdiag.fo = Interface.STN_Usb_16_bits;
+            Com.Content = Dico._531;
+            bt_usb_mvci.Background = couleurcarre_Autres;
+            bt_usb_stn1110.Background = couleurcarre_Espace_perso;
+            bt_Valider_Type_Interface.IsEnabled = true;
+
+        }
+
+        protected Interface GetTypeInterface()
+        {
+            try
+            {
+                RegistryKey rkAdvanced = Registry.CurrentUser;
+                object Interface_choisie = "";
+
+                RegistryKey rkAjustementsStn = rkAdvanced.OpenSubKey(@"Software\ReproTeldeTro", true);
+
+                // A missing key gives a null reference, and a missing value gives a null string
+                // that Enum.Parse rejects. An unknown name also fails to parse. Each of these ends
+                // in the catch and returns Inconnue.
+                Interface_choisie = rkAjustementsStn.GetValue("Interface_choisie");
+
+                string resultat = (string)Interface_choisie;
+                return (Interface)Enum.Parse(typeof(Interface), resultat);
+            }
+
+            catch
+            {
+                return Interface.Inconnue;
+            }
+        }
+    }
+}

@@ -1,0 +1,180 @@
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Navigation;
+using System.Threading;
+
+namespace TELDETRO
+{
+    public sealed partial class Page_redirection : System.Windows.Controls.Page
+    {
+        #region Fields
+        private bool isRedirection;
+        private string adasValue = string.Empty;
+        #endregion
+
+        #region Constructor
+        /// <summary>
+        /// When v is true, the navigation history is cleared once the page loads.
+        /// </summary>
+        public Page_redirection(bool v, string dataValue)
+        {
+            InitializeComponent();
+            isRedirection = v;
+            adasValue = dataValue;
+        }
+        #endregion
+
+        #region Event Handlers
+        private void Page_redirection_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (isRedirection)
+            {
+                // Empties the whole back stack: RemoveBackEntry returns null once nothing is left,
+                // so Back cannot return to the pages before this one.
+                for (JournalEntry journalEntry = NavigationService.RemoveBackEntry(); journalEntry != null; journalEntry = NavigationService.RemoveBackEntry())
+                {
+                }
+            }
+            string text = adasValue;
+            if (text == "Validation_Calibration")
+            {
+                try
+                {
+                    Interface fn = AppState.SelectedInterface;
+                    // Camera validation is not launched for these two interfaces; the user is
+                    // returned to control-unit selection instead.
+                    if (fn == Interface.USBCAN_2A || fn == Interface.GODIAG_J2534)
+                    {
+                        MessageBox.Show(LanguageStrings.Camera_MESSAGE, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        Selection_ECU selection_ECU2 = new Selection_ECU(true);
+                        NavigationService.Navigate(selection_ECU2);
+                    }
+                    else
+                    {
+                        Thread.Sleep(500);
+                        AppState.AppendLog(LanguageStrings.camera_ramping_up, false);
+                        // An exception here skips the launch and is reported by the catch below,
+                        // unlike the radar default branch, which ignores it.
+                        AppState.Device.eq();
+                        ProcessStartInfo process2 = new ProcessStartInfo
+                        {
+                            FileName = "COM_Visualisation.exe",
+                            WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
+                            Arguments = AppState.TempFolder + " " + LanguageStrings.camera_天
+                        };
+                        Process.Start(process2);
+                        AppState.IsRetryEnabled = false;
+                        // Shutdown comes after Process.Start, so the started program keeps running
+                        // after this tool exits.
+                        Application.Current.Shutdown();
+                    }
+                }
+                catch
+                {
+                    MessageBox.Show(LanguageStrings.camera_ADAS_camera, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    Selection_ECU selection_ECU3 = new Selection_ECU(true);
+                    NavigationService.Navigate(selection_ECU3);
+                }
+                return;
+            }
+            // Any value other than the two calibration names does nothing beyond the history
+            // clearing above.
+            if (text != "Radar_Calibration")
+            {
+                return;
+            }
+            try
+            {
+                ProcessStartInfo start;
+                Interface fn = AppState.SelectedInterface;
+                switch (fn)
+                {
+                    case Interface.USBCAN_2A:
+                        Thread.Sleep(500);
+                        AppState.AppendLog("Launching USBCAN-2A calibration", false);
+                        // Unlike the other launches, no working directory and no arguments are set
+                        // here.
+                        start = new ProcessStartInfo
+                        {
+                            FileName = "USBCAN_Calibration.exe"
+                        };
+                        break;
+                    case Interface.GODIAG_J2534:
+                        Thread.Sleep(500);
+                        AppState.AppendLog(LanguageStrings.camera_ramping_up, false);
+                        try
+                        {
+                            // A failed close is only logged; the calibration program is still
+                            // launched.
+                            WrapperGodiagJ2534.CloseDevice(AppState.DeviceId);
+                            AppState.AppendLog(LanguageStrings.camera_starting, false);
+                        }
+                        catch
+                        {
+                            AppState.AppendLog("Godiag J2534API not Found !", false);
+                        }
+                        start = new ProcessStartInfo
+                        {
+                            FileName = "ADAS_init_loading.exe",
+                            WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
+                            Arguments = AppState.TempFolder + " " + LanguageStrings.radar_及
+                        };
+                        // Appended straight after radar_及 with no separator, so Arguments is
+                        // TempFolder, one space, then both strings joined.
+                        start.Arguments += LanguageStrings.radar_视;
+                        break;
+                    default:
+                        Thread.Sleep(500);
+                        AppState.AppendLog(LanguageStrings.radar_infinite_loop, false);
+                        // Errors here are swallowed so the launch below still runs.
+                        try
+                        {
+                            AppState.Device.eq();
+                        }
+                        catch { }
+                        start = new ProcessStartInfo
+                        {
+                            FileName = "ADAS_init_loading.exe",
+                            WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
+                            Arguments = AppState.TempFolder + " " + LanguageStrings.radar_及
+                        };
+                        // Picks the argument suffix per adapter; every interface not listed gets
+                        // radar_infinite_state.
+                        switch (AppState.SelectedInterface)
+                        {
+                            case Interface.ELM_Usb_8bits:
+                                start.Arguments += LanguageStrings.radar;
+                                break;
+                            case Interface.ELM_Bluetooth_8bits:
+                                start.Arguments += LanguageStrings.radar_WIFI;
+                                break;
+                            case Interface.STN_Usb_16_bits:
+                                start.Arguments += LanguageStrings.radar_axn_MSCAN;
+                                break;
+                            case Interface.STN_Bluetooth_16bits:
+                                start.Arguments += LanguageStrings.radar_axn_MSCAN_WIFI;
+                                break;
+                            default:
+                                start.Arguments += LanguageStrings.radar_infinite_state;
+                                break;
+                        }
+                        break;
+                }
+                // If the start throws, Shutdown is skipped and the catch below returns to
+                // control-unit selection.
+                Process.Start(start);
+                Application.Current.Shutdown();
+            }
+            catch
+            {
+                MessageBox.Show(LanguageStrings.radar_UDP, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                AppState.AppendLog(LanguageStrings.ALL_error, false);
+                Selection_ECU selection_ECU = new Selection_ECU(true);
+                NavigationService.Navigate(selection_ECU);
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,238 @@
+namespace TELDETRO;
+
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using System.Data.SQLite;
+using Microsoft.Win32;
+using System.Collections;
+
+public sealed partial class Selection_Vehicule : Page
+{
+    public string ImagePath;
+    public string ImageFileName;
+
+    public Selection_Vehicule()
+    {
+        InitializeComponent();
+
+        // Réinitialisation de la connexion à la base de données
+        try { AppState.reader_agent.Close(); } catch { }
+        try { AppState.connection_agent.Close(); } catch { }
+        try { AppState.connection_agent.Open(); } catch { }
+
+        // Préparation de la requête SQL
+        AppState.command_agent = new SQLiteCommand();
+        // An unrecognised program name leaves CommandText empty, so ExecuteReader below runs with
+        // no query.
+        if (AppState.Users.data_program == "MelnoRo Full")
+        {
+            AppState.command_agent.CommandText =
+                "SELECT * FROM DetailPromo WHERE Promo_ID = 4 AND Validite_Vehicule_F2 = 1 ORDER BY ModeleVehicule";
+        }
+        else if (AppState.Users.data_program == "MelnoRo eSolutions")
+        {
+            AppState.command_agent.CommandText =
+                "SELECT * FROM DetailPromo WHERE Promo_ID = 5 AND Validite_Vehicule_F2S = 1 ORDER BY ModeleVehicule";
+        }
+        else if (AppState.Users.data_program == "MelnoRo Green Living")
+        {
+            AppState.command_agent.CommandText =
+                "SELECT * FROM DetailPromo WHERE Promo_ID = 6 AND Validite_Vehicule_F2GL = 1 ORDER BY ModeleVehicule";
+        }
+        else if (AppState.Users.data_program == "MelnoRo Business")
+        {
+            AppState.command_agent.CommandText =
+                "SELECT * FROM DetailPromo WHERE Promo_ID = 7 AND Validite_Vehicule_F2B = 1 ORDER BY ModeleVehicule";
+        }
+        AppState.command_agent.Connection = AppState.connection_agent;
+        // This first reader is closed unread before the list is loaded; the command is executed a
+        // second time for the actual read.
+        AppState.reader_agent = AppState.command_agent.ExecuteReader();
+
+        // Nettoyage de l'interface
+        VehicleList.Items.Clear();
+        // Cleared so a model or price from an earlier visit is not kept when no row is selected.
+        AppState.Users.data_select_vehicle = string.Empty;
+        AppState.Users.data_price_step2 = 0;
+        NextButton.IsEnabled = false;
+
+        // Définition du visuel de promo
+        if (AppState.Users.data_program == "MelnoRo Full")
+            ImageFileName = @"Ressources_12_50\Image02.gif";
+        else if (AppState.Users.data_program == "MelnoRo eSolutions")
+            ImageFileName = @"Ressources_12_50\Image03.gif";
+        else if (AppState.Users.data_program == "MelnoRo Green Living")
+            ImageFileName = @"Ressources_12_50\Image04.gif";
+        else if (AppState.Users.data_program == "MelnoRo Business")
+            ImageFileName = @"Ressources_12_50\Image05.gif";
+
+        // Pictures are resolved against the current working directory, not the executable folder,
+        // so a different start directory leaves the image blank.
+        ImagePath = Directory.GetCurrentDirectory() + @"\" + ImageFileName;
+        try
+        {
+            BitmapImage bi3 = new BitmapImage(new Uri(ImagePath));
+            VehicleImage.Source = bi3;
+        }
+        catch { }
+        TypeLabel.Content = AppState.Users.data_program;
+
+        // Chargement des véhicules
+        ArrayList array = new ArrayList();
+
+        // Sécurisation de la fermeture avant relecture
+        try { AppState.reader_agent.Close(); } catch { }
+        AppState.reader_agent = AppState.command_agent.ExecuteReader();
+
+        // Only rows whose Affichage_Pro is true are listed; the program-specific validity column
+        // is already filtered by the query.
+        while (AppState.reader_agent.Read())
+        {
+            if (AppState.reader_agent.GetBoolean(AppState.reader_agent.GetOrdinal("Affichage_Pro")))
+            {
+                string intermediary = string.Empty;
+                intermediary = AppState.reader_agent.GetString(AppState.reader_agent.GetOrdinal("ModeleVehicule"));
+                array.Add(intermediary);
+            }
+        }
+
+        // Sorting here makes the list order independent of the SQL ORDER BY, and the index found
+        // below matches the ListBox position because both come from this same sorted list.
+        array.Sort();
+        foreach (string currentValue in array)
+        {
+            VehicleList.Items.Add(currentValue);
+        }
+
+        AppState.reader_agent.Close();
+
+        // Positionnement à la dernière sélection enregistrée
+        string recommencer = TestRecommencer();
+        bool verif = false;
+        int compteur = -1;
+
+        // With an empty list the loop is skipped, verif stays false and nothing is preselected.
+        if (array.Count > 0)
+        {
+            // Stops at the first exact, case-sensitive match with the saved model; if none
+            // matches, compteur ends at the last index but verif stays false, so no selection is
+            // made.
+            do
+            {
+                compteur++;
+                verif = object.Equals(recommencer, array[compteur].ToString());
+            }
+            while (verif == false & compteur < array.Count - 1);
+        }
+
+        if (verif == true)
+        {
+            // Setting SelectedIndex raises SelectionChanged, which loads the price and picture and
+            // enables the next button as if the user had clicked.
+            VehicleList.SelectedIndex = compteur;
+            VehicleList.ScrollIntoView(VehicleList.SelectedItem);
+        }
+    }
+
+    void listbox_select_vehicle_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        try { AppState.reader_agent.Close(); } catch { }
+        try
+        {
+            // SelectedItem is null when the selection is cleared; the exception is swallowed and
+            // data_select_vehicle keeps its previous value.
+            AppState.Users.data_select_vehicle = VehicleList.SelectedItem.ToString();
+            StatusLabel.Content = "LA " + AppState.Users.data_program + " : " + VehicleList.SelectedItem.ToString();
+        }
+        catch { }
+
+        // Récupération des détails du véhicule
+        string sql = AppState.command_agent.CommandText;
+        if (AppState.Users.data_program == "MelnoRo Full")
+            sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 4 AND ModeleVehicule = @modele LIMIT 1";
+        else if (AppState.Users.data_program == "MelnoRo eSolutions")
+            sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 5 AND ModeleVehicule = @modele LIMIT 1";
+        else if (AppState.Users.data_program == "MelnoRo Green Living")
+            sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 6 AND ModeleVehicule = @modele LIMIT 1";
+        else if (AppState.Users.data_program == "MelnoRo Business")
+            sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 7 AND ModeleVehicule = @modele LIMIT 1";
+
+        // This overwrites the shared list query on the command, so the list cannot be reloaded
+        // from command_agent without rebuilding it.
+        AppState.command_agent.CommandText = sql;
+        AppState.command_agent.Parameters.Clear();
+        AppState.command_agent.Parameters.AddWithValue("@modele", AppState.Users.data_select_vehicle);
+        AppState.reader_agent = AppState.command_agent.ExecuteReader();
+
+        // The return of Read is not checked; if no row matches the model, the reads below throw.
+        AppState.reader_agent.Read();
+        AppState.Users.data_image_carro = AppState.reader_agent.GetString(AppState.reader_agent.GetOrdinal("Photo"));
+        AppState.Users.data_price_step2 = AppState.reader_agent.GetInt32(AppState.reader_agent.GetOrdinal("PrixHT"));
+        // The next button follows the row's Affichage_Pro flag, so it only becomes usable after a
+        // vehicle has been chosen.
+        NextButton.IsEnabled = AppState.reader_agent.GetBoolean(AppState.reader_agent.GetOrdinal("Affichage_Pro"));
+
+        string price;
+        // PrixPostIt may be NULL or not text; any read failure shows an empty caption instead.
+        try { price = AppState.reader_agent.GetString(AppState.reader_agent.GetOrdinal("PrixPostIt")); }
+        catch { price = string.Empty; }
+        DescriptionLabel.Content = price;
+
+        AppState.reader_agent.Close();
+
+        // Affichage image sélectionnée
+        ImagePath = Directory.GetCurrentDirectory() + @"\" + AppState.Users.data_image_carro;
+        try
+        {
+            BitmapImage bi3 = new BitmapImage(new Uri(ImagePath));
+            VehicleImage.Source = bi3;
+        }
+        catch { }
+
+        try { AppState.reader_agent.Close(); } catch { }
+    }
+
+    void button_suivant_Click(object sender, RoutedEventArgs e)
+    {
+        RegistryKey key_registre = Microsoft.Win32.Registry.CurrentUser;
+        // Opened writable so the last choice can be stored; the key is created on first use.
+        RegistryKey key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true);
+        if (key_WELRATIX == null)
+        {
+            key_registre.CreateSubKey(@"SOFTWARE\\WELRATIX");
+            key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true);
+        }
+        // Stores the model name read back by TestRecommencer to preselect it next time.
+        key_WELRATIX.SetValue(@"LastVehicleStep_2", AppState.Users.data_select_vehicle);
+        try { AppState.connection_agent.Close(); } catch { }
+        NavigationService.Navigate(new Selection_Vehicle_Step2());
+    }
+
+    private void test3(object sender, RoutedEventArgs e)
+    {
+
+    }
+
+    /// <summary>
+    /// Returns the saved model, or an empty string when the key or value is missing, so the
+    /// comparison with the list simply finds no match.
+    /// </summary>
+    String TestRecommencer()
+    {
+        String key_value_recommencer = String.Empty;
+        RegistryKey key_registre = Microsoft.Win32.Registry.CurrentUser;
+        try
+        {
+            key_value_recommencer = Convert.ToString(key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true).GetValue("LastVehicleStep_2"));
+        }
+        catch
+        {
+            key_value_recommencer = String.Empty;//mettre une chaine vide pour compatibilité avec array
+        }
+
+        return key_value_recommencer;
+    }
+}

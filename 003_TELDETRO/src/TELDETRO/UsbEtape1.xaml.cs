@@ -1,0 +1,52 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+
+namespace TELDETRO
+{
+	public sealed partial class UsbEtape1 : Page
+	{
+		public UsbEtape1()
+		{
+			InitializeComponent();
+		}
+
+		#region EVT
+
+		private void Btn_Next_On_Click(Object sender, RoutedEventArgs e)
+		{
+			AppState.InterfaceNames = System.IO.Ports.SerialPort.GetPortNames();
+
+			// Detection compares counts only: with no more ports than the earlier PortNames
+			// snapshot, the wizard returns.
+			if (AppState.PortNames.Length >= AppState.InterfaceNames.Length)
+			{
+				MessageBox.Show("No new port found", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+				this.NavigationService.GoBack();
+				return;
+			}
+			// The last port name listed is taken as the new device's port.
+			AppState.TempFolder = AppState.InterfaceNames[AppState.InterfaceNames.Length - 1];
+			AppState.AppendLog("Device connected on" + " " + AppState.TempFolder, false);
+			selectedPortLabel.Content = "Device connected on" + " " + AppState.TempFolder;
+			AppState.StartTicks = DateTime.Now.Ticks;
+
+			switch (AppState.SelectedInterface)
+			{
+				// Both MPM COM types share one second step.
+				case Interface.LANRERIA_MPM_COM:
+				case Interface.WELRATIX_MPM_COM:
+					UsbEtape2MPMCOM targetPage = new UsbEtape2MPMCOM();
+					this.NavigationService.Navigate(targetPage);
+					break;
+				default:
+					UsbEtape2 nextPage = new UsbEtape2();
+					this.NavigationService.Navigate(nextPage);
+					break;
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,336 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace TELDETRO
+{
+	/// <summary>
+	/// Interaction logic for selection_ECU.xaml
+	/// </summary>
+	public partial class Selection_ECU : Page
+	{
+		private bool tempo_display;
+
+		private bool _IncrementBar = true;
+
+		private DispatcherTimer _timer;
+
+		public Selection_ECU(bool tempo)
+		{
+			InitializeComponent();
+
+			tempo_display = tempo;
+
+		}
+
+		private void Page_Loaded(object sender, RoutedEventArgs e)
+		{
+			if( tempo_display )
+			{
+				while( this.NavigationService.RemoveBackEntry() != null );
+			}
+
+			_timer = new DispatcherTimer();
+
+			_timer.Tick      += new EventHandler(Page_Loaded);
+			_timer.Interval   = new TimeSpan(0, 0, 0, 0, 200);
+			_timer.Start();
+
+			try
+			{
+				AppState.DbReader.Close();
+			}
+			catch
+			{
+
+			}
+
+			try
+			{
+				AppState.DbConnection.Close();
+			}
+			catch
+			{
+
+			}
+		}
+
+		private void Page_Loaded(object sender, EventArgs e)
+		{
+			if( _IncrementBar )
+			{
+				if(ProgressBar.Value < 100)
+				{
+					ProgressBar.Value += 5;
+
+				}
+				else
+				{
+					_IncrementBar = false;
+
+				}
+			}
+			else
+			{
+				if(ProgressBar.Value > 0)
+				{
+					ProgressBar.Value -= 5;
+
+				}
+				else
+				{
+					_IncrementBar = true;
+
+				}
+			}
+			CommandManager.InvalidateRequerySuggested();
+		}
+
+		private void cmdEffacerCodes_Click(object sender, RoutedEventArgs e)
+		{
+			AppState.AppendLog(Global.msg_enter_diag, false);
+			AppState.AppendLog(Global.wt_cl1, false);
+			AppState.AppendLog(Global.msg_enter_diag, false);
+
+
+			if( AppState.IsAutoDetect == false )
+			{
+				Page_redirection a = new Page_redirection(false, Global.it_csp1);
+				this.NavigationService.Navigate(a);
+
+			}
+			else
+			{
+				Page_redirection a = new Page_redirection(true,Global.it_csp1);
+				AppState.LastResult      = a;
+				ChoixTechno F = new ChoixTechno();
+				this.NavigationService.Navigate(F);
+			}
+		}
+
+		private void cmdPrintReport_Click(object sender, RoutedEventArgs e)
+		{
+			AppState.AppendLog(Global.wt_repo1, false);
+			AppState.AppendLog(Global.wt_srepo1, false);
+			AppState.AppendLog(Global.wt_repo1, false);
+
+
+			if( AppState.IsAutoDetect == false )
+			{
+				Page_redirection a = new Page_redirection(false,Global.it_csp2);
+				this.NavigationService.Navigate(a);
+
+			}
+			else
+			{
+				Page_redirection a = new Page_redirection(true, Global.it_csp2);
+				AppState.LastResult        = a;
+				ChoixTechno F = new ChoixTechno();
+				this.NavigationService.Navigate(F);
+			}
+		}
+
+		private void cmdInstallationCumin_Click(object sender, RoutedEventArgs e)
+		{
+			int i = -1;
+
+			do
+			{
+				i ++;
+
+			}while(string.Compare(AppState.Ecus[i].GetName(), Global.et171) != 0);
+
+			AppState.TesterAddress= AppState.Ecus[i].GetTesterAddress();
+			AppState.EcuAddress= AppState.Ecus[i].GetEcuAddress();
+			AppState.LastCommand= AppState.Ecus[i].GetLastCommand();
+			AppState.LastResponse= AppState.Ecus[i].GetLastResponse();
+			AppState.ProtocolName= AppState.Ecus[i].GetProtocolName();
+			AppState.ProtocolLabel= AppState.Ecus[i].GetProtocolLabel();
+			AppState.ResponseBuffer= AppState.Ecus[i].GetResponseBuffer();
+
+			if( AppState.IsAutoDetect == false )
+			{
+				Entretien a = new Entretien(false);
+				this.NavigationService.Navigate(a);
+
+			}
+			else
+			{
+				Entretien a = new Entretien(true);
+				AppState.LastResult = a;
+				ChoixTechno F = new ChoixTechno();
+				this.NavigationService.Navigate(F);
+			}
+
+		}
+
+		private void cmdScanner_Click(object sender, RoutedEventArgs e)
+		{
+			if( AppState.IsSimulation == false )
+			{
+				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+				if( tdr != MessageBoxResult.Yes )
+				{
+					return;
+				}
+
+				Retour_Connecteur();
+
+			}
+			else
+			{
+				if( AppState.IsAutoDetect == false )
+				{
+					Menu_Select_ECU F = new Menu_Select_ECU(false);
+					this.NavigationService.Navigate(F);
+				}
+				else
+				{
+					Menu_Select_ECU F = new Menu_Select_ECU(true);
+					AppState.LastResult = F;
+					ChoixTechno G = new ChoixTechno();
+					this.NavigationService.Navigate(G);
+				}
+			}
+		}
+
+		private void cmdAutoScan_Click(object sender, RoutedEventArgs e)
+		{
+			int i = -1;
+
+			do
+			{
+				i ++;
+
+			}while(string.Compare(AppState.Ecus[i].GetName(), Global.et171) != 0);
+
+			AppState.ConnectionMode = AppState.Ecus[i].GetConnectionMode();
+			AppState.TesterAddress = AppState.Ecus[i].GetTesterAddress();
+			AppState.EcuAddress = AppState.Ecus[i].GetEcuAddress();
+			AppState.LastCommand = AppState.Ecus[i].GetLastCommand();
+			AppState.LastResponse = AppState.Ecus[i].GetLastResponse();
+			AppState.ProtocolName = AppState.Ecus[i].GetProtocolName();
+			AppState.ProtocolLabel = AppState.Ecus[i].GetProtocolLabel();
+			AppState.ResponseBuffer = AppState.Ecus[i].GetResponseBuffer();
+			AppState.CommandBuffer = AppState.Ecus[i].GetCommandBuffer();
+
+			AppState.AppendLog(Global.it_csp4, false);
+			AppState.AppendLog(Global.wt_csp4, false);
+			AppState.AppendLog(Global.it_csp4, false);
+
+
+			if( AppState.IsAutoDetect == false )
+			{
+				BSI_Lecture_Vin F = new BSI_Lecture_Vin(false);
+				this.NavigationService.Navigate(F);
+			}
+			else
+			{
+				BSI_Lecture_Vin F = new BSI_Lecture_Vin(true);
+				AppState.LastResult = F;
+				ChoixTechno G = new ChoixTechno();
+				this.NavigationService.Navigate(G);
+			}
+		}
+
+		private void cmdChoixModele_Click(object sender, RoutedEventArgs e)
+		{
+			if( AppState.IsSimulation )
+			{
+				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+				if( tdr != MessageBoxResult.Yes )
+				{
+					return;
+				}
+			}
+
+			Retour_Connecteur();
+		}
+
+		private void Retour_Connecteur()
+		{
+			AppState.AppendLog(Global.wt_info_veh1, false);
+			AppState.AppendLog(Global.wt_info_veh2, false);
+			AppState.AppendLog(Global.wt_info_veh1, false);
+
+			if( AppState.IsAutoDetect == false )
+			{
+				DetectionECU F = new DetectionECU(false);
+				this.NavigationService.Navigate(F);
+			}
+			else
+			{
+				DetectionECU F = new DetectionECU(true);
+				AppState.LastResult = F;
+				ChoixTechno G = new ChoixTechno();
+				this.NavigationService.Navigate(G);
+			}
+		}
+
+		private void cmdTestFonctionnel_Click(object sender, RoutedEventArgs e)
+		{
+			if( AppState.IsSimulation == false )
+			{
+				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+				if( tdr != MessageBoxResult.Yes )
+				{
+					return;
+				}
+
+				Retour_Connecteur();
+
+			}
+			else
+			{
+				if( AppState.IsAutoDetect == false )
+				{
+					Menu_Tests F = new Menu_Tests(false);
+					this.NavigationService.Navigate(F);
+				}
+				else
+				{
+					Menu_Tests F = new Menu_Tests(true);
+					AppState.LastResult = F;
+					ChoixTechno G = new ChoixTechno();
+					this.NavigationService.Navigate(G);
+				}
+			}
+		}
+
+		private void cmdActionsCommendees_Click(object sender, RoutedEventArgs e)
+		{
+			if( AppState.IsSimulation == false )
+			{
+				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+				if( tdr != MessageBoxResult.Yes )
+				{
+					return;
+				}
+
+				Retour_Connecteur();
+
+			}
+			else
+			{
+				if( AppState.IsAutoDetect == false )
+				{
+					Menu_Actions F = new Menu_Actions(false);
+					this.NavigationService.Navigate(F);
+				}
+				else
+				{
+					Menu_Actions F = new Menu_Actions(true);
+					AppState.LastResult = F;
+					ChoixTechno G = new ChoixTechno();
+					this.NavigationService.Navigate(G);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,703 @@
+namespace TELDETRO
+{
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Linq;
+    using System.Text;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Documents;
+    using System.Windows.Media.Imaging;
+    using System.Windows.Threading;
+    using WpfAnimatedGif;
+    using resx = TELDETRO.Resources.resx;
+    /// <summary>
+    /// Logique d'interaction pour dtc_Bsi.xaml
+    /// </summary>
+    public sealed partial class dtc_Bsi : Page
+    {
+        /// <summary>
+        /// When true, Page_Loaded removes every back entry, so this page cannot navigate back.
+        /// </summary>
+        private bool _IsBonjour = false;
+
+        public dtc_Bsi(bool IsBonjour)
+        {
+            this.InitializeComponent();
+            _IsBonjour = IsBonjour;
+        }
+
+        BitmapImage bmp;
+        Uri myImageUri;
+
+        System.ComponentModel.BackgroundWorker bg_thread;
+        System.ComponentModel.BackgroundWorker bg_thread2;
+        bool rccm_ok;
+        bool dtc_ok;
+        string dtc_values;
+        bool defautPresent;
+        int int_dtc_count;
+        /// <summary>
+        /// Null until the first parse in bg_thread_DoWork.
+        /// </summary>
+        List<myEcu_DTC> bsi_dtc;
+        int int_ListBox_index = 0;
+
+        /// <summary>
+        /// Lets worker threads pass a control and its text to LabelControlUpdate through
+        /// Dispatcher.Invoke.
+        /// </summary>
+        delegate void dg_ControlTool_Update(System.Windows.Controls.Control lbl, string str);
+
+        private void button_Retour_Click(object sender, RoutedEventArgs e)
+        {
+            // Disabled while the prompt is shown; bg_thread2_subRunWorkerCompleted enables it
+            // again after the stop sequence.
+            button_Retour.IsEnabled = false;
+            MessageBoxResult messageBoxResult = MessageBox.Show(resx.Default.panneIntructions2, resx.Default.appName, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
+            if (messageBoxResult == MessageBoxResult.Yes)
+            {
+                // MessageBox.Show is modal, so the stop command below is sent only after this
+                // message is dismissed.
+                MessageBox.Show(resx.Default.panneDebrancherInterface, resx.Default.appName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+
+                bg_thread2 = new System.ComponentModel.BackgroundWorker();
+                bg_thread2.DoWork += new System.ComponentModel.DoWorkEventHandler(bg_thread2_subDoWork);
+                bg_thread2.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bg_thread2_subRunWorkerCompleted);
+                bg_thread2.RunWorkerAsync();
+            }
+        }
+
+        private void button_Rafraichir_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // GoBack throws InvalidOperationException when the back stack is empty, for
+                // example after Page_Loaded removed every entry; the catch then opens
+                // Selection_ECU.
+                NavigationService.GoBack();
+            }
+            catch
+            {                
+                Selection_ECU nextPage = new Selection_ECU(true);
+                NavigationService.Navigate(nextPage);                
+            }       
+        }
+
+        /// <summary>
+        /// SelectedIndex is -1 when nothing is selected; FillTextBoxes handles that case.
+        /// </summary>
+        private void LB_DTC_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            int_ListBox_index = LB_DTC.SelectedIndex;
+            FillTextBoxes(int_ListBox_index);
+        }
+
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_IsBonjour)
+            {
+                while (NavigationService.RemoveBackEntry() != null) ;
+            }
+
+            Globals.appdebuglog("========================================", false);
+            Globals.appdebuglog("Page DTC BSI", false);
+            Globals.appdebuglog("========================================", false);
+
+            // ECU name
+            Globals.oDBconnect.CommandText = sql_command.reqsql_dtc_read_description_from_ecu_table + Globals.ecu_selected_USDT.ECU_ID.ToString();
+            // The ECU table must return a row for ECU_ID. The result of Read is not checked, so
+            // GetString throws on an empty result, here on the UI thread.
+            Globals.oDBreader = Globals.oDBconnect.ExecuteReader();
+            Globals.oDBreader.Read();
+            Globals.CPM_DTC_strECU_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("name"));
+            Globals.CPM_DTC_strECU_decsription = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("description"));
+            Globals.CPM_DTC_intDvrcs_ref_cmd_group_id = Globals.oDBreader.GetInt32(Globals.oDBreader.GetOrdinal("evcs_cp00_cq_get_evcs_id"));
+            // The reader is closed before Globals.oDBconnect runs the next command.
+            Globals.oDBreader.Close();
+
+            // Parameters read per cmd_id
+            Globals.oDBconnect.CommandText = sql_command.reqsql_dtc_read_cmd_from_cmd_table + Globals.CPM_DTC_intDvrcs_ref_cmd_group_id.ToString();
+            Globals.oDBreader = Globals.oDBconnect.ExecuteReader();
+            Globals.oDBreader.Read();
+            // Read RCCM Params
+            Globals.CPM_DTC_strRCCM_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("name"));
+            Globals.CPM_DTC_strRCCM_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("sid"));
+            // Read DTC Description Params
+            Globals.CPM_DTC_strDTCDesc_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("qh"));
+            Globals.CPM_DTC_strDTCDesc_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("qh_sid"));
+            // Read clear Params
+            Globals.CPM_DTC_strClear_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_clear"));
+            // Read stop Params
+            Globals.CPM_DTC_strECU_stop_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c902_stop"));
+            Globals.CPM_DTC_strECU_stop_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c902_stop_sid"));
+            // Read STAR Params
+            Globals.CPM_DTC_strSTAR_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query34_36"));
+            Globals.CPM_DTC_strSTAR_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query34_36_sid"));
+            // Read DTC Params
+            Globals.CPM_DTC_strDTC_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_read"));
+            Globals.CPM_DTC_strDTC_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_read_sid"));
+            // SID before scan
+            Globals.CPM_DTC_strECU_before_scan_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c900_write"));
+            Globals.CPM_DTC_strECU_before_scan_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c900_write_sid"));
+            // Read query Params
+            Globals.CPM_DTC_strQuery_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query30"));
+            Globals.CPM_DTC_strQuery_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query30_sid"));
+            // SID after scan
+            Globals.CPM_DTC_strECU_after_scan_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c901_set"));
+            Globals.CPM_DTC_strECU_after_scan_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c901_set_sid"));
+            // Read session Params
+            Globals.CPM_DTC_strSession_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c903_session"));
+            Globals.CPM_DTC_strSession_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c903_session_sid"));
+
+            Globals.oDBreader.Close();
+
+            // Indicate that RCCM is ok
+            rccm_ok = false;
+
+            bg_thread = new System.ComponentModel.BackgroundWorker();
+            bg_thread.DoWork += new System.ComponentModel.DoWorkEventHandler(bg_thread_DoWork);
+            bg_thread.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bg_thread_RunWorkerCompleted);
+            // The CAN exchange runs on a worker, and bg_thread_RunWorkerCompleted reads its
+            // results on the UI thread.
+            bg_thread.RunWorkerAsync();
+        }
+
+        private void bg_thread_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            myDiag_cmd resultcmdInBytes;
+            Object Control = label_StatusBar;
+            dg_ControlTool_Update delUpdate = new dg_ControlTool_Update(LabelControlUpdate);
+            // Controls belong to the UI thread, so status text goes through Dispatcher.Invoke,
+            // which blocks until the label is updated.
+            this.Dispatcher.Invoke(
+                delUpdate,
+                new object[] { Control, resx.Default.panneRapidVerificationStart });
+
+            //Authentify
+            Globals.P331_ReqRccm(Globals.CPM_DTC_strECU_name, Globals.CPM_DTC_strECU_decsription, Globals.CPM_DTC_rccm_param);
+
+            int count = 0;
+
+            this.Dispatcher.Invoke(
+                delUpdate,
+                new object[] { Control, resx.Default.panneRapidVerificationAuth });
+            
+            count = 0;
+            do
+            {
+                // Each try clears the CAN buffer first, so an answer left from an earlier try is
+                // not matched. A try succeeds when the answer contains the expected sid, and at
+                // most five tries are made.
+                Globals.evcs.MTSClearCANBuffer();
+                count++;
+                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strDTCDesc_strCmd_name);
+                Globals.applogfile("P3_B  ReqDTC essai " + count.ToString() + " : " + Globals.CPM_DTC_strDTCDesc_strCmd_name);
+                resultcmdInBytes = Globals.fn_Send_Obdcmd_and_wait_answer(false);
+                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strDTCDesc_strCmd_sid);
+
+                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+
+            } while (!rccm_ok & count < 5);
+
+            this.Dispatcher.Invoke(
+               delUpdate,
+               new object[] { Control, resx.Default.panneRapidVerificationDTC });
+
+            count = 0;
+            do
+            {
+                Globals.evcs.MTSClearCANBuffer();
+                count++;
+                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strDTC_strCmd_name);
+                Globals.applogfile("P3_B  ReqDTC essai " + count.ToString() + " : " + Globals.CPM_DTC_strDTC_strCmd_name);
+                // This loop reads the answer with MTSReadCANAnswer and a 1000u timeout instead of
+                // fn_Send_Obdcmd_and_wait_answer.
+                Globals.evcs.MTSReadCANAnswer(out resultcmdInBytes, 1000u);
+                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strDTC_strCmd_sid);
+                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+
+                if (rccm_ok)
+                {
+                    // keep the bytes after the answer header
+                    Globals.CPM_DTC_strCmd_result = string.Empty;
+                    // Drops the first two space-separated tokens and joins the rest without
+                    // separators. Example: "AA BB 12 34" gives "1234".
+                    string[] tab_str_bytes = resultcmdInBytes.cmd_result.Split(new char[] { ' ' });
+                    for (int index = 2; index < tab_str_bytes.Length; index++)
+                    {
+                        Globals.CPM_DTC_strCmd_result += tab_str_bytes[index];
+                    }
+                    Globals.applogfile("----------------------------------------");
+                    Globals.applogfile("DTC : " + Globals.CPM_DTC_strCmd_result);
+                    Globals.applogfile("----------------------------------------");
+                }
+
+            } while (!rccm_ok & count < 5);
+
+            if (rccm_ok)
+            {
+                // count is the number of tries made, from 1 to 5.
+                this.Dispatcher.Invoke(
+                    delUpdate,
+                    new object[] { Control, "Lecture des DTC reussie, essais : " + count.ToString() });
+            }
+            else
+            {
+                this.Dispatcher.Invoke(
+                    delUpdate,
+                    new object[] { Control, "Lecture des DTC en echec, essais : " + count.ToString() });
+            }
+
+            this.Dispatcher.Invoke(
+                delUpdate,
+                new object[] { Control, resx.Default.panneRapidVerificationSupDef });
+
+            count = 0;
+            do
+            {
+                Globals.evcs.MTSClearCANBuffer();
+                count++;
+                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strDTCDesc_strCmd_name);
+                Globals.applogfile("P3_B  ReqDTC essai " + count.ToString() + " : " + Globals.CPM_DTC_strDTCDesc_strCmd_name);
+                resultcmdInBytes = Globals.fn_Send_Obdcmd_and_wait_answer(false);
+                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strDTCDesc_strCmd_sid);
+                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+
+            } while (!rccm_ok & count < 5);
+
+            count = 0;
+            this.Dispatcher.Invoke(
+                delUpdate,
+                new object[] { Control, "Lecture de l'etat des defauts..." });
+
+            // Wait for param before scan
+            do
+            {
+                Globals.evcs.MTSClearCANBuffer();
+                count++;
+                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strECU_before_scan_name);
+                Globals.applogfile("P3_F  Param ECU essai " + count.ToString() + " : " + Globals.CPM_DTC_strECU_before_scan_name);
+                Globals.evcs.MTSReadCANAnswer(out resultcmdInBytes, 1000u);
+                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strECU_before_scan_sid);
+                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+
+                if (rccm_ok)
+                {
+                    Globals.appdebuglog("----------------------------------------", false);
+                    Globals.appdebuglog("Etat DTC : " + resultcmdInBytes.cmd_result, false);
+                    Globals.appdebuglog("----------------------------------------", false);
+                }
+
+            } while (!rccm_ok & count < 5);
+
+            // Parses the last answer of the loop above even when all five tries missed the sid.
+            // Its return value is not used; the page relies on int_dtc_count and bsi_dtc.
+            format_dtc_read_ok(resultcmdInBytes.cmd_result, out defautPresent, out int_dtc_count, out bsi_dtc);
+            // Keeps the fault-state read outcome before the after-scan loop reuses rccm_ok.
+            dtc_ok = rccm_ok;
+
+            this.Dispatcher.Invoke(
+                delUpdate,
+                new object[] { Control, "Fin de la lecture des defauts..." });
+            
+            // Wait for param after scan
+            count = 0;
+            do
+            {
+                Globals.evcs.MTSClearCANBuffer();
+                count++;
+                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strECU_after_scan_name);
+                Globals.applogfile("P3_G  Param ECU essai " + count.ToString() + " : " + Globals.CPM_DTC_strECU_after_scan_name);
+                resultcmdInBytes = Globals.fn_Send_Obdcmd_and_wait_answer(false);
+                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strECU_after_scan_sid);
+                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+
+            } while (!rccm_ok & count < 5);      
+
+            // The completion handler reads rccm_ok, so it is set back to the outcome of the
+            // fault-state read; the after-scan loop above only affects the log.
+            rccm_ok = dtc_ok;
+        }
+
+        private void bg_thread_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        {
+            string imgPath = "Data/images/" + resx.Default.loadImageId + ".gif";
+            BitmapImage bitmap;
+            // Any failure loading the animated image is ignored, so the results below still
+            // display.
+            try
+            {
+                bitmap = new BitmapImage();
+                bitmap.BeginInit();
+                bitmap.UriSource = new Uri(imgPath);
+                bitmap.EndInit();
+                ImageBehavior.SetAnimatedSource(loadImageId, bitmap);
+            }
+            catch { }
+
+            // When an item is selected, clearing drops the selection to -1 and raises
+            // SelectionChanged; FillTextBoxes then falls back to the unknown text.
+            LB_DTC.Items.Clear();
+            TextBox_ListeDTC.Text = string.Empty;
+
+            button_Rafraichir.IsEnabled = true;
+            button_Retour.IsEnabled = true;
+
+            // rccm_ok here is the outcome of the fault-state read, restored at the end of
+            // bg_thread_DoWork.
+            if (rccm_ok)
+            {
+                //Authentify OK
+                button_Retour.IsEnabled = true;
+
+                // Id Rcd
+                myImageUri = new Uri("pack://application:,,,/Data/Images/flash_bon.png");
+                bmp = new BitmapImage(myImageUri);
+                Button_ImageRapideId.Source = bmp;
+                label_IdRcd.Text = int_dtc_count.ToString();
+
+                // Rcd Valide
+                if (int_dtc_count > 0)
+                {
+                    myImageUri = new Uri("pack://application:,,,/Data/Images/stop_defauts.png");
+                    bmp = new BitmapImage(myImageUri);
+                    Button_ImageRapideValid.Source = bmp;
+                    label_RapideValid.Content = resx.Default.panneRapideBsiDefInd;
+                }
+                else
+                {
+                    myImageUri = new Uri("pack://application:,,,/Data/Images/flash_bon.png");
+                    bmp = new BitmapImage(myImageUri);
+                    Button_ImageRapideValid.Source = bmp;
+                    label_RapideValid.Content = resx.Default.panneRapideBsiNoDef;
+                }
+
+                label_StatusBar.Content = resx.Default.panneAutoOk;
+
+                // The count is 0 on every parse error path as well, so those paths also show the
+                // no-fault view.
+                if (int_dtc_count == 0)
+                {
+                    ListBoxItem item = new ListBoxItem();
+                    item.Content = resx.Default.nodefoundbsidtc;
+                    LB_DTC.Items.Add(item);
+                    TextBox_ListeDTC.Text = resx.Default.txt_NotDtcFound;
+                }
+                else
+                {
+                    // all dtc confirmed ?
+                    bool bool_AllDtcImd = true;
+
+                    foreach (myEcu_DTC defaut in bsi_dtc)
+                    {
+                        ListBoxItem item = new ListBoxItem();
+                        item.Content = defaut.Description + " (" + defaut.ShortHexa + ")";
+                        LB_DTC.Items.Add(item);
+
+                        // A single unconfirmed fault is enough to offer the clear prompt below.
+                        bool_AllDtcImd &= defaut.Etat_Bool;
+                    }
+
+                    // Setting SelectedIndex raises LB_DTC_SelectionChanged, which also calls
+                    // FillTextBoxes.
+                    LB_DTC.SelectedIndex = 0;
+                    TextBox_ListeDTC.Text = bsi_dtc[0].Description;
+                    int_ListBox_index = 0;
+                    FillTextBoxes(int_ListBox_index);
+
+                    if (!bool_AllDtcImd)
+                    {
+                        MessageBoxResult messageBoxResult = MessageBox.Show(resx.Default.panneRapidVerificationDTCAlertMsg, resx.Default.appName, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
+                        if (messageBoxResult == MessageBoxResult.Yes)
+                        {
+                            string strNextPage = resx.Default.panneUrlEffacerCDMT;
+
+                            foreach (myEcu_DTC defaut in bsi_dtc)
+                            {
+                                if (defaut.Etat_Bool == false)
+                                {
+                                    // Each unconfirmed fault adds "Description;ShortHexa&", so two
+                                    // faults give "...A;1234&B;5678&" with a trailing '&'.
+                                    strNextPage += defaut.Description + ";" + defaut.ShortHexa + "&";
+                                }
+                            }
+                            NavigationService.Navigate(new System.Uri(strNextPage));
+                        }
+                    }
+                }
+            }
+            else
+            {
+                label_StatusBar.Content = resx.Default.panneRapideBsiNotCompatibles;
+
+                myImageUri = new Uri("pack://application:,,,/Data/Images/prendre_controle.png");
+                bmp = new BitmapImage(myImageUri);
+                Button_ImageRapideId.Source = bmp;
+
+                LB_DTC.Items.Clear();
+                ListBoxItem item1 = new ListBoxItem();
+                item1.Content = resx.Default.panneRapideBsiNotCompatibles;
+                LB_DTC.Items.Add(item1);                
+                TextBox_ListeDTC.Text = resx.Default.panneRapideBsiNotCompatibles;
+            }
+        }
+
+        /// <summary>
+        /// Only Labels may be passed; any other control leaves lbl null and throws on the
+        /// assignment.
+        /// </summary>
+        private void LabelControlUpdate(System.Windows.Controls.Control ctrlLabel, String LabelText)
+        {
+            System.Windows.Controls.Label lbl;
+            lbl = ctrlLabel as System.Windows.Controls.Label;
+            lbl.Content = LabelText;
+        }
+
+        /// <summary>
+        /// Parses the fault-state answer as "7F", then a declared count byte, then two-byte fault
+        /// codes. Returns false only on the early error paths.
+        /// </summary>
+        private bool format_dtc_read_ok(string str_dao, out bool bool_isBsiBf, out int int_dtc_count, out List<myEcu_DTC> liste_dtc)
+        {
+            bool bool_return;
+
+            bool_isBsiBf = false;
+            // Every early return leaves a count of 0 and a single placeholder entry, so the list
+            // is never empty after this method.
+            int_dtc_count = 0;
+            liste_dtc = new List<myEcu_DTC>();
+            liste_dtc.Clear();
+
+            string str = str_dao;
+
+            // Carriage returns and '>' become spaces, so they act as separators or trim away at
+            // the ends.
+            str = str.Replace('\r', ' ');
+            str = str.Replace('>', ' ');
+
+            str = str.Trim();
+
+            // dtc_values holds the cleaned answer even on the early returns; past the header check
+            // it holds only the part after "7F".
+            dtc_values = str;
+
+            if (str == string.Empty)
+            {
+                bool_isBsiBf = false;
+                int_dtc_count = 0;
+                liste_dtc.Add(new myEcu_DTC(resx.Default.panneDefautRetourColon));
+                bool_return = false;
+                return bool_return;
+            }
+
+            // if len < 5 => error
+            const int int_Header_Size = 5;
+            // The answer is trimmed and at least five characters long past this check. After the
+            // two header characters are removed, at least one token remains, so tab_byteDTC[0]
+            // always exists.
+            if (str.Length < int_Header_Size)
+            {
+                bool_isBsiBf = false;
+                int_dtc_count = 0;
+                liste_dtc.Add(new myEcu_DTC());
+                bool_return = false;
+                return bool_return;
+            }
+
+            // is request cmd really accepted (= starts by the expected answer header)
+            string cmd_ok_head = str.Substring(0, 2);
+            string cmd_expected_head = "7F";
+
+            if (cmd_ok_head != cmd_expected_head)
+            {
+                bool_isBsiBf = false;
+                int_dtc_count = 0;
+                liste_dtc.Add(new myEcu_DTC(resx.Default.panneDefautRetourColon));
+                bool_return = false;
+                return bool_return;
+            }
+
+            string[] tab_str_dtc_hex;
+            byte[] tab_byteDTC;
+            int int_tel_index;
+
+            // convert strings to bytes
+            try
+            {
+                // strip the header
+                dtc_values = str.Remove(0, 2);
+
+                dtc_values = dtc_values.Trim();
+
+                // split each byte
+                StringSplitOptions option = StringSplitOptions.RemoveEmptyEntries;
+                char[] splitParams = { ' ' };
+                tab_str_dtc_hex = dtc_values.Split(splitParams, option);
+
+                // declare array of raw DTC
+                int_tel_index = 0;
+                tab_byteDTC = new byte[tab_str_dtc_hex.Length];
+
+                foreach (string str_byteDTC_str in tab_str_dtc_hex)
+                {
+                    // Any exception while splitting or converting a token ends in the error entry
+                    // below.
+                    tab_byteDTC[int_tel_index] = MainWindow.Hex2Int16(str_byteDTC_str);
+                    int_tel_index++;
+                }
+            }
+            catch
+            {
+                bool_isBsiBf = false;
+                int_dtc_count = 0;
+                liste_dtc.Add(new myEcu_DTC(resx.Default.panneDefautRetourColon));
+                bool_return = false;
+                return bool_return;
+            }
+
+            // decode DTC
+           
+            byte value = tab_byteDTC[0];
+
+            // The first byte is the declared fault count; when it is 0, any bytes after it are
+            // ignored.
+            if (value == 0)
+            {
+                // no DTC
+                bool_isBsiBf = true;
+                int_dtc_count = 0;
+                liste_dtc.Add(new myEcu_DTC(resx.Default.nodefoundbsidtc));
+                bool_return = true;
+                return bool_return;
+            }
+            else
+            {
+                int_tel_index = 1;
+
+                // Bytes after the count are read in pairs from index 1, and a trailing odd byte is
+                // ignored. Example: "7F 02 12 34 00 00 56 78" gives entries (12,34) and (56,78),
+                // the 00 00 slot is skipped, and the count of 2 matches.
+                while ((int_tel_index + 1) < tab_byteDTC.Length)
+                {
+                    byte ecu_id_0 = tab_byteDTC[int_tel_index];
+                    byte ecu_id_1 = tab_byteDTC[int_tel_index + 1];
+                    if (ecu_id_0 == 0 & ecu_id_1 == 0)
+                    {
+                        // empty slot
+                        int_tel_index += 2;
+
+                        continue;
+                    }
+
+                    liste_dtc.Add(new myEcu_DTC(ecu_id_0, ecu_id_1));
+                    int_tel_index += 2;
+                }
+
+                // A declared count that differs from the decoded entries still returns true with
+                // the decoded count; only bool_isBsiBf turns false. Example: "7F 03 12 34 00 00"
+                // decodes one entry against a declared 3, giving false and a count of 1.
+                if (liste_dtc.Count == value)
+                {
+                    bool_isBsiBf = true;
+                    int_dtc_count = liste_dtc.Count;
+                    bool_return = true;
+                    return bool_return;
+                }
+                else
+                {
+                    bool_isBsiBf = false;
+                    int_dtc_count = liste_dtc.Count;
+                    bool_return = true;
+                    return bool_return;
+                }
+            }
+        }
+
+        private void FillTextBoxes(int index)
+        {
+            // An index of -1 after the list is cleared, or bsi_dtc still null before the first
+            // read completes, lands in the catch and shows the unknown text.
+            try
+            {
+                TextBox_ListeDTC.Text = bsi_dtc[index].Detail_Str;
+                text_state.Text = bsi_dtc[index].Etat_Str;
+                text_occurence.Text = bsi_dtc[index].Occurence_Str;
+            }catch{
+                TextBox_ListeDTC.Text = resx.Default.unknown;
+                text_state.Text = resx.Default.unknown;
+                text_occurence.Text = resx.Default.unknown;
+            }
+        }
+
+        /// <summary>
+        /// Sends the stop command with the same five-try pattern as the read. It reuses the rccm_ok
+        /// field, which bg_thread2_subRunWorkerCompleted then reads.
+        /// </summary>
+        private void bg_thread2_subDoWork(object sender, DoWorkEventArgs e)
+        {
+            dg_ControlTool_Update delUpdate = new dg_ControlTool_Update(LabelControlUpdate);
+            int count = 0;
+
+            this.Dispatcher.Invoke(
+                    delUpdate,
+                    new object[] { label_StatusBar, resx.Default.panneRefreshStart });
+
+            count = 0;
+            do
+            {
+                Globals.evcs.MTSClearCANBuffer();
+                count++;
+                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strECU_stop_name);
+                Globals.applogfile("P3_H  Fin session essai " + count.ToString() + " : " + Globals.CPM_DTC_strECU_stop_name);
+                var defaut = Globals.fn_Send_Obdcmd_and_wait_answer(false);
+                rccm_ok = defaut.cmd_result.Contains(Globals.CPM_DTC_strECU_stop_sid);
+                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + defaut.cmd_result);
+
+            } while (!rccm_ok & count < 5);
+
+            this.Dispatcher.Invoke(
+                    delUpdate,
+                    new object[] { label_StatusBar, resx.Default.panneRefreshStop });
+        }
+
+        private void bg_thread2_subRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            button_Retour.IsEnabled = true;
+
+            // The display is reset to the no-fault state without querying the unit again, and the
+            // count shown is fixed at 0.
+            if (rccm_ok)
+            {
+                // Id Rcd
+                myImageUri = new Uri("pack://application:,,,/Data/Images/flash_bon.png");
+                bmp = new BitmapImage(myImageUri);
+                Button_ImageRapideId.Source = bmp;
+                label_IdRcd.Text = "0";
+
+                // Rcd Valide
+                myImageUri = new Uri("pack://application:,,,/Data/Images/flash_bon.png");
+                bmp = new BitmapImage(myImageUri);
+                Button_ImageRapideValid.Source = bmp;
+                label_RapideValid.Content = resx.Default.panneRapideBsiNoDef;
+
+                label_StatusBar.Content = resx.Default.panneRefreshCompleted;
+
+                LB_DTC.Items.Clear();
+                ListBoxItem item = new ListBoxItem();
+                item.Content = resx.Default.nodefoundbsidtc;
+                LB_DTC.Items.Add(item);
+                TextBox_ListeDTC.Text = resx.Default.txt_NotDtcFound;
+            }
+            else
+            {
+                myImageUri = new Uri("pack://application:,,,/Data/Images/prendre_controle.png");
+                bmp = new BitmapImage(myImageUri);
+                Button_ImageRapideId.Source = bmp;
+
+                label_StatusBar.Content = "Echec de la fermeture de session";
+            }
+        }
+    }
+}

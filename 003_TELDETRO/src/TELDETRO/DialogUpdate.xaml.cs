@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TELDETRO.IniParser;
 using Microsoft.Win32;
 
 namespace TELDETRO {

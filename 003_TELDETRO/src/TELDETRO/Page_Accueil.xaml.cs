@@ -153,15 +153,19 @@ namespace TELDETRO
                 {
                     case "Can2 WELRATIX MSCAN":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_WELRATIX_Can2_MSCAN");
+                        AppState.Users.data_program = "MelnoRo eSolutions";
                         break;
                     case "Can2 WELRATIX Fullbus":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_WELRATIX_Can2_Fullbus");
+                        AppState.Users.data_program = "MelnoRo Full";
                         break;
                     case "HS Can Toutes Vitesses":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_HS_Can_Toutes_Vitesses");
+                        AppState.Users.data_program = "MelnoRo Green Living";
                         break;
                     case "Gateway":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_Gateway");
+                        AppState.Users.data_program = "MelnoRo Business";
                         break;
                 }
                 AppState.DbCommand.Connection = AppState.DbConnection;
@@ -288,10 +292,10 @@ namespace TELDETRO
             }
             switch (Res)
             {
-                case "LocTran_Update_Ok":
+                case "None":
                     AppState.AppendLog(LocRM.GetString("LocTran_activate_Page_2_update_s11"), false);
                     return;
-                case "LocTran_Update_NotOk":
+                case "Update":
                     AppState.AppendLog(LocRM.GetString("LocTran_activate_Page_2_update_s12"), false);
                     CheckVersion();
                     return;
@@ -309,17 +313,17 @@ namespace TELDETRO
                 Res = System.Convert.ToString(keyHlmClassesRoot.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true).GetValue(LocRM.GetString("LocTran_UPDATE_Value_Resultat")));
                 switch (Res)
                 {
-                    case "LocTran_Update_Ok":
+                    case "None":
                         AppState.AppendLog(LocRM.GetString("LocTran_activate_Page_2_update_s11"), false);
                         break;
-                    case "LocTran_Update_Cancel":
+                    case "NoUpdate":
                         AppState.AppendLog(LocRM.GetString("LocTran_Activate_Page_2_update_s3"), false);
                         break;
-                    case "LocTran_Update_NotOk":
+                    case "Update":
                         AppState.AppendLog(LocRM.GetString("LocTran_activate_Page_2_update_s12"), false);
                         CheckVersion();
                         break;
-                    case "LocTran_Update_No_Internet":
+                    case "UpdateAsk":
                         AppState.AppendLog(LocRM.GetString("LocTran_Activate_Page_2_update_s4"), false);
                         CheckVersion();
                         break;

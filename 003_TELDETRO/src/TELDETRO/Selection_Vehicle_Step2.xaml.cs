@@ -70,38 +70,38 @@ namespace TELDETRO
 
             // preparation le requetage SQL pour les vehicules
             try
-            { AppState.SqliteDR.Close(); }
+            { AppState.DbReader.Close(); }
             catch { }
             // Any reader left open by an earlier page is closed first; the connection is then
             // reopened so the shared command runs on a fresh connection.
             try
-            { AppState.SqliteCon.Close(); }
+            { AppState.DbConnection.Close(); }
             catch { }
-            AppState.SqliteCon.Open();
+            AppState.DbConnection.Open();
 
             // selection dans la liste en fonction du carburant
             switch (AppState.Vehicle.FuelAlias)
             {
                 // For a fuel alias outside these four cases CommandText keeps whatever text it
                 // last held, so the reader below would run that older query.
-                case "Diesel": AppState.SqliteCmd.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'D'"; break;
-                case "Sans Plomb": AppState.SqliteCmd.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'E'"; break;
-                case "Essence - GPL": AppState.SqliteCmd.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'X'"; break;
+                case "Diesel": AppState.DbCommand.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'D'"; break;
+                case "Sans Plomb": AppState.DbCommand.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'E'"; break;
+                case "Essence - GPL": AppState.DbCommand.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'X'"; break;
                 // "Electrique" filters on the same FuelCode as "Sans Plomb".
-                case "Electrique": AppState.SqliteCmd.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'E'"; break;
+                case "Electrique": AppState.DbCommand.CommandText = "SELECT AnneeDebut, AnneeFin FROM Model WHERE ShortDescrModel = @alias AND FuelCode = 'E'"; break;
             }
             // Clearing before adding keeps a stale @alias from an earlier query from being sent
             // twice.
-            AppState.SqliteCmd.Parameters.Clear();
-            AppState.SqliteCmd.Parameters.AddWithValue("@alias", AppState.Vehicle.Alias ?? string.Empty);
-            AppState.SqliteDR = AppState.SqliteCmd.ExecuteReader();
-            AppState.SqliteCmd.Parameters.Clear();
+            AppState.DbCommand.Parameters.Clear();
+            AppState.DbCommand.Parameters.AddWithValue("@alias", AppState.Vehicle.Alias ?? string.Empty);
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbCommand.Parameters.Clear();
             // Only the first matching Model row is used; if none matches, Read returns false and
             // GetInt32 throws, which aborts page construction.
-            AppState.SqliteDR.Read();
-            StartYear = AppState.SqliteDR.GetInt32(0);
-            EndYear = AppState.SqliteDR.GetInt32(1);
-            AppState.SqliteDR.Close();
+            AppState.DbReader.Read();
+            StartYear = AppState.DbReader.GetInt32(0);
+            EndYear = AppState.DbReader.GetInt32(1);
+            AppState.DbReader.Close();
 
             // si aucun an de fin dans la base les fixe a la meme valeur que l'année en cours
             if (EndYear == 0) EndYear = Math.Max(DateTime.Now.Year, StartYear);
@@ -117,20 +117,20 @@ namespace TELDETRO
             for (int loop = StartYear; loop <= EndYear; loop++) YearList.Items.Add(loop.ToString());
 
             // charge les differentes versions des véhicule
-            AppState.SqliteCmd.CommandText = "SELECT MarketGroup,ShortDescrVarVersion FROM Version WHERE ShortDescrModel = @alias";
-            AppState.SqliteCmd.Parameters.Clear();
-            AppState.SqliteCmd.Parameters.AddWithValue("@alias", AppState.Vehicle.Alias ?? string.Empty);
-            AppState.SqliteDR = AppState.SqliteCmd.ExecuteReader();
-            AppState.SqliteCmd.Parameters.Clear();
+            AppState.DbCommand.CommandText = "SELECT MarketGroup,ShortDescrVarVersion FROM Version WHERE ShortDescrModel = @alias";
+            AppState.DbCommand.Parameters.Clear();
+            AppState.DbCommand.Parameters.AddWithValue("@alias", AppState.Vehicle.Alias ?? string.Empty);
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbCommand.Parameters.Clear();
             // Rows whose MarketGroup matches none of the four names are dropped silently.
-            while (AppState.SqliteDR.Read())
+            while (AppState.DbReader.Read())
             {
-                switch (AppState.SqliteDR.GetString(0))
+                switch (AppState.DbReader.GetString(0))
                 {
-                    case "WELRATIX": WELRATIX_Versions.Add(AppState.SqliteDR.GetString(1)); break;
-                    case "WELRATIX Sport": WELRATIXSports_Versions.Add(AppState.SqliteDR.GetString(1)); break;
-                    case "DS": DS_Versions.Add(AppState.SqliteDR.GetString(1)); break;
-                    case "DS Sport": DSSports_Versions.Add(AppState.SqliteDR.GetString(1)); break;
+                    case "WELRATIX": WELRATIX_Versions.Add(AppState.DbReader.GetString(1)); break;
+                    case "WELRATIX Sport": WELRATIXSports_Versions.Add(AppState.DbReader.GetString(1)); break;
+                    case "DS": DS_Versions.Add(AppState.DbReader.GetString(1)); break;
+                    case "DS Sport": DSSports_Versions.Add(AppState.DbReader.GetString(1)); break;
                 }
             }
             // The display strings added here must equal the case labels in
@@ -333,30 +333,30 @@ namespace TELDETRO
             SelectionVehicle.SetValue("Version", AppState.Vehicle.CarModel);
             #endregion
 
-            AppState.WriteToDebugFile(AppState.AppPath, false);
-            AppState.WriteToDebugFile("Variable Carburant : " + AppState.Vehicle.FuelAlias, false);
-            AppState.WriteToDebugFile("Variable Alias : " + AppState.Vehicle.Alias, false);
-            AppState.WriteToDebugFile("Variable Année : " + AppState.Vehicle.CarYear, false);
-            AppState.WriteToDebugFile("Variable Gamme : " + AppState.Vehicle.CarModelGroup, false);
-            AppState.WriteToDebugFile("Variable Version : " + AppState.Vehicle.CarModel, false);
+            AppState.AppendLog(AppState.AppFolder, false);
+            AppState.AppendLog("Variable Carburant : " + AppState.Vehicle.FuelAlias, false);
+            AppState.AppendLog("Variable Alias : " + AppState.Vehicle.Alias, false);
+            AppState.AppendLog("Variable Année : " + AppState.Vehicle.CarYear, false);
+            AppState.AppendLog("Variable Gamme : " + AppState.Vehicle.CarModelGroup, false);
+            AppState.AppendLog("Variable Version : " + AppState.Vehicle.CarModel, false);
 
             #region Request SQL
             AppState.CarModelEcu.Clear();
             try
-            { AppState.SqliteDR.Close(); }
+            { AppState.DbReader.Close(); }
             catch { }
             switch (AppState.Vehicle.FuelAlias)
             {
-                case "Diesel": AppState.SqliteCmd.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%D%'"; break;
-                case "Sans Plomb": AppState.SqliteCmd.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%E%'"; break;
-                case "Essence - GPL": AppState.SqliteCmd.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%X%'"; break;
-                case "Electrique": AppState.SqliteCmd.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%E%'"; break;
+                case "Diesel": AppState.DbCommand.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%D%'"; break;
+                case "Sans Plomb": AppState.DbCommand.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%E%'"; break;
+                case "Essence - GPL": AppState.DbCommand.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%X%'"; break;
+                case "Electrique": AppState.DbCommand.CommandText = "SELECT * FROM ECUID optimize WHERE WELRATIXLevel LIKE '%E%'"; break;
             }
             // The schema-only reader returns no rows; only its column list is read, and every
             // column whose name contains "Level" becomes one ECU entry.
-            using (AppState.SqliteDR = AppState.SqliteCmd.ExecuteReader(CommandBehavior.SchemaOnly)) // ColumnName does not exist as column so we have to fetch the Schema
+            using (AppState.DbReader = AppState.DbCommand.ExecuteReader(CommandBehavior.SchemaOnly)) // ColumnName does not exist as column so we have to fetch the Schema
             {
-                DataTable schemaTable = AppState.SqliteDR.GetSchemaTable();
+                DataTable schemaTable = AppState.DbReader.GetSchemaTable();
                 DataColumn columnName = schemaTable.Columns["ColumnName"];
 
                 foreach (DataRow row in schemaTable.Rows)
@@ -365,7 +365,7 @@ namespace TELDETRO
                     {
                         ECU NewEcu = new ECU();
                         NewEcu.ECU_ECU_Position = row[columnName].ToString();
-                        NewEcu.ECU_ECU_PositionOK = false;
+                        NewEcu.ECU_ECU_Position_OK = false;
                         AppState.CarModelEcu.Add(NewEcu);
                     }
                 }
@@ -389,7 +389,7 @@ namespace TELDETRO
             foreach (ECU ecu in AppState.CarModelEcu)
             {
                 try
-                { AppState.SqliteDR.Close(); }
+                { AppState.DbReader.Close(); }
                 catch { }
 
                 // Protocol values for this ECU; the level chosen below is moved to the front of
@@ -398,33 +398,33 @@ namespace TELDETRO
                 string protocolquery = ecu.ECU_ECU_Position.Replace("Level", string.Empty).Trim();
                 // Column and value are built from the schema column name, so they can only be
                 // names already present in the ECUID table.
-                AppState.SqliteCmd.CommandText = "SELECT ProtocolValue FROM ECUProtocol WHERE " + ecu.ECU_ECU_Position + "=" + protocolquery;
-                AppState.SqliteDR = AppState.SqliteCmd.ExecuteReader();
-                while (AppState.SqliteDR.Read()) ProtocolListTemp.Add((int)AppState.SqliteDR.GetInt16(0));
+                AppState.DbCommand.CommandText = "SELECT ProtocolValue FROM ECUProtocol WHERE " + ecu.ECU_ECU_Position + "=" + protocolquery;
+                AppState.DbReader = AppState.DbCommand.ExecuteReader();
+                while (AppState.DbReader.Read()) ProtocolListTemp.Add((int)AppState.DbReader.GetInt16(0));
 
                 try
-                { AppState.SqliteDR.Close(); }
+                { AppState.DbReader.Close(); }
                 catch { }
-                AppState.SqliteCmd.CommandText = "SELECT ECUAddress, CP_ECU_Name FROM ECU WHERE " + ecu.ECU_ECU_Position + "= 1";
-                AppState.SqliteDR = AppState.SqliteCmd.ExecuteReader();
+                AppState.DbCommand.CommandText = "SELECT ECUAddress, CP_ECU_Name FROM ECU WHERE " + ecu.ECU_ECU_Position + "= 1";
+                AppState.DbReader = AppState.DbCommand.ExecuteReader();
                 // Only the first ECU row flagged for this position is used; with none, the
                 // GetString calls below throw and end the worker.
-                AppState.SqliteDR.Read();
-                ecu.ECU_ECU_Address = AppState.SqliteDR.GetString(AppState.SqliteDR.GetOrdinal("ECUAddress"));
-                ecu.ECU_ECU_Name = AppState.SqliteDR.GetString(AppState.SqliteDR.GetOrdinal("CP_ECU_Name"));
+                AppState.DbReader.Read();
+                ecu.ECU_ECU_Address = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ECUAddress"));
+                ecu.ECU_ECU_Name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("CP_ECU_Name"));
 
                 try
-                { AppState.SqliteDR.Close(); }
+                { AppState.DbReader.Close(); }
                 catch { }
                 // The fuel alias is used as a table name, so each alias must match a table in the
                 // database.
-                AppState.SqliteCmd.CommandText = "SELECT * FROM " + AppState.Vehicle.FuelAlias + " WHERE ShortDescrModel = @alias";
-                AppState.SqliteCmd.Parameters.Clear();
-                AppState.SqliteCmd.Parameters.AddWithValue("@alias", AppState.Vehicle.Alias ?? string.Empty);
-                AppState.SqliteDR = AppState.SqliteCmd.ExecuteReader();
-                AppState.SqliteCmd.Parameters.Clear();
-                AppState.SqliteDR.Read();
-                ecu.CP_ECU_Level = AppState.SqliteDR.GetInt32(AppState.SqliteDR.GetOrdinal(ecu.ECU_ECU_Position));
+                AppState.DbCommand.CommandText = "SELECT * FROM " + AppState.Vehicle.FuelAlias + " WHERE ShortDescrModel = @alias";
+                AppState.DbCommand.Parameters.Clear();
+                AppState.DbCommand.Parameters.AddWithValue("@alias", AppState.Vehicle.Alias ?? string.Empty);
+                AppState.DbReader = AppState.DbCommand.ExecuteReader();
+                AppState.DbCommand.Parameters.Clear();
+                AppState.DbReader.Read();
+                ecu.CP_ECU_Level = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal(ecu.ECU_ECU_Position));
 
                 // Level 0 means this vehicle has no such ECU; it is removed after the loop, since
                 // removing from CarModelEcu during the foreach would throw.
@@ -444,8 +444,8 @@ namespace TELDETRO
                     }
                     catch (Exception err) // new in v2.7.9 trying to fix BOOM 
                     {
-                        AppState.WriteToDebugFile("CP_ECU_Level From View =" + ecu.CP_ECU_Level.ToString(), false);
-                        AppState.WriteToDebugFile(err.ToString(), false);
+                        AppState.AppendLog("CP_ECU_Level From View =" + ecu.CP_ECU_Level.ToString(), false);
+                        AppState.AppendLog(err.ToString(), false);
                     }
                     ecu.ECU_ProtocolList.Add(ecu.CP_ECU_Level);
                     foreach (int index in ProtocolListTemp)
@@ -455,34 +455,34 @@ namespace TELDETRO
 
 
                     try
-                    { AppState.SqliteDR.Close(); }
+                    { AppState.DbReader.Close(); }
                     catch { }
                     // Positions the reader on the ECU's own table row; the GetProtocolValue and
                     // GetProtocolData calls read from that current row.
-                    AppState.SqliteCmd.CommandText = "SELECT * FROM " + ecu.ECU_ECU_Name + " WHERE " + ecu.ECU_ECU_Position + " = " + ecu.CP_ECU_Level.ToString() + ";";
-                    AppState.SqliteDR = AppState.SqliteCmd.ExecuteReader();
-                    AppState.SqliteDR.Read();
+                    AppState.DbCommand.CommandText = "SELECT * FROM " + ecu.ECU_ECU_Name + " WHERE " + ecu.ECU_ECU_Position + " = " + ecu.CP_ECU_Level.ToString() + ";";
+                    AppState.DbReader = AppState.DbCommand.ExecuteReader();
+                    AppState.DbReader.Read();
 
-                    ecu.GENECU_VersIPCAN = AppState.GetProtocolValue("VersIPCAN");
-                    ecu.GENECU_VersIPCCAN = AppState.GetProtocolValue("VersIPCCAN");
-                    ecu.GENECU_VersVP37SDir = AppState.GetProtocolValue("VersVP37SDir");
-                    ecu.GENECU_VersMUX = AppState.GetProtocolValue("VersMUX");
-                    ecu.GENECU_TypeIDM = AppState.GetProtocolValue("TypeIDM");
-                    ecu.GENECU_TypeIDP = AppState.GetProtocolValue("TypeIDP");
-                    ecu.GENECU_TypeIDF = AppState.GetProtocolValue("TypeIDF");
-                    ecu.GENECU_VendorIDM = AppState.GetProtocolValue("VendorIDM");
-                    ecu.GENECU_VendorIDP = AppState.GetProtocolValue("VendorIDP");
-                    ecu.GENECU_VendorIDF = AppState.GetProtocolValue("VendorIDF");
+                    ecu.GENECU_VersIPCAN = AppState.ReadIntField("VersIPCAN");
+                    ecu.GENECU_VersIPCCAN = AppState.ReadIntField("VersIPCCAN");
+                    ecu.GENECU_VersVP37SDir = AppState.ReadIntField("VersVP37SDir");
+                    ecu.GENECU_VersMUX = AppState.ReadIntField("VersMUX");
+                    ecu.GENECU_TypeIDM = AppState.ReadIntField("TypeIDM");
+                    ecu.GENECU_TypeIDP = AppState.ReadIntField("TypeIDP");
+                    ecu.GENECU_TypeIDF = AppState.ReadIntField("TypeIDF");
+                    ecu.GENECU_VendorIDM = AppState.ReadIntField("VendorIDM");
+                    ecu.GENECU_VendorIDP = AppState.ReadIntField("VendorIDP");
+                    ecu.GENECU_VendorIDF = AppState.ReadIntField("VendorIDF");
                     if (ecu.ECU_ECU_Name == "VP37")
                     {
-                        ecu.GENECU_VersVP37 = AppState.GetProtocolValue("VersVP37");
-                        ecu.GENECU_TypeVP37 = AppState.GetProtocolValue("TypeVP37");
+                        ecu.GENECU_VersVP37 = AppState.ReadIntField("VersVP37");
+                        ecu.GENECU_TypeVP37 = AppState.ReadIntField("TypeVP37");
                     }
-                    ecu.GENECU_Identification = AppState.GetProtocolData("Identification");
-                    ecu.GENECU_Faults = AppState.GetProtocolData("Faults");
-                    ecu.GENECU_Parameters = AppState.GetProtocolData("Parameters");
+                    ecu.GENECU_Identification = AppState.ReadStringField("Identification");
+                    ecu.GENECU_Faults = AppState.ReadStringField("Faults");
+                    ecu.GENECU_Parameters = AppState.ReadStringField("Parameters");
 
-                    AppState.WriteToDebugFile("ECU : " + ecu.ECU_ECU_Position.Replace("Level", string.Empty) + " added to ECU Model", false);
+                    AppState.AppendLog("ECU : " + ecu.ECU_ECU_Position.Replace("Level", string.Empty) + " added to ECU Model", false);
                     // The level added first becomes the active protocol, so ECU_Protocol equals
                     // CP_ECU_Level.
                     ecu.ECU_Protocol = ecu.ECU_ProtocolList[0];
@@ -493,7 +493,7 @@ namespace TELDETRO
                 foreach (ECU ecu in mylist)
                 {
                     AppState.CarModelEcu.Remove(ecu);
-                    AppState.WriteToDebugFile("ECU : " + ecu.ECU_ECU_Position.Replace("Level", string.Empty) + " removed from ECU Model", false);
+                    AppState.AppendLog("ECU : " + ecu.ECU_ECU_Position.Replace("Level", string.Empty) + " removed from ECU Model", false);
                 }
             }
             #endregion
@@ -522,7 +522,7 @@ namespace TELDETRO
                     XmlNode rootNode = xmlDoc.CreateElement("Vehicles");
                     xmlDoc.AppendChild(rootNode);
                     xmlDoc.Save(config);
-                    AppState.WriteToDebugFile("Start Vehicle Configurations Xml", false);
+                    AppState.AppendLog("Start Vehicle Configurations Xml", false);
                 }
                 XmlDocument doc = new XmlDocument();
                 // With no resolver, external entities and DTDs in the file are not fetched.
@@ -549,7 +549,7 @@ namespace TELDETRO
                         currentExists = (string.Compare(readX, AppState.Vehicle.FuelAlias) == 0) && (string.Compare(readY, AppState.Vehicle.Alias) == 0) && (string.Compare(readZ, AppState.Vehicle.CarYear) == 0) && (string.Compare(readModel, AppState.Vehicle.CarModelGroup) == 0) && (string.Compare(readVersion, AppState.Vehicle.CarModel) == 0);
                         if (currentExists == true)
                         {
-                            AppState.WriteToDebugFile("Vehicle Recorded in XML", false);
+                            AppState.AppendLog("Vehicle Recorded in XML", false);
                             break;
                         }
                     }
@@ -572,18 +572,18 @@ namespace TELDETRO
                         xmlVehicleNode.AppendChild(xmlEcuNode);
                     }
                     doc.Save(config);
-                    AppState.WriteToDebugFile("Vehicle Configurations Saved", false);
+                    AppState.AppendLog("Vehicle Configurations Saved", false);
                 }
             }
             catch
             {
-                AppState.WriteToDebugFile("Something is wrong with the VehicleSelection.xml file! Please restart the App.", false);
+                AppState.AppendLog("Something is wrong with the VehicleSelection.xml file! Please restart the App.", false);
             }
             #endregion
 
             // The connection opened by the constructor closes only here; the next page must open
             // its own.
-            AppState.SqliteCon.Close();
+            AppState.DbConnection.Close();
             StatusPopup.IsOpen = false;
             Selection_ECU page_ECU = new Selection_ECU(true);
             NavigationService.Navigate(page_ECU);
@@ -610,8 +610,8 @@ namespace TELDETRO
             }
             catch (Exception err)
             {
-                AppState.WriteToDebugFile("Maybe A timeOut / System.EntryPointNotFoundException", false);
-                AppState.WriteToDebugFile(err.ToString(), false);
+                AppState.AppendLog("Maybe A timeOut / System.EntryPointNotFoundException", false);
+                AppState.AppendLog(err.ToString(), false);
             }
         }
     }

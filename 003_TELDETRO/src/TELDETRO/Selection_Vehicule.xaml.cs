@@ -19,43 +19,43 @@ public sealed partial class Selection_Vehicule : Page
         InitializeComponent();
 
         // Réinitialisation de la connexion à la base de données
-        try { AppState.reader_agent.Close(); } catch { }
-        try { AppState.connection_agent.Close(); } catch { }
-        try { AppState.connection_agent.Open(); } catch { }
+        try { AppState.DbReader.Close(); } catch { }
+        try { AppState.DbConnection.Close(); } catch { }
+        try { AppState.DbConnection.Open(); } catch { }
 
         // Préparation de la requête SQL
-        AppState.command_agent = new SQLiteCommand();
+        AppState.DbCommand = new SQLiteCommand();
         // An unrecognised program name leaves CommandText empty, so ExecuteReader below runs with
         // no query.
         if (AppState.Users.data_program == "MelnoRo Full")
         {
-            AppState.command_agent.CommandText =
+            AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 4 AND Validite_Vehicule_F2 = 1 ORDER BY ModeleVehicule";
         }
         else if (AppState.Users.data_program == "MelnoRo eSolutions")
         {
-            AppState.command_agent.CommandText =
+            AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 5 AND Validite_Vehicule_F2S = 1 ORDER BY ModeleVehicule";
         }
         else if (AppState.Users.data_program == "MelnoRo Green Living")
         {
-            AppState.command_agent.CommandText =
+            AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 6 AND Validite_Vehicule_F2GL = 1 ORDER BY ModeleVehicule";
         }
         else if (AppState.Users.data_program == "MelnoRo Business")
         {
-            AppState.command_agent.CommandText =
+            AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 7 AND Validite_Vehicule_F2B = 1 ORDER BY ModeleVehicule";
         }
-        AppState.command_agent.Connection = AppState.connection_agent;
+        AppState.DbCommand.Connection = AppState.DbConnection;
         // This first reader is closed unread before the list is loaded; the command is executed a
         // second time for the actual read.
-        AppState.reader_agent = AppState.command_agent.ExecuteReader();
+        AppState.DbReader = AppState.DbCommand.ExecuteReader();
 
         // Nettoyage de l'interface
         VehicleList.Items.Clear();
         // Cleared so a model or price from an earlier visit is not kept when no row is selected.
-        AppState.Users.data_select_vehicle = string.Empty;
+        AppState.Vehicle.Alias = string.Empty;
         AppState.Users.data_price_step2 = 0;
         NextButton.IsEnabled = false;
 
@@ -84,17 +84,17 @@ public sealed partial class Selection_Vehicule : Page
         ArrayList array = new ArrayList();
 
         // Sécurisation de la fermeture avant relecture
-        try { AppState.reader_agent.Close(); } catch { }
-        AppState.reader_agent = AppState.command_agent.ExecuteReader();
+        try { AppState.DbReader.Close(); } catch { }
+        AppState.DbReader = AppState.DbCommand.ExecuteReader();
 
         // Only rows whose Affichage_Pro is true are listed; the program-specific validity column
         // is already filtered by the query.
-        while (AppState.reader_agent.Read())
+        while (AppState.DbReader.Read())
         {
-            if (AppState.reader_agent.GetBoolean(AppState.reader_agent.GetOrdinal("Affichage_Pro")))
+            if (AppState.DbReader.GetBoolean(AppState.DbReader.GetOrdinal("Affichage_Pro")))
             {
                 string intermediary = string.Empty;
-                intermediary = AppState.reader_agent.GetString(AppState.reader_agent.GetOrdinal("ModeleVehicule"));
+                intermediary = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ModeleVehicule"));
                 array.Add(intermediary);
             }
         }
@@ -107,7 +107,7 @@ public sealed partial class Selection_Vehicule : Page
             VehicleList.Items.Add(currentValue);
         }
 
-        AppState.reader_agent.Close();
+        AppState.DbReader.Close();
 
         // Positionnement à la dernière sélection enregistrée
         string recommencer = TestRecommencer();
@@ -139,18 +139,18 @@ public sealed partial class Selection_Vehicule : Page
 
     void listbox_select_vehicle_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        try { AppState.reader_agent.Close(); } catch { }
+        try { AppState.DbReader.Close(); } catch { }
         try
         {
             // SelectedItem is null when the selection is cleared; the exception is swallowed and
-            // data_select_vehicle keeps its previous value.
-            AppState.Users.data_select_vehicle = VehicleList.SelectedItem.ToString();
+            // Vehicle.Alias keeps its previous value.
+            AppState.Vehicle.Alias = VehicleList.SelectedItem.ToString();
             StatusLabel.Content = "LA " + AppState.Users.data_program + " : " + VehicleList.SelectedItem.ToString();
         }
         catch { }
 
         // Récupération des détails du véhicule
-        string sql = AppState.command_agent.CommandText;
+        string sql = AppState.DbCommand.CommandText;
         if (AppState.Users.data_program == "MelnoRo Full")
             sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 4 AND ModeleVehicule = @modele LIMIT 1";
         else if (AppState.Users.data_program == "MelnoRo eSolutions")
@@ -162,29 +162,30 @@ public sealed partial class Selection_Vehicule : Page
 
         // This overwrites the shared list query on the command, so the list cannot be reloaded
         // from command_agent without rebuilding it.
-        AppState.command_agent.CommandText = sql;
-        AppState.command_agent.Parameters.Clear();
-        AppState.command_agent.Parameters.AddWithValue("@modele", AppState.Users.data_select_vehicle);
-        AppState.reader_agent = AppState.command_agent.ExecuteReader();
+        AppState.DbCommand.CommandText = sql;
+        AppState.DbCommand.Parameters.Clear();
+        AppState.DbCommand.Parameters.AddWithValue("@modele", AppState.Vehicle.Alias);
+        AppState.DbReader = AppState.DbCommand.ExecuteReader();
 
         // The return of Read is not checked; if no row matches the model, the reads below throw.
-        AppState.reader_agent.Read();
-        AppState.Users.data_image_carro = AppState.reader_agent.GetString(AppState.reader_agent.GetOrdinal("Photo"));
-        AppState.Users.data_price_step2 = AppState.reader_agent.GetInt32(AppState.reader_agent.GetOrdinal("PrixHT"));
+        AppState.DbReader.Read();
+        AppState.Vehicle.ImageFile = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Photo"));
+        AppState.Vehicle.FuelAlias = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Carburant"));
+        AppState.Users.data_price_step2 = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("PrixHT"));
         // The next button follows the row's Affichage_Pro flag, so it only becomes usable after a
         // vehicle has been chosen.
-        NextButton.IsEnabled = AppState.reader_agent.GetBoolean(AppState.reader_agent.GetOrdinal("Affichage_Pro"));
+        NextButton.IsEnabled = AppState.DbReader.GetBoolean(AppState.DbReader.GetOrdinal("Affichage_Pro"));
 
         string price;
         // PrixPostIt may be NULL or not text; any read failure shows an empty caption instead.
-        try { price = AppState.reader_agent.GetString(AppState.reader_agent.GetOrdinal("PrixPostIt")); }
+        try { price = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PrixPostIt")); }
         catch { price = string.Empty; }
         DescriptionLabel.Content = price;
 
-        AppState.reader_agent.Close();
+        AppState.DbReader.Close();
 
         // Affichage image sélectionnée
-        ImagePath = Directory.GetCurrentDirectory() + @"\" + AppState.Users.data_image_carro;
+        ImagePath = Directory.GetCurrentDirectory() + @"\" + AppState.Vehicle.ImageFile;
         try
         {
             BitmapImage bi3 = new BitmapImage(new Uri(ImagePath));
@@ -192,7 +193,7 @@ public sealed partial class Selection_Vehicule : Page
         }
         catch { }
 
-        try { AppState.reader_agent.Close(); } catch { }
+        try { AppState.DbReader.Close(); } catch { }
     }
 
     void button_suivant_Click(object sender, RoutedEventArgs e)
@@ -206,8 +207,8 @@ public sealed partial class Selection_Vehicule : Page
             key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true);
         }
         // Stores the model name read back by TestRecommencer to preselect it next time.
-        key_WELRATIX.SetValue(@"LastVehicleStep_2", AppState.Users.data_select_vehicle);
-        try { AppState.connection_agent.Close(); } catch { }
+        key_WELRATIX.SetValue(@"LastVehicleStep_2", AppState.Vehicle.Alias);
+        try { AppState.DbConnection.Close(); } catch { }
         NavigationService.Navigate(new Selection_Vehicle_Step2());
     }
 

@@ -457,8 +457,8 @@ namespace TELDETRO
                     try
                     { AppState.DbReader.Close(); }
                     catch { }
-                    // Positions the reader on the ECU's own table row; the GetProtocolValue and
-                    // GetProtocolData calls read from that current row.
+                    // Positions the reader on the ECU's own table row; the ReadIntField and
+                    // ReadStringField calls read from that current row.
                     AppState.DbCommand.CommandText = "SELECT * FROM " + ecu.ECU_ECU_Name + " WHERE " + ecu.ECU_ECU_Position + " = " + ecu.CP_ECU_Level.ToString() + ";";
                     AppState.DbReader = AppState.DbCommand.ExecuteReader();
                     AppState.DbReader.Read();
@@ -513,6 +513,7 @@ namespace TELDETRO
                 #region xml vehicle interface
                 // On first use the file is created holding only an empty Vehicles root.
                 string config = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\SDP\\VehicleSelection.xml";
+                Directory.CreateDirectory(Path.GetDirectoryName(config));
                 if (!File.Exists(config))
                 {
                     XmlDocument xmlDoc = new XmlDocument();

@@ -161,7 +161,7 @@ public sealed partial class Selection_Vehicule : Page
             sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 7 AND ModeleVehicule = @modele LIMIT 1";
 
         // This overwrites the shared list query on the command, so the list cannot be reloaded
-        // from command_agent without rebuilding it.
+        // from DbCommand without rebuilding it.
         AppState.DbCommand.CommandText = sql;
         AppState.DbCommand.Parameters.Clear();
         AppState.DbCommand.Parameters.AddWithValue("@modele", AppState.Vehicle.Alias);

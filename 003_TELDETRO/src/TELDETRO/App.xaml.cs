@@ -11,12 +11,13 @@ namespace TELDETRO
     public partial class App : Application
     {
         /// <summary>
-        /// Sélectionne la base avant l'ouverture de la fenêtre; une base en défaut mène
-        /// Page_Accueil vers ErreurMoteurAce.
+        /// Sélectionne la base puis ouvre la fenêtre; une base en défaut mène Page_Accueil vers
+        /// ErreurMoteurAce.
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             AppState.SelectDatabase();
+            new MainWindow().Show();
         }
 
         /// <summary>

@@ -117,6 +117,16 @@ namespace CanMonitor
         public const uint BLOCK_FILTER = 0x2;
         public const uint FLOW_CONTROL_FILTER = 0x3;
 
+        /// <summary>
+        /// The same J2534 values as the constants above, as the typed names the forms use.
+        /// </summary>
+        public const uint NO_ERROR = STATUS_NOERROR;
+        public enum PROTOCOL_ID : uint { J1850VPW = 0x1, J1850PWM = 0x2, ISO9141 = 0x3, ISO14230 = 0x4, CAN = 0x5, ISO15765 = 0x6 }
+        public enum FilterType : uint { PASS_FILTER = 0x1, BLOCK_FILTER = 0x2, FLOW_CONTROL_FILTER = 0x3 }
+        public enum FLAGS_MESSAGE_FILTER : uint { PASS_FILTER = 0x1, BLOCK_FILTER = 0x2, FLOW_CONTROL_FILTER = 0x3 }
+        public enum RxStatus : uint { NONE = 0x0, TX_MSG_TYPE = 0x1, START_OF_MESSAGE = 0x2, RX_BREAK = 0x4, TX_DONE = 0x8, ISO15765_PADDING_ERROR = 0x10, ISO15765_ADDR_TYPE = 0x80, CAN_29BIT_ID = 0x100 }
+        public enum TxPASSTHRUSTRUCT : uint { NONE = 0x0, ISO15765_FRAME_PAD = 0x40, ISO15765_ADDR_TYPE = 0x80, CAN_29BIT_ID = 0x100 }
+
         //J2534 Ioctl IDs
         public const uint GET_CONFIG = 0x1;
         public const uint SET_CONFIG = 0x2;

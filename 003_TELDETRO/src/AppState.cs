@@ -8,7 +8,7 @@ using TELDETRO;
 /// Etat du programme et services partagés par les pages. Chaque valeur a un seul membre: les
 /// pages qui la nommaient autrement lisent ce membre.
 /// </summary>
-public static class AppState
+public static partial class AppState
 {
     #region Base de données
     /// <summary>

@@ -944,18 +944,22 @@ namespace CanMonitor
                                 {
                                     // The text is built in the form of the ELM lines: the
                                     // identifier first, then the data bytes as space-separated
-                                    // pairs. Only Data[2] and Data[3] form the identifier, and
-                                    // Data[2] is printed without a leading zero. The payload
-                                    // starts at Data[4]. Example: Data 00 00 07 E8 03 41 0D 00
-                                    // gives "7E8 03 41 0D 00 ", so an 11-bit ID gets a three-digit
+                                    // pairs. An 11-bit identifier is Data[2] and Data[3], a 29-bit
+                                    // one (CAN_29BIT_ID in RxStatus) Data[0] to Data[3]; the first
+                                    // byte is printed without a leading zero. The payload starts
+                                    // at Data[4]. Example: Data 00 00 07 E8 03 41 0D 00 gives
+                                    // "7E8 03 41 0D 00", so an 11-bit ID gets a three-digit
                                     // grouping key.
-                                    Program.mon_message.message = ((byte)Program.msg.Data[2]).ToString("X1");
+                                    if ((Program.msg.RxStatus & WrapperClickJ2534.CAN_29BIT_ID) != 0)
+                                        Program.mon_message.message = ((byte)Program.msg.Data[0]).ToString("X1") + ((byte)Program.msg.Data[1]).ToString("X2") + ((byte)Program.msg.Data[2]).ToString("X2");
+                                    else
+                                        Program.mon_message.message = ((byte)Program.msg.Data[2]).ToString("X1");
                                     Program.mon_message.message += ((byte)Program.msg.Data[3]).ToString("X2") + " ";
                                     for (int j = 4; j < Program.msg.DataSize; j++)
                                     {
                                         Program.mon_message.message += ((byte)Program.msg.Data[j]).ToString("X2") + " ";
                                     }
-                                    Program.mon_message.message.Trim();
+                                    Program.mon_message.message = Program.mon_message.message.Trim();
 
                                 }
 
@@ -1255,6 +1259,8 @@ namespace CanMonitor
             }
             else
             {
+                // 29 bits: the header is held on eight characters, "000007DF".
+                CurrentHeader = CurrentHeader.PadLeft(8, '0');
                 _serialPort.WriteLine("ATSH" + CurrentHeader.Substring(2, 6));
                 WriteLogFile("ATSH" + CurrentHeader.Substring(2, 6));
                 pause(250);
@@ -1621,7 +1627,7 @@ namespace CanMonitor
                 {
                     // on regarde le time out
                     long time_out = DateTime.Now.Ticks;
-                    time = (uint)(time_out - Reference_ticks) / 10000;
+                    time = (uint)((time_out - Reference_ticks) / 10000);
                     long time_wait = (time_out - fin) / 10000;
                     if (time_wait > Timeout)
                     {
@@ -1661,7 +1667,7 @@ namespace CanMonitor
                     // on recupere la ligne
 
                     long time_out = DateTime.Now.Ticks;
-                    time = (uint)(time_out - Reference_ticks) / 10000;
+                    time = (uint)((time_out - Reference_ticks) / 10000);
 
                     Msg[resultat] = new ELM_MSG(local_message, time);
                     // on incremente le nombre de ligne recus
@@ -1689,7 +1695,7 @@ namespace CanMonitor
                 {
                 }
                 long time_out = DateTime.Now.Ticks;
-                time = (uint)(time_out - Reference_ticks) / 10000;
+                time = (uint)((time_out - Reference_ticks) / 10000);
                 // Any ">" in the chunk counts, even one that follows extra lines, which are then
                 // dropped.
                 if (local_message.Contains(">"))
@@ -2031,6 +2037,8 @@ namespace CanMonitor
                     }
                 }
                 byte I1, I2;
+                try
+                {
                 //recuperation des deux charactere composants l'ID
                 I1 = (byte)Convert_hexa_to_dec("0" + textBox_ID.Text.Substring(0, 2));
                 if (I1 > 7)
@@ -2039,6 +2047,12 @@ namespace CanMonitor
                     return;
                 }
                 I2 = (byte)Convert_hexa_to_dec("0" + textBox_ID.Text.Substring(2, 2));
+                }
+                catch
+                {
+                    MessageBox.Show("L'identifiant n'est pas cohérent \n (hexa de 000 à 7FF)", "Requete impossible", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
 
                 //recuperastion du message complète en hexa
                 message = I1.ToString("X2") + I2.ToString("X2");
@@ -2316,8 +2330,8 @@ namespace CanMonitor
                         {
                                 Program.tx_Message[0].Data[0] = 0;
                                 Program.tx_Message[0].Data[1] = 0;
-                                Program.tx_Message[0].Data[2] = (byte)Convert_hexa_to_dec("0" + message.Substring(0, 1));
-                                Program.tx_Message[0].Data[3] = (byte)Convert_hexa_to_dec("0" + message.Substring(1, 2));
+                                Program.tx_Message[0].Data[2] = (byte)Convert_hexa_to_dec("0" + message.Substring(0, 2));
+                                Program.tx_Message[0].Data[3] = (byte)Convert_hexa_to_dec("0" + message.Substring(2, 2));
                         }
                         else
                         {

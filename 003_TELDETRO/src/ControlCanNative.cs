@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 /// <summary>
@@ -26,6 +27,71 @@ internal sealed class ControlCanNative
     private static extern uint Transmit(uint deviceType, uint deviceIndex, uint canIndex, uint frames, uint length);
     [DllImport("ControlCAN.dll", EntryPoint = "VCI_Receive")]
     private static extern uint Receive(uint deviceType, uint deviceIndex, uint canIndex, uint frames, uint length, int waitTime);
+    /// <summary>
+    /// Device type of the USBCAN-2A in the VCI_* calls.
+    /// </summary>
+    public const uint UsbCan2 = 4u;
+
+    /// <summary>
+    /// Opens the adapter and starts its channel with the two bit-timing bytes (0x00, 0x1C for 500
+    /// kbit/s), receiving every identifier. True when all three calls report 1.
+    /// </summary>
+    public static bool Start(byte timing0, byte timing1)
+    {
+        if (OpenDevice(UsbCan2, DeviceIndex, 0u) != 1u)
+        {
+            return false;
+        }
+        InitConfig config = new InitConfig(0);
+        config.AccMask = 0xFFFFFFFFu;
+        config.Filter = 1;
+        config.Timing0 = timing0;
+        config.Timing1 = timing1;
+        IntPtr configPtr = Marshal.AllocHGlobal(Marshal.SizeOf(config));
+        Marshal.StructureToPtr(config, configPtr, false);
+        uint result = InitCan(UsbCan2, DeviceIndex, ChannelIndex, (uint)(long)configPtr);
+        Marshal.FreeHGlobal(configPtr);
+        return result == 1u && StartCan(UsbCan2, DeviceIndex, ChannelIndex) == 1u;
+    }
+
+    public static void Stop()
+    {
+        CloseDevice(UsbCan2, DeviceIndex);
+    }
+
+    public static void Clear()
+    {
+        ClearBuffer(UsbCan2, DeviceIndex, ChannelIndex);
+    }
+
+    /// <summary>
+    /// Sends one frame; true when the adapter took it.
+    /// </summary>
+    public static bool Send(CanObject frame)
+    {
+        IntPtr framePtr = Marshal.AllocHGlobal(Marshal.SizeOf(frame));
+        Marshal.StructureToPtr(frame, framePtr, false);
+        uint sent = Transmit(UsbCan2, DeviceIndex, ChannelIndex, (uint)(long)framePtr, 1u);
+        Marshal.FreeHGlobal(framePtr);
+        return sent == 1u;
+    }
+
+    /// <summary>
+    /// Waits up to waitTime ms for one frame; false when none came.
+    /// </summary>
+    public static bool TryReceive(out CanObject frame, int waitTime)
+    {
+        frame = new CanObject(0);
+        IntPtr framePtr = Marshal.AllocHGlobal(Marshal.SizeOf(frame));
+        uint received = Receive(UsbCan2, DeviceIndex, ChannelIndex, (uint)(long)framePtr, 1u, waitTime);
+        if (received == 1u)
+        {
+            frame = (CanObject)Marshal.PtrToStructure(framePtr, typeof(CanObject));
+        }
+        Marshal.FreeHGlobal(framePtr);
+        return received == 1u;
+    }
+
     public static string DeviceLabel = StringTable.lo(-1675255001);
     public static string ChannelLabel = StringTable.lo(-1675254991);
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using TELDETRO;
 
 namespace EcuCommunication
 {
@@ -68,7 +69,7 @@ namespace EcuCommunication
                         return;
                     }
                     AppState.AppendLog("\nGroupe " + num + ".", false);
-                    AppState.Device.ClosePort();
+                    AppState.Device.Close();
                     Thread.Sleep(1000);
                 }
                 else
@@ -87,7 +88,7 @@ namespace EcuCommunication
                         // last group the code falls through to the failure path.
                         if (i < AppState.BaudRates.Length - 1)
                         {
-                            AppState.Device.ClosePort();
+                            AppState.Device.Close();
                             Thread.Sleep(1000);
                         }
                         continue;
@@ -125,9 +126,12 @@ namespace EcuCommunication
             {
                 ChoixTechno ct = new ChoixTechno();
                 NavigationService.Navigate(ct);
+                return;
             }
             statusLabel.Content = "";
             SelectTechnology();
+            // The Car Check flags read by IsLogging.
+            SaveDetectionResults();
             // With IsLogging set, navigation returns to LastResult. Otherwise the Registration
             // window opens and ECU selection starts with true.
             if (AppState.IsLogging)
@@ -168,7 +172,7 @@ namespace EcuCommunication
             AppState.DefaultBaudRate = val_touch_group;
             try
             {
-                AppState.Device.SwitchGroupIso(AppState.TempFolder, val_touch_group);
+                AppState.Device.Open(AppState.TempFolder, val_touch_group);
             }
             catch (Exception ex)
             {
@@ -191,18 +195,18 @@ namespace EcuCommunication
                 // s. The first read with LastError 0 ends the search and saves the group.
                 do
                 {
-                    AppState.Device.ClearTxAndRxBuffers("reset le 27-11-18");
+                    AppState.Device.Flush();
                     AppState.AppendLog("reset le 27-11-18", true);
                     AppState.MessageCount = 2u;
                     // MessageCount goes in by ref and is overwritten by the read, so it is reset
                     // to 2 before each call. The loop below logs only as many responses as the
                     // read left in it.
-                    AppState.LastError = AppState.Device.ReadMessages(out AppState.Responses, ref AppState.MessageCount, 3000u);
+                    AppState.LastError = AppState.Device.ReadFrames(out AppState.Responses, ref AppState.MessageCount, 3000u);
                     AppState.AppendLog("\n J2534Error = " + AppState.LastError, true);
                     AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, false);
                     for (int i = 0; i < AppState.MessageCount; i++)
                     {
-                        AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].RxStatus + ", msgdata = " + AppState.Responses[i].msgdata, true);
+                        AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].title, true);
                     }
                     if (AppState.LastError == 0)
                     {
@@ -259,19 +263,19 @@ namespace EcuCommunication
 
         protected void SelectTechnology()
         {
-            AppState.Device.ClearTxAndRxBuffers("reset le 27-11-18");
+            AppState.Device.Flush();
             AppState.AppendLog("reset le 27-11-18", true);
             AppState.MessageCount = 2u;
-            AppState.LastError = AppState.Device.ReadMessages(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
+            AppState.LastError = AppState.Device.ReadFrames(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
             AppState.AppendLog("\n J2534Error = " + AppState.LastError, false);
             AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, false);
             for (int i = 0; i < AppState.MessageCount; i++)
             {
-                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].RxStatus + ", msgdata = " + AppState.Responses[i].msgdata, true);
+                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].title, true);
                 // Replies are checked in a fixed order. A match in the first read selects
                 // STN_Usb_16_bits, one in the second read selects MPM_COM_Usb, and anything else
                 // falls back to ELM_Usb_8bits.
-                if (AppState.Responses[i].msgdata.Contains("92 76 16"))
+                if (AppState.Responses[i].title.Contains("92 76 16"))
                 {
                     AppState.WriteBoxedLine("UniPro_32.dll");
                     AppState.SelectedInterface = Interface.STN_Usb_16_bits;
@@ -286,16 +290,16 @@ namespace EcuCommunication
                     return;
                 }
             }
-            AppState.Device.ClearTxAndRxBuffers("reset le 27-11-18");
+            AppState.Device.Flush();
             AppState.AppendLog("reset le 27-11-18", true);
             AppState.MessageCount = 2u;
-            AppState.LastError = AppState.Device.ReadMessages(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
+            AppState.LastError = AppState.Device.ReadFrames(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
             AppState.AppendLog("\n J2534Error = " + AppState.LastError, false);
             AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, false);
             for (int j = 0; j < AppState.MessageCount; j++)
             {
-                AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].RxStatus + ", msgdata = " + AppState.Responses[j].msgdata, true);
-                if (AppState.Responses[j].msgdata.Contains("92 16 16 26"))
+                AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].offset + ", msgdata = " + AppState.Responses[j].title, true);
+                if (AppState.Responses[j].title.Contains("92 16 16 26"))
                 {
                     AppState.WriteBoxedLine("UniPro_32.dll");
                     AppState.SelectedInterface = Interface.MPM_COM_Usb;
@@ -329,16 +333,16 @@ namespace EcuCommunication
             AppState.IsSlowLink = false;
             AppState.IsKeepAlive = false;
             AppState.UseLongWait = false;
-            AppState.Device.ClearTxAndRxBuffers("reset le 27-11-18");
+            AppState.Device.Flush();
             AppState.AppendLog("reset le 27-11-18", true);
             AppState.MessageCount = 2u;
-            AppState.LastError = AppState.Device.ReadMessages(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
+            AppState.LastError = AppState.Device.ReadFrames(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
             AppState.AppendLog("\n J2534Error = " + AppState.LastError, true);
             AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, true);
             for (int i = 0; i < AppState.MessageCount; i++)
             {
-                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].RxStatus + ", msgdata = " + AppState.Responses[i].msgdata, true);
-                if (!AppState.Responses[i].msgdata.Contains("92 76 16"))
+                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].title, true);
+                if (!AppState.Responses[i].title.Contains("92 76 16"))
                 {
                     continue;
                 }
@@ -346,15 +350,15 @@ namespace EcuCommunication
                 AppState.AppendLog("\n Car Check USB", false);
                 AppState.AppendLog("\n ******************", false);
                 AppState.IsSlowLink = true;
-                AppState.Device.ClearTxAndRxBuffers("reset le 27-11-18");
+                AppState.Device.Flush();
                 AppState.AppendLog("reset le 27-11-18", true);
                 AppState.MessageCount = 2u;
-                AppState.LastError = AppState.Device.ReadMessages(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
+                AppState.LastError = AppState.Device.ReadFrames(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
                 // This read replaces Responses and reuses i. When it ends, i equals MessageCount,
                 // so the outer loop does not go on over the first batch.
                 for (i = 0; i < AppState.MessageCount; i++)
                 {
-                    if (AppState.Responses[i].msgdata.Contains("00 94"))
+                    if (AppState.Responses[i].title.Contains("00 94"))
                     {
                         AppState.IsKeepAlive = true;
                     }
@@ -374,16 +378,16 @@ namespace EcuCommunication
             }
             if (!AppState.IsSlowLink)
             {
-                AppState.Device.ClearTxAndRxBuffers("reset le 27-11-18");
+                AppState.Device.Flush();
                 AppState.AppendLog("reset le 27-11-18", true);
                 AppState.MessageCount = 2u;
-                AppState.LastError = AppState.Device.ReadMessages(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
+                AppState.LastError = AppState.Device.ReadFrames(out AppState.Responses, ref AppState.MessageCount, AppState.ShortTimeoutMs);
                 AppState.AppendLog("\n J2534Error = " + AppState.LastError, true);
                 AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, true);
                 for (int j = 0; j < AppState.MessageCount; j++)
                 {
-                    AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].RxStatus + ", msgdata = " + AppState.Responses[j].msgdata, true);
-                    if (AppState.Responses[j].msgdata.Contains("92 16 16 26"))
+                    AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].offset + ", msgdata = " + AppState.Responses[j].title, true);
+                    if (AppState.Responses[j].title.Contains("92 16 16 26"))
                     {
                         AppState.AppendLog("\n ******************", false);
                         AppState.AppendLog("\n Car Check USB COM", false);

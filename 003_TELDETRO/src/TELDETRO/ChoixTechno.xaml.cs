@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 using System.Data;
 using System.Data.OleDb;
 using System.Windows.Navigation;
+using EcuCommunication;
 
 namespace TELDETRO
 {
@@ -211,7 +212,7 @@ namespace TELDETRO
                 // missing subkey, a missing value (read as an empty string) or a name with no
                 // matching member throws, and the catch turns every such case into Inconnue. The
                 // subkey is opened writable although only read here.
-                chaineLuRegistre = Convert.ToString(macleU.OpenSubKey(AppState.m_CleRegistreu, true).GetValue(AppState.Ctabfrx[207]));
+                chaineLuRegistre = Convert.ToString(macleU.OpenSubKey(AppState.m_CleRegistreu, true).GetValue("Interface_choisie"));
                 AppState.SelectedInterface = (Interface)Enum.Parse(typeof(Interface), chaineLuRegistre);
             }
             catch

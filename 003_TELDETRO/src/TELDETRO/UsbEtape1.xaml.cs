@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
+using EcuCommunication;
 
 namespace TELDETRO
 {
@@ -35,8 +36,8 @@ namespace TELDETRO
 			switch (AppState.SelectedInterface)
 			{
 				// Both MPM COM types share one second step.
-				case Interface.LANRERIA_MPM_COM:
-				case Interface.WELRATIX_MPM_COM:
+				case Interface.MPM_COM_Usb:
+				case Interface.MPM_COM_Bluetooth:
 					UsbEtape2MPMCOM targetPage = new UsbEtape2MPMCOM();
 					this.NavigationService.Navigate(targetPage);
 					break;

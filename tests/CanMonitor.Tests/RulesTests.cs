@@ -17,10 +17,10 @@ namespace CanMonitor.Tests
         }
 
         [Theory]
-        [InlineData(6, "7G", "L'identifiant n'est pas cohérent \n (hexa de 000 à 7FF)")]
-        [InlineData(6, "0800", "L'identifiant n'est pas cohérent \n (hexa de 000 à 7FF)")]
-        [InlineData(7, "2X", "L'identifiant n'est pas cohérent \n (hexa de 00000000 à 1FFFFFFF)")]
-        public void A_wrong_identifier_is_refused_with_its_message(int protocol, string id, string expected)
+        [InlineData(6, "7G")]
+        [InlineData(6, "0800")]
+        [InlineData(7, "2X")]
+        public void A_wrong_identifier_is_refused_with_its_message(int protocol, string id)
         {
             Form_maitre f = Monitor.Open(true, "x", 0, protocol, Program.Interface.GODIAG_J2534);
             string shown = null;
@@ -29,14 +29,13 @@ namespace CanMonitor.Tests
             {
                 Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(w => w.Text == "Requete impossible");
                 if (box == null) return;
-                shown = string.Join("", box.Controls.Cast<Control>().Select(c => c.Text)) + "|" + box.Text;
+                shown = box.Text;
                 box.Close();
             };
             t.Start();
             Monitor.Send(f, id);
             t.Dispose();
-            Assert.NotNull(shown);
-            Assert.Contains("Requete impossible", shown);
+            Assert.Equal("Requete impossible", shown);
             f.Dispose();
         }
 

@@ -140,3 +140,130 @@ CREATE TABLE AIRBAG10 (
 );
 INSERT INTO AIRBAG10 VALUES (2, 2, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00');
 INSERT INTO AIRBAG10 VALUES (3, 3, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00');
+
+-- issue 6
+-- DTC_Generic: the fault-code page of each ECU (ECU.CP_ECU_Name) and the key of its row in the
+-- tables of that page; the BSI opens BSI_menu, whose control ('BSI_menu') opens dtc_Bsi.
+CREATE TABLE DTC_Page (
+    ECU_Name TEXT NOT NULL,
+    Page TEXT NOT NULL,
+    Ecu_Id INTEGER NOT NULL
+);
+INSERT INTO DTC_Page VALUES ('VP37', 'dtc_Ecu', 1);
+INSERT INTO DTC_Page VALUES ('ABS81', 'dtc_Abs', 1);
+INSERT INTO DTC_Page VALUES ('AIRBAG10', 'dtc_Airbag', 1);
+INSERT INTO DTC_Page VALUES ('BSI2010', 'BSI_menu', 1);
+INSERT INTO DTC_Page VALUES ('BSI_menu', 'dtc_Bsi', 1);
+INSERT INTO DTC_Page VALUES ('DAE2010', 'dtc_dirassist', 1);
+
+-- dtc_Ecu (engine): addressing of the ECU (rowid = Ecu_Id) and its requests and expected answers.
+-- Answers are the request's service + 0x40; the fault read answers "8A <count> <3 bytes per code>".
+CREATE TABLE ees_ecus (
+    protocole TEXT NOT NULL,
+    id_reception TEXT NOT NULL,
+    id_ecu INTEGER NOT NULL
+);
+INSERT INTO ees_ecus VALUES ('7E0', '7E8', 1);
+
+CREATE TABLE protocols (
+    PROTOCOLID INTEGER NOT NULL,
+    DIAG_INITIALISATION TEXT NOT NULL, DIAG_INITIALISATION_NEGATIVE_RESPONSE TEXT NOT NULL,
+    SECURITY_INITIALISATION TEXT NOT NULL, SECURITY_ACCESS TEXT NOT NULL, SECURITY_UNLOCKED TEXT NOT NULL,
+    SECURITY_IDENTIFIER TEXT NOT NULL,
+    REQUEST_SESSION_MODE_HS TEXT NOT NULL, RESPONSE_SESSION_MODE_HS TEXT NOT NULL,
+    REQUEST_SESSION_MODE_NO_FAULT TEXT NOT NULL, RESPONSE_SESSION_MODE_NO_FAULT TEXT NOT NULL,
+    NO_FAULT_RESPONSE TEXT NOT NULL, DIAG_PARAM_1 TEXT NOT NULL, DIAG_PARAM_2 TEXT NOT NULL,
+    COMMAND_CLEAR_FAULT_HS TEXT NOT NULL, RESPONSE_CLEAR_FAULT_HS TEXT NOT NULL,
+    COMMAND_STEP_2 TEXT NOT NULL, RESPONSE_STEP_2 TEXT NOT NULL,
+    COMMAND_READ_FAULT_HS TEXT NOT NULL, RESPONSE_READ_FAULT_HS TEXT NOT NULL
+);
+INSERT INTO protocols VALUES (1, '81', '7F 81', '10 C0', '50 C0', '67 01', '27 01', '10 85', '50 85', '10 81', '50 81',
+    '8A 00', '1A 80', '1A 91', '14 FF 00', '54 FF 00', '31 01', '71 01', '4A', '8A');
+
+-- dtc_Abs (ABS, UDS): the ECU (Id = Ecu_Id) and its exchange set (UDS_log.Id = Id_log_UDS).
+CREATE TABLE UDS_ECU (
+    Id INTEGER NOT NULL,
+    Starting_session_UDS TEXT NOT NULL,
+    Config_reference_UDS TEXT NOT NULL,
+    Id_log_UDS INTEGER NOT NULL
+);
+INSERT INTO UDS_ECU VALUES (1, '10 03', '22 F1 87', 1);
+
+CREATE TABLE UDS_log (
+    Id INTEGER NOT NULL,
+    Adr_req_UDS_log TEXT NOT NULL, Adr_rep_UDS_log TEXT NOT NULL,
+    Scan_dtc_req_UDS_log TEXT NOT NULL, Scan_dtc_rep_UDS_log TEXT NOT NULL,
+    Delete_dtc_req_UDS_log TEXT NOT NULL, Delete_dtc_rep_UDS_log TEXT NOT NULL,
+    Start_test_req_UDS_log TEXT NOT NULL, Start_test_rep_UDS_log TEXT NOT NULL,
+    Stop_test_req_UDS_log TEXT NOT NULL,
+    Tester_present_req_UDS_log TEXT NOT NULL, Tester_present_rep_UDS_log TEXT NOT NULL,
+    Read_battery_volt_req_UDS_log TEXT NOT NULL, Read_battery_volt_rep_UDS_log TEXT NOT NULL,
+    Read_ReplVolt_req_UDS_log TEXT NOT NULL, Read_ReplVolt_rep_UDS_log TEXT NOT NULL
+);
+INSERT INTO UDS_log VALUES (1, '6AD', '68D', '19 02 09', '59', '14 FF FF FF', '54', '10 03', '50 03', '10 01',
+    '3E 00', '7E 00', '22 D4 0C', '62 D4 0C', '22 D4 0D', '62 D4 0D');
+
+-- dtc_Airbag: the ECU (ID = Ecu_Id), its document and protocol, and its requests (DB_ECU.ID = ID_ECU).
+-- The fault memory read answers "58 <count> <2 bytes per code>".
+CREATE TABLE DB_OBD (
+    ID INTEGER NOT NULL,
+    DOC TEXT NOT NULL,
+    PROTOCOL TEXT NOT NULL,
+    ID_ECU INTEGER NOT NULL
+);
+INSERT INTO DB_OBD VALUES (1, 'AIRBAG10.pdf', 'KWP2000 CAN', 1);
+
+CREATE TABLE DB_ECU (
+    ID INTEGER NOT NULL,
+    READ_DTC TEXT NOT NULL, SOL_CMD TEXT NOT NULL, UBAT_WIDTH TEXT NOT NULL, UBAT_WIDTH_OK TEXT NOT NULL,
+    REQUEST_FLASH_ERASE TEXT NOT NULL, PULISCI_FAULT_CMD TEXT NOT NULL, PULISCI_FAULT_OK TEXT NOT NULL,
+    SOL_STATE_CMD TEXT NOT NULL, SOL_STATE_OK TEXT NOT NULL, EOL_ALLOWED_CMD TEXT NOT NULL, EOL_ALLOWED_OK TEXT NOT NULL,
+    LEGGI_MEMORIA_CMD TEXT NOT NULL, LEGGI_MEMORIA_OK TEXT NOT NULL
+);
+INSERT INTO DB_ECU VALUES (1, '18 00 FF 00', '30 01', '21 0A', '61 0A', '31 FF 00', '14 FF 00', '54 FF 00',
+    '21 0B', '61 0B', '21 0C', '61 0C', '18 00 FF 00', '58');
+
+-- dtc_Bsi: the BSI (ECU_ID = Ecu_Id) and its command group (evcs_cmd.id), read through sql_command.
+-- Each command's answer (sid) is its service + 0x40; the fault read answers "7F <count> <2 bytes per code>".
+CREATE TABLE evcs_ecu (
+    ECU_ID INTEGER NOT NULL,
+    name TEXT NOT NULL,
+    description TEXT NOT NULL,
+    evcs_cp00_cq_get_evcs_id INTEGER NOT NULL
+);
+INSERT INTO evcs_ecu VALUES (1, 'BSI2010', 'Boîtier de servitude intelligent', 1);
+
+CREATE TABLE evcs_cmd (
+    id INTEGER NOT NULL,
+    name TEXT NOT NULL, sid TEXT NOT NULL, qh TEXT NOT NULL, qh_sid TEXT NOT NULL, ex_c800_clear TEXT NOT NULL,
+    ex_c902_stop TEXT NOT NULL, ex_c902_stop_sid TEXT NOT NULL,
+    ex_c800_query34_36 TEXT NOT NULL, ex_c800_query34_36_sid TEXT NOT NULL,
+    ex_c800_read TEXT NOT NULL, ex_c800_read_sid TEXT NOT NULL,
+    ex_c900_write TEXT NOT NULL, ex_c900_write_sid TEXT NOT NULL,
+    ex_c800_query30 TEXT NOT NULL, ex_c800_query30_sid TEXT NOT NULL,
+    ex_c901_set TEXT NOT NULL, ex_c901_set_sid TEXT NOT NULL,
+    ex_c903_session TEXT NOT NULL, ex_c903_session_sid TEXT NOT NULL
+);
+INSERT INTO evcs_cmd VALUES (1, '10 C0', '50', '21 80', '61', '14 FF 00', '10 81', '50', '21 34', '61', '3F', '7F',
+    '3B 90', '7B', '21 30', '61', '3B 91', '7B', '10 C0', '50');
+
+-- dtc_dirassist (power steering): the ECU (ID = Ecu_Id) and its frames in Description_Software
+-- (same ID): CIT_INDEX/HW_REF_APPLI_A session, KCA_TAGNAME/INJECTOR_TYPE fault read (answer
+-- "58 <count> <3 bytes per code>"), NBR_CYLINDER/REPROG_SUPPORT stop, HW_REF_APPLI_C/D clear.
+CREATE TABLE Equipement_Auto_DataVoiture (
+    ID INTEGER NOT NULL,
+    ECU TEXT NOT NULL,
+    ECU_HARDWARE_NR TEXT NOT NULL,
+    ECU_SOFTWARE_NR TEXT NOT NULL
+);
+INSERT INTO Equipement_Auto_DataVoiture VALUES (1, 'DAE2010', '9663471080', '9664018680');
+
+CREATE TABLE Description_Software (
+    ID INTEGER NOT NULL,
+    REVISION_CODE TEXT NOT NULL, ASSEMBLY_CODE TEXT NOT NULL, CIT_INDEX TEXT NOT NULL,
+    HW_REF_APPLI_A TEXT NOT NULL, HW_REF_APPLI_B TEXT NOT NULL, HW_REF_APPLI_C TEXT NOT NULL, HW_REF_APPLI_D TEXT NOT NULL,
+    INTERNAL_FREESCALE_TAGNAME TEXT NOT NULL, VW_TYPE TEXT NOT NULL, KCA_TAGNAME TEXT NOT NULL, INJECTOR_TYPE TEXT NOT NULL,
+    NBR_CYLINDER TEXT NOT NULL, REPROG_SUPPORT TEXT NOT NULL
+);
+INSERT INTO Description_Software VALUES (1, 'B', '04', '10 C0', '50 C0', '21 FE', '14 FF 00', '54',
+    'DAE_MPC', 'DAE', '18 00 FF 00', '58', '10 81', '50');

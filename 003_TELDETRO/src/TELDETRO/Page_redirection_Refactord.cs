@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Navigation;
+using EcuCommunication;
 using System.Threading;
 
 namespace TELDETRO
@@ -57,7 +58,7 @@ namespace TELDETRO
                         AppState.AppendLog(LanguageStrings.camera_ramping_up, false);
                         // An exception here skips the launch and is reported by the catch below,
                         // unlike the radar default branch, which ignores it.
-                        AppState.Device.eq();
+                        AppState.Device.Close();
                         ProcessStartInfo process2 = new ProcessStartInfo
                         {
                             FileName = "COM_Visualisation.exe",
@@ -131,7 +132,7 @@ namespace TELDETRO
                         // Errors here are swallowed so the launch below still runs.
                         try
                         {
-                            AppState.Device.eq();
+                            AppState.Device.Close();
                         }
                         catch { }
                         start = new ProcessStartInfo

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EcuCommunication;
+using TELDETRO;
 
 public sealed class ReportHolder
 {

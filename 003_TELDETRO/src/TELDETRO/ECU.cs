@@ -1,11 +1,14 @@
 using System.Collections.Generic;
+using EcuCommunication;
 
 namespace TELDETRO
 {
     /// <summary>
     /// Calculateur du modèle de véhicule choisi (Selection_Vehicle_Step2) : sa position (colonne
     /// "...Level" de ECUID), son adresse, son nom de table, ses protocoles et les valeurs lues dans
-    /// sa table.
+    /// sa table. Menu_Actions et Menu_Tests lisent les mêmes calculateurs : leur nom de position
+    /// (Get_ECU) et, par le contrôleur que la détection a rangé dans AppState.Ecus sous la même colonne
+    /// de niveau, s'ils répondent et par quel protocole.
     /// </summary>
     public class ECU
     {
@@ -32,5 +35,67 @@ namespace TELDETRO
         public string GENECU_Identification;
         public string GENECU_Faults;
         public string GENECU_Parameters;
+
+        /// <summary>
+        /// Position sans "Level" (ECUEngineLevel donne ECUEngine) : la colonne Calculateur des actions
+        /// et des tests.
+        /// </summary>
+        public string Get_ECU()
+        {
+            return ECU_ECU_Position.Replace("Level", string.Empty);
+        }
+
+        /// <summary>
+        /// Nom du calculateur (CP_ECU_Name, nom de sa table).
+        /// </summary>
+        public string Get_ECU_Name()
+        {
+            return ECU_ECU_Name;
+        }
+
+        /// <summary>
+        /// Les noms sous lesquels un test peut désigner le calculateur : sa position et son nom.
+        /// </summary>
+        public List<string> getEcuNames()
+        {
+            return new List<string> { Get_ECU(), ECU_ECU_Name };
+        }
+
+        /// <summary>
+        /// Contrôleur détecté pour cette position, null tant que la détection ne l'a pas trouvé.
+        /// </summary>
+        private EcuController Controleur()
+        {
+            return AppState.Ecus.Find(c => c.GetKeyColumn() == ECU_ECU_Position);
+        }
+
+        /// <summary>
+        /// Vrai quand le calculateur a été détecté et répond.
+        /// </summary>
+        public bool Get_Started()
+        {
+            EcuController c = Controleur();
+            return c != null && c.GetIsConnected();
+        }
+
+        /// <summary>
+        /// Vrai quand le calculateur dialogue en UDS (colonnes Uds des actions et des tests), faux
+        /// pour CAN.
+        /// </summary>
+        public bool Get_Suspect_ECU_Selected()
+        {
+            EcuController c = Controleur();
+            return c != null && c.GetProtocol() == "UDS";
+        }
+
+        /// <summary>
+        /// Fichier de description (ODX) du calculateur actif, qui porte le modèle de véhicule; vide
+        /// tant qu'il n'est pas détecté.
+        /// </summary>
+        public string getActiveEcuFichierOdx()
+        {
+            EcuController c = Controleur();
+            return c == null ? string.Empty : c.GetVersion();
+        }
     }
 }

@@ -19,9 +19,9 @@ namespace TELDETRO
             AppState.SetStatus("StepPasFixe", false);
             AppState.SetStatus("LaunchMaintenance", false);
             AppState.SetStatus("StepPasFixe", false);
-            // When bBTRDVI is false the chosen page opens at once; otherwise the connection
+            // When IsAutoDetect is false the chosen page opens at once; otherwise the connection
             // technology is asked for first.
-            if (!AppState.bBTRDVI)
+            if (!AppState.IsAutoDetect)
             {
 
                 BSI_Lecture_Vin wBSI_Lecture_VIN = new BSI_Lecture_Vin(false);
@@ -33,10 +33,10 @@ namespace TELDETRO
                 
 
                 BSI_Lecture_Vin wBSI_Lecture_VIN = new BSI_Lecture_Vin(true);
-                // The chosen page is stored in AppState before navigating, so the technology
-                // choice page can open it once the user picks a connection. It must be set before
+                // The chosen page is stored in AppState.LastResult before navigating, so the
+                // interface wizard can open it once the user picks a connection. It must be set before
                 // ChoixTechno is shown.
-                AppState.BSI_Lecture_VIN = wBSI_Lecture_VIN;
+                AppState.LastResult = wBSI_Lecture_VIN;
                 ChoixTechno choixTechno = new ChoixTechno();
                 this.NavigationService.Navigate(choixTechno);
             }
@@ -46,7 +46,7 @@ namespace TELDETRO
             AppState.SetStatus("StepPasFixe", false);
             AppState.SetStatus("LaunchMaintenance", false);
             AppState.SetStatus("StepPasFixe", false);
-            if (!AppState.bBTRDVI)
+            if (!AppState.IsAutoDetect)
             {
                 DTC_Generic dTC_Generic = new DTC_Generic(false, "BSI_menu");
                 this.NavigationService.Navigate(dTC_Generic);
@@ -57,7 +57,7 @@ namespace TELDETRO
                 DTC_Generic dTC_Generic = new DTC_Generic(true, "BSI_menu");
                 // The same AppState field holds whichever page is waiting to open, here the
                 // fault-code page.
-                AppState.BSI_Lecture_VIN = dTC_Generic;
+                AppState.LastResult = dTC_Generic;
                 ChoixTechno choixTechno = new ChoixTechno();
                 this.NavigationService.Navigate(choixTechno);
             }

@@ -33,12 +33,12 @@ namespace TELDETRO
 			{
 				// Any open flash reader and connection are closed before the list is built. A
 				// failure to close, for example because one was never opened, is ignored.
-				AppState.reader_FLASH.Close();
+				AppState.DbReader.Close();
 			}
 			catch {}
 			try
 			{
-				AppState.Variable_connection_FLASH.Close();
+				AppState.DbConnection.Close();
 			}
 			catch {}
 			// Supprime toutes les pages de navigation précédentes
@@ -55,7 +55,7 @@ namespace TELDETRO
 			// Générer la la liste des calculateurs pour un véhicule donné
 			ecuListView.Items.Clear();
 
-			foreach (ECU suivantI in AppState.Liste_des_ECU)
+			foreach (ECU suivantI in AppState.CarModelEcu)
 			{
 				string imageURI = string.Empty;
 
@@ -147,31 +147,31 @@ namespace TELDETRO
 			// past the end and throws, so this relies on every shown name coming from that list.
 			do
 			{
-				valueComp = String.Compare(AppState.Liste_des_ECU[ii].get_name(),this.value_selected_ECU.Name);
+				valueComp = String.Compare(AppState.CarModelEcu[ii].get_name(),this.value_selected_ECU.Name);
 				ii++;
 			}
 			while (valueComp != 0);
 			// ii is one past the match after the loop, so ii-1 is the matching index. Example: a
 			// match at index 2 leaves ii at 3.
-			AppState.carpCarName = AppState.Liste_des_ECU[ii-1].getCarName();
-			AppState.carpCarRef = AppState.Liste_des_ECU[ii-1].getCarRef();
+			AppState.carpCarName = AppState.CarModelEcu[ii-1].getCarName();
+			AppState.carpCarRef = AppState.CarModelEcu[ii-1].getCarRef();
 
-			AppState.idEquipementsVariante = AppState.Liste_des_ECU[ii-1].get_pEquipementVariante();
-			AppState.idEquipementsVersion = AppState.Liste_des_ECU[ii-1].get_pEquipementVersion();
-			AppState.idEquipementsBSI = AppState.Liste_des_ECU[ii-1].get_pEquipementBSI();
-			AppState.idEquipementsOption = AppState.Liste_des_ECU[ii-1].get_pEquipementOption();
-			AppState.listeIDPerfCode = AppState.Liste_des_ECU[ii-1].getlisteIDPerfCode();
+			AppState.idEquipementsVariante = AppState.CarModelEcu[ii-1].get_pEquipementVariante();
+			AppState.idEquipementsVersion = AppState.CarModelEcu[ii-1].get_pEquipementVersion();
+			AppState.idEquipementsBSI = AppState.CarModelEcu[ii-1].get_pEquipementBSI();
+			AppState.idEquipementsOption = AppState.CarModelEcu[ii-1].get_pEquipementOption();
+			AppState.listeIDPerfCode = AppState.CarModelEcu[ii-1].getlisteIDPerfCode();
 
-			if (AppState.GenererDossierClient == false)
+			if (AppState.IsAutoDetect == false)
 			{
 				DTC_Generic DTC_view = new DTC_Generic(true, this.value_selected_ECU.Name);
 				NavigationService.Navigate(DTC_view);
 			}
 			else
 			{
-				// In this mode the fault-code page is built now and kept in AppState, and the
-				// technology choice opens first.
-				AppState.pageDTC_Generic = new DTC_Generic(true, this.value_selected_ECU.Name);
+				// In this mode the fault-code page is built now and kept in AppState.LastResult,
+				// which the interface wizard opens once the technology is chosen.
+				AppState.LastResult = new DTC_Generic(true, this.value_selected_ECU.Name);
 				ChoixTechno Choix = new ChoixTechno();
 				this.NavigationService.Navigate(Choix);
 			}

@@ -26,8 +26,13 @@ namespace TELDETRO
         private int Nombre_DTC;
 
         private bool Avec_historique = false;
-        private List<h> Liste_DTC;
+        private List<Record> Liste_DTC;
         private int Indice_DTC;
+
+        // Addresses, requests and expected answers of the ABS, read from UDS_ECU and UDS_log on
+        // load; eg holds the battery voltage bytes.
+        private string ej, ek, el, em, ey, ez, fg, fh, fk, fl, fm, fa, fb, fc, fd, fe, ff, eg;
+        private int eu;
 
         #endregion
 
@@ -69,51 +74,51 @@ namespace TELDETRO
                 { }
             }
 
-            n.fz("22-DC02", false);
-            n.fz("14FFFF", false);
-            n.fz("22-DC02", false);
+            AppState.AppendLog("22-DC02", false);
+            AppState.AppendLog("14FFFF", false);
+            AppState.AppendLog("22-DC02", false);
             // -----------------
             // Assignment des variables
-            n.dy.CommandText = "SELECT * FROM [UDS_ECU] WHERE [Id] = @Id";
-            n.dy.Parameters.Clear();
-            var Param_ecu = n.dy.CreateParameter();
+            AppState.DbCommand.CommandText = "SELECT * FROM [UDS_ECU] WHERE [Id] = @Id";
+            AppState.DbCommand.Parameters.Clear();
+            var Param_ecu = AppState.DbCommand.CreateParameter();
             Param_ecu.ParameterName = "@Id";
-            Param_ecu.Value = n.dq.gk;
-            n.dy.Parameters.Add(Param_ecu);
-            // The reader must be closed before n.dy runs the next query. That query needs n.eu,
+            Param_ecu.Value = AppState.SelectedEcuId;
+            AppState.DbCommand.Parameters.Add(Param_ecu);
+            // The reader must be closed before the command runs the next query. That query needs eu,
             // read from this row.
-            n.dz = n.dy.ExecuteReader();
-            n.dz.Read();
-            n.ej = n.dz.GetString(n.dz.GetOrdinal("Starting_session_UDS"));
-            n.ek = n.dz.GetString(n.dz.GetOrdinal("Config_reference_UDS"));
-            n.eu = n.dz.GetInt32(n.dz.GetOrdinal("Id_log_UDS"));
-            n.dz.Close();
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            ej = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Starting_session_UDS"));
+            ek = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Config_reference_UDS"));
+            eu = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("Id_log_UDS"));
+            AppState.DbReader.Close();
 
-            n.dy.CommandText = "SELECT * FROM [UDS_log] WHERE [Id] = @Id";
-            n.dy.Parameters.Clear();
-            var Param_log = n.dy.CreateParameter();
+            AppState.DbCommand.CommandText = "SELECT * FROM [UDS_log] WHERE [Id] = @Id";
+            AppState.DbCommand.Parameters.Clear();
+            var Param_log = AppState.DbCommand.CreateParameter();
             Param_log.ParameterName = "@Id";
-            Param_log.Value = n.eu;
-            n.dy.Parameters.Add(Param_log);
-            n.dz = n.dy.ExecuteReader();
-            n.dz.Read();
-            n.el = n.dz.GetString(n.dz.GetOrdinal("Adr_req_UDS_log"));
-            n.em = n.dz.GetString(n.dz.GetOrdinal("Adr_rep_UDS_log"));
-            n.ey = n.dz.GetString(n.dz.GetOrdinal("Scan_dtc_req_UDS_log"));
-            n.ez = n.dz.GetString(n.dz.GetOrdinal("Scan_dtc_rep_UDS_log"));
-            n.fg = n.dz.GetString(n.dz.GetOrdinal("Delete_dtc_req_UDS_log"));
-            n.fh = n.dz.GetString(n.dz.GetOrdinal("Delete_dtc_rep_UDS_log"));
-            n.fk = n.dz.GetString(n.dz.GetOrdinal("Start_test_req_UDS_log"));
-            n.fl = n.dz.GetString(n.dz.GetOrdinal("Start_test_rep_UDS_log"));
-            n.fm = n.dz.GetString(n.dz.GetOrdinal("Stop_test_req_UDS_log"));
-            n.fa = n.dz.GetString(n.dz.GetOrdinal("Tester_present_req_UDS_log"));
-            n.fb = n.dz.GetString(n.dz.GetOrdinal("Tester_present_rep_UDS_log"));
-            n.fc = n.dz.GetString(n.dz.GetOrdinal("Read_battery_volt_req_UDS_log"));
-            n.fd = n.dz.GetString(n.dz.GetOrdinal("Read_battery_volt_rep_UDS_log"));
-            n.fe = n.dz.GetString(n.dz.GetOrdinal("Read_ReplVolt_req_UDS_log"));
-            n.ff = n.dz.GetString(n.dz.GetOrdinal("Read_ReplVolt_rep_UDS_log"));
-            n.dz.Close();
-            n.dy.Parameters.Clear();
+            Param_log.Value = eu;
+            AppState.DbCommand.Parameters.Add(Param_log);
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            el = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Adr_req_UDS_log"));
+            em = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Adr_rep_UDS_log"));
+            ey = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Scan_dtc_req_UDS_log"));
+            ez = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Scan_dtc_rep_UDS_log"));
+            fg = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Delete_dtc_req_UDS_log"));
+            fh = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Delete_dtc_rep_UDS_log"));
+            fk = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Start_test_req_UDS_log"));
+            fl = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Start_test_rep_UDS_log"));
+            fm = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Stop_test_req_UDS_log"));
+            fa = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Tester_present_req_UDS_log"));
+            fb = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Tester_present_rep_UDS_log"));
+            fc = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_battery_volt_req_UDS_log"));
+            fd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_battery_volt_rep_UDS_log"));
+            fe = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_ReplVolt_req_UDS_log"));
+            ff = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_ReplVolt_rep_UDS_log"));
+            AppState.DbReader.Close();
+            AppState.DbCommand.Parameters.Clear();
 
             // -----------------
             
@@ -131,7 +136,7 @@ namespace TELDETRO
             object o,
             DoWorkEventArgs e)
         {
-            k Reponse;
+            Bookmark Reponse;
 
             Affichage_label method = new Affichage_label(Affiche_Label);
             // DoWork runs off the UI thread, so every label update goes through the Dispatcher.
@@ -139,7 +144,7 @@ namespace TELDETRO
             this.Dispatcher.Invoke(method, SL1, "Préparation du diagnostic");
 
             // Tentatives de demandes de changement de mode diagnostique
-            n.fz(n.ej, n.ek, n.db);
+            AppState.InitDiagMode(el, em);
 
             // ------------------------------------------------------
             // Mise en diagnostique du module
@@ -152,15 +157,15 @@ namespace TELDETRO
             // steps that follow.
             do
             {
-                n.dr.gd();
+                AppState.ResetInterface();
 
                 I1++;
-                n.dr.gc(n.ey);
-                n.ya("I1: " + I1.ToString() + " // " + n.ey);
+                AppState.SendCommand(ey);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
 
-                string RST_UDS = n.fz(false).cw;
-                Reponse_ok = RST_UDS.Contains(n.ez);
-                n.ya("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS);
+                string RST_UDS = AppState.ReadResponse(false).title;
+                Reponse_ok = RST_UDS.Contains(ez);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
 
             // ======================================================
@@ -168,27 +173,27 @@ namespace TELDETRO
             I1 = 0;
             do
             {
-                n.dr.gd();
+                AppState.ResetInterface();
 
                 I1++;
-                n.dr.gc(n.fc);
-                n.ya("I1: " + I1.ToString() + " // " + n.fc);
+                AppState.SendCommand(fc);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + fc, true);
 
-                uint RST_UDS1 = n.dr.gc(out Reponse, 1000u);
-                Reponse_ok = Reponse.cw.Contains(n.fd);
-                n.ya("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.cw);
+                uint RST_UDS1 = AppState.ReadResponseFrame(out Reponse, 1000u);
+                Reponse_ok = Reponse.title.Contains(fd);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.title, true);
 
                 if (Reponse_ok)
                 {
-                    n.ef = string.Empty;
-                    string[] DataReception = Reponse.cw.Split(' ');
+                    eg = string.Empty;
+                    string[] DataReception = Reponse.title.Split(' ');
                     // The first two space-separated tokens are skipped and the rest are joined
                     // without separators.
                     for (int j = 2; j < DataReception.Length; j++)
-                        n.eg += DataReception[j];
-                    n.ya("@ ====");
-                    n.ya("@    // " + n.eg);
-                    n.ya("@ ====");
+                        eg += DataReception[j];
+                    AppState.AppendLog("@ ====", true);
+                    AppState.AppendLog("@    // " + eg, true);
+                    AppState.AppendLog("@ ====", true);
                 }
                 
             } while (!(Reponse_ok | I1 >= 5));
@@ -205,15 +210,15 @@ namespace TELDETRO
             I1 = 0;
             do
             {
-                n.dr.gd();
+                AppState.ResetInterface();
 
                 I1++;
-                n.dr.gc(n.fg);
-                n.ya("I1: " + I1.ToString() + " // " + n.fg);
+                AppState.SendCommand(fk);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + fk, true);
 
-                string RST_UDS = n.fz(false).cw;
-                Reponse_ok = RST_UDS.Contains(n.fh);
-                n.ya("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS);
+                string RST_UDS = AppState.ReadResponse(false).title;
+                Reponse_ok = RST_UDS.Contains(fl);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
             // ------------------------------------------------------
             // Démarrage de la session diagnostique
@@ -222,15 +227,15 @@ namespace TELDETRO
             I1 = 0;
             do
             {
-                n.dr.gd();
+                AppState.ResetInterface();
 
                 I1++;
-                n.dr.gc(n.ey);
-                n.ya("I1: " + I1.ToString() + " // " + n.ey);
+                AppState.SendCommand(ey);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
 
-                string RST_UDS = n.fz(false).cw;
-                Reponse_ok = RST_UDS.Contains(n.ez);
-                n.ya("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS);
+                string RST_UDS = AppState.ReadResponse(false).title;
+                Reponse_ok = RST_UDS.Contains(ez);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
 
             // ------------------------------------------------------
@@ -240,42 +245,42 @@ namespace TELDETRO
 
             do
             {
-                n.dr.gd();
+                AppState.ResetInterface();
 
                 I1++;
-                n.dr.gc(n.fe);
-                n.ya("I1: " + I1.ToString() + " // " + n.fe);
+                AppState.SendCommand(ey);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
 
-                uint RST_UDS1 = n.dr.gc(out Reponse, 1000u);
+                uint RST_UDS1 = AppState.ReadResponseFrame(out Reponse, 1000u);
 
-                Reponse_ok = Reponse.cw.Contains(n.ff);
-                n.ya("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.cw);
+                Reponse_ok = Reponse.title.Contains(ez);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.title, true);
 
                 if (Reponse_ok)
                 {
-                    n.fz("@ ====", false);
-                    n.fz("----" + Reponse.cw, false);
-                    n.fz("@ ====", false);
+                    AppState.AppendLog("@ ====", false);
+                    AppState.AppendLog("----" + Reponse.title, false);
+                    AppState.AppendLog("@ ====", false);
                 }
 
             } while (!(Reponse_ok | I1 >= 5));
             // This parses the reply from the last attempt even when none of the five attempts
-            // matched n.ff.
-            Analyse_DTC(Reponse.cw, out Mise_en_defaut, out Nombre_DTC, out Liste_DTC);
+            // matched ez.
+            Analyse_DTC(Reponse.title, out Mise_en_defaut, out Nombre_DTC, out Liste_DTC);
             this.Dispatcher.Invoke(method, SL1, "Changement de session diagnostique");
 
             I1 = 0;
             do
             {
-                n.dr.gd();
+                AppState.ResetInterface();
 
                 I1++;
-                n.dr.gc(n.fg);
-                n.ya("I1: " + I1.ToString() + " // " + n.fg);
+                AppState.SendCommand(fk);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + fk, true);
 
-                string RST_UDS = n.fz(false).cw;
-                Reponse_ok = RST_UDS.Contains(n.fh);
-                n.ya("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS);
+                string RST_UDS = AppState.ReadResponse(false).title;
+                Reponse_ok = RST_UDS.Contains(fl);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
         }
 
@@ -349,21 +354,21 @@ namespace TELDETRO
                     foreach (var present in Liste_DTC)
                     {
                         ListBoxItem lbitem = new ListBoxItem();
-                        lbitem.Content = present.ca;
+                        lbitem.Content = present.Id;
                         LB_DTC.Items.Add(lbitem);
-                        test &= present.ce;
+                        test &= present.Found;
                     }
                     // Setting SelectedIndex raises Evenement_LISTBOX_DTC_Change, which already
                     // calls Affiche_DTC(0). Affiche_DTC also replaces the text set on the next
                     // line.
                     LB_DTC.SelectedIndex = 0;
-                    TB_DTC_cobabe_trame.Text = Liste_DTC[0].ca;
+                    TB_DTC_cobabe_trame.Text = Liste_DTC[0].Id;
 
                     Indice_DTC = 0;
                     Affiche_DTC(Indice_DTC);
 
 
-                    // test is false as soon as one entry has ce false. Only those entries are
+                    // test is false as soon as one entry has Found false. Only those entries are
                     // passed to the live measurement page.
                     if (!test)
                     {
@@ -372,11 +377,11 @@ namespace TELDETRO
                         if (Resultat == MessageBoxResult.Yes)
                         {
                             string adresse_1 = "/Lecture_temps_reel_Capteurs/Mesure_live.xaml?";
-                            foreach (h var in Liste_DTC)
-                                if (!var.ce)
-                                    adresse_1 += var.ca + "&Data=" + var.cf + "&";
+                            foreach (Record var in Liste_DTC)
+                                if (!var.Found)
+                                    adresse_1 += var.Id + "&Data=" + var.Code + "&";
 
-                            NavigationService.Navigate(new Uri(adresse_1));
+                            NavigationService.Navigate(new Uri(adresse_1, UriKind.Relative));
                         }
                     }
                 }
@@ -417,18 +422,18 @@ namespace TELDETRO
         /// Parses the reply text into fault entries. Carriage returns and '&gt;' become spaces and
         /// the ends are trimmed. An empty reply, one shorter than 5 characters, or one starting
         /// with "7F" gives count 0, one placeholder entry and false. Otherwise the first two
-        /// characters are dropped and each remaining token goes through MainWindow.tw. The first
+        /// characters are dropped and each remaining token goes through AppState.ParseHexByte. The first
         /// value is the announced count, and the entries follow in groups of three.
         /// </summary>
         private bool Analyse_DTC(
             string input,
             out bool mise_en_defaut,
             out int count,
-            out List<h> lst_dtc)
+            out List<Record> lst_dtc)
         {
             mise_en_defaut = false;
             count = 0;
-            lst_dtc = new List<h>();
+            lst_dtc = new List<Record>();
             lst_dtc.Clear();
 
             input = input.Replace('\r', ' ');
@@ -440,7 +445,7 @@ namespace TELDETRO
             {
                 mise_en_defaut = false;
                 count = 0;
-                lst_dtc.Add(new h("Aucune réponse ou erreur !"));
+                lst_dtc.Add(new Record("Aucune réponse ou erreur !"));
                 return false;
             }
             // This also guarantees that Substring(0, 2) below cannot throw.
@@ -448,7 +453,7 @@ namespace TELDETRO
             {
                 mise_en_defaut = false;
                 count = 0;
-                lst_dtc.Add(new h());
+                lst_dtc.Add(new Record());
                 return false;
             }
             string test_neg = input.Substring(0, 2);
@@ -456,13 +461,13 @@ namespace TELDETRO
             {
                 mise_en_defaut = false;
                 count = 0;
-                lst_dtc.Add(new h("Aucune réponse ou erreur !"));
+                lst_dtc.Add(new Record("Aucune réponse ou erreur !"));
                 return false;
             }
 
             // - pas de gestion de l'octet de forcage -
             byte[] tableau_byte;
-            // Any token that MainWindow.tw rejects sends the whole reply to the error result. A
+            // Any token that AppState.ParseHexByte rejects sends the whole reply to the error result. A
             // partial list is never returned.
             try
             {
@@ -472,13 +477,13 @@ namespace TELDETRO
                 int i = 0;
                 tableau_byte = new byte[tableau.Length];
                 foreach (string var in tableau)
-                    tableau_byte[i++] = MainWindow.tw(var);
+                    tableau_byte[i++] = (byte)AppState.ParseHexByte(var);
             }
             catch
             {
                 mise_en_defaut = false;
                 count = 0;
-                lst_dtc.Add(new h("Aucune réponse ou erreur !"));
+                lst_dtc.Add(new Record("Aucune réponse ou erreur !"));
                 return false;
             }
 
@@ -491,7 +496,7 @@ namespace TELDETRO
             {
                 mise_en_defaut = true;
                 count = 0;
-                lst_dtc.Add(new h("Aucun code défaut"));
+                lst_dtc.Add(new Record("Aucun code défaut"));
                 return true;
             }
 
@@ -503,7 +508,7 @@ namespace TELDETRO
                 // A group whose first two bytes are both zero is skipped whatever its third byte,
                 // so it does not count towards the announced number.
                 if (!(tableau_byte[i] == 0 & tableau_byte[i + 1] == 0))
-                    lst_dtc.Add(new h(tableau_byte[i], tableau_byte[i + 1], tableau_byte[i + 2]));
+                    lst_dtc.Add(new Record(tableau_byte[i], tableau_byte[i + 1], tableau_byte[i + 2]));
             }
 
             // Mise_en_defaut is true only when the kept entries match the announced count. On a
@@ -531,13 +536,13 @@ namespace TELDETRO
             // assigned.
             try
             {
-                TB_DTC_cobabe_trame.Text = Liste_DTC[indice].cc;
-                TB_DTC_out_c.Text = Liste_DTC[indice].cb;
-                TB_DTC_type.Text = Liste_DTC[indice].cd;
-                TB_DTC_occurrence.Text = Liste_DTC[indice].cj;
-                TB_DTC_state_3.Text = Liste_DTC[indice].cg.ToString();
-                TB_DTC_state_2.Text = Liste_DTC[indice].ci.ToString();
-                TB_DTC_state_1.Text = Liste_DTC[indice].ch.ToString();
+                TB_DTC_cobabe_trame.Text = Liste_DTC[indice].Title;
+                TB_DTC_out_c.Text = Liste_DTC[indice].Subtitle;
+                TB_DTC_type.Text = Liste_DTC[indice].Category;
+                TB_DTC_occurrence.Text = Liste_DTC[indice].Kind;
+                TB_DTC_state_3.Text = Liste_DTC[indice].IsPrimary.ToString();
+                TB_DTC_state_2.Text = Liste_DTC[indice].IsSecure.ToString();
+                TB_DTC_state_1.Text = Liste_DTC[indice].IsReadOnly.ToString();
             }
             catch
             {
@@ -561,15 +566,15 @@ namespace TELDETRO
             I1 = 0;
             do
             {
-                n.dr.gd();
+                AppState.ResetInterface();
 
                 I1++;
-                n.dr.gc(n.fl);
-                n.ya("I1: " + I1.ToString() + " // " + n.fl);
+                AppState.SendCommand(fg);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + fg, true);
 
-                string R1 = n.fz(false).cw;
-                Reponse_ok = R1.Contains(n.fm);
-                n.ya("@    _P: " + Reponse_ok.ToString() + " // " + R1);
+                string R1 = AppState.ReadResponse(false).title;
+                Reponse_ok = R1.Contains(fh);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + R1, true);
             } while (!(Reponse_ok | I1 >= 5));
             // ------------------------------------------------------
             this.Dispatcher.Invoke(method, SL1, "Fin de l'effacement des codes défaut");
@@ -650,7 +655,7 @@ namespace TELDETRO
             }
             catch
             {
-                Selection_ECU Selection_ECU = new Selection_ECU(Historique: true);
+                Selection_ECU Selection_ECU = new Selection_ECU(true);
                 NavigationService.Navigate(Selection_ECU);
             }
         }

@@ -21,8 +21,13 @@ namespace TELDETRO
         private string sResponse;
         private bool boFaultFound;
         private int FaultCount;
-        private List<DTCEntry> DTCList;
+        private List<Record> DTCList;
         private int iItem;
+        // Requests and expected answers of the airbag ECU, read from DB_OBD and DB_ECU on load.
+        private string Part_2_DTC_Path, Part_2_Protocol, Part_2_DTC_Cmd, Part_2_SOL_Cmd, Part_2_UBAT_Width, Part_2_UBAT_WidthOK;
+        private string Part_2_Request_Flash_Erase, Part_2_Pulisci_Memoria, Part_2_Pulisci_MemoriaOK, Part_2_SOL_State, Part_2_SOL_StateOK;
+        private string Part_2_EOL_Cmd, Part_2_EOL_CmdOK, Part_2_EOL_Data, Part_2_Leggi_Memoria, Part_2_Leggi_MemoriaOK;
+        private int Current_ECU_ID;
         private bool NOT_File = false;
         private delegate void UpdateUIDelegate(System.Windows.Controls.Control ctlControl, string Text);
         public dtc_Airbag(bool EntryMenu)
@@ -43,40 +48,40 @@ namespace TELDETRO
                 }
             }
 
-            MainWindow.WriteLog("**********************************", false);
-            MainWindow.WriteLog("DTC AIRBAG", false);
-            MainWindow.WriteLog("**********************************", false);
+            AppState.AppendLog("**********************************", false);
+            AppState.AppendLog("DTC AIRBAG", false);
+            AppState.AppendLog("**********************************", false);
 
             // Recupero dalla tabella DB_OBD i parametri della ECU selezionata
-            MainWindow.sqlCommand.CommandText = "SELECT * FROM DB_OBD" + " WHERE ID = " + MainWindow.fileECU.Current_ECU.ToString();
-            // The reader is shared through MainWindow and is closed before the next command reuses
+            AppState.DbCommand.CommandText = "SELECT * FROM DB_OBD" + " WHERE ID = " + AppState.SelectedEcuId.ToString();
+            // The reader is shared through AppState and is closed before the next command reuses
             // it.
-            MainWindow.sqlDataReader = MainWindow.sqlCommand.ExecuteReader();
-            MainWindow.sqlDataReader.Read();
-            MainWindow.Part_2_DTC_Path = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("DOC"));
-            MainWindow.Part_2_Protocol = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("PROTOCOL"));
-            MainWindow.Current_ECU_ID = MainWindow.sqlDataReader.GetInt32(MainWindow.sqlDataReader.GetOrdinal("ID_ECU"));
-            MainWindow.sqlDataReader.Close();
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            Part_2_DTC_Path = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DOC"));
+            Part_2_Protocol = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PROTOCOL"));
+            Current_ECU_ID = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("ID_ECU"));
+            AppState.DbReader.Close();
 
 
             // Memorizzo tutti i parametri relativi alla ECU
-            MainWindow.sqlCommand.CommandText = "SELECT * FROM DB_ECU " + "WHERE ID = " + MainWindow.Current_ECU_ID.ToString();
-            MainWindow.sqlDataReader = MainWindow.sqlCommand.ExecuteReader();
-            MainWindow.sqlDataReader.Read();
-            MainWindow.Part_2_DTC_Cmd = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("READ_DTC"));
-            MainWindow.Part_2_SOL_Cmd = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("SOL_CMD"));
-            MainWindow.Part_2_UBAT_Width = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("UBAT_WIDTH"));
-            MainWindow.Part_2_UBAT_WidthOK = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("UBAT_WIDTH_OK"));
-            MainWindow.Part_2_Request_Flash_Erase = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("REQUEST_FLASH_ERASE"));
-            MainWindow.Part_2_Pulisci_Memoria = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("PULISCI_FAULT_CMD"));
-            MainWindow.Part_2_Pulisci_MemoriaOK = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("PULISCI_FAULT_OK"));
-            MainWindow.Part_2_SOL_State = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("SOL_STATE_CMD"));
-            MainWindow.Part_2_SOL_StateOK = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("SOL_STATE_OK"));
-            MainWindow.Part_2_EOL_Cmd = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("EOL_ALLOWED_CMD"));
-            MainWindow.Part_2_EOL_CmdOK = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("EOL_ALLOWED_OK"));
-            MainWindow.Part_2_Leggi_Memoria = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("LEGGI_MEMORIA_CMD"));
-            MainWindow.Part_2_Leggi_MemoriaOK = MainWindow.sqlDataReader.GetString(MainWindow.sqlDataReader.GetOrdinal("LEGGI_MEMORIA_OK"));
-            MainWindow.sqlDataReader.Close();
+            AppState.DbCommand.CommandText = "SELECT * FROM DB_ECU " + "WHERE ID = " + Current_ECU_ID.ToString();
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            Part_2_DTC_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("READ_DTC"));
+            Part_2_SOL_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_CMD"));
+            Part_2_UBAT_Width = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("UBAT_WIDTH"));
+            Part_2_UBAT_WidthOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("UBAT_WIDTH_OK"));
+            Part_2_Request_Flash_Erase = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_FLASH_ERASE"));
+            Part_2_Pulisci_Memoria = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PULISCI_FAULT_CMD"));
+            Part_2_Pulisci_MemoriaOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PULISCI_FAULT_OK"));
+            Part_2_SOL_State = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_STATE_CMD"));
+            Part_2_SOL_StateOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_STATE_OK"));
+            Part_2_EOL_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("EOL_ALLOWED_CMD"));
+            Part_2_EOL_CmdOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("EOL_ALLOWED_OK"));
+            Part_2_Leggi_Memoria = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("LEGGI_MEMORIA_CMD"));
+            Part_2_Leggi_MemoriaOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("LEGGI_MEMORIA_OK"));
+            AppState.DbReader.Close();
 
 
             // The flag is cleared before the worker starts, so a value from an earlier run cannot
@@ -93,28 +98,29 @@ namespace TELDETRO
         private void DoWork(object sender, DoWorkEventArgs e)
         {
             UpdateUIDelegate thisAssignment = new UpdateUIDelegate(UpdateUIElement);
-            CANResponse canResponse;
+            Bookmark canResponse;
             string sAnswer;
 
             // DoWork runs off the UI thread, so label updates go through the Dispatcher. Invoke
             // blocks until the label is set, so the text shows before the bus step starts.
             Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "RESET USB COMMUNICATION..." });
-            // Communication is set up with the path and protocol loaded in Page_Loaded.
+            // Communication is opened; the path and protocol loaded in Page_Loaded go to the log.
             // Page_Loaded must have filled these values before the worker starts.
-            MainWindow.InitCommunication(MainWindow.Part_2_DTC_Path, MainWindow.Part_2_Protocol, MainWindow.ComPort);
+            AppState.OpenInterface();
+            AppState.AppendLog(Part_2_DTC_Path + " " + Part_2_Protocol, true);
 
             Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "Evaluating VBAT2..." });
             int count = 0;
             do
             {
                 // Zero manage Timer, Dispacher and Semaphore
-                MainWindow.Py_CAN_Thread_Managment.Zero_UsbCanManagment();
+                AppState.ResetInterface();
                 count++;
-                MainWindow.Py_CAN_Thread_Managment.Dispatch_CAN_Message(MainWindow.Part_2_UBAT_Width);
-                MainWindow.DebugLog("Attempt " + count.ToString() + " - " + MainWindow.Part_2_UBAT_Width);
-                sAnswer = MainWindow.ReadResponse(false).Text;
-                boResponseOK = sAnswer.Contains(MainWindow.Part_2_UBAT_WidthOK);
-                MainWindow.DebugLog("Result " + boResponseOK.ToString() + " - " + sAnswer);
+                AppState.SendCommand(Part_2_UBAT_Width);
+                AppState.AppendLog("Attempt " + count.ToString() + " - " + Part_2_UBAT_Width, true);
+                sAnswer = AppState.ReadResponse(false).title;
+                boResponseOK = sAnswer.Contains(Part_2_UBAT_WidthOK);
+                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
 
 
@@ -124,27 +130,27 @@ namespace TELDETRO
             count = 0;
             do
             {
-                MainWindow.Py_CAN_Thread_Managment.Zero_UsbCanManagment();
+                AppState.ResetInterface();
                 count++;
-                MainWindow.Py_CAN_Thread_Managment.Dispatch_CAN_Message(MainWindow.Part_2_EOL_Cmd);
-                MainWindow.DebugLog("Attempt " + count.ToString() + " - " + MainWindow.Part_2_EOL_Cmd);
-                MainWindow.Py_CAN_Thread_Managment.Read_CAN_Message(out canResponse, 1000u);
-                boResponseOK = canResponse.Text.Contains(MainWindow.Part_2_EOL_CmdOK);
-                MainWindow.DebugLog("Result " + boResponseOK.ToString() + " - " + canResponse.Text);
+                AppState.SendCommand(Part_2_EOL_Cmd);
+                AppState.AppendLog("Attempt " + count.ToString() + " - " + Part_2_EOL_Cmd, true);
+                AppState.ReadResponseFrame(out canResponse, 1000u);
+                boResponseOK = canResponse.title.Contains(Part_2_EOL_CmdOK);
+                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.title, true);
                 if (boResponseOK)
                 {
                     // Concateno i byte della risposta a partire dal terzo valore
-                    MainWindow.Part_2_EOL_Data = string.Empty;
-                    string[] sValues = canResponse.Text.Split(new char[] { ' ' });
+                    Part_2_EOL_Data = string.Empty;
+                    string[] sValues = canResponse.title.Split(new char[] { ' ' });
                     // Tokens from the third one on are joined with no separator. For example, "A B
                     // C D" gives "CD".
                     for (int i = 2; i < sValues.Length; i++)
                     {
-                        MainWindow.Part_2_EOL_Data += sValues[i];
+                        Part_2_EOL_Data += sValues[i];
                     }
-                    MainWindow.DebugLog("------------------------------");
-                    MainWindow.DebugLog("EOL data: " + MainWindow.Part_2_EOL_Data);
-                    MainWindow.DebugLog("------------------------------");
+                    AppState.AppendLog("------------------------------", true);
+                    AppState.AppendLog("EOL data: " + Part_2_EOL_Data, true);
+                    AppState.AppendLog("------------------------------", true);
                 }
             } while (!boResponseOK & count < 5);
 
@@ -164,13 +170,13 @@ namespace TELDETRO
             count = 0;
             do
             {
-                MainWindow.Py_CAN_Thread_Managment.Zero_UsbCanManagment();
+                AppState.ResetInterface();
                 count++;
-                MainWindow.Py_CAN_Thread_Managment.Dispatch_CAN_Message(MainWindow.Part_2_UBAT_Width);
-                MainWindow.DebugLog("Attempt " + count.ToString() + " - " + MainWindow.Part_2_UBAT_Width);
-                sAnswer = MainWindow.ReadResponse(false).Text;
-                boResponseOK = sAnswer.Contains(MainWindow.Part_2_UBAT_WidthOK);
-                MainWindow.DebugLog("Result " + boResponseOK.ToString() + " - " + sAnswer);
+                AppState.SendCommand(Part_2_UBAT_Width);
+                AppState.AppendLog("Attempt " + count.ToString() + " - " + Part_2_UBAT_Width, true);
+                sAnswer = AppState.ReadResponse(false).title;
+                boResponseOK = sAnswer.Contains(Part_2_UBAT_WidthOK);
+                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
 
 
@@ -181,25 +187,25 @@ namespace TELDETRO
             Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "Determinig CDTC ..." });
             do
             {
-                MainWindow.Py_CAN_Thread_Managment.Zero_UsbCanManagment();
+                AppState.ResetInterface();
                 count++;
-                MainWindow.Py_CAN_Thread_Managment.Dispatch_CAN_Message(MainWindow.Part_2_Leggi_Memoria);
-                MainWindow.DebugLog("Read DTC attempt " + count.ToString() + " - " + MainWindow.Part_2_Leggi_Memoria);
-                MainWindow.Py_CAN_Thread_Managment.Read_CAN_Message(out canResponse, 1000u);
-                boResponseOK = canResponse.Text.Contains(MainWindow.Part_2_Leggi_MemoriaOK);
-                MainWindow.DebugLog("Result " + boResponseOK.ToString() + " - " + canResponse.Text);
+                AppState.SendCommand(Part_2_Leggi_Memoria);
+                AppState.AppendLog("Read DTC attempt " + count.ToString() + " - " + Part_2_Leggi_Memoria, true);
+                AppState.ReadResponseFrame(out canResponse, 1000u);
+                boResponseOK = canResponse.title.Contains(Part_2_Leggi_MemoriaOK);
+                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.title, true);
                 if (boResponseOK)
                 {
-                    MainWindow.WriteLog("------------------------------", false);
-                    MainWindow.WriteLog("DTC response: " + canResponse.Text, false);
-                    MainWindow.WriteLog("------------------------------", false);
+                    AppState.AppendLog("------------------------------", false);
+                    AppState.AppendLog("DTC response: " + canResponse.title, false);
+                    AppState.AppendLog("------------------------------", false);
                 }
             } while (!boResponseOK & count < 5);
 
             // canResponse holds the reply to the last attempt, so it is parsed even when no
             // attempt matched the expected reply. In that case boResponseOK stays false and
             // RunWorkerCompleted shows the command error instead of these results.
-            VerifyValidity(canResponse.Text, out boFaultFound, out FaultCount, out DTCList);
+            VerifyValidity(canResponse.title, out boFaultFound, out FaultCount, out DTCList);
         }
 
 
@@ -265,19 +271,19 @@ namespace TELDETRO
                     //Concateno per singola descrizione dei dati presenti nel vettore
                     bool boOK = true;
 
-                    foreach (DTCEntry Fault in DTCList)
+                    foreach (Record Fault in DTCList)
                     {
                         ListBoxItem lbItem = new ListBoxItem();
-                        lbItem.Content = Fault.DTCDescrizioneByte1 + " : " + Fault.DTCDescrizioneByte2 + "\n";
+                        lbItem.Content = Fault.Id + " : " + Fault.Title + "\n";
                         listBox.Items.Add(lbItem);
-                        // boOK stays true only if every entry reports DTC_OK. One entry without it
+                        // boOK stays true only if every entry reports Found. One entry without it
                         // triggers the lookup prompt.
-                        boOK = boOK & Fault.DTC_OK;
+                        boOK = boOK & Fault.Found;
                     }
                     // Setting the index raises SelectionChanged, which also calls CBresults for
                     // entry 0.
                     listBox.SelectedIndex = 0;
-                    textBox1.Text = DTCList[0].DTCDescrizioneByte1;
+                    textBox1.Text = DTCList[0].Id;
                     iItem = 0;
 
                     CBresults(iItem);
@@ -288,13 +294,13 @@ namespace TELDETRO
                         if (result == MessageBoxResult.Yes)
                         {
                             string sSearch = "https://dtc-help.example/search?q=";
-                            foreach (DTCEntry Fault in DTCList)
+                            foreach (Record Fault in DTCList)
                             {
-                                if (!Fault.DTC_OK)
+                                if (!Fault.Found)
                                 {
-                                    // Only entries without DTC_OK are added, each followed by a
+                                    // Only entries without Found are added, each followed by a
                                     // space.
-                                    sSearch = sSearch + Fault.DTCDescrizioneByte1 + " " + Fault.DTCDescrizioneByte2 + " ";
+                                    sSearch = sSearch + Fault.Id + " " + Fault.Title + " ";
                                 }
                             }
                             NavigationService.Navigate(new Uri(sSearch));
@@ -337,12 +343,12 @@ namespace TELDETRO
         // ************************************
         // ***** VALORE INVALIDO CONTROLLO ****
         // ************************************
-        private bool VerifyValidity(string inp, out bool boComplete, out int cou, out List<DTCEntry> List)
+        private bool VerifyValidity(string inp, out bool boComplete, out int cou, out List<Record> List)
         {
             bool iRes;
             boComplete = false;
             cou = 0;
-            List = new List<DTCEntry>();
+            List = new List<Record>();
             List.Clear();
 
             // Carriage returns and '>' characters are blanked out before trimming. Only
@@ -360,7 +366,7 @@ namespace TELDETRO
             {
                 boComplete = false;
                 cou = 0;
-                List.Add(new DTCEntry("NO_RESPONSE"));
+                List.Add(new Record("NO_RESPONSE"));
                 iRes = false;
             }
             else
@@ -369,7 +375,7 @@ namespace TELDETRO
             {
                 boComplete = false;
                 cou = 0;
-                List.Add(new DTCEntry());
+                List.Add(new Record());
                 iRes = false;
             }
             else
@@ -380,7 +386,7 @@ namespace TELDETRO
                 {
                     boComplete = false;
                     cou = 0;
-                    List.Add(new DTCEntry("NO_RESPONSE"));
+                    List.Add(new Record("NO_RESPONSE"));
                     iRes = false;
                 }
                 else
@@ -403,7 +409,7 @@ namespace TELDETRO
                         foreach (string value in saValuesBatch)
                         {
                             //Converte a bytes from the batch
-                            byBuffer[i] = MainWindow.FromHexStr2(value);
+                            byBuffer[i] = (byte)AppState.ParseHexByte(value);
                             i++;
                         }
                     }
@@ -411,7 +417,7 @@ namespace TELDETRO
                     {
                         boComplete = false;
                         cou = 0;
-                        List.Add(new DTCEntry("NO_RESPONSE"));
+                        List.Add(new Record("NO_RESPONSE"));
                         iRes = false;
                         return iRes;
                     }
@@ -423,7 +429,7 @@ namespace TELDETRO
                     {
                         boComplete = true;
                         cou = 0;
-                        List.Add(new DTCEntry("NO_FAULT_CODES_FOUND"));
+                        List.Add(new Record("NO_FAULT_CODES_FOUND"));
                         iRes = true;
                     }
                     else
@@ -439,7 +445,7 @@ namespace TELDETRO
                             }
                             else
                             {
-                                List.Add(new DTCEntry(byBuffer[index], byBuffer[index + 1]));
+                                List.Add(new Record(byBuffer[index], byBuffer[index + 1], 0));
                             }
                         }
 
@@ -476,9 +482,9 @@ namespace TELDETRO
         {
             try
             {
-                textBox1.Text = DTCList[index].DTCDescrizione;
-                textBlockDTCCode.Text = DTCList[index].DTCCode;
-                textBlockDTCDetail.Text = DTCList[index].DTCDettaglio;
+                textBox1.Text = DTCList[index].Description;
+                textBlockDTCCode.Text = DTCList[index].Code;
+                textBlockDTCDetail.Text = DTCList[index].Subtitle;
             }
             catch
             {
@@ -513,13 +519,13 @@ namespace TELDETRO
             this.Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "Deleting trouble codes" });
             do
             {
-                MainWindow.Py_CAN_Thread_Managment.Zero_UsbCanManagment();
+                AppState.ResetInterface();
                 count++;
-                MainWindow.Py_CAN_Thread_Managment.Dispatch_CAN_Message(MainWindow.Part_2_Pulisci_Memoria);
-                MainWindow.DebugLog("Clear attempt " + count.ToString() + " - " + MainWindow.Part_2_Pulisci_Memoria);
-                sAnswer = MainWindow.ReadResponse(false).Text;
-                boResponseOK = sAnswer.Contains(MainWindow.Part_2_Pulisci_MemoriaOK);
-                MainWindow.DebugLog("Result " + boResponseOK.ToString() + " - " + sAnswer);
+                AppState.SendCommand(Part_2_Pulisci_Memoria);
+                AppState.AppendLog("Clear attempt " + count.ToString() + " - " + Part_2_Pulisci_Memoria, true);
+                sAnswer = AppState.ReadResponse(false).title;
+                boResponseOK = sAnswer.Contains(Part_2_Pulisci_MemoriaOK);
+                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
 
             Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "VERIFICA OPERAZIONE ..." });

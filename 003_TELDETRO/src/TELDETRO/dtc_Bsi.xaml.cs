@@ -41,8 +41,17 @@ namespace TELDETRO
         /// <summary>
         /// Null until the first parse in bg_thread_DoWork.
         /// </summary>
-        List<myEcu_DTC> bsi_dtc;
+        List<Record> bsi_dtc;
         int int_ListBox_index = 0;
+
+        // The BSI's name and its commands with the answer (sid) each expects, read on load.
+        string CPM_DTC_strECU_name, CPM_DTC_strECU_decsription, CPM_DTC_strCmd_result;
+        int CPM_DTC_intDvrcs_ref_cmd_group_id;
+        string CPM_DTC_strRCCM_strCmd_name, CPM_DTC_strRCCM_strCmd_sid, CPM_DTC_strDTCDesc_strCmd_name, CPM_DTC_strDTCDesc_strCmd_sid;
+        string CPM_DTC_strClear_strCmd_name, CPM_DTC_strECU_stop_name, CPM_DTC_strECU_stop_sid, CPM_DTC_strSTAR_strCmd_name, CPM_DTC_strSTAR_strCmd_sid;
+        string CPM_DTC_strDTC_strCmd_name, CPM_DTC_strDTC_strCmd_sid, CPM_DTC_strECU_before_scan_name, CPM_DTC_strECU_before_scan_sid;
+        string CPM_DTC_strQuery_strCmd_name, CPM_DTC_strQuery_strCmd_sid, CPM_DTC_strECU_after_scan_name, CPM_DTC_strECU_after_scan_sid;
+        string CPM_DTC_strSession_strCmd_name, CPM_DTC_strSession_strCmd_sid;
 
         /// <summary>
         /// Lets worker threads pass a control and its text to LabelControlUpdate through
@@ -101,57 +110,57 @@ namespace TELDETRO
                 while (NavigationService.RemoveBackEntry() != null) ;
             }
 
-            Globals.appdebuglog("========================================", false);
-            Globals.appdebuglog("Page DTC BSI", false);
-            Globals.appdebuglog("========================================", false);
+            AppState.AppendLog("========================================", false);
+            AppState.AppendLog("Page DTC BSI", false);
+            AppState.AppendLog("========================================", false);
 
             // ECU name
-            Globals.oDBconnect.CommandText = sql_command.reqsql_dtc_read_description_from_ecu_table + Globals.ecu_selected_USDT.ECU_ID.ToString();
+            AppState.DbCommand.CommandText = sql_command.reqsql_dtc_read_description_from_ecu_table + AppState.SelectedEcuId.ToString();
             // The ECU table must return a row for ECU_ID. The result of Read is not checked, so
             // GetString throws on an empty result, here on the UI thread.
-            Globals.oDBreader = Globals.oDBconnect.ExecuteReader();
-            Globals.oDBreader.Read();
-            Globals.CPM_DTC_strECU_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("name"));
-            Globals.CPM_DTC_strECU_decsription = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("description"));
-            Globals.CPM_DTC_intDvrcs_ref_cmd_group_id = Globals.oDBreader.GetInt32(Globals.oDBreader.GetOrdinal("evcs_cp00_cq_get_evcs_id"));
-            // The reader is closed before Globals.oDBconnect runs the next command.
-            Globals.oDBreader.Close();
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            CPM_DTC_strECU_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("name"));
+            CPM_DTC_strECU_decsription = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("description"));
+            CPM_DTC_intDvrcs_ref_cmd_group_id = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("evcs_cp00_cq_get_evcs_id"));
+            // The reader is closed before the command runs the next one.
+            AppState.DbReader.Close();
 
             // Parameters read per cmd_id
-            Globals.oDBconnect.CommandText = sql_command.reqsql_dtc_read_cmd_from_cmd_table + Globals.CPM_DTC_intDvrcs_ref_cmd_group_id.ToString();
-            Globals.oDBreader = Globals.oDBconnect.ExecuteReader();
-            Globals.oDBreader.Read();
+            AppState.DbCommand.CommandText = sql_command.reqsql_dtc_read_cmd_from_cmd_table + CPM_DTC_intDvrcs_ref_cmd_group_id.ToString();
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
             // Read RCCM Params
-            Globals.CPM_DTC_strRCCM_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("name"));
-            Globals.CPM_DTC_strRCCM_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("sid"));
+            CPM_DTC_strRCCM_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("name"));
+            CPM_DTC_strRCCM_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("sid"));
             // Read DTC Description Params
-            Globals.CPM_DTC_strDTCDesc_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("qh"));
-            Globals.CPM_DTC_strDTCDesc_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("qh_sid"));
+            CPM_DTC_strDTCDesc_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("qh"));
+            CPM_DTC_strDTCDesc_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("qh_sid"));
             // Read clear Params
-            Globals.CPM_DTC_strClear_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_clear"));
+            CPM_DTC_strClear_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_clear"));
             // Read stop Params
-            Globals.CPM_DTC_strECU_stop_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c902_stop"));
-            Globals.CPM_DTC_strECU_stop_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c902_stop_sid"));
+            CPM_DTC_strECU_stop_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c902_stop"));
+            CPM_DTC_strECU_stop_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c902_stop_sid"));
             // Read STAR Params
-            Globals.CPM_DTC_strSTAR_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query34_36"));
-            Globals.CPM_DTC_strSTAR_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query34_36_sid"));
+            CPM_DTC_strSTAR_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query34_36"));
+            CPM_DTC_strSTAR_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query34_36_sid"));
             // Read DTC Params
-            Globals.CPM_DTC_strDTC_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_read"));
-            Globals.CPM_DTC_strDTC_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_read_sid"));
+            CPM_DTC_strDTC_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_read"));
+            CPM_DTC_strDTC_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_read_sid"));
             // SID before scan
-            Globals.CPM_DTC_strECU_before_scan_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c900_write"));
-            Globals.CPM_DTC_strECU_before_scan_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c900_write_sid"));
+            CPM_DTC_strECU_before_scan_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c900_write"));
+            CPM_DTC_strECU_before_scan_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c900_write_sid"));
             // Read query Params
-            Globals.CPM_DTC_strQuery_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query30"));
-            Globals.CPM_DTC_strQuery_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c800_query30_sid"));
+            CPM_DTC_strQuery_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query30"));
+            CPM_DTC_strQuery_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query30_sid"));
             // SID after scan
-            Globals.CPM_DTC_strECU_after_scan_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c901_set"));
-            Globals.CPM_DTC_strECU_after_scan_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c901_set_sid"));
+            CPM_DTC_strECU_after_scan_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c901_set"));
+            CPM_DTC_strECU_after_scan_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c901_set_sid"));
             // Read session Params
-            Globals.CPM_DTC_strSession_strCmd_name = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c903_session"));
-            Globals.CPM_DTC_strSession_strCmd_sid = Globals.oDBreader.GetString(Globals.oDBreader.GetOrdinal("ex_c903_session_sid"));
+            CPM_DTC_strSession_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c903_session"));
+            CPM_DTC_strSession_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c903_session_sid"));
 
-            Globals.oDBreader.Close();
+            AppState.DbReader.Close();
 
             // Indicate that RCCM is ok
             rccm_ok = false;
@@ -166,7 +175,7 @@ namespace TELDETRO
 
         private void bg_thread_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            myDiag_cmd resultcmdInBytes;
+            Bookmark resultcmdInBytes;
             Object Control = label_StatusBar;
             dg_ControlTool_Update delUpdate = new dg_ControlTool_Update(LabelControlUpdate);
             // Controls belong to the UI thread, so status text goes through Dispatcher.Invoke,
@@ -176,7 +185,8 @@ namespace TELDETRO
                 new object[] { Control, resx.Default.panneRapidVerificationStart });
 
             //Authentify
-            Globals.P331_ReqRccm(Globals.CPM_DTC_strECU_name, Globals.CPM_DTC_strECU_decsription, Globals.CPM_DTC_rccm_param);
+            AppState.OpenInterface();
+            AppState.AppendLog(CPM_DTC_strECU_name + " " + CPM_DTC_strECU_decsription, true);
 
             int count = 0;
 
@@ -190,14 +200,14 @@ namespace TELDETRO
                 // Each try clears the CAN buffer first, so an answer left from an earlier try is
                 // not matched. A try succeeds when the answer contains the expected sid, and at
                 // most five tries are made.
-                Globals.evcs.MTSClearCANBuffer();
+                AppState.ResetInterface();
                 count++;
-                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strDTCDesc_strCmd_name);
-                Globals.applogfile("P3_B  ReqDTC essai " + count.ToString() + " : " + Globals.CPM_DTC_strDTCDesc_strCmd_name);
-                resultcmdInBytes = Globals.fn_Send_Obdcmd_and_wait_answer(false);
-                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strDTCDesc_strCmd_sid);
+                AppState.SendCommand(CPM_DTC_strDTCDesc_strCmd_name);
+                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + CPM_DTC_strDTCDesc_strCmd_name, true);
+                resultcmdInBytes = AppState.ReadResponse(false);
+                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strDTCDesc_strCmd_sid);
 
-                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
             } while (!rccm_ok & count < 5);
 
@@ -208,33 +218,39 @@ namespace TELDETRO
             count = 0;
             do
             {
-                Globals.evcs.MTSClearCANBuffer();
+                AppState.ResetInterface();
                 count++;
-                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strDTC_strCmd_name);
-                Globals.applogfile("P3_B  ReqDTC essai " + count.ToString() + " : " + Globals.CPM_DTC_strDTC_strCmd_name);
+                AppState.SendCommand(CPM_DTC_strDTC_strCmd_name);
+                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + CPM_DTC_strDTC_strCmd_name, true);
                 // This loop reads the answer with MTSReadCANAnswer and a 1000u timeout instead of
                 // fn_Send_Obdcmd_and_wait_answer.
-                Globals.evcs.MTSReadCANAnswer(out resultcmdInBytes, 1000u);
-                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strDTC_strCmd_sid);
-                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+                AppState.ReadResponseFrame(out resultcmdInBytes, 1000u);
+                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strDTC_strCmd_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
                 if (rccm_ok)
                 {
                     // keep the bytes after the answer header
-                    Globals.CPM_DTC_strCmd_result = string.Empty;
+                    CPM_DTC_strCmd_result = string.Empty;
                     // Drops the first two space-separated tokens and joins the rest without
                     // separators. Example: "AA BB 12 34" gives "1234".
-                    string[] tab_str_bytes = resultcmdInBytes.cmd_result.Split(new char[] { ' ' });
+                    string[] tab_str_bytes = resultcmdInBytes.title.Split(new char[] { ' ' });
                     for (int index = 2; index < tab_str_bytes.Length; index++)
                     {
-                        Globals.CPM_DTC_strCmd_result += tab_str_bytes[index];
+                        CPM_DTC_strCmd_result += tab_str_bytes[index];
                     }
-                    Globals.applogfile("----------------------------------------");
-                    Globals.applogfile("DTC : " + Globals.CPM_DTC_strCmd_result);
-                    Globals.applogfile("----------------------------------------");
+                    AppState.AppendLog("----------------------------------------", true);
+                    AppState.AppendLog("DTC : " + CPM_DTC_strCmd_result, true);
+                    AppState.AppendLog("----------------------------------------", true);
                 }
 
             } while (!rccm_ok & count < 5);
+
+            // Parses the last answer of the loop above even when all five tries missed the sid.
+            // Its return value is not used; the page relies on int_dtc_count and bsi_dtc.
+            format_dtc_read_ok(resultcmdInBytes.title, out defautPresent, out int_dtc_count, out bsi_dtc);
+            // Keeps the DTC read outcome before the later loops reuse rccm_ok.
+            dtc_ok = rccm_ok;
 
             if (rccm_ok)
             {
@@ -257,13 +273,13 @@ namespace TELDETRO
             count = 0;
             do
             {
-                Globals.evcs.MTSClearCANBuffer();
+                AppState.ResetInterface();
                 count++;
-                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strDTCDesc_strCmd_name);
-                Globals.applogfile("P3_B  ReqDTC essai " + count.ToString() + " : " + Globals.CPM_DTC_strDTCDesc_strCmd_name);
-                resultcmdInBytes = Globals.fn_Send_Obdcmd_and_wait_answer(false);
-                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strDTCDesc_strCmd_sid);
-                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+                AppState.SendCommand(CPM_DTC_strDTCDesc_strCmd_name);
+                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + CPM_DTC_strDTCDesc_strCmd_name, true);
+                resultcmdInBytes = AppState.ReadResponse(false);
+                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strDTCDesc_strCmd_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
             } while (!rccm_ok & count < 5);
 
@@ -275,28 +291,23 @@ namespace TELDETRO
             // Wait for param before scan
             do
             {
-                Globals.evcs.MTSClearCANBuffer();
+                AppState.ResetInterface();
                 count++;
-                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strECU_before_scan_name);
-                Globals.applogfile("P3_F  Param ECU essai " + count.ToString() + " : " + Globals.CPM_DTC_strECU_before_scan_name);
-                Globals.evcs.MTSReadCANAnswer(out resultcmdInBytes, 1000u);
-                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strECU_before_scan_sid);
-                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+                AppState.SendCommand(CPM_DTC_strECU_before_scan_name);
+                AppState.AppendLog("P3_F  Param ECU essai " + count.ToString() + " : " + CPM_DTC_strECU_before_scan_name, true);
+                AppState.ReadResponseFrame(out resultcmdInBytes, 1000u);
+                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strECU_before_scan_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
                 if (rccm_ok)
                 {
-                    Globals.appdebuglog("----------------------------------------", false);
-                    Globals.appdebuglog("Etat DTC : " + resultcmdInBytes.cmd_result, false);
-                    Globals.appdebuglog("----------------------------------------", false);
+                    AppState.AppendLog("----------------------------------------", false);
+                    AppState.AppendLog("Etat DTC : " + resultcmdInBytes.title, false);
+                    AppState.AppendLog("----------------------------------------", false);
                 }
 
             } while (!rccm_ok & count < 5);
 
-            // Parses the last answer of the loop above even when all five tries missed the sid.
-            // Its return value is not used; the page relies on int_dtc_count and bsi_dtc.
-            format_dtc_read_ok(resultcmdInBytes.cmd_result, out defautPresent, out int_dtc_count, out bsi_dtc);
-            // Keeps the fault-state read outcome before the after-scan loop reuses rccm_ok.
-            dtc_ok = rccm_ok;
 
             this.Dispatcher.Invoke(
                 delUpdate,
@@ -306,18 +317,18 @@ namespace TELDETRO
             count = 0;
             do
             {
-                Globals.evcs.MTSClearCANBuffer();
+                AppState.ResetInterface();
                 count++;
-                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strECU_after_scan_name);
-                Globals.applogfile("P3_G  Param ECU essai " + count.ToString() + " : " + Globals.CPM_DTC_strECU_after_scan_name);
-                resultcmdInBytes = Globals.fn_Send_Obdcmd_and_wait_answer(false);
-                rccm_ok = resultcmdInBytes.cmd_result.Contains(Globals.CPM_DTC_strECU_after_scan_sid);
-                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.cmd_result);
+                AppState.SendCommand(CPM_DTC_strECU_after_scan_name);
+                AppState.AppendLog("P3_G  Param ECU essai " + count.ToString() + " : " + CPM_DTC_strECU_after_scan_name, true);
+                resultcmdInBytes = AppState.ReadResponse(false);
+                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strECU_after_scan_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
             } while (!rccm_ok & count < 5);      
 
             // The completion handler reads rccm_ok, so it is set back to the outcome of the
-            // fault-state read; the after-scan loop above only affects the log.
+            // DTC read; the later loops only affect the log.
             rccm_ok = dtc_ok;
         }
 
@@ -345,7 +356,7 @@ namespace TELDETRO
             button_Rafraichir.IsEnabled = true;
             button_Retour.IsEnabled = true;
 
-            // rccm_ok here is the outcome of the fault-state read, restored at the end of
+            // rccm_ok here is the outcome of the DTC read, restored at the end of
             // bg_thread_DoWork.
             if (rccm_ok)
             {
@@ -390,20 +401,20 @@ namespace TELDETRO
                     // all dtc confirmed ?
                     bool bool_AllDtcImd = true;
 
-                    foreach (myEcu_DTC defaut in bsi_dtc)
+                    foreach (Record defaut in bsi_dtc)
                     {
                         ListBoxItem item = new ListBoxItem();
-                        item.Content = defaut.Description + " (" + defaut.ShortHexa + ")";
+                        item.Content = defaut.Title + " (" + defaut.Prefix + ")";
                         LB_DTC.Items.Add(item);
 
                         // A single unconfirmed fault is enough to offer the clear prompt below.
-                        bool_AllDtcImd &= defaut.Etat_Bool;
+                        bool_AllDtcImd &= defaut.Found;
                     }
 
                     // Setting SelectedIndex raises LB_DTC_SelectionChanged, which also calls
                     // FillTextBoxes.
                     LB_DTC.SelectedIndex = 0;
-                    TextBox_ListeDTC.Text = bsi_dtc[0].Description;
+                    TextBox_ListeDTC.Text = bsi_dtc[0].Title;
                     int_ListBox_index = 0;
                     FillTextBoxes(int_ListBox_index);
 
@@ -414,13 +425,13 @@ namespace TELDETRO
                         {
                             string strNextPage = resx.Default.panneUrlEffacerCDMT;
 
-                            foreach (myEcu_DTC defaut in bsi_dtc)
+                            foreach (Record defaut in bsi_dtc)
                             {
-                                if (defaut.Etat_Bool == false)
+                                if (defaut.Found == false)
                                 {
-                                    // Each unconfirmed fault adds "Description;ShortHexa&", so two
+                                    // Each unconfirmed fault adds "Title;Prefix&", so two
                                     // faults give "...A;1234&B;5678&" with a trailing '&'.
-                                    strNextPage += defaut.Description + ";" + defaut.ShortHexa + "&";
+                                    strNextPage += defaut.Title + ";" + defaut.Prefix + "&";
                                 }
                             }
                             NavigationService.Navigate(new System.Uri(strNextPage));
@@ -456,10 +467,10 @@ namespace TELDETRO
         }
 
         /// <summary>
-        /// Parses the fault-state answer as "7F", then a declared count byte, then two-byte fault
+        /// Parses the DTC read answer as "7F", then a declared count byte, then two-byte fault
         /// codes. Returns false only on the early error paths.
         /// </summary>
-        private bool format_dtc_read_ok(string str_dao, out bool bool_isBsiBf, out int int_dtc_count, out List<myEcu_DTC> liste_dtc)
+        private bool format_dtc_read_ok(string str_dao, out bool bool_isBsiBf, out int int_dtc_count, out List<Record> liste_dtc)
         {
             bool bool_return;
 
@@ -467,7 +478,7 @@ namespace TELDETRO
             // Every early return leaves a count of 0 and a single placeholder entry, so the list
             // is never empty after this method.
             int_dtc_count = 0;
-            liste_dtc = new List<myEcu_DTC>();
+            liste_dtc = new List<Record>();
             liste_dtc.Clear();
 
             string str = str_dao;
@@ -487,7 +498,7 @@ namespace TELDETRO
             {
                 bool_isBsiBf = false;
                 int_dtc_count = 0;
-                liste_dtc.Add(new myEcu_DTC(resx.Default.panneDefautRetourColon));
+                liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
                 bool_return = false;
                 return bool_return;
             }
@@ -501,7 +512,7 @@ namespace TELDETRO
             {
                 bool_isBsiBf = false;
                 int_dtc_count = 0;
-                liste_dtc.Add(new myEcu_DTC());
+                liste_dtc.Add(new Record());
                 bool_return = false;
                 return bool_return;
             }
@@ -514,7 +525,7 @@ namespace TELDETRO
             {
                 bool_isBsiBf = false;
                 int_dtc_count = 0;
-                liste_dtc.Add(new myEcu_DTC(resx.Default.panneDefautRetourColon));
+                liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
                 bool_return = false;
                 return bool_return;
             }
@@ -544,7 +555,7 @@ namespace TELDETRO
                 {
                     // Any exception while splitting or converting a token ends in the error entry
                     // below.
-                    tab_byteDTC[int_tel_index] = MainWindow.Hex2Int16(str_byteDTC_str);
+                    tab_byteDTC[int_tel_index] = (byte)AppState.ParseHexByte(str_byteDTC_str);
                     int_tel_index++;
                 }
             }
@@ -552,7 +563,7 @@ namespace TELDETRO
             {
                 bool_isBsiBf = false;
                 int_dtc_count = 0;
-                liste_dtc.Add(new myEcu_DTC(resx.Default.panneDefautRetourColon));
+                liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
                 bool_return = false;
                 return bool_return;
             }
@@ -568,7 +579,7 @@ namespace TELDETRO
                 // no DTC
                 bool_isBsiBf = true;
                 int_dtc_count = 0;
-                liste_dtc.Add(new myEcu_DTC(resx.Default.nodefoundbsidtc));
+                liste_dtc.Add(new Record(resx.Default.nodefoundbsidtc));
                 bool_return = true;
                 return bool_return;
             }
@@ -591,7 +602,7 @@ namespace TELDETRO
                         continue;
                     }
 
-                    liste_dtc.Add(new myEcu_DTC(ecu_id_0, ecu_id_1));
+                    liste_dtc.Add(new Record(ecu_id_0, ecu_id_1, 0));
                     int_tel_index += 2;
                 }
 
@@ -621,9 +632,9 @@ namespace TELDETRO
             // read completes, lands in the catch and shows the unknown text.
             try
             {
-                TextBox_ListeDTC.Text = bsi_dtc[index].Detail_Str;
-                text_state.Text = bsi_dtc[index].Etat_Str;
-                text_occurence.Text = bsi_dtc[index].Occurence_Str;
+                TextBox_ListeDTC.Text = bsi_dtc[index].Description;
+                text_state.Text = bsi_dtc[index].Kind;
+                text_occurence.Text = bsi_dtc[index].Subtitle;
             }catch{
                 TextBox_ListeDTC.Text = resx.Default.unknown;
                 text_state.Text = resx.Default.unknown;
@@ -632,7 +643,8 @@ namespace TELDETRO
         }
 
         /// <summary>
-        /// Sends the stop command with the same five-try pattern as the read. It reuses the rccm_ok
+        /// Sends the clear command once, then the stop command with the same five-try pattern as
+        /// the read. It reuses the rccm_ok
         /// field, which bg_thread2_subRunWorkerCompleted then reads.
         /// </summary>
         private void bg_thread2_subDoWork(object sender, DoWorkEventArgs e)
@@ -644,16 +656,19 @@ namespace TELDETRO
                     delUpdate,
                     new object[] { label_StatusBar, resx.Default.panneRefreshStart });
 
+            AppState.ResetInterface();
+            AppState.SendCommand(CPM_DTC_strClear_strCmd_name);
+            AppState.AppendLog("P3_C  Effacement : " + CPM_DTC_strClear_strCmd_name + " : " + AppState.ReadResponse(false).title, true);
             count = 0;
             do
             {
-                Globals.evcs.MTSClearCANBuffer();
+                AppState.ResetInterface();
                 count++;
-                Globals.evcs.MTSSendCANCmd(Globals.CPM_DTC_strECU_stop_name);
-                Globals.applogfile("P3_H  Fin session essai " + count.ToString() + " : " + Globals.CPM_DTC_strECU_stop_name);
-                var defaut = Globals.fn_Send_Obdcmd_and_wait_answer(false);
-                rccm_ok = defaut.cmd_result.Contains(Globals.CPM_DTC_strECU_stop_sid);
-                Globals.applogfile("R3  REP=" + rccm_ok.ToString() + " : " + defaut.cmd_result);
+                AppState.SendCommand(CPM_DTC_strECU_stop_name);
+                AppState.AppendLog("P3_H  Fin session essai " + count.ToString() + " : " + CPM_DTC_strECU_stop_name, true);
+                var defaut = AppState.ReadResponse(false);
+                rccm_ok = defaut.title.Contains(CPM_DTC_strECU_stop_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + defaut.title, true);
 
             } while (!rccm_ok & count < 5);
 

@@ -26,9 +26,17 @@ namespace TELDETRO
         /// <summary>
         /// After parsing, this holds at least one entry, which may be a placeholder.
         /// </summary>
-        List<DtcCode> Result; //Requested services list
+        List<Record> Result; //Requested services list
 
         int index;
+
+        // Requests and expected answers of the ECU, read from ees_ecus and protocols on load.
+        string write_txt, read_txt;
+        int id_ecu;
+        string start_diag, exit_diag, security_init, security_access, security_unlocked, service;
+        string req_session_mode_hs, response_session_mode_hs, req_session_mode_nofault, response_session_mode_nofault, nofault_response;
+        string diag_param_1, diag_param_2, command_clear_fault_hs, response_clear_fault_hs, command_step_2, response_step_2;
+        string command_read_fault_HS, response_read_fault_hs;
         private bool previousPage = false;
 
         /// <summary>
@@ -48,55 +56,55 @@ namespace TELDETRO
             // When the page is opened with previous set, the whole back stack is dropped, so Back
             // falls through to the new Selection_ECU page in goback.
             if (previousPage) while (NavigationService.RemoveBackEntry() != null) ;
-            myAppParam.WriteConsole("------", false);
-            myAppParam.WriteConsole("Lecture de Défaut", false);
-            myAppParam.WriteConsole("------", false);
+            AppState.AppendLog("------", false);
+            AppState.AppendLog("Lecture de Défaut", false);
+            AppState.AppendLog("------", false);
             // The command object is shared, so its text and parameters are reset before each query
             // and cleared again after use.
-            myAppParam.myCommandTable.CommandText = "SELECT * FROM ees_ecus WHERE rowid = @ecu";
-            myAppParam.myCommandTable.Parameters.Clear();
-            var ecuParameter = myAppParam.myCommandTable.CreateParameter();
+            AppState.DbCommand.CommandText = "SELECT * FROM ees_ecus WHERE rowid = @ecu";
+            AppState.DbCommand.Parameters.Clear();
+            var ecuParameter = AppState.DbCommand.CreateParameter();
             ecuParameter.ParameterName = "@ecu";
-            ecuParameter.Value = myAppParam.appParams.ecu;
-            myAppParam.myCommandTable.Parameters.Add(ecuParameter);
-            myAppParam.dr = myAppParam.myCommandTable.ExecuteReader();
+            ecuParameter.Value = AppState.SelectedEcuId;
+            AppState.DbCommand.Parameters.Add(ecuParameter);
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
             // The ECU row must exist. The result of Read is not checked, so a missing row surfaces
             // as an exception from GetString.
-            myAppParam.dr.Read();
-            myAppParam.write_txt = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("protocole"));
-            myAppParam.read_txt = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("id_reception"));
-            myAppParam.id_ecu = myAppParam.dr.GetInt32(myAppParam.dr.GetOrdinal("id_ecu"));
-            myAppParam.dr.Close();
-            myAppParam.myCommandTable.Parameters.Clear();
-            myAppParam.myCommandTable.CommandText = "SELECT * FROM protocols WHERE PROTOCOLID = @protocol";
-            var protocolParameter = myAppParam.myCommandTable.CreateParameter();
+            AppState.DbReader.Read();
+            write_txt = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("protocole"));
+            read_txt = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("id_reception"));
+            id_ecu = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("id_ecu"));
+            AppState.DbReader.Close();
+            AppState.DbCommand.Parameters.Clear();
+            AppState.DbCommand.CommandText = "SELECT * FROM protocols WHERE PROTOCOLID = @protocol";
+            var protocolParameter = AppState.DbCommand.CreateParameter();
             protocolParameter.ParameterName = "@protocol";
             // The protocols row is selected by the id_ecu value read from the ECU row just above.
-            protocolParameter.Value = myAppParam.id_ecu;
-            myAppParam.myCommandTable.Parameters.Add(protocolParameter);
-            myAppParam.dr = myAppParam.myCommandTable.ExecuteReader();
-            myAppParam.dr.Read();
-            myAppParam.start_diag = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("DIAG_INITIALISATION"));
-            myAppParam.exit_diag = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("DIAG_INITIALISATION_NEGATIVE_RESPONSE"));
-            myAppParam.security_init = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("SECURITY_INITIALISATION"));
-            myAppParam.security_access = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("SECURITY_ACCESS"));
-            myAppParam.security_unlocked = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("SECURITY_UNLOCKED"));
-            myAppParam.service = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("SECURITY_IDENTIFIER"));
-            myAppParam.req_session_mode_hs = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("REQUEST_SESSION_MODE_HS"));
-            myAppParam.response_session_mode_hs = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("RESPONSE_SESSION_MODE_HS"));
-            myAppParam.req_session_mode_nofault = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("REQUEST_SESSION_MODE_NO_FAULT"));
-            myAppParam.response_session_mode_nofault = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("RESPONSE_SESSION_MODE_NO_FAULT"));
-            myAppParam.nofault_response = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("NO_FAULT_RESPONSE"));
-            myAppParam.diag_param_1 = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("DIAG_PARAM_1"));
-            myAppParam.diag_param_2 = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("DIAG_PARAM_2"));
-            myAppParam.command_clear_fault_hs = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("COMMAND_CLEAR_FAULT_HS"));
-            myAppParam.response_clear_fault_hs = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("RESPONSE_CLEAR_FAULT_HS"));
-            myAppParam.command_step_2 = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("COMMAND_STEP_2"));
-            myAppParam.response_step_2 = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("RESPONSE_STEP_2"));
-            myAppParam.command_read_fault_HS = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("COMMAND_READ_FAULT_HS"));
-            myAppParam.response_read_fault_hs = myAppParam.dr.GetString(myAppParam.dr.GetOrdinal("RESPONSE_READ_FAULT_HS"));
-            myAppParam.dr.Close();
-            myAppParam.myCommandTable.Parameters.Clear();
+            protocolParameter.Value = id_ecu;
+            AppState.DbCommand.Parameters.Add(protocolParameter);
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            start_diag = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_INITIALISATION"));
+            exit_diag = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_INITIALISATION_NEGATIVE_RESPONSE"));
+            security_init = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_INITIALISATION"));
+            security_access = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_ACCESS"));
+            security_unlocked = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_UNLOCKED"));
+            service = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_IDENTIFIER"));
+            req_session_mode_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_SESSION_MODE_HS"));
+            response_session_mode_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_SESSION_MODE_HS"));
+            req_session_mode_nofault = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_SESSION_MODE_NO_FAULT"));
+            response_session_mode_nofault = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_SESSION_MODE_NO_FAULT"));
+            nofault_response = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("NO_FAULT_RESPONSE"));
+            diag_param_1 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_PARAM_1"));
+            diag_param_2 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_PARAM_2"));
+            command_clear_fault_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("COMMAND_CLEAR_FAULT_HS"));
+            response_clear_fault_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_CLEAR_FAULT_HS"));
+            command_step_2 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("COMMAND_STEP_2"));
+            response_step_2 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_STEP_2"));
+            command_read_fault_HS = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("COMMAND_READ_FAULT_HS"));
+            response_read_fault_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_READ_FAULT_HS"));
+            AppState.DbReader.Close();
+            AppState.DbCommand.Parameters.Clear();
             // isOk is shared by both workers and is read by their completed handlers, so it is
             // reset before the load worker starts.
             isOk = false;
@@ -108,20 +116,20 @@ namespace TELDETRO
             bw.RunWorkerAsync();
         }
         /// <summary>
-        /// This runs on the worker thread. The order is: open the session, send the clear-faults
-        /// command, open the session again, then read and parse the faults. Label updates go
-        /// through Dispatcher.Invoke, which blocks until the UI thread has applied them.
+        /// This runs on the worker thread. The order is: open the session, open it again, then
+        /// read and parse the faults. Label updates go through Dispatcher.Invoke, which blocks
+        /// until the UI thread has applied them.
         /// </summary>
         private void MyBackgroundWorker(object sender, DoWorkEventArgs e)
         {
             uint timeOut = 1000;
             LabelDelegate dele = new LabelDelegate(setLabelContent);
             int i = 0;
-            EcuResponse reply;
+            Bookmark reply;
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Start Diagnostic session HS" });
 
             //Init diag mode
-            myAppParam.InitDiagMode(myAppParam.write_txt, myAppParam.read_txt, myAppParam.diagBus);
+            AppState.InitDiagMode(write_txt, read_txt);
             i = 0;
             
             // Send start diagnostic session command
@@ -129,69 +137,27 @@ namespace TELDETRO
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.security_init);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.security_init);
-                response = myAppParam.SendMessageAndWaitResponse(false).Reponse;
-                isOk = response.Contains(myAppParam.security_access);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + response);
+                AppState.SendCommand(security_init);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + security_init, true);
+                response = AppState.ReadResponse(false).title;
+                isOk = response.Contains(security_access);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, true);
             } while (!isOk & i < 5);
-
-            // Clear ECU faults
-            this.Dispatcher.Invoke(dele, new object[] { lb_status, "Claer faults" });
-            i = 0;
-            do
-            {
-                myAppParam.serialPort.SendString();
-                i++;
-                myAppParam.serialPort.APC2(myAppParam.command_clear_fault_hs);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.command_clear_fault_hs);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                // This is a substring match. If the expected value loaded from the database is an
-                // empty string, every reply matches and the step passes on its first attempt.
-                isOk = reply.Reponse.Contains(myAppParam.response_clear_fault_hs);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse);
-                if(isOk == true)
-                {
-                    myAppParam.response = string.Empty;
-
-                    // The reply is split on single spaces without removing empty entries, the
-                    // first two tokens are dropped, and the rest are joined with no separator. For
-                    // example, "AA BB 01 02" gives "0102".
-                    char[] delimiter = {(char)0x20}; //blank character
-                    string[] responseSuccess = reply.Reponse.Split(delimiter);
-                    for (int j = 2; j < responseSuccess.Length; j++)
-                    {
-                        myAppParam.response +=(string)responseSuccess[j];
-                    }
-
-                    myAppParam.WriteConsole("Réponse Ok sans Preamble (AD ED 92 PR SID)");
-                    myAppParam.WriteConsole("Réponse => " + myAppParam.response);
-                    myAppParam.WriteConsole("Réponse Ok sans Preamble (AD ED 92 PR SID)");
-                }
-            } while (!isOk & i < 5);
-            if (isOk)
-            {
-                this.Dispatcher.Invoke(dele, new object[] { lb_status, "Clear faults OK : " + i.ToString() });
-            }
-            else
-            {
-                this.Dispatcher.Invoke(dele, new object[] { lb_status, "Clear faults failed : " + i.ToString() });
-            }
 
             // Restart diagnostic session
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Send request" });
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.security_init);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.security_init);
-                response = myAppParam.SendMessageAndWaitResponse(false).Reponse;
-                isOk = response.Contains(myAppParam.security_access);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + response);
+                AppState.SendCommand(security_init);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + security_init, true);
+                response = AppState.ReadResponse(false).title;
+                isOk = response.Contains(security_access);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, true);
             } while (!isOk & i < 5);
 
             //Read the ECU faults
@@ -199,23 +165,23 @@ namespace TELDETRO
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Diagnosing..." });
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.command_read_fault_HS);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.command_read_fault_HS);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                isOk = reply.Reponse.Contains(myAppParam.response_read_fault_hs);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse);
+                AppState.SendCommand(command_read_fault_HS);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_HS, true);
+                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                isOk = reply.title.Contains(response_read_fault_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, true);
                 if (isOk)
                 {
-                    myAppParam.WriteConsole("Réponse Ok sans Preamble (AD ED 92 PR SID)", false);
-                    myAppParam.WriteConsole("Réponse lecture => " + reply.Reponse, false);
-                    myAppParam.WriteConsole("Réponse Ok sans Preamble (AD ED 92 PR SID)", false);
+                    AppState.AppendLog("Réponse Ok sans Preamble (AD ED 92 PR SID)", false);
+                    AppState.AppendLog("Réponse lecture => " + reply.title, false);
+                    AppState.AppendLog("Réponse Ok sans Preamble (AD ED 92 PR SID)", false);
                 }
             } while (!isOk & i < 5);
             // Parsing runs on the last reply even when all 5 read attempts failed. The completed
             // handler decides what to show from isOk of this read loop, not from the parse result.
-            diagnosis_session(reply.Reponse, out status_received, out errorCount, out Result);
+            diagnosis_session(reply.title, out status_received, out errorCount, out Result);
         }
         private void MyBackgroundWorker(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -274,18 +240,18 @@ namespace TELDETRO
                     bool isOkToCreateCorrespondanceFile = true;
                     // errorCount is greater than 0 only when it equals faultCodes.Count, so
                     // Result[0] exists here.
-                    foreach (DtcCode dtc in Result)
+                    foreach (Record dtc in Result)
                     {
                         ListBoxItem item = new ListBoxItem();
-                        item.Content = dtc.Code + " (" + dtc.StatusFault + ")";
+                        item.Content = dtc.Id + " (" + dtc.Kind + ")";
                         lb_codemotor.Items.Add(item);
-                        isOkToCreateCorrespondanceFile &= dtc.IsOk;
+                        isOkToCreateCorrespondanceFile &= dtc.Found;
                     }
                     // Setting SelectedIndex raises SelectionChanged, which already calls
                     // LoadErrorDescription for index 0. The call below repeats it and replaces the
                     // code text set just before.
                     lb_codemotor.SelectedIndex = 0;
-                    textBox_descriptor.Text = Result[0].Code;
+                    textBox_descriptor.Text = Result[0].Id;
                     index = 0;
                     LoadErrorDescription(index);
 
@@ -298,9 +264,9 @@ namespace TELDETRO
                             // separates a code from its status and "&&;" ends each entry, as in
                             // "Devtools_corres.xaml?C1&;S1&&;C2&;S2&&;".
                             string stringPageName = "Devtools_corres.xaml?";
-                            foreach (DtcCode dtc in Result)
+                            foreach (Record dtc in Result)
                             {
-                                if (dtc.IsOk == false) stringPageName += dtc.Code + "&;" + dtc.StatusFault + "&&;"; //Create string for xaml.cs data pass
+                                if (dtc.Found == false) stringPageName += dtc.Id + "&;" + dtc.Kind + "&&;"; //Create string for xaml.cs data pass
                             }
                             NavigationService.Navigate(new Uri(stringPageName, UriKind.RelativeOrAbsolute));
                         }
@@ -332,12 +298,12 @@ namespace TELDETRO
         }
 
         // Analysis of the test result
-        bool diagnosis_session(string str, out bool isReadingValid, out int errorCount, out List<DtcCode> faultCodes)
+        bool diagnosis_session(string str, out bool isReadingValid, out int errorCount, out List<Record> faultCodes)
         {
             //Init
             isReadingValid = false;
             errorCount = 0;
-            faultCodes = new List<DtcCode>(); faultCodes.Clear();
+            faultCodes = new List<Record>(); faultCodes.Clear();
             // The carriage returns and '>' characters are blanked out and the ends trimmed before
             // any checks, so these characters never reach the hex conversion.
             str = str.Replace('\r', ' ');
@@ -348,7 +314,7 @@ namespace TELDETRO
             {
                 isReadingValid = false;
                 errorCount = 0;
-                faultCodes.Add(new DtcCode(("Error code")));
+                faultCodes.Add(new Record(("Error code")));
                 return false;
             }
             // Fewer than 5 characters cannot hold the marker plus a count byte. For example, "8A
@@ -357,7 +323,7 @@ namespace TELDETRO
             {
                 isReadingValid = false;
                 errorCount = 0;
-                faultCodes.Add(new DtcCode());
+                faultCodes.Add(new Record());
                 return false;
             }
             // The comparison is case-sensitive, so a reply starting with "8a" is rejected like any
@@ -366,7 +332,7 @@ namespace TELDETRO
             {
                 isReadingValid = false;
                 errorCount = 0;
-                faultCodes.Add(new DtcCode(("Error code")));
+                faultCodes.Add(new Record(("Error code")));
                 return false;
             }
             byte[] response;
@@ -382,7 +348,7 @@ namespace TELDETRO
                 response = new byte[responseByte.Length];
                 foreach (string s in responseByte)
                 {
-                    response[i] = MainWindow.hexaStringToByte(s);
+                    response[i] = (byte)AppState.ParseHexByte(s);
                     i++;
                 }
             }
@@ -390,7 +356,7 @@ namespace TELDETRO
             {
                 isReadingValid = false;
                 errorCount = 0;
-                faultCodes.Add(new DtcCode(("Error code")));
+                faultCodes.Add(new Record(("Error code")));
                 return false;
             }
             // The first byte after the marker is the number of codes the ECU reports. The input is
@@ -401,7 +367,7 @@ namespace TELDETRO
             {
                 isReadingValid = true;
                 errorCount = 0;
-                faultCodes.Add(new DtcCode("No Codes Retrieved"));
+                faultCodes.Add(new Record("No Codes Retrieved"));
                 return true;
             }
             int j = 1;
@@ -415,7 +381,7 @@ namespace TELDETRO
                 // not listed.
                 if (!(response[j] == 0 & response[j + 1] == 0))
                 {
-                    faultCodes.Add(new DtcCode(response[j], response[j + 1], response[j + 2]));
+                    faultCodes.Add(new Record(response[j], response[j + 1], response[j + 2]));
                 }
                 j += 3;
             }
@@ -443,12 +409,12 @@ namespace TELDETRO
             try
             {
                 textBox_descriptor.Text = Result[index].Description;
-                textBox_Status_dec.Text = Result[index].typeName;
-                textBox_Text_Status.Text = Result[index].StatusFaultText;
-                tb_error.Text = Result[index].MID;
-                tb_error_code.Text = Result[index].Error_code.ToString();
-                tb_error_lenght.Text = Result[index].Length.ToString();
-                tb_hex.Text = Result[index].HexCode.ToString();
+                textBox_Status_dec.Text = Result[index].Category;
+                textBox_Text_Status.Text = Result[index].Title;
+                tb_error.Text = Result[index].Subtitle;
+                tb_error_code.Text = Result[index].Prefix.ToString();
+                tb_error_lenght.Text = Result[index].IsPrimary.ToString();
+                tb_hex.Text = Result[index].Code.ToString();
             }
             catch
             {
@@ -509,26 +475,26 @@ namespace TELDETRO
         /// </summary>
         private void MyBackgroundWorker_2(object sender, DoWorkEventArgs e)
         {
-            myAppParam.WriteConsole("------", false);
-            myAppParam.WriteConsole("Cloture de Défaut", false);
-            myAppParam.WriteConsole("------", false);
+            AppState.AppendLog("------", false);
+            AppState.AppendLog("Cloture de Défaut", false);
+            AppState.AppendLog("------", false);
             LabelDelegate dele = new LabelDelegate(setLabelContent);
             int i = 0;
             uint timeOut;
-            EcuResponse reply;
+            Bookmark reply;
 
             // Clear ECU faults
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Start Diagnostic session HS" });
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.command_clear_fault_hs);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.command_clear_fault_hs, false);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                isOk = reply.Reponse.Contains(myAppParam.response_clear_fault_hs);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse, false);
+                AppState.SendCommand(command_clear_fault_hs);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + command_clear_fault_hs, false);
+                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                isOk = reply.title.Contains(response_clear_fault_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -544,13 +510,13 @@ namespace TELDETRO
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.command_step_2);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.command_step_2, false);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                isOk = reply.Reponse.Contains(myAppParam.response_step_2);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse, false);
+                AppState.SendCommand(command_step_2);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + command_step_2, false);
+                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                isOk = reply.title.Contains(response_step_2);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -566,13 +532,13 @@ namespace TELDETRO
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.command_read_fault_HS);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.command_read_fault_HS, false);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                isOk = reply.Reponse.Contains(myAppParam.response_read_fault_hs);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse, false);
+                AppState.SendCommand(command_read_fault_HS);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_HS, false);
+                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                isOk = reply.title.Contains(response_read_fault_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -588,13 +554,13 @@ namespace TELDETRO
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.service);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.service, false);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                isOk = reply.Reponse.Contains(myAppParam.req_session_mode_hs);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse, false);
+                AppState.SendCommand(service);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + service, false);
+                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                isOk = reply.title.Contains(security_unlocked);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -610,15 +576,13 @@ namespace TELDETRO
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                // The value sent here is loaded from RESPONSE_SESSION_MODE_HS, and success means
-                // the reply contains the value from REQUEST_SESSION_MODE_NO_FAULT.
-                myAppParam.serialPort.APC2(myAppParam.response_session_mode_hs);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.response_session_mode_hs, false);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                isOk = reply.Reponse.Contains(myAppParam.req_session_mode_nofault);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse, false);
+                AppState.SendCommand(req_session_mode_hs);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + req_session_mode_hs, false);
+                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                isOk = reply.title.Contains(response_session_mode_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -634,16 +598,15 @@ namespace TELDETRO
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                // The value sent here is loaded from RESPONSE_SESSION_MODE_NO_FAULT, and success
-                // means the reply contains NO_FAULT_RESPONSE. No status line reports this step's
-                // outcome.
-                myAppParam.serialPort.APC2(myAppParam.response_session_mode_nofault);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.response_session_mode_nofault, false);
-                response = myAppParam.SendMessageAndWaitResponse(false).Reponse;
-                isOk = response.Contains(myAppParam.nofault_response);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + response, false);
+                // Success means the reply contains NO_FAULT_RESPONSE. No status line reports this
+                // step's outcome.
+                AppState.SendCommand(req_session_mode_nofault);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + req_session_mode_nofault, false);
+                response = AppState.ReadResponse(false).title;
+                isOk = response.Contains(nofault_response);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, false);
             } while (!isOk & i < 5);
 
             // Service request
@@ -651,13 +614,13 @@ namespace TELDETRO
             i = 0;
             do
             {
-                myAppParam.serialPort.SendString();
+                AppState.ResetInterface();
                 i++;
-                myAppParam.serialPort.APC2(myAppParam.service);
-                myAppParam.WriteConsole("retry => " + i.ToString() + " : " + myAppParam.service, false);
-                timeOut = myAppParam.serialPort.SendString(out reply, 1000);
-                isOk = reply.Reponse.Contains(myAppParam.req_session_mode_hs);
-                myAppParam.WriteConsole("sucess => " + isOk.ToString() + " : " + reply.Reponse, false);
+                AppState.SendCommand(service);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + service, false);
+                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                isOk = reply.title.Contains(security_unlocked);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
             } while (!isOk & i < 5);
             if (isOk)
             {

@@ -48,7 +48,7 @@ namespace TELDETRO
         /// branch and the list contents.
         /// </summary>
         private int _nbrdefaut;
-        private List<dtc_elt> _dtcelt;
+        private List<Record> _dtcelt;
         /// <summary>
         /// This is the index into _dtcelt shown in the detail fields. It is -1 while nothing is
         /// selected.
@@ -62,6 +62,19 @@ namespace TELDETRO
         /// load.
         /// </summary>
         private bool ISPERCENT = false;
+
+        // The power-steering ECU, its identification and its frames with the reply each expects,
+        // read from Equipement_Auto_DataVoiture and Description_Software on load.
+        private string szEcu, szREVISION_CODE, szASSEMBLY_CODE, szHW_REF_APPLI_B, szINTERNAL_FREESCALE_TAGNAME, szVW_TYPE;
+        private string frame_echg_dgse_session, rep_echg_dgse_session, frame_request_clear_dtc, frame_request_clear_dtc_response;
+        private string frame_request_dtc, rep_request_dtc, frame_stop, rep_stop, szRequest_Default;
+        private int iEcuID;
+        /// <summary>
+        /// A reply starting with this (negative response) is no reply.
+        /// </summary>
+        private const string request_sans_reponse = "7F";
+        private const string pas_de_reponse = "PAS DE REPONSE";
+        private const string no_defaut = "---";
 
         //***********************************************************
         //***********************************************************
@@ -86,40 +99,39 @@ namespace TELDETRO
                     ;
             
 
-            MainWindow.Ecriture_Start_Process(UIquestion.Content.ToString(), false);
-            MainWindow.Ecriture_Stop_Process(UIquestion.Content.ToString(), false);
-            MainWindow.Ecriture_Start_Process(UIquestion.Content.ToString(), false);
+            AppState.AppendLog(UIquestion.Content.ToString(), false);
+            AppState.AppendLog(UIquestion.Content.ToString(), false);
+            AppState.AppendLog(UIquestion.Content.ToString(), false);
 
-            MainWindow.conn.CommandText = "SELECT ECU FROM Equipement_Auto_DataVoiture WHERE ID = " + MainWindow.cpt.ID.ToString();
-            MainWindow.db_data = MainWindow.conn.ExecuteReader();
-            MainWindow.db_data.Read();
-            MainWindow.szEcuHardwarePartNumber = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("ECU_HARDWARE_NR"));
-            MainWindow.szEcuSoftwarePartNumber = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("ECU_SOFTWARE_NR"));
-            MainWindow.iEcuID = MainWindow.db_data.GetInt32(MainWindow.db_data.GetOrdinal("ID"));
-            MainWindow.db_data.Close();
+            AppState.DbCommand.CommandText = "SELECT ECU FROM Equipement_Auto_DataVoiture WHERE ID = " + AppState.SelectedEcuId.ToString();
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            szEcu = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ECU"));
+            iEcuID = AppState.SelectedEcuId;
+            AppState.DbReader.Close();
 
             // Frames and expected replies come from Description_Software columns whose names do
             // not match their use: CIT_INDEX/HW_REF_APPLI_A are the session request and its reply,
             // KCA_TAGNAME/INJECTOR_TYPE the DTC read, NBR_CYLINDER/REPROG_SUPPORT the stop,
             // HW_REF_APPLI_C/D the clear. Reassigning a column changes what is sent on the serial
             // link.
-            MainWindow.conn.CommandText = "SELECT REVISION_CODE,ASSEMBLY_CODE,CIT_INDEX,HW_REF_APPLI_A,HW_REF_APPLI_B,HW_REF_APPLI_C,HW_REF_APPLI_D,INTERNAL_FREESCALE_TAGNAME,VW_TYPE,KCA_TAGNAME,INJECTOR_TYPE,NBR_CYLINDER,REPROG_SUPPORT FROM Description_Software WHERE ID =" + MainWindow.iEcuID.ToString();
-            MainWindow.db_data = MainWindow.conn.ExecuteReader();
-            MainWindow.db_data.Read();
-            MainWindow.szREVISION_CODE = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("REVISION_CODE"));
-            MainWindow.szASSEMBLY_CODE = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("ASSEMBLY_CODE"));
-            MainWindow.frame_echg_dgse_session = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("CIT_INDEX"));
-            MainWindow.rep_echg_dgse_session = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("HW_REF_APPLI_A"));
-            MainWindow.szHW_REF_APPLI_B = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("HW_REF_APPLI_B"));
-            MainWindow.frame_request_clear_dtc = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("HW_REF_APPLI_C"));
-            MainWindow.frame_request_clear_dtc_response = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("HW_REF_APPLI_D"));
-            MainWindow.szINTERNAL_FREESCALE_TAGNAME = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("INTERNAL_FREESCALE_TAGNAME"));
-            MainWindow.szVW_TYPE = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("VW_TYPE"));
-            MainWindow.frame_request_dtc = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("KCA_TAGNAME"));
-            MainWindow.rep_request_dtc = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("INJECTOR_TYPE"));
-            MainWindow.frame_stop = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("NBR_CYLINDER"));
-            MainWindow.rep_stop = MainWindow.db_data.GetString(MainWindow.db_data.GetOrdinal("REPROG_SUPPORT"));
-            MainWindow.db_data.Close();
+            AppState.DbCommand.CommandText = "SELECT REVISION_CODE,ASSEMBLY_CODE,CIT_INDEX,HW_REF_APPLI_A,HW_REF_APPLI_B,HW_REF_APPLI_C,HW_REF_APPLI_D,INTERNAL_FREESCALE_TAGNAME,VW_TYPE,KCA_TAGNAME,INJECTOR_TYPE,NBR_CYLINDER,REPROG_SUPPORT FROM Description_Software WHERE ID =" + iEcuID.ToString();
+            AppState.DbReader = AppState.DbCommand.ExecuteReader();
+            AppState.DbReader.Read();
+            szREVISION_CODE = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REVISION_CODE"));
+            szASSEMBLY_CODE = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ASSEMBLY_CODE"));
+            frame_echg_dgse_session = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("CIT_INDEX"));
+            rep_echg_dgse_session = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("HW_REF_APPLI_A"));
+            szHW_REF_APPLI_B = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("HW_REF_APPLI_B"));
+            frame_request_clear_dtc = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("HW_REF_APPLI_C"));
+            frame_request_clear_dtc_response = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("HW_REF_APPLI_D"));
+            szINTERNAL_FREESCALE_TAGNAME = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("INTERNAL_FREESCALE_TAGNAME"));
+            szVW_TYPE = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("VW_TYPE"));
+            frame_request_dtc = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("KCA_TAGNAME"));
+            rep_request_dtc = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("INJECTOR_TYPE"));
+            frame_stop = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("NBR_CYLINDER"));
+            rep_stop = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REPROG_SUPPORT"));
+            AppState.DbReader.Close();
 
             _Réponse_TRUE = false;
             _Bworker1 = new BackgroundWorker();
@@ -131,7 +143,7 @@ namespace TELDETRO
         void bworker1_DoWork(object sender, DoWorkEventArgs e)
         {
             uint uiresult = 0;
-            Class_SerialPort_fct_return getTesterPresent;
+            Bookmark getTesterPresent;
             delegate_view_country deleg = new delegate_view_country(view);
 
             // The worker thread must not touch controls directly, so status text goes through
@@ -139,7 +151,8 @@ namespace TELDETRO
             Dispatcher.Invoke(deleg, new Object[] { UIOutputStatus, "Start Process in Progress" });
 
 
-            MainWindow.Ecriture(MainWindow.szEcuHardwarePartNumber, MainWindow.szEcuSoftwarePartNumber, MainWindow.flag_txLog);
+            AppState.OpenInterface();
+            AppState.AppendLog(szEcu, true);
             int j = 0;
 
             Dispatcher.Invoke(deleg, new Object[] { UIOutputStatus, "Request Diag Session" });
@@ -150,15 +163,15 @@ namespace TELDETRO
             // cannot match.
             do
             {
-                MainWindow._Global_SerialPort.Clear_ReceiveSerialPortBuffer();
+                AppState.ResetInterface();
                 j++;
-                MainWindow._Global_SerialPort.Write(MainWindow.frame_echg_dgse_session);
-                MainWindow.Ecriture("TxFunctionnalTimeout " + j.ToString() + "=>" + MainWindow.frame_echg_dgse_session, false);
-                getTesterPresent = MainWindow.SerialPort_fct(false);
+                AppState.SendCommand(frame_echg_dgse_session);
+                AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_echg_dgse_session, false);
+                getTesterPresent = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.cString;
-                _Réponse_TRUE = _strResponse.Contains(MainWindow.rep_echg_dgse_session);
-                MainWindow.Ecriture("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
+                _strResponse = getTesterPresent.title;
+                _Réponse_TRUE = _strResponse.Contains(rep_echg_dgse_session);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
 
             Dispatcher.Invoke(deleg, new Object[] { UIOutputStatus, "Request Read DTC" });
@@ -167,30 +180,31 @@ namespace TELDETRO
 
             do
             {
-                MainWindow._Global_SerialPort.Clear_ReceiveSerialPortBuffer();
+                AppState.ResetInterface();
                 j++;
-                MainWindow._Global_SerialPort.Write(MainWindow.frame_request_dtc);
-                MainWindow.Ecriture("TxFunctionnalTimeout " + j.ToString() + "=>" + MainWindow.frame_request_dtc, false);
-                uiresult = MainWindow._Global_SerialPort.SerialPort_fct(out getTesterPresent, 1000);
-                _Réponse_TRUE = getTesterPresent.cString.Contains(MainWindow.rep_request_dtc);
-                MainWindow.Ecriture("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.cString, false);
+                AppState.SendCommand(frame_request_dtc);
+                AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_request_dtc, false);
+                uiresult = AppState.ReadResponseFrame(out getTesterPresent, 1000);
+                _Réponse_TRUE = getTesterPresent.title.Contains(rep_request_dtc);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.title, false);
 
                 if (_Réponse_TRUE)
                 {
-                    MainWindow.szRequest_Default = string.Empty;
+                    szRequest_Default = string.Empty;
                     // The first two space-separated tokens are dropped and the rest are
                     // concatenated without separators. For example, "A B C D" gives "CD".
-                    String[] tempdefault = getTesterPresent.cString.Split(' ');
+                    String[] tempdefault = getTesterPresent.title.Split(' ');
                     for (I = 2; I < tempdefault.Length; I++)
                     {
-                        MainWindow.szRequest_Default += tempdefault[I];
+                        szRequest_Default += tempdefault[I];
                     }
-                    MainWindow.Ecriture("----------------------------------------------------", false);
-                    MainWindow.Ecriture("Request Defaut = " + MainWindow.szRequest_Default, false);
-                    MainWindow.Ecriture("----------------------------------------------------", false);
+                    AppState.AppendLog("----------------------------------------------------", false);
+                    AppState.AppendLog("Request Defaut = " + szRequest_Default, false);
+                    AppState.AppendLog("----------------------------------------------------", false);
                 }
             }
             while ((!_Réponse_TRUE) && (j < 5));
+            decode_request_dtc(getTesterPresent.title, out _defautPresent, out _nbrdefaut, out _dtcelt);
 
             // j is the number of attempts used, from 1 to 5. _Réponse_TRUE is overwritten by the
             // restore and stop loops that follow.
@@ -209,15 +223,15 @@ namespace TELDETRO
 
             do
             {
-                MainWindow._Global_SerialPort.Clear_ReceiveSerialPortBuffer();
+                AppState.ResetInterface();
                 j++;
-                MainWindow._Global_SerialPort.Write(MainWindow.frame_echg_dgse_session);
-                MainWindow.Ecriture("TxFunctionnalTimeout " + j.ToString() + "=>" + MainWindow.frame_echg_dgse_session, false);
-                getTesterPresent = MainWindow.SerialPort_fct(false);
+                AppState.SendCommand(frame_echg_dgse_session);
+                AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_echg_dgse_session, false);
+                getTesterPresent = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.cString;
-                _Réponse_TRUE = _strResponse.Contains(MainWindow.rep_echg_dgse_session);
-                MainWindow.Ecriture("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
+                _strResponse = getTesterPresent.title;
+                _Réponse_TRUE = _strResponse.Contains(rep_echg_dgse_session);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
 
             j = 0;
@@ -225,23 +239,22 @@ namespace TELDETRO
 
             do
             {
-                MainWindow._Global_SerialPort.Clear_ReceiveSerialPortBuffer();
+                AppState.ResetInterface();
                 j++;
-                MainWindow._Global_SerialPort.Write(MainWindow.frame_stop);
-                MainWindow.Ecriture("Global Stop " + j.ToString() + "=>" + MainWindow.frame_stop, false);
-                uiresult = MainWindow._Global_SerialPort.SerialPort_fct(out getTesterPresent, 1000);
-                _Réponse_TRUE = getTesterPresent.cString.Contains(MainWindow.rep_stop);
-                MainWindow.Ecriture("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.cString, false);
+                AppState.SendCommand(frame_stop);
+                AppState.AppendLog("Global Stop " + j.ToString() + "=>" + frame_stop, false);
+                uiresult = AppState.ReadResponseFrame(out getTesterPresent, 1000);
+                _Réponse_TRUE = getTesterPresent.title.Contains(rep_stop);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.title, false);
 
                 if (_Réponse_TRUE)
                 {
-                    MainWindow.Ecriture("----------------------------------------------------", false);
-                    MainWindow.Ecriture("Stop Response = " + getTesterPresent.cString, false);
-                    MainWindow.Ecriture("----------------------------------------------------", false);
+                    AppState.AppendLog("----------------------------------------------------", false);
+                    AppState.AppendLog("Stop Response = " + getTesterPresent.title, false);
+                    AppState.AppendLog("----------------------------------------------------", false);
                 }
             } while ((!_Réponse_TRUE) && (j < 5));
 
-            decode_request_dtc(getTesterPresent.cString, out _defautPresent, out _nbrdefaut, out _dtcelt);
         }
 
         void bworker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -312,37 +325,37 @@ namespace TELDETRO
                     //Aller à la page suivante si pas defaut.
                     bool _defaut_ok = true;
 
-                    foreach (dtc_elt si in _dtcelt)
+                    foreach (Record si in _dtcelt)
                     {
                         ListBoxItem itm = new ListBoxItem();
-                        itm.Content = si.HexDTCCode + " [" + si.DTCCode_acuité + "]";
+                        itm.Content = si.Id + " [" + si.Kind + "]";
                         UIDedaultListbox.Items.Add(itm);
-                        // _defaut_ok stays true only if every entry's Defaut_acuité is true. A
+                        // _defaut_ok stays true only if every entry's Found is true. A
                         // single false entry triggers the prompt below.
-                        _defaut_ok = _defaut_ok && si.Defaut_acuité;
+                        _defaut_ok = _defaut_ok && si.Found;
                     }
                     UIDedaultListbox.SelectedIndex = 0;
-                    UIText.Text = _dtcelt[0].HexDTCCode;
+                    UIText.Text = _dtcelt[0].Id;
                     _indexdtcselected = 0;
-                    Affich_dtc_elt(_indexdtcselected);
+                    Affich_Record(_indexdtcselected);
 
                     if (!_defaut_ok)
                     {
                         MessageBoxResult yesno = System.Windows.MessageBox.Show("VOULEZ VOUS CONTINUER ?", "CLEAR DTC", MessageBoxButton.YesNo, MessageBoxImage.Information);
                         if (yesno == MessageBoxResult.Yes)
                         {
-                            System.String testoffsession = "../Page/dtc_offsession.xaml";
-                            foreach (dtc_elt si in _dtcelt)
+                            System.String testoffsession = "../Page/dtc_offsession.xaml?";
+                            foreach (Record si in _dtcelt)
                             {
-                                if (!si.Defaut_acuité)
+                                if (!si.Found)
                                 {
-                                    // Only entries whose Defaut_acuité is false are appended, each
-                                    // as code§acuité§. For example, "P1" with "X" appends "P1§X§"
-                                    // to the page path.
-                                    testoffsession += (si.HexDTCCode + "§" + si.DTCCode_acuité + "§");
+                                    // Only entries whose Found is false are appended, each
+                                    // as Id§Kind§. For example, "P1" with "X" appends "P1§X§"
+                                    // to the page query.
+                                    testoffsession += (si.Id + "§" + si.Kind + "§");
                                 }
                             }
-                            NavigationService.Navigate(new Uri(testoffsession));
+                            NavigationService.Navigate(new Uri(testoffsession, UriKind.Relative));
                         }
                     }
                 }
@@ -373,11 +386,11 @@ namespace TELDETRO
             lbl.Content = data;
         }
 
-        private Boolean decode_request_dtc(string strResponse, out Boolean defautPresent, out int nbrdefaut, out List<dtc_elt> dtcelt)
+        private Boolean decode_request_dtc(string strResponse, out Boolean defautPresent, out int nbrdefaut, out List<Record> dtcelt)
         {
             defautPresent = false;
             nbrdefaut = 0;
-            dtcelt = new List<dtc_elt>();
+            dtcelt = new List<Record>();
             int isbit;
             dtcelt.Clear();
 
@@ -394,23 +407,23 @@ namespace TELDETRO
             {
                 defautPresent = false;
                 nbrdefaut = 0;
-                dtcelt.Add(new dtc_elt(MainWindow.pas_de_reponse));
+                dtcelt.Add(new Record(pas_de_reponse));
                 return false;
             }
             // The length is checked after trimming. Anything shorter than 5 characters gets a
-            // default dtc_elt, not the no-response entry.
+            // default Record, not the no-response entry.
             if (strResponse.Length < 5) //Pas de rÃ©ponse, Ã©criture du flush dans le port sÃ©rie
             {
                 defautPresent = false;
                 nbrdefaut = 0;
-                dtcelt.Add(new dtc_elt());
+                dtcelt.Add(new Record());
                 return false;
             }
-            else if (strResponse.Substring(0, 2) == MainWindow.request_sans_reponse ) //Pas de rÃ©ponse
+            else if (strResponse.Substring(0, 2) == request_sans_reponse ) //Pas de rÃ©ponse
             {
                 defautPresent = false;
                 nbrdefaut = 0;
-                dtcelt.Add(new dtc_elt(MainWindow.pas_de_reponse));
+                dtcelt.Add(new Record(pas_de_reponse));
                 return false;
             }
 
@@ -433,7 +446,7 @@ namespace TELDETRO
                 chainehex = new byte[chaine.Length];
                 foreach (string string1 in chaine)
                 {
-                    chainehex[i] = MainWindow.CharToHex(string1);
+                    chainehex[i] = (byte)AppState.ParseHexByte(string1);
                     i++;
                 }
             }
@@ -441,7 +454,7 @@ namespace TELDETRO
             {
                 defautPresent = false;
                 nbrdefaut = 0;
-                dtcelt.Add(new dtc_elt(MainWindow.pas_de_reponse));
+                dtcelt.Add(new Record(pas_de_reponse));
                 return false;
             }
 
@@ -453,7 +466,7 @@ namespace TELDETRO
                 // return.
                 defautPresent = true;
                 nbrdefaut = 0;
-                dtcelt.Add(new dtc_elt("ECU NO DEFECT DTC"));
+                dtcelt.Add(new Record("ECU NO DEFECT DTC"));
                 return true;
             }
 
@@ -465,7 +478,7 @@ namespace TELDETRO
             {
                 if (!((chainehex[isbit] == 0) && (chainehex[(isbit + 1)] == 0)))
                 {
-                    dtcelt.Add(new dtc_elt(chainehex[isbit], chainehex[(isbit + 1)], chainehex[(isbit + 2)]));
+                    dtcelt.Add(new Record(chainehex[isbit], chainehex[(isbit + 1)], chainehex[(isbit + 2)]));
                 }
             }
 
@@ -491,27 +504,27 @@ namespace TELDETRO
 
         }
 
-        private void Affich_dtc_elt(int dtcindex)
+        private void Affich_Record(int dtcindex)
         {
             try
             {
-                UIText.Text = _dtcelt[dtcindex].DTCCode;
-                UIDescription.Text = _dtcelt[dtcindex].DTCDescription;
-                UIStatus.Text = _dtcelt[dtcindex].Status;
-                UIMethode.Text = _dtcelt[dtcindex].DTCMethode;
-                UIOCC.Text = _dtcelt[dtcindex].Occurence.ToString();
-                UIUCC.Text = _dtcelt[dtcindex].Ucc.ToString();
-                UIRCC.Text = _dtcelt[dtcindex].Rcc.ToString();
+                UIText.Text = _dtcelt[dtcindex].Code;
+                UIDescription.Text = _dtcelt[dtcindex].Description;
+                UIStatus.Text = _dtcelt[dtcindex].Title;
+                UIMethode.Text = _dtcelt[dtcindex].Subtitle;
+                UIOCC.Text = _dtcelt[dtcindex].IsPrimary.ToString();
+                UIUCC.Text = _dtcelt[dtcindex].IsSecure.ToString();
+                UIRCC.Text = _dtcelt[dtcindex].IsReadOnly.ToString();
             }
             catch
             {
-                UIText.Text = MainWindow.no_defaut;
-                UIDescription.Text = MainWindow.no_defaut;
-                UIStatus.Text = MainWindow.no_defaut;
-                UIMethode.Text = MainWindow.no_defaut;
-                UIOCC.Text = MainWindow.no_defaut;
-                UIUCC.Text = MainWindow.no_defaut;
-                UIRCC.Text = MainWindow.no_defaut;
+                UIText.Text = no_defaut;
+                UIDescription.Text = no_defaut;
+                UIStatus.Text = no_defaut;
+                UIMethode.Text = no_defaut;
+                UIOCC.Text = no_defaut;
+                UIUCC.Text = no_defaut;
+                UIRCC.Text = no_defaut;
 
             }
         }
@@ -520,15 +533,15 @@ namespace TELDETRO
         {
             _indexdtcselected = UIDedaultListbox.SelectedIndex;
             // Clearing the list raises this handler with SelectedIndex -1, and _dtcelt is still
-            // null before the first read. In both cases Affich_dtc_elt falls back to its catch
+            // null before the first read. In both cases Affich_Record falls back to its catch
             // block.
-            Affich_dtc_elt(_indexdtcselected);
+            Affich_Record(_indexdtcselected);
         }
 
 
         private void bworker2_DoWork(object sender, DoWorkEventArgs e)
         {
-            Class_SerialPort_fct_return getTesterPresent;
+            Bookmark getTesterPresent;
 
             delegate_view_country deleg = new delegate_view_country(view);
             int j = 0;
@@ -542,15 +555,15 @@ namespace TELDETRO
 
             do
             {
-                MainWindow._Global_SerialPort.Clear_ReceiveSerialPortBuffer();
+                AppState.ResetInterface();
                 j++;
-                MainWindow._Global_SerialPort.Write(MainWindow.frame_request_clear_dtc);
-                MainWindow.Ecriture("request clear dtc " + j.ToString() + "=>" + MainWindow.frame_request_clear_dtc, false);
-                getTesterPresent = MainWindow.SerialPort_fct(false);
+                AppState.SendCommand(frame_request_clear_dtc);
+                AppState.AppendLog("request clear dtc " + j.ToString() + "=>" + frame_request_clear_dtc, false);
+                getTesterPresent = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.cString;
-                _Réponse_TRUE = _strResponse.Contains(MainWindow.frame_request_clear_dtc_response);
-                MainWindow.Ecriture("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
+                _strResponse = getTesterPresent.title;
+                _Réponse_TRUE = _strResponse.Contains(frame_request_clear_dtc_response);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
 
             Dispatcher.Invoke(deleg, new Object[] { UIOutputStatus, "Clear DTC Finished" });

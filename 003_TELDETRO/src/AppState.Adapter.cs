@@ -1,6 +1,7 @@
 using System;
 using EcuCommunication;
 using Microsoft.Win32;
+using TELDETRO;
 
 /// <summary>
 /// Couche interface de AppState : l'adaptateur choisi, son port et les échanges de trames.
@@ -387,5 +388,10 @@ public static partial class AppState
     /// Instant où UsbEtape1 a trouvé le port de l'adaptateur.
     /// </summary>
     public static long StartTicks;
+
+    /// <summary>
+    /// Etape du câble atteinte dans l'assistant (UsbEtape2, UsbEtape2MPMCOM).
+    /// </summary>
+    public static CableState ReportStyleSetting;
     #endregion
 }

@@ -14,6 +14,15 @@ namespace EcuCommunication
             InitializeComponent();
         }
 
+        /// <summary>
+        /// False once OK was pressed with the box ticked: OkButton_Click then stored the first value.
+        /// </summary>
+        public static bool IsWanted()
+        {
+            RegistryKey key2 = Registry.CurrentUser.OpenSubKey(StringTable.Get(-1675259278));
+            return key2 == null || Convert.ToString(key2.GetValue(StringTable.Get(-1675245663))) != StringTable.Get(-1675245647);
+        }
+
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
             RegistryKey key = Registry.CurrentUser;

@@ -132,6 +132,10 @@ namespace EcuCommunication
             SelectTechnology();
             // The Car Check flags read by IsLogging.
             SaveDetectionResults();
+            if (AppState.SelectedInterface == Interface.ELM_Usb_8bits && Info8Bits.IsWanted())
+            {
+                new Info8Bits().ShowDialog();
+            }
             // With IsLogging set, navigation returns to LastResult. Otherwise the Registration
             // window opens and ECU selection starts with true.
             if (AppState.IsLogging)

@@ -42,7 +42,7 @@ namespace TELDETRO
             switch (Donneesdiag.fo)
             {
 
-            case Interface.MVCI_32bits:
+            case Interface.GODIAG_J2534:
                 bt_Valider_Type_Interface.IsEnabled = true;
                 bt_usb_stn1110.Background = couleurcarre_Autres;
                 bt_usb_mvci.Background = couleurcarre_Espace_perso;
@@ -115,7 +115,7 @@ namespace TELDETRO
         private void Bt_usb_mvci_Click(object sender, RoutedEventArgs e)
         {
             // The choice stays in memory only until the validate button writes it to the registry.
-            Donneesdiag.fo = Interface.MVCI_32bits;
+            Donneesdiag.fo = Interface.GODIAG_J2534;
             Com.Content = Dico._530;
             bt_usb_stn1110.Background = couleurcarre_Autres;
             bt_usb_mvci.Background = couleurcarre_Espace_perso;

@@ -267,3 +267,102 @@ CREATE TABLE Description_Software (
 );
 INSERT INTO Description_Software VALUES (1, 'B', '04', '10 C0', '50 C0', '21 FE', '14 FF 00', '54',
     'DAE_MPC', 'DAE', '18 00 FF 00', '58', '10 81', '50');
+
+-- issue 7
+-- Menu_Actions (Strings.LANG_MENU_ACTIONS_SQLLOADER): the actions offered, Calculateur being the ECU
+-- position (ECUID column without "Level"); Action_Name_Can/Uds name the row of Table_Name (titre)
+-- used on that protocol, 'NULL' when there is none.
+CREATE TABLE SELECT_ACTION (
+    ID INTEGER NOT NULL,
+    Designation TEXT NOT NULL,
+    Calculateur TEXT NOT NULL,
+    Carburant TEXT NOT NULL,
+    Table_Name TEXT NOT NULL,
+    Action_Name_Can TEXT NOT NULL,
+    Action_Name_Uds TEXT NOT NULL,
+    Action_Name_Kwp TEXT NOT NULL
+);
+INSERT INTO SELECT_ACTION VALUES (1, 'Régénération du filtre à particules', 'ECUEngine', 'Diesel', 'ACTION_COMMANDES', 'REGEN_FAP', 'REGEN_FAP_UDS', 'NULL');
+INSERT INTO SELECT_ACTION VALUES (2, 'Codage des injecteurs', 'ECUEngine', 'Diesel', 'ACTION_COMMANDES', 'INJECTOR_CODING', 'INJECTOR_CODING_NEW', 'NULL');
+INSERT INTO SELECT_ACTION VALUES (3, 'Remise à zéro de l''entretien', 'WELRATIX', 'Tous', 'ACTION_COMMANDES', 'RESET_ENTRETIEN', 'RESET_ENTRETIEN', 'NULL');
+INSERT INTO SELECT_ACTION VALUES (4, 'Codage de l''autoradio', 'ECURadio', 'Tous', 'ACTION_COMMANDES', 'RADIO_CODING', 'NULL', 'NULL');
+
+-- The frames of each action (Menu_Actions, then Action_Generic / TelecodageInjecteur /
+-- TelecodageAutoradio): requests and the text their answer must contain; 'NULL' = no such step.
+CREATE TABLE ACTION_COMMANDES (
+    titre TEXT NOT NULL,
+    Open TEXT NOT NULL, Open_answer TEXT NOT NULL,
+    Close TEXT NOT NULL, Close_answer TEXT NOT NULL,
+    Tester_present TEXT NOT NULL, Tester_present_answer TEXT NOT NULL,
+    Message TEXT NOT NULL, Message_answer TEXT NOT NULL, Message_answer_count INTEGER NOT NULL,
+    Consigne TEXT NOT NULL,
+    Message2 TEXT NOT NULL, Message2_answer TEXT NOT NULL,
+    Init_session TEXT NOT NULL, Init_session_answer TEXT NOT NULL,
+    HoldOn_Message_IsActive BOOLEAN NOT NULL, HoldOn_Message TEXT NOT NULL, HoldOn_Message_answer TEXT NOT NULL,
+    Consigne_after TEXT NOT NULL,
+    Tempo SMALLINT NOT NULL, Tempo_after SMALLINT NOT NULL, Wait_hold_on_ms SMALLINT NOT NULL
+);
+INSERT INTO ACTION_COMMANDES VALUES ('REGEN_FAP', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '31 01 04 2A', '71 01 04 2A', 2, 'Moteur chaud au ralenti\Frein à main serré', 'NULL', 'NULL', 'NULL', 'NULL', 1, '31 03 04 2A', '71 03 04 2A 01', 'Régénération terminée\Laisser tourner le moteur 2 minutes', 0, 1000, 500);
+INSERT INTO ACTION_COMMANDES VALUES ('REGEN_FAP_UDS', '10 03', '50 03', '10 01', '50 01', '3E 00', '7E 00', '31 01 04 2A', '71 01 04 2A', 2, 'Moteur chaud au ralenti\Frein à main serré', 'NULL', 'NULL', 'NULL', 'NULL', 1, '31 03 04 2A', '71 03 04 2A 01', 'Régénération terminée\Laisser tourner le moteur 2 minutes', 0, 1000, 500);
+INSERT INTO ACTION_COMMANDES VALUES ('INJECTOR_CODING', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '3B 10', '7B 10', 1, 'Contact mis, moteur arrêté\Saisir le code gravé sur l''injecteur', '21 10', '61 10', 'NULL', 'NULL', 0, 'NULL', 'NULL', '', 0, 0, 0);
+INSERT INTO ACTION_COMMANDES VALUES ('INJECTOR_CODING_NEW', '10 03', '50 03', '10 01', '50 01', '3E 00', '7E 00', '2E 04 10', '6E 04 10', 1, 'Contact mis, moteur arrêté\Saisir le code gravé sur l''injecteur', '22 04 10', '62 04 10', '27 01', '67 01', 0, 'NULL', 'NULL', '', 0, 0, 0);
+INSERT INTO ACTION_COMMANDES VALUES ('RADIO_CODING', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '3B 20', '7B 20', 1, 'Autoradio allumé\Saisir le code de la carte autoradio', 'NULL', 'NULL', 'NULL', 'NULL', 0, 'NULL', 'NULL', 'Eteindre puis rallumer l''autoradio', 0, 0, 0);
+
+-- Entretien: the requests of the maintenance reset for the protocol of the maintenance ECU (its
+-- controller's tag). Action_Name_Can is the text the answer must contain, '0' = the request's
+-- service + 0x40; Action_Name_Uds is logged as the wake-up step, Action_Name_Kwp as the label.
+CREATE TABLE utils_sum_up_tmp (
+    ID INTEGER NOT NULL,
+    Calculateur TEXT NOT NULL,
+    Action_Name TEXT NOT NULL,
+    Action_Name_Can TEXT NOT NULL,
+    Action_Name_Uds TEXT,
+    Action_Name_Kwp TEXT,
+    Action_Result TEXT,
+    Action_Force BOOLEAN NOT NULL DEFAULT 0,
+    calc_status BOOLEAN NOT NULL DEFAULT 1,
+    CaN_fail BOOLEAN NOT NULL DEFAULT 0,
+    DeepDiveDiag BOOLEAN NOT NULL DEFAULT 0,
+    action_pending BOOLEAN NOT NULL DEFAULT 0,
+    pending_reason TEXT,
+    Protocol NUMERIC NOT NULL,
+    baby_hawk_mode INTEGER
+);
+INSERT INTO utils_sum_up_tmp VALUES (1, '22 80 00', 'SysNameWELRATIX', '0', '10 C0', 'Lecture du nom système', 'action_ok', 0, 1, 0, 1, 1, NULL, 1, 0);
+INSERT INTO utils_sum_up_tmp VALUES (2, '31 01 FF 00', 'RAZ_Entretien', '71 01 FF 00', '10 C0', 'Remise à zéro de l''entretien', 'action_ok', 1, 1, 0, 0, 0, NULL, 1, NULL);
+INSERT INTO utils_sum_up_tmp VALUES (3, '22 80 00', 'SysNameISO', '0', '10 03', 'Lecture du nom système', 'action_ok', 0, 1, 0, 0, 1, NULL, 2, 1);
+INSERT INTO utils_sum_up_tmp VALUES (4, '31 01 FF 01', 'RAZ_Entretien_UDS', '71 01 FF 01', '10 03', 'Remise à zéro de l''entretien', 'action_ok', 1, 1, 0, 0, 0, NULL, 2, NULL);
+
+-- Menu_Tests: the functional tests ('NAME' = no command on that protocol); ECU is the position.
+CREATE TABLE SELECT_TEST (
+    Id INTEGER NOT NULL,
+    Designation TEXT NOT NULL,
+    ECU TEXT NOT NULL,
+    CarbType TEXT NOT NULL,
+    Table_Name TEXT NOT NULL,
+    CAN TEXT NOT NULL,
+    Uds TEXT NOT NULL,
+    Kwp TEXT NOT NULL
+);
+INSERT INTO SELECT_TEST VALUES (1, 'Feux de détresse', 'WELRATIX', 'All', 'TEST_COMMANDES', 'FEUX_DETRESSE', 'FEUX_DETRESSE_UDS', 'NAME');
+INSERT INTO SELECT_TEST VALUES (2, 'Groupe motoventilateur', 'ECUEngine', 'Diesel', 'TEST_COMMANDES', 'GMV', 'NAME', 'NAME');
+INSERT INTO SELECT_TEST VALUES (3, 'Essuie-vitre arrière', 'BCM_REAR', 'All', 'TEST_COMMANDES', 'ESSUIE_AR', 'ESSUIE_AR', 'NAME');
+
+-- The frames of each test (Test_Generic): on (Message_ON), off (Message_OFF), tester present,
+-- with an optional hold-on repeated while its answer comes back.
+CREATE TABLE TEST_COMMANDES (
+    titre TEXT NOT NULL,
+    Open TEXT NOT NULL, Open_answer TEXT NOT NULL,
+    Close TEXT NOT NULL, Close_answer TEXT NOT NULL,
+    Tester_present TEXT NOT NULL, Tester_present_answer TEXT NOT NULL,
+    Message_ON TEXT NOT NULL, Message_ON_answer TEXT NOT NULL,
+    Message_OFF TEXT NOT NULL, Message_OFF_answer TEXT NOT NULL,
+    Consigne TEXT NOT NULL, Action_result TEXT NOT NULL,
+    Init_session TEXT, Init_session_answer TEXT,
+    HoldOn_Message_IsActive BOOLEAN, HoldOn_Message TEXT, HoldOn_Message_answer TEXT,
+    Consigne_after TEXT, Tempo SMALLINT, Tempo_after SMALLINT
+);
+INSERT INTO TEST_COMMANDES VALUES ('FEUX_DETRESSE', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '30 A1 03 01', '70 A1 03', '30 A1 00', '70 A1 00', 'Contact mis\Valider pour allumer les feux de détresse', 'Les feux de détresse clignotent\Valider pour les éteindre', NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL);
+INSERT INTO TEST_COMMANDES VALUES ('FEUX_DETRESSE_UDS', '10 03', '50 03', '10 01', '50 01', '3E 00', '7E 00', '2F D1 10 03 01', '6F D1 10 03', '2F D1 10 00', '6F D1 10 00', 'Contact mis\Valider pour allumer les feux de détresse', 'Les feux de détresse clignotent\Valider pour les éteindre', '10 03', '50 03', 1, '2F D1 10 03 01', '6F D1 10 03', '', 0, 0);
+INSERT INTO TEST_COMMANDES VALUES ('GMV', '1080', '50 80', '1081', '50 81', '3E', '7E', '30 B2 03 01', '70 B2 03', '30 B2 00', '70 B2 00', 'Moteur arrêté, capot ouvert\Valider pour lancer le ventilateur', 'Le ventilateur tourne\Valider pour l''arrêter', NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL);
+INSERT INTO TEST_COMMANDES VALUES ('ESSUIE_AR', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '30 C3 03 01', '70 C3 03', '30 C3 00', '70 C3 00', 'Valider pour lancer l''essuie-vitre arrière', 'L''essuie-vitre balaie\Valider pour l''arrêter', NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL);

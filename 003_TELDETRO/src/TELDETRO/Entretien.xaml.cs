@@ -74,7 +74,7 @@ namespace TELDETRO
                     lastOne = NavigationService.RemoveBackEntry();                    
                 }
             }
-            // Linear search for the entry whose ID is "12000". The loop has no bound of its own,
+            // Linear search for the entry whose name is "12000". The loop has no bound of its own,
             // so Ecus must contain such an entry. '\x2' is char code 2, equal to the int 2, so the
             // loop runs until a match sets Not_Implemented to 0.
             int Index = -1;
@@ -82,7 +82,7 @@ namespace TELDETRO
             do
             {
                 Index++;
-                if (0 == String.Compare(AppState.Ecus[Index].ID(), "12000"))
+                if (0 == String.Compare(AppState.Ecus[Index].GetDeviceName(), "12000"))
                 {
                     Not_Implemented = 0;
                 }
@@ -91,17 +91,17 @@ namespace TELDETRO
                     Not_Implemented = 2;
                 }
             } while ('\x2' == Not_Implemented);
-            // These copies are read later. ResponseBuffer receives the entry's Protocol and
-            // becomes the query's @protocol parameter.
-            AppState.TesterAddress = AppState.Ecus[Index].Designation();
-            AppState.EcuAddress = AppState.Ecus[Index].Calculateur();
-            AppState.LastCommand = AppState.Ecus[Index].Carburant();
-            AppState.LastResponse = AppState.Ecus[Index].Table_Name();
-            AppState.ProtocolName = AppState.Ecus[Index].Action_Name();
-            AppState.ProtocolLabel = AppState.Ecus[Index].Consigne();
-            AppState.ResponseBuffer = AppState.Ecus[Index].Protocol();
-            AppState.WriteBoxedBanner("SESSION STOPPEE PAR L'UTILISATEUR\r\nInterruption en cours de l'entretien");
-            AppState.AppendLog("\r\n" + AppState.Vehicle.ku + AppState.Vehicle.kv, true);
+            // These copies are read later. ResponseBuffer receives the entry's protocol (its tag)
+            // and becomes the query's @protocol parameter.
+            AppState.TesterAddress = AppState.Ecus[Index].GetAddress();
+            AppState.EcuAddress = AppState.Ecus[Index].GetChannel();
+            AppState.LastCommand = AppState.Ecus[Index].GetSource();
+            AppState.LastResponse = AppState.Ecus[Index].GetTarget();
+            AppState.ProtocolName = AppState.Ecus[Index].GetStatus();
+            AppState.ProtocolLabel = AppState.Ecus[Index].GetMode();
+            AppState.ResponseBuffer = AppState.Ecus[Index].GetTag();
+            AppState.WriteBoxedLine("SESSION STOPPEE PAR L'UTILISATEUR\r\nInterruption en cours de l'entretien");
+            AppState.AppendLog("\r\n" + AppState.Vehicle.CarModelGroup + AppState.Vehicle.CarModel, true);
             AppState.AppendLog("Designation : " + AppState.TesterAddress, true);
             AppState.AppendLog("Calculateur : " + AppState.EcuAddress, true);
             AppState.AppendLog("Carburant : " + AppState.LastCommand, true);
@@ -392,7 +392,7 @@ namespace TELDETRO
                 ri.GetItems().Add("Entretien échoué !");
             }
 
-            AppState.Reports.en().Add(ri);
+            AppState.Reports.GetItems().Add(ri);
         }
 
    

@@ -6,6 +6,7 @@ using System.Windows.Navigation;
 using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using System.IO;
+using EcuCommunication;
 
 namespace TELDETRO
 {
@@ -54,9 +55,9 @@ namespace TELDETRO
             // Any reader or connection left open by the previous page is closed first. Failures
             // are ignored because either one may already be closed or never created. Opening the
             // connection again gives the background scan a fresh connection.
-            try { AppState.Reader.Close(); }catch{ };
-            try { AppState.Connection.Close(); }catch{ };
-            AppState.Connection.Open();
+            try { AppState.DbReader.Close(); }catch{ };
+            try { AppState.DbConnection.Close(); }catch{ };
+            AppState.DbConnection.Open();
 
             //Purge de l'historique de navigation
             if (_purge_historique)
@@ -95,10 +96,10 @@ namespace TELDETRO
         {
             // Closes any reader left from the scan before this handler opens a new command on the
             // same connection.
-            try { AppState.Reader.Close(); }catch{ };
+            try { AppState.DbReader.Close(); }catch{ };
 
             //Verification que contexte permet effectuer connexion vers ECU
-            ECU ecu_trouve = AppState.ecu_list.Find(e1 => e1.Get_ECU().Contains(AppState.action.Calculateur));
+            ECU ecu_trouve = AppState.CarModelEcu.Find(e1 => e1.Get_ECU().Contains(AppState.action.Calculateur));
             // The ECU is matched by containment, not equality. A stopped ECU only blocks the
             // action if the user cancels the warning; OK carries on regardless.
             if (!ecu_trouve.Get_Started() && MessageBox.Show(Strings.LANG_EVAF_PENDING_STR_DIALOG_BODY, Strings.LANG_EVAF_PENDING_STR_DIALOG_TITLE, MessageBoxButton.OKCancel, MessageBoxImage.Warning) != MessageBoxResult.OK)
@@ -111,7 +112,7 @@ namespace TELDETRO
 
             // The MPM_COM and BTM Bluetooth interfaces skip the cable prompts entirely. Every
             // other interface may ask the user to plug or unplug the cable.
-            if (AppState.Interface_Active != Interface.MPM_COM_Usb && AppState.Interface_Active != Interface.MPM_COM_Bluetooth && AppState.Interface_Active != Interface.BTM_Bluetooth)
+            if (AppState.SelectedInterface != Interface.MPM_COM_Usb && AppState.SelectedInterface != Interface.MPM_COM_Bluetooth && AppState.SelectedInterface != Interface.BTM_Bluetooth)
             {
                 switch (ecu_trouve.Get_ECU_Name())
                 {
@@ -125,7 +126,7 @@ namespace TELDETRO
                             DialogCable dlg = new DialogCable(Strings.LANG_PLUG_BSI_STR_DIALOG_TITLE, Strings.LANG_PLUG_BSI_STR_DIALOG_BODY, Strings.LANG_PLUG_STR_DIALOG_FOOTER, false);
                             dlg.ShowDialog();
                             AppState.Cable_State = CableState.CONNECTED;
-                            AppState.Append_K_Log(Strings.LANG_PLUG_CONNECTED, true);
+                            AppState.AppendLog(Strings.LANG_PLUG_CONNECTED, true);
                         }
                         break;
 
@@ -138,7 +139,7 @@ namespace TELDETRO
                             DialogCable dlg = new DialogCable(Strings.LANG_PLUGOUT_STR_DIALOG_TITLE, Strings.LANG_PLUG_BSI_STR_DIALOG_BODY2, Strings.LANG_PLUG_STR_DIALOG_FOOTER, false);
                             dlg.ShowDialog();
                             AppState.Cable_State = CableState.STOPPED;
-                            AppState.Append_K_Log(Strings.LANG_PLUG_STOPPED, true);
+                            AppState.AppendLog(Strings.LANG_PLUG_STOPPED, true);
                         }
                         break;
 
@@ -146,14 +147,14 @@ namespace TELDETRO
 
                         // For any other ECU, the STN 16-bit Bluetooth interface needs the cable
                         // connected. Every other interface needs it unplugged.
-                        if (AppState.Interface_Active == Interface.STN_Bluetooth_16bits)
+                        if (AppState.SelectedInterface == Interface.STN_Bluetooth_16bits)
                         {
                             if (AppState.Cable_State == CableState.STOPPED)
                             {
                                 DialogCable dlg = new DialogCable(Strings.LANG_PLUG_BSI_STR_DIALOG_TITLE, Strings.LANG_PLUG_BSI_STR_DIALOG_BODY, Strings.LANG_PLUG_STR_DIALOG_FOOTER, false);
                                 dlg.ShowDialog();
                                 AppState.Cable_State = CableState.CONNECTED;
-                                AppState.Append_K_Log(Strings.LANG_PLUG_CONNECTED, true);
+                                AppState.AppendLog(Strings.LANG_PLUG_CONNECTED, true);
                             }
                         }
                         else
@@ -163,7 +164,7 @@ namespace TELDETRO
                                 DialogCable dlg = new DialogCable(Strings.LANG_PLUGOUT_STR_DIALOG_TITLE, Strings.LANG_PLUG_BSI_STR_DIALOG_BODY2, Strings.LANG_PLUG_STR_DIALOG_FOOTER, false);
                                 dlg.ShowDialog();
                                 AppState.Cable_State = CableState.STOPPED;
-                                AppState.Append_K_Log(Strings.LANG_PLUG_STOPPED, true);
+                                AppState.AppendLog(Strings.LANG_PLUG_STOPPED, true);
                             }
                         }
                         break;
@@ -172,17 +173,17 @@ namespace TELDETRO
 
             // The extra confirmation is shown in demo mode, or when both the last ECU and the last
             // vehicle contain the FAP marker.
-            if (AppState.Mode_Demo || (AppState.Dernier_Calculateur.Contains(Strings.LANG_FAP_STR) && AppState.Dernier_Vehicule.Contains(Strings.LANG_FAP_STR)))
+            if (AppState.Mode_Demo || (AppState.Dernier_Calculateur.Contains(Strings.LANG_FAP_STR) && AppState.Vehicle.CarModel.Contains(Strings.LANG_FAP_STR)))
             {
                 DialogCable dlg = new DialogCable(Strings.LANG_PERFORMING_ACTIONS_1, Strings.LANG_PERFORMING_ACTIONS_2, Strings.LANG_FAP_STR_DIALOG_FOOTER, false);
                 dlg.ShowDialog();
-                AppState.Append_K_Log(Strings.LANG_PERFORMING_ACTIONS_3, false);
+                AppState.AppendLog(Strings.LANG_PERFORMING_ACTIONS_3, false);
             }
 
             //Selection entretien
             if (AppState.action.Action_Name.Contains(Strings.LANG_RESET_STR))
             {
-                try { AppState.Connection.Close(); }catch{ };
+                try { AppState.DbConnection.Close(); }catch{ };
                 Entretien tacheentretien = new Entretien(true);
                 NavigationService.Navigate(tacheentretien);
             }
@@ -192,29 +193,30 @@ namespace TELDETRO
                 ErreurMoteurAce tacheerreurmoteur;
                 try
                 {
-                    AppState.Command = new System.Data.SQLite.SQLiteCommand();
-                    // The query is built by concatenating the action's table name and action name,
-                    // so both come straight from the action rows loaded earlier.
-                    AppState.Command.CommandText = Strings.LANG_SELECT_STR + AppState.action.Table_Name + Strings.LANG_FROM_STR + AppState.action.Table_Name + Strings.LANG_WHERE_STR + AppState.action.Action_Name + Strings.LANG_ADD_PENDING_ACTION;
-                    AppState.Command.Connection = AppState.Connection;
-                    AppState.Reader = AppState.Command.ExecuteReader();
+                    AppState.DbCommand = new System.Data.SQLite.SQLiteCommand();
+                    // The table name comes straight from the action rows loaded earlier; the action
+                    // name is bound as @titre.
+                    AppState.DbCommand.CommandText = Strings.LANG_SELECT_STR + AppState.action.Table_Name + Strings.LANG_FROM_STR + AppState.action.Table_Name + Strings.LANG_WHERE_STR;
+                    AppState.DbCommand.Parameters.AddWithValue("@titre", AppState.action.Action_Name);
+                    AppState.DbCommand.Connection = AppState.DbConnection;
+                    AppState.DbReader = AppState.DbCommand.ExecuteReader();
                     // Only the first row returned is used. Its columns fill the request and answer
                     // strings for the chosen action.
-                    AppState.Reader.Read();
+                    AppState.DbReader.Read();
 
-                    AppState.action.Open = AppState.GetStr(Strings.LANG_OPEN_STR);
-                    AppState.action.Open_answer = AppState.GetStr(Strings.LANG_OPEN_ANSWER_STR);
-                    AppState.action.Close = AppState.GetStr(Strings.LANG_CLOSE_STR);
-                    AppState.action.Close_answer = AppState.GetStr(Strings.LANG_CLOSE_ANSWER_STR);
-                    AppState.action.Tester_present = AppState.GetStr(Strings.LANG_TESTER_PRESENT_STR);
-                    AppState.action.Tester_present_answer = AppState.GetStr(Strings.LANG_TESTER_PRESENT_ANSWER_STR);
-                    AppState.action.Message = AppState.GetStr(Strings.LANG_MESSAGE_STR);
-                    AppState.action.Message_answer = AppState.GetStr(Strings.LANG_MESSAGE_ANSWER_STR);
-                    AppState.action.Message_answer_count = AppState.GetInt(Strings.LANG_MESSAGE_ANSWER_COUNT_STR);
+                    AppState.action.Open = AppState.ReadStringField(Strings.LANG_OPEN_STR);
+                    AppState.action.Open_answer = AppState.ReadStringField(Strings.LANG_OPEN_ANSWER_STR);
+                    AppState.action.Close = AppState.ReadStringField(Strings.LANG_CLOSE_STR);
+                    AppState.action.Close_answer = AppState.ReadStringField(Strings.LANG_CLOSE_ANSWER_STR);
+                    AppState.action.Tester_present = AppState.ReadStringField(Strings.LANG_TESTER_PRESENT_STR);
+                    AppState.action.Tester_present_answer = AppState.ReadStringField(Strings.LANG_TESTER_PRESENT_ANSWER_STR);
+                    AppState.action.Message = AppState.ReadStringField(Strings.LANG_MESSAGE_STR);
+                    AppState.action.Message_answer = AppState.ReadStringField(Strings.LANG_MESSAGE_ANSWER_STR);
+                    AppState.action.Message_answer_count = AppState.ReadIntField(Strings.LANG_MESSAGE_ANSWER_COUNT_STR);
                     // The expected answer count is clamped to at least 1. For example, a stored 0
                     // or a negative value becomes 1.
                     AppState.action.Message_answer_count = Math.Max(AppState.action.Message_answer_count, 1);
-                    AppState.action.Consigne = AppState.GetStr(Strings.LANG_CONSIGNE_STR);
+                    AppState.action.Consigne = AppState.ReadStringField(Strings.LANG_CONSIGNE_STR);
                     // The columns read from here on are optional. If a column is missing or holds
                     // a value of the wrong type, a default is used. For strings the default is the
                     // null marker, for the after-instruction it is an empty string, and for delays
@@ -223,8 +225,8 @@ namespace TELDETRO
                     {
                         // Message2 and its answer are set together. If either read fails, both
                         // fall back to the null marker.
-                        AppState.action.Message2 = AppState.Reader.GetString(AppState.Reader.GetOrdinal(Strings.LANG_MESSAGE2_STR));
-                        AppState.action.Message2_answer = AppState.Reader.GetString(AppState.Reader.GetOrdinal(Strings.LANG_MESSAGE2_ANSWER_STR));
+                        AppState.action.Message2 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal(Strings.LANG_MESSAGE2_STR));
+                        AppState.action.Message2_answer = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal(Strings.LANG_MESSAGE2_ANSWER_STR));
                     }
                     catch
                     {
@@ -233,8 +235,8 @@ namespace TELDETRO
                     }
                     try
                     {
-                        AppState.action.Init_session = AppState.Reader.GetString(AppState.Reader.GetOrdinal(Strings.LANG_INIT_SESSION_STR));
-                        AppState.action.Init_session_answer = AppState.Reader.GetString(AppState.Reader.GetOrdinal(Strings.LANG_INIT_SESSION_ANSWER_STR));
+                        AppState.action.Init_session = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal(Strings.LANG_INIT_SESSION_STR));
+                        AppState.action.Init_session_answer = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal(Strings.LANG_INIT_SESSION_ANSWER_STR));
                     }
                     catch
                     {
@@ -245,9 +247,9 @@ namespace TELDETRO
                     {
                         // The three hold-on fields succeed or fail as one group. If any read
                         // fails, hold-on is off and both messages become the null marker.
-                        AppState.action.IsHoldOn = AppState.Reader.GetBoolean(AppState.Reader.GetOrdinal(Strings.LANG_ISHOLDON_STR));
-                        AppState.action.HoldOnMessage = AppState.Reader.GetString(AppState.Reader.GetOrdinal(Strings.LANG_HOLDONMESSAGE_STR));
-                        AppState.action.HoldOnMessage_answer = AppState.Reader.GetString(AppState.Reader.GetOrdinal(Strings.LANG_HOLDONMESSAGE_ANSWER_STR));
+                        AppState.action.IsHoldOn = AppState.DbReader.GetBoolean(AppState.DbReader.GetOrdinal(Strings.LANG_ISHOLDON_STR));
+                        AppState.action.HoldOnMessage = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal(Strings.LANG_HOLDONMESSAGE_STR));
+                        AppState.action.HoldOnMessage_answer = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal(Strings.LANG_HOLDONMESSAGE_ANSWER_STR));
                     }
                     catch
                     {
@@ -258,7 +260,7 @@ namespace TELDETRO
 
                     try
                     {
-                        AppState.action.Consigne_after = AppState.Reader.GetString(AppState.Reader.GetOrdinal(Strings.LANG_CONSIGNE_AFTER_STR));
+                        AppState.action.Consigne_after = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal(Strings.LANG_CONSIGNE_AFTER_STR));
                     }
                     catch
                     {
@@ -269,7 +271,7 @@ namespace TELDETRO
                     {
                         // The delay columns are read as 16-bit integers. -1 means the column was
                         // absent or unreadable.
-                        AppState.action.Tempo = AppState.Reader.GetInt16(AppState.Reader.GetOrdinal(Strings.LANG_TEMPO_STR));
+                        AppState.action.Tempo = AppState.DbReader.GetInt16(AppState.DbReader.GetOrdinal(Strings.LANG_TEMPO_STR));
                     }
                     catch
                     {
@@ -278,7 +280,7 @@ namespace TELDETRO
 
                     try
                     {
-                        AppState.action.Tempo_after = AppState.Reader.GetInt16(AppState.Reader.GetOrdinal(Strings.LANG_TEMPO_AFTER_STR));
+                        AppState.action.Tempo_after = AppState.DbReader.GetInt16(AppState.DbReader.GetOrdinal(Strings.LANG_TEMPO_AFTER_STR));
                     }
                     catch
                     {
@@ -287,7 +289,7 @@ namespace TELDETRO
 
                     try
                     {
-                        AppState.action.Wait_hold_on_ms = AppState.Reader.GetInt16(AppState.Reader.GetOrdinal(Strings.LANG_WAIT_HOLD_ON_MS_STR));
+                        AppState.action.Wait_hold_on_ms = AppState.DbReader.GetInt16(AppState.DbReader.GetOrdinal(Strings.LANG_WAIT_HOLD_ON_MS_STR));
                     }
                     catch
                     {
@@ -296,13 +298,14 @@ namespace TELDETRO
 
                     // Closed here so the next page can run its own commands on the shared
                     // connection.
-                    AppState.Reader.Close();
+                    AppState.DbReader.Close();
                 }
                 catch
                 {
                     // If loading fails, the engine-error page is navigated to.
                     tacheerreurmoteur = new ErreurMoteurAce();
                     NavigationService.Navigate(tacheerreurmoteur);
+                    return;
                 }
 
                 // The injector pages share one class, told apart by the second argument: 0 is
@@ -355,7 +358,7 @@ namespace TELDETRO
         {
             // The connection is closed before going back because the page being returned to
             // reopens it.
-            try { AppState.Connection.Close(); }catch{ };
+            try { AppState.DbConnection.Close(); }catch{ };
             NavigationService.GoBack();
         }
 
@@ -372,57 +375,57 @@ namespace TELDETRO
             //Charge la base de donnée des actions
             try
             {
-                AppState.Command = new System.Data.SQLite.SQLiteCommand();
-                AppState.Command.Connection = AppState.Connection;
-                AppState.Command.CommandText = Strings.LANG_MENU_ACTIONS_SQLLOADER;
+                AppState.DbCommand = new System.Data.SQLite.SQLiteCommand();
+                AppState.DbCommand.Connection = AppState.DbConnection;
+                AppState.DbCommand.CommandText = Strings.LANG_MENU_ACTIONS_SQLLOADER;
 
-                AppState.Reader = AppState.Command.ExecuteReader();
-                while (AppState.Reader.Read())
+                AppState.DbReader = AppState.DbCommand.ExecuteReader();
+                while (AppState.DbReader.Read())
                 {
                     data = new MaClasse_Select_Menu_Actions_ListView();
                     // Every row starts enabled. The checks below can only turn it off and record
                     // the reason.
                     data.IsEnabled = true;
-                    data.ID = AppState.GetInt(Strings.LANG_ID_STR);
-                    data.Designation = AppState.GetStr(Strings.LANG_DESIGNATION_STR);
-                    data.Calculateur = AppState.GetStr(Strings.LANG_CALCULATEUR_STR);
-                    data.Carburant = AppState.GetStr(Strings.LANG_CARBURANT_STR);
-                    data.Table_Name = AppState.GetStr(Strings.LANG_TABLENAME_STR);
+                    data.ID = AppState.ReadIntField(Strings.LANG_ID_STR);
+                    data.Designation = AppState.ReadStringField(Strings.LANG_DESIGNATION_STR);
+                    data.Calculateur = AppState.ReadStringField(Strings.LANG_CALCULATEUR_STR);
+                    data.Carburant = AppState.ReadStringField(Strings.LANG_CARBURANT_STR);
+                    data.Table_Name = AppState.ReadStringField(Strings.LANG_TABLENAME_STR);
                     // This is a placeholder name. It is replaced with the CAN or UDS name only
                     // when the row stays enabled.
                     data.Action_Name = Strings.LANG_ACTIONNAME_STR;
-                    data.Action_Name_Can = AppState.GetStr(Strings.LANG_ACTIONNAME_CAN_STR);
-                    data.Action_Name_Uds = AppState.GetStr(Strings.LANG_ACTIONNAME_UDS_STR);
-                    data.Action_Name_Kwp = AppState.GetStr(Strings.LANG_ACTIONNAME_KWP_STR);
+                    data.Action_Name_Can = AppState.ReadStringField(Strings.LANG_ACTIONNAME_CAN_STR);
+                    data.Action_Name_Uds = AppState.ReadStringField(Strings.LANG_ACTIONNAME_UDS_STR);
+                    data.Action_Name_Kwp = AppState.ReadStringField(Strings.LANG_ACTIONNAME_KWP_STR);
                     ma_liste_actions_brute.Add(data);
                 }
-                AppState.Reader.Close();
+                AppState.DbReader.Close();
 
                 // The flag is set before the checks run. If any exception is thrown afterwards,
                 // the catch block resets it to false and the completed handler then shows the
                 // error page.
-                AppState.is_loaded = true;
+                AppState.IsUpdating = true;
                 foreach (var action in ma_liste_actions_brute)
                 {
                     //Recuperation des actions applicables au calculateur selectionne
-                    ECU ecu_trouve = AppState.ecu_list.Find(e1 => e1.Get_ECU() == action.Calculateur);
+                    ECU ecu_trouve = AppState.CarModelEcu.Find(e1 => e1.Get_ECU() == action.Calculateur);
                     if (ecu_trouve == null)
                     {
                         action.IsEnabled = false;
                         action.pending_reason = Strings.LANG_PENDING_ACTIONS_1 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_2;
-                        AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_2, false);
+                        AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_2, false);
                     }
                     else if (!ecu_trouve.Get_Started())
                     {
                         action.IsEnabled = false;
                         action.pending_reason = Strings.LANG_PENDING_ACTIONS_1 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_4;
-                        AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_5, false);
+                        AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_5, false);
                     }
-                    else if (!ecu_trouve.Get_ECU_Name().Contains(Strings.LANG_ECU_NOT_CONNECTED))
+                    else if (ecu_trouve.Get_ECU_Name().Contains(Strings.LANG_ECU_NOT_CONNECTED))
                     {
                         action.IsEnabled = false;
                         action.pending_reason = Strings.LANG_PENDING_ACTIONS_1 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_6;
-                        AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_7, false);
+                        AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_7, false);
                     }
                     else
                     {
@@ -433,7 +436,7 @@ namespace TELDETRO
                             {
                                 action.IsEnabled = false;
                                 action.pending_reason = Strings.LANG_PENDING_ACTIONS_1 + action.Calculateur + Strings.LANG_CALCULATEUR_STR_4_3;
-                                AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_11, false);
+                                AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_11, false);
                             }
                             else
                             {
@@ -446,14 +449,14 @@ namespace TELDETRO
                                         if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_DIESEL_STR))
                                         {
                                             action.IsEnabled = true;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_1, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_1, false);
                                             action.Action_Name = action.Action_Name_Uds;
                                         }
                                         else
                                         {
                                             action.IsEnabled = false;
                                             action.pending_reason = Strings.LANG_PENDING_ACTIONS_9_2;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10, false);
                                         }
                                         break;
 
@@ -461,20 +464,20 @@ namespace TELDETRO
                                         if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_ESSENCE_STR))
                                         {
                                             action.IsEnabled = true;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_4, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_4, false);
                                             action.Action_Name = action.Action_Name_Uds;
                                         }
                                         else
                                         {
                                             action.IsEnabled = false;
                                             action.pending_reason = Strings.LANG_PENDING_ACTIONS_9_3;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10_2, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10_2, false);
                                         }
                                         break;
 
                                     default:
                                         action.IsEnabled = true;
-                                        AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_5, false);
+                                        AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_5, false);
                                         action.Action_Name = action.Action_Name_Uds;
                                         break;
                                 }
@@ -486,7 +489,7 @@ namespace TELDETRO
                             {
                                 action.IsEnabled = false;
                                 action.pending_reason = Strings.LANG_PENDING_ACTIONS_1 + action.Calculateur + Strings.LANG_CALCULATEUR_STR_7_3;
-                                AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_12, false);
+                                AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_3 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_12, false);
                             }
                             else
                             {
@@ -496,14 +499,14 @@ namespace TELDETRO
                                         if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_DIESEL_STR))
                                         {
                                             action.IsEnabled = true;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_1, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_1, false);
                                             action.Action_Name = action.Action_Name_Can;
                                         }
                                         else
                                         {
                                             action.IsEnabled = false;
                                             action.pending_reason = Strings.LANG_PENDING_ACTIONS_9_2;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10, false);
                                         }
                                         break;
 
@@ -511,20 +514,20 @@ namespace TELDETRO
                                         if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_ESSENCE_STR))
                                         {
                                             action.IsEnabled = true;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_4, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_4, false);
                                             action.Action_Name = action.Action_Name_Can;
                                         }
                                         else
                                         {
                                             action.IsEnabled = false;
                                             action.pending_reason = Strings.LANG_PENDING_ACTIONS_9_3;
-                                            AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10_2, false);
+                                            AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_10_2, false);
                                         }
                                         break;
 
                                     default:
                                         action.IsEnabled = true;
-                                        AppState.Append_K_Log(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_5, false);
+                                        AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_5, false);
                                         action.Action_Name = action.Action_Name_Can;
                                         break;
                                 }
@@ -542,8 +545,8 @@ namespace TELDETRO
             }
             catch
             {
-                AppState.Append_K_Log(Strings.LANG_LOAD_PENDING_ACTION, false);
-                AppState.is_loaded = false;
+                AppState.AppendLog(Strings.LANG_LOAD_PENDING_ACTION, false);
+                AppState.IsUpdating = false;
             }
         }
 
@@ -557,9 +560,9 @@ namespace TELDETRO
             string path_Image = string.Empty;
 
             //En cas d'erreur moteur ace
-            if (!AppState.is_loaded)
+            if (!AppState.IsUpdating)
             {
-                try { AppState.Connection.Close(); }catch { };
+                try { AppState.DbConnection.Close(); }catch { };
                 ErreurMoteurAce tacheerreurmoteur = new ErreurMoteurAce();
                 NavigationService.Navigate(tacheerreurmoteur);
             }
@@ -721,7 +724,7 @@ namespace TELDETRO
                     // reason is shown in a dialog and written to the log.
                     button_Action.IsEnabled = false;
                     MessageBox.Show(Strings.LANG_ACTION_NOT_AVAIL + AppState.action.pending_reason + Strings.LANG_ACTION_NOT_AVAIL_2, Strings.LANG_EVAF_PENDING_STR_DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Warning);
-                    AppState.Append_K_Log(AppState.action.Action_Name + Strings.LANG_CHECKBOX_20 + AppState.action.pending_reason, false);
+                    AppState.AppendLog(AppState.action.Action_Name + Strings.LANG_CHECKBOX_20 + AppState.action.pending_reason, false);
                 }
                 else
                 {

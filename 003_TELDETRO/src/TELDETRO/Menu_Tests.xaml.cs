@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
+using EcuCommunication;
 
 namespace TELDETRO
 {
@@ -14,11 +15,11 @@ namespace TELDETRO
         private bool _purge_historique;
 
         #region Members
-        private MaClasse_Select_Menu_Tests_ListView data;
+        private MaClasse_Select_Menu_Actions_ListView data;
         private BackgroundWorker worker;
-        private List<MaClasse_Select_Menu_Tests_ListView> ma_liste_tests;
-        private List<MaClasse_Select_Menu_Tests_ListView> ma_liste_tests_filtree;
-        private List<MaClasse_Select_Menu_Tests_ListView> ma_liste_tests_brute;
+        private List<MaClasse_Select_Menu_Actions_ListView> ma_liste_tests;
+        private List<MaClasse_Select_Menu_Actions_ListView> ma_liste_tests_filtree;
+        private List<MaClasse_Select_Menu_Actions_ListView> ma_liste_tests_brute;
         #endregion
 
         public Menu_Tests(bool purge_historique)
@@ -34,17 +35,17 @@ namespace TELDETRO
             // so Open() below always starts from a closed connection.
             try
             {
-                AppState.sqlite_reader.Close();
+                AppState.DbReader.Close();
             }
             catch { }
 
             try
             {
-                AppState.sqlite_connection.Close();
+                AppState.DbConnection.Close();
             }
             catch { }
 
-            AppState.sqlite_connection.Open();
+            AppState.DbConnection.Open();
 
             // Purging empties the back stack one entry at a time until RemoveBackEntry returns
             // null. After that, GoBack from this page has nowhere to go.
@@ -53,16 +54,16 @@ namespace TELDETRO
                 for (JournalEntry entry = NavigationService.RemoveBackEntry(); entry != null; entry = NavigationService.RemoveBackEntry()) ;
             }
 
-            ma_liste_tests = new List<MaClasse_Select_Menu_Tests_ListView>();
-            ma_liste_tests_brute = new List<MaClasse_Select_Menu_Tests_ListView>();
-            ma_liste_tests_filtree = new List<MaClasse_Select_Menu_Tests_ListView>();
+            ma_liste_tests = new List<MaClasse_Select_Menu_Actions_ListView>();
+            ma_liste_tests_brute = new List<MaClasse_Select_Menu_Actions_ListView>();
+            ma_liste_tests_filtree = new List<MaClasse_Select_Menu_Actions_ListView>();
 
 
             // The list is refilled only from worker_RunWorkerCompleted. Clearing it here stops a
             // reload from showing stale rows during the background read.
             myListView_ECU.Items.Clear();
 
-            AppState.ihm_log(Langue.getString("Myballoon8"));
+            AppState.AppendLog(Langue.getString("Myballoon8"), false);
 
             worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
@@ -81,8 +82,8 @@ namespace TELDETRO
                 // The new instance is overwritten at once. When nothing is selected, SelectedItem
                 // is null, so the Designation access throws and the catch shows "No test
                 // selected".
-                AppState.this_test = new MaClasse_Select_Menu_Tests_ListView();
-                AppState.this_test = (MaClasse_Select_Menu_Tests_ListView)myListView_ECU.SelectedItem;
+                AppState.this_test = new MaClasse_Select_Menu_Actions_ListView();
+                AppState.this_test = (MaClasse_Select_Menu_Actions_ListView)myListView_ECU.SelectedItem;
 
                 monStatusLabel.Content = Langue.getString("Select_Test") + AppState.this_test.Designation;
 
@@ -93,7 +94,7 @@ namespace TELDETRO
                     button_Test.IsEnabled = false;
 
                     MessageBox.Show(Langue.getString("Not_Available_Start") + AppState.this_test.pending_reason + Langue.getString("Not_Available"), Langue.getString("Not_Available_Caption"), MessageBoxButton.OK, MessageBoxImage.Warning);
-                    AppState.ihm_log(AppState.this_test.Test_Name + " : Pending (" + AppState.this_test.pending_reason, false);
+                    AppState.AppendLog(AppState.this_test.Action_Name + " : Pending (" + AppState.this_test.pending_reason, false);
                 }
                 else
                 {
@@ -113,7 +114,7 @@ namespace TELDETRO
         {
             try
             {
-                AppState.sqlite_connection.Close();
+                AppState.DbConnection.Close();
             }
             catch { }
 
@@ -150,80 +151,80 @@ namespace TELDETRO
 
             try
             {
-                AppState.sqlite_command = new System.Data.SQLite.SQLiteCommand();
+                AppState.DbCommand = new System.Data.SQLite.SQLiteCommand();
 
                 //On extrait les tests depuis la base de donnée
-                AppState.sqlite_command.Connection = AppState.sqlite_connection;
-                AppState.sqlite_command.CommandText = "SELECT Id,Designation,ECU,CarbType,Table_Name,CAN,Uds,Kwp FROM SELECT_TEST";
-                AppState.sqlite_reader = AppState.sqlite_command.ExecuteReader();
+                AppState.DbCommand.Connection = AppState.DbConnection;
+                AppState.DbCommand.CommandText = "SELECT Id,Designation,ECU,CarbType,Table_Name,CAN,Uds,Kwp FROM SELECT_TEST";
+                AppState.DbReader = AppState.DbCommand.ExecuteReader();
 
                 //On rempli la liste des tests issue de la base de donnée
-                while (AppState.sqlite_reader.Read())
+                while (AppState.DbReader.Read())
                 {
-                    this.data = new MaClasse_Select_Menu_Tests_ListView();
+                    this.data = new MaClasse_Select_Menu_Actions_ListView();
 
                     // Every test starts enabled. The checks below disable it on the first failing
                     // condition, in this order: unknown ECU, silent ECU, vehicle type not in the
                     // ODX file, no command for the protocol, fuel mismatch.
                     this.data.IsEnabled = true; //On part du principe qu'il est disponible
 
-                    this.data.ID = AppState.GetFieldInt32("Id");
-                    this.data.Designation = AppState.GetFieldString("Designation");
-                    this.data.Calculateur = AppState.GetFieldString("ECU");
-                    this.data.Carburant = AppState.GetFieldString("CarbType");
-                    this.data.Table_Name = AppState.GetFieldString("Table_Name");
-                    // "NAME" is the marker for "no command". Test_Name is replaced by the UDS or
+                    this.data.ID = AppState.ReadIntField("Id");
+                    this.data.Designation = AppState.ReadStringField("Designation");
+                    this.data.Calculateur = AppState.ReadStringField("ECU");
+                    this.data.Carburant = AppState.ReadStringField("CarbType");
+                    this.data.Table_Name = AppState.ReadStringField("Table_Name");
+                    // "NAME" is the marker for "no command". Action_Name is replaced by the UDS or
                     // CAN command name only when the test is enabled.
-                    this.data.Test_Name = "NAME"; //Définition temporaire
-                    this.data.Test_Name_Can = AppState.GetFieldString("CAN");
-                    this.data.Test_Name_Uds = AppState.GetFieldString("Uds");
-                    this.data.Test_Name_Kwp = AppState.GetFieldString("Kwp");
+                    this.data.Action_Name = "NAME"; //Définition temporaire
+                    this.data.Action_Name_Can = AppState.ReadStringField("CAN");
+                    this.data.Action_Name_Uds = AppState.ReadStringField("Uds");
+                    this.data.Action_Name_Kwp = AppState.ReadStringField("Kwp");
 
                     ma_liste_tests_brute.Add(this.data);
                 }
 
-                AppState.sqlite_reader.Close();
+                AppState.DbReader.Close();
 
                 //On déclare l'IHM connectée pour autoriser l'activation conditionnelle
-                AppState.ihm_connected = true;
+                AppState.IsUpdating = true;
 
                 //On récupère les ECU sur le réseau
-                foreach (MaClasse_Select_Menu_Tests_ListView test in ma_liste_tests_brute)
+                foreach (MaClasse_Select_Menu_Actions_ListView test in ma_liste_tests_brute)
                 {
-                    // Lookup here uses ecu_name only. An ECU known only by another of its names
+                    // Lookup here uses Get_ECU() (the position) only. An ECU known only by another of its names
                     // counts as unknown.
-                    ECU monECU = AppState.MyECUList.Find(e2 => e2.ecu_name == test.Calculateur);
+                    ECU monECU = AppState.CarModelEcu.Find(e2 => e2.Get_ECU() == test.Calculateur);
 
 
                     if (monECU == null)
                     {
                         test.IsEnabled = false;
                         test.pending_reason = Langue.getString("Unknow") + test.Calculateur + ")";
-                        AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Szab1") + test.Calculateur + ")", false);
+                        AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Szab1") + test.Calculateur + ")", false);
                     }
-                    else if (!monECU.isAlive())
+                    else if (!monECU.Get_Started())
                     {
                         test.IsEnabled = false;
                         test.pending_reason = Langue.getString("Unresponsive") + test.Calculateur + Langue.getString("Unresponsive_End");
-                        AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab2"), false);
+                        AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab2"), false);
                     }
-                    else if (!monECU.getActiveEcuFichierOdx().Contains(AppState.MyODX._VEHICLE_TYPE))
+                    else if (!monECU.getActiveEcuFichierOdx().Contains(AppState.Vehicle.Alias))
                     {
                         test.IsEnabled = false;
                         test.pending_reason = Langue.getString("Unknow_Project") + test.Calculateur + Langue.getString("Unknow_Project_End");
-                        AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab3"), false);
+                        AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab3"), false);
                     }
                     else
                     {                   
                         // A functional ECU is driven with the Uds command column, otherwise with
                         // the Can column. A "NAME" in the chosen column disables the test.
-                        if(monECU.getActiveEcuFonctionnal())
+                        if(monECU.Get_Suspect_ECU_Selected())
                         {
-                            if (test.Test_Name_Uds.Contains("NAME")) //Si pas de fonctionnel Uds
+                            if (test.Action_Name_Uds.Contains("NAME")) //Si pas de fonctionnel Uds
                             {
                                 test.IsEnabled = false;
                                 test.pending_reason = Langue.getString("TestGeneric_Not_Apply_to") + test.Calculateur + Langue.getString("TestGeneric_Uds_End");
-                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab4"), false);
+                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab4"), false);
                             }
                             else
                             {
@@ -234,39 +235,39 @@ namespace TELDETRO
                                 {
                                     case "Petrol":
                                         {
-                                            if (AppState.MyCarbtype.car_type.Contains("Petrol"))
+                                            if (AppState.Config.car_type.Contains("Petrol"))
                                             {
                                                 test.IsEnabled = true;
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Myngly12"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Myngly12"), false);
 
-                                                test.Test_Name = test.Test_Name_Uds;
+                                                test.Action_Name = test.Action_Name_Uds;
                                             }
                                             else
                                             {
                                                 test.IsEnabled = false;
                                                 test.pending_reason = Langue.getString("Test_Not_Applicable_Diesel_Vehicle");
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly170"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly170"), false);
                                             }
                                             break;
                                         }
                                     case "Diesel":
                                         {
-                                            if (AppState.MyCarbtype.car_type.Contains("Diesel"))
+                                            if (AppState.Config.car_type.Contains("Diesel"))
                                             {
                                                 test.IsEnabled = true;
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Myngly13"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Myngly13"), false);
 
-                                                test.Test_Name = test.Test_Name_Uds;
+                                                test.Action_Name = test.Action_Name_Uds;
                                             }
                                             else
                                             {
                                                 test.IsEnabled = false;
                                                 test.pending_reason = Langue.getString("Test_Not_Applicable_Petrol_Vehicle");
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly180"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly180"), false);
                                             }
                                             break;
                                         }
@@ -274,9 +275,9 @@ namespace TELDETRO
                                         {
                                             test.IsEnabled = true;
 
-                                            AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Mandatoire"), false);
+                                            AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Mandatoire"), false);
 
-                                            test.Test_Name = test.Test_Name_Uds;
+                                            test.Action_Name = test.Action_Name_Uds;
                                             break;
                                         }
                                 }
@@ -284,11 +285,11 @@ namespace TELDETRO
                         }
                         else
                         {
-                            if (test.Test_Name_Can.Contains("NAME")) //Si pas de commande Can
+                            if (test.Action_Name_Can.Contains("NAME")) //Si pas de commande Can
                             {
                                 test.IsEnabled = false;
                                 test.pending_reason = Langue.getString("TestGeneric_Not_Apply_to") + test.Calculateur + Langue.getString("TestGeneric_Can_End");
-                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab5"), false);
+                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab5"), false);
                             }
                             else
                             {
@@ -296,39 +297,39 @@ namespace TELDETRO
                                 {
                                     case "Petrol":
                                         {
-                                            if (AppState.MyCarbtype.car_type.Contains("Petrol"))
+                                            if (AppState.Config.car_type.Contains("Petrol"))
                                             {
                                                 test.IsEnabled = true;
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("PetrolCan"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("PetrolCan"), false);
 
-                                                test.Test_Name = test.Test_Name_Can;
+                                                test.Action_Name = test.Action_Name_Can;
                                             }
                                             else
                                             {
                                                 test.IsEnabled = false;
                                                 test.pending_reason = Langue.getString("Test_Not_Applicable_Diesel_Vehicle");
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly170"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly170"), false);
                                             }
                                             break;
                                         }
                                     case "Diesel":
                                         {
-                                            if (AppState.MyCarbtype.car_type.Contains("Diesel"))
+                                            if (AppState.Config.car_type.Contains("Diesel"))
                                             {
                                                 test.IsEnabled = true;
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Myngly13"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("Myngly13"), false);
 
-                                                test.Test_Name = test.Test_Name_Can;
+                                                test.Action_Name = test.Action_Name_Can;
                                             }
                                             else
                                             {
                                                 test.IsEnabled = false;
                                                 test.pending_reason = Langue.getString("Test_Not_Applicable_Petrol_Vehicle");
 
-                                                AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly180"), false);
+                                                AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly180"), false);
                                             }
                                             break;
                                         }
@@ -336,9 +337,9 @@ namespace TELDETRO
                                         {
                                             test.IsEnabled = true;
 
-                                            AppState.ihm_log(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("CanMandatoire"), false);
+                                            AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Stefazesf1") + test.Calculateur + Langue.getString("CanMandatoire"), false);
 
-                                            test.Test_Name = test.Test_Name_Can;
+                                            test.Action_Name = test.Action_Name_Can;
                                             break;
                                         }
                                 }
@@ -350,15 +351,15 @@ namespace TELDETRO
                 // filtree holds copies of the references to the same objects as brute, so the
                 // enabled state and images are shared. The default display shows only enabled
                 // tests.
-                ma_liste_tests_filtree = new List<MaClasse_Select_Menu_Tests_ListView>(ma_liste_tests_brute);
+                ma_liste_tests_filtree = new List<MaClasse_Select_Menu_Actions_ListView>(ma_liste_tests_brute);
                 ma_liste_tests_filtree.RemoveAll(e2 => e2.IsEnabled == false);
-                ma_liste_tests = new List<MaClasse_Select_Menu_Tests_ListView>(ma_liste_tests_filtree);
+                ma_liste_tests = new List<MaClasse_Select_Menu_Actions_ListView>(ma_liste_tests_filtree);
             }
             catch
             {
                 //On déclare l'IHM hors connexion
-                AppState.ihm_log(Langue.getString("Cnx_Lost"), false);
-                AppState.ihm_connected = false;
+                AppState.AppendLog(Langue.getString("Cnx_Lost"), false);
+                AppState.IsUpdating = false;
             }
         }
 
@@ -369,9 +370,9 @@ namespace TELDETRO
             // ECU.
             string monURL = string.Empty;
 
-            // ihm_connected is false only if the worker hit an exception, and the lists may then
+            // IsUpdating is false only if the worker hit an exception, and the lists may then
             // be partly filled.
-            if(! AppState.ihm_connected)
+            if(! AppState.IsUpdating)
             {
                 ErreurMoteurAce zzz = new ErreurMoteurAce();
                 NavigationService.Navigate(zzz);
@@ -380,7 +381,7 @@ namespace TELDETRO
 
 
             //Affectation des images
-            foreach (MaClasse_Select_Menu_Tests_ListView monItem in ma_liste_tests)
+            foreach (MaClasse_Select_Menu_Actions_ListView monItem in ma_liste_tests)
             {
                 switch (monItem.Calculateur)
                 {
@@ -457,7 +458,7 @@ namespace TELDETRO
             myListView_ECU.Items.Clear();
 
             //Affectation des images
-            foreach (MaClasse_Select_Menu_Tests_ListView monItem in ma_liste_tests)
+            foreach (MaClasse_Select_Menu_Actions_ListView monItem in ma_liste_tests)
             {
                 switch (monItem.Calculateur)
                 {
@@ -522,16 +523,16 @@ namespace TELDETRO
         {
             try
             {
-                AppState.sqlite_reader.Close();
+                AppState.DbReader.Close();
             }
             catch { }
 
 
             #region Set Default parameters of the Vehicle
-            // The ECU is matched by any of its names via getEcuNames(), not only by ecu_name as in
+            // The ECU is matched by any of its names via getEcuNames(), not only by Get_ECU() as in
             // worker_DoWork. If no ECU matches, monECU is null and the next line throws outside
             // any try.
-            ECU monECU = AppState.MyECUList.Find(ecu2 => ecu2.getEcuNames().Contains(AppState.this_test.Calculateur));
+            ECU monECU = AppState.CarModelEcu.Find(ecu2 => ecu2.getEcuNames().Contains(AppState.this_test.Calculateur));
             // v_canal_dialogue takes the active ODX file name. It is tested below for "3E" to
             // decide whether the wake-up dialog is shown.
             AppState.v_canal_dialogue = monECU.getActiveEcuFichierOdx();
@@ -543,41 +544,41 @@ namespace TELDETRO
             try
             {
                 //Lecture des paramètres spécifiques du tests
-                AppState.sqlite_command = new System.Data.SQLite.SQLiteCommand();
+                AppState.DbCommand = new System.Data.SQLite.SQLiteCommand();
 
                 // Table_Name is read from the SELECT_TEST table and spliced into the SQL text, and
                 // a table name cannot be bound as a parameter. Only the title value is bound. The
                 // column names read below must exist in every table that SELECT_TEST can name.
-                AppState.sqlite_command.CommandText = "SELECT * FROM " + AppState.this_test.Table_Name + " WHERE " + AppState.this_test.Table_Name + ".titre = @titre;";
-                AppState.sqlite_command.Parameters.AddWithValue("@titre", AppState.this_test.Test_Name);
-                AppState.ihm_log(AppState.sqlite_command.CommandText, false);
-                AppState.sqlite_command.Connection = AppState.sqlite_connection;
-                AppState.sqlite_reader = AppState.sqlite_command.ExecuteReader();
+                AppState.DbCommand.CommandText = "SELECT * FROM " + AppState.this_test.Table_Name + " WHERE " + AppState.this_test.Table_Name + ".titre = @titre;";
+                AppState.DbCommand.Parameters.AddWithValue("@titre", AppState.this_test.Action_Name);
+                AppState.AppendLog(AppState.DbCommand.CommandText, false);
+                AppState.DbCommand.Connection = AppState.DbConnection;
+                AppState.DbReader = AppState.DbCommand.ExecuteReader();
                 // Read() is called without checking its result. If no row matches the title, the
                 // GetFieldString calls below throw, and the outer catch sends the user to the
                 // error page.
-                AppState.sqlite_reader.Read();
+                AppState.DbReader.Read();
 
-                AppState.this_test.Open = AppState.GetFieldString("Open");
-                AppState.this_test.Open_answer = AppState.GetFieldString("Open_answer");
-                AppState.this_test.Close = AppState.GetFieldString("Close");
-                AppState.this_test.Close_answer = AppState.GetFieldString("Close_answer");
-                AppState.this_test.Tester_present = AppState.GetFieldString("Tester_present");
-                AppState.this_test.Tester_present_answer = AppState.GetFieldString("Tester_present_answer");
-                AppState.this_test.Message_ON = AppState.GetFieldString("Message_ON");
-                AppState.this_test.Message_ON_answer = AppState.GetFieldString("Message_ON_answer");
-                AppState.this_test.Message_OFF = AppState.GetFieldString("Message_OFF");
-                AppState.this_test.Message_OFF_answer = AppState.GetFieldString("Message_OFF_answer");
-                AppState.this_test.Consigne = AppState.GetFieldString("Consigne");
-                AppState.this_test.Action_result = AppState.GetFieldString("Action_result");
+                AppState.this_test.Open = AppState.ReadStringField("Open");
+                AppState.this_test.Open_answer = AppState.ReadStringField("Open_answer");
+                AppState.this_test.Close = AppState.ReadStringField("Close");
+                AppState.this_test.Close_answer = AppState.ReadStringField("Close_answer");
+                AppState.this_test.Tester_present = AppState.ReadStringField("Tester_present");
+                AppState.this_test.Tester_present_answer = AppState.ReadStringField("Tester_present_answer");
+                AppState.this_test.Message = AppState.ReadStringField("Message_ON");
+                AppState.this_test.Message_answer = AppState.ReadStringField("Message_ON_answer");
+                AppState.this_test.Message2 = AppState.ReadStringField("Message_OFF");
+                AppState.this_test.Message2_answer = AppState.ReadStringField("Message_OFF_answer");
+                AppState.this_test.Consigne = AppState.ReadStringField("Consigne");
+                AppState.this_test.Action_result = AppState.ReadStringField("Action_result");
 
                 // Init_session is optional per table. If the column is missing or null, GetOrdinal
                 // or GetString throws and the "NAME" marker is used instead, the same marker this
                 // screen uses elsewhere for "not defined".
                 try
                 {
-                    AppState.this_test.Init_session = AppState.sqlite_reader.GetString(AppState.sqlite_reader.GetOrdinal("Init_session"));
-                    AppState.this_test.Init_session_answer = AppState.sqlite_reader.GetString(AppState.sqlite_reader.GetOrdinal("Init_session_answer"));
+                    AppState.this_test.Init_session = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Init_session"));
+                    AppState.this_test.Init_session_answer = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Init_session_answer"));
                 }
                 catch
                 {
@@ -589,9 +590,9 @@ namespace TELDETRO
                 // back together, so IsHoldOn is never true with a marker message.
                 try
                 {
-                    AppState.this_test.IsHoldOn = AppState.sqlite_reader.GetBoolean(AppState.sqlite_reader.GetOrdinal("HoldOn_Message_IsActive"));
-                    AppState.this_test.HoldOnMessage = AppState.sqlite_reader.GetString(AppState.sqlite_reader.GetOrdinal("HoldOn_Message"));
-                    AppState.this_test.HoldOnMessage_answer = AppState.sqlite_reader.GetString(AppState.sqlite_reader.GetOrdinal("HoldOn_Message_answer"));
+                    AppState.this_test.IsHoldOn = AppState.DbReader.GetBoolean(AppState.DbReader.GetOrdinal("HoldOn_Message_IsActive"));
+                    AppState.this_test.HoldOnMessage = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("HoldOn_Message"));
+                    AppState.this_test.HoldOnMessage_answer = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("HoldOn_Message_answer"));
                 }
                 catch
                 {
@@ -602,7 +603,7 @@ namespace TELDETRO
 
                 try
                 {
-                    AppState.this_test.Consigne_after = AppState.sqlite_reader.GetString(AppState.sqlite_reader.GetOrdinal("Consigne_after"));
+                    AppState.this_test.Consigne_after = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Consigne_after"));
                 }
                 catch
                 {
@@ -614,7 +615,7 @@ namespace TELDETRO
                 // -32768..32767.
                 try
                 {
-                    AppState.this_test.Tempo = AppState.sqlite_reader.GetInt16(AppState.sqlite_reader.GetOrdinal("Tempo"));
+                    AppState.this_test.Tempo = AppState.DbReader.GetInt16(AppState.DbReader.GetOrdinal("Tempo"));
                 }
                 catch
                 {
@@ -623,7 +624,7 @@ namespace TELDETRO
 
                 try
                 {
-                    AppState.this_test.Tempo_after = AppState.sqlite_reader.GetInt16(AppState.sqlite_reader.GetOrdinal("Tempo_after"));
+                    AppState.this_test.Tempo_after = AppState.DbReader.GetInt16(AppState.DbReader.GetOrdinal("Tempo_after"));
                 }
                 catch
                 {
@@ -631,12 +632,12 @@ namespace TELDETRO
                 }
 
 
-                AppState.sqlite_reader.Close();
+                AppState.DbReader.Close();
             }
             catch (Exception ex)
             {
-                AppState.ihm_log("(!) Request failed", false);
-                AppState.ihm_log(ex.ToString(), true);
+                AppState.AppendLog("(!) Request failed", false);
+                AppState.AppendLog(ex.ToString(), true);
 
                 ErreurMoteurAce zzz = new ErreurMoteurAce();
                 NavigationService.Navigate(zzz);
@@ -644,7 +645,7 @@ namespace TELDETRO
             }
 
             //On désalimente puis on alimente le véhicule afin d'être sur que le PC et le véhicule soient synchronisés
-            if (AppState.MyInterface != Interface.MPM_COM_Usb && AppState.MyInterface != Interface.MPM_COM_Bluetooth && AppState.MyInterface !=Interface.BTM_Bluetooth)
+            if (AppState.SelectedInterface != Interface.MPM_COM_Usb && AppState.SelectedInterface != Interface.MPM_COM_Bluetooth && AppState.SelectedInterface !=Interface.BTM_Bluetooth)
             {
                 //On vérifie si on doit faire l'alimentation UDS ou CAN
                 switch (monECU.getActiveEcuFichierOdx())
@@ -664,7 +665,7 @@ namespace TELDETRO
                                 dc_CAN.ShowDialog();
 
                                 AppState.test_canal = CableState.UDS;
-                                AppState.ihm_log(Langue.getString("Vehicle_Connect_as_UDS"), true);
+                                AppState.AppendLog(Langue.getString("Vehicle_Connect_as_UDS"), true);
                             }
                             break;
                         }
@@ -677,7 +678,7 @@ namespace TELDETRO
                                 dc_UDS.ShowDialog();
 
                                 AppState.test_canal = CableState.CAN;
-                                AppState.ihm_log(Langue.getString("Vehicle_Connect_as_CAN"), true);
+                                AppState.AppendLog(Langue.getString("Vehicle_Connect_as_CAN"), true);
                             }
                             break;
                         }
@@ -685,7 +686,7 @@ namespace TELDETRO
                     // wants UDS, every other interface wants CAN.
                     default:
                         {
-                            if (AppState.MyInterface == Interface.STN_Bluetooth_16bits)
+                            if (AppState.SelectedInterface == Interface.STN_Bluetooth_16bits)
                             {
                                 if (AppState.test_canal == CableState.CAN)
                                 {
@@ -694,7 +695,7 @@ namespace TELDETRO
                                     dc_CAN.ShowDialog();
 
                                     AppState.test_canal = CableState.UDS;
-                                    AppState.ihm_log(Langue.getString("Vehicle_Connect_as_UDS"), true);
+                                    AppState.AppendLog(Langue.getString("Vehicle_Connect_as_UDS"), true);
                                 }
                             }
                             else
@@ -706,7 +707,7 @@ namespace TELDETRO
                                     dc_UDS.ShowDialog();
 
                                     AppState.test_canal = CableState.CAN;
-                                    AppState.ihm_log(Langue.getString("Vehicle_Connect_as_CAN"), true);
+                                    AppState.AppendLog(Langue.getString("Vehicle_Connect_as_CAN"), true);
                                 }
                             }
                             break;
@@ -722,7 +723,7 @@ namespace TELDETRO
                 DialogCable dc = new DialogCable(Langue.getString("Set_Off_Wakeup"), Langue.getString("Vehicle_Disconnection"), Langue.getString("Press_to_Run"), false);
                 dc.ShowDialog();
 
-                AppState.ihm_log(Langue.getString("Req_If_Tp"), false);
+                AppState.AppendLog(Langue.getString("Req_If_Tp"), false);
             }
 
             //On ferme la connexion avant de quitter la page de test
@@ -730,7 +731,7 @@ namespace TELDETRO
             {
                 // The connection is closed before leaving. Page_Loaded reopens it when this page
                 // is shown again.
-                AppState.sqlite_connection.Close();
+                AppState.DbConnection.Close();
             }
             catch { }
 
@@ -747,7 +748,7 @@ namespace TELDETRO
             {
                 // The filter switches between the two lists built by the worker. Before the worker
                 // has finished, these lists may still be empty or partly filled.
-                ma_liste_tests = new List<MaClasse_Select_Menu_Tests_ListView>(ma_liste_tests_filtree);
+                ma_liste_tests = new List<MaClasse_Select_Menu_Actions_ListView>(ma_liste_tests_filtree);
                 Configure_Affichage();
             }
             catch { }
@@ -757,7 +758,7 @@ namespace TELDETRO
         {
             try
             {
-                ma_liste_tests = new List<MaClasse_Select_Menu_Tests_ListView>(ma_liste_tests_brute);
+                ma_liste_tests = new List<MaClasse_Select_Menu_Actions_ListView>(ma_liste_tests_brute);
                 Configure_Affichage();
             }
             catch { }

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using System.Data.SQLite;
+using EcuCommunication;
  
 namespace TELDETRO
 {
@@ -83,7 +84,7 @@ namespace TELDETRO
             }
 
             //recupereationn de l'ecu a partir de la page
-            string debut = "######################## " + AppState.TestsListView.Designation + " ########################";
+            string debut = "######################## " + AppState.this_test.Designation + " ########################";
             // Padding line for the banner: "#" followed by debut.Length - 2 spaces, one character
             // shorter than debut. For a 50-character debut it is "#" plus 48 spaces.
             string hashtag = "#";
@@ -97,7 +98,7 @@ namespace TELDETRO
             AppState.AppendLog(debut, false);
             AppState.AppendLog(hashtag, false);
             // Matching is by substring on the key column, and the first ECU that matches wins.
-            db1 = AppState.Ecus.Find(ecu => ecu.GetKeyColumn().Contains(AppState.TestsListView.Calculateur));
+            db1 = AppState.Ecus.Find(ecu => ecu.GetKeyColumn().Contains(AppState.this_test.Calculateur));
 
             AppState.AppendLog("       Désignation :        " + db1.GetChannel(), true);
             AppState.AppendLog("        Consigne :            " + db1.GetAddress(), true);
@@ -127,14 +128,14 @@ namespace TELDETRO
             catch { };
             
 
-            titleLabel.Content = AppState.TestsListView.Designation;
+            titleLabel.Content = AppState.this_test.Designation;
             
             //Affichage de la consigne
             StringSplitOptions splitOptions = StringSplitOptions.RemoveEmptyEntries;
             char[] charsToSplit = { '\\' };
             // A backslash in Consigne marks a line break. RemoveEmptyEntries drops empty segments,
             // so "A\B\\C\" shows three lines: A, B, C.
-            string[] words = AppState.TestsListView.Consigne.Split(charsToSplit, splitOptions);
+            string[] words = AppState.this_test.Consigne.Split(charsToSplit, splitOptions);
             consigneTextBox.Clear();
             foreach (string a in words)
             {
@@ -192,26 +193,26 @@ namespace TELDETRO
                 {
                     AppState.ResetInterface();
                     i = i + 1;
-                    AppState.AppendLog("------Demande d'ouverture de diagnostic nbr d'essais : " + i.ToString() + " : " + AppState.TestsListView.Open, true);
+                    AppState.AppendLog("------Demande d'ouverture de diagnostic nbr d'essais : " + i.ToString() + " : " + AppState.this_test.Open, true);
 
-                    AppState.SendCommand(AppState.TestsListView.Open);
+                    AppState.SendCommand(AppState.this_test.Open);
                     AppState.ReadResponseFrame(out t, 500);
                     // Contains, so the reply passes if the expected text appears anywhere in the
                     // frame title.
-                    Is_reponse = (t.title.Contains(AppState.TestsListView.Open_answer));
+                    Is_reponse = (t.title.Contains(AppState.this_test.Open_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t.title, true);
                 }
                 while ((Is_reponse == false) & (i < 5));
 
                 //Relance si type de fonction mauvaise session ou crc
-                if (!Is_reponse & (String.Compare(AppState.TestsListView.Open, "1080") == 0 | String.Compare(AppState.TestsListView.Open, "1081") == 0))
+                if (!Is_reponse & (String.Compare(AppState.this_test.Open, "1080") == 0 | String.Compare(AppState.this_test.Open, "1081") == 0))
                 {
                     // Fallback used only when Open is "1080" or "1081" and got no matching reply:
                     // send the other of the two. "1080" then expects "108150" and "1081" expects
                     // "108051".
                     string txenv2="";
                     string txenvattendu="";
-                    switch(AppState.TestsListView.Open)
+                    switch(AppState.this_test.Open)
                     {
                         case "1080":
                             txenv2 = "1081";
@@ -267,8 +268,13 @@ namespace TELDETRO
 
             MessageBox.Show("Erreur grave dans la gestion de l'ecu. Veuillez débrancher, rebrancher le dispositif puis recommencer.\nSi le problème persiste, contactez le service informatique Contoso.", "Attention", MessageBoxButton.OK, MessageBoxImage.Hand);
             Fermeture_conn();
-            Selection_ECU test2 = new Selection_ECU(true);
-            NavigationService.Navigate(test2);
+            // Called from the workers and the keep-alive timer: the page is built and shown on the UI
+            // thread.
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                Selection_ECU test2 = new Selection_ECU(true);
+                NavigationService.Navigate(test2);
+            }));
           
 
         }
@@ -328,12 +334,12 @@ namespace TELDETRO
                 
                     this.isBusy = true; //initialise le verou
                     AppState.ResetInterface();
-                    AppState.AppendLog("Envoi tester présent :" + AppState.TestsListView.Tester_present, true);
-                    AppState.SendCommand(AppState.TestsListView.Tester_present);
+                    AppState.AppendLog("Envoi tester présent :" + AppState.this_test.Tester_present, true);
+                    AppState.SendCommand(AppState.this_test.Tester_present);
                     bool Is_reponse = false;
                     Bookmark t2;
                     AppState.ReadResponseFrame(out t2, 1000);
-                    Is_reponse = (t2.title.Contains(AppState.TestsListView.Tester_present_answer));
+                    Is_reponse = (t2.title.Contains(AppState.this_test.Tester_present_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t2.title, true);
                     this.isBusy = false; // libère le verou 
                 }
@@ -389,11 +395,11 @@ namespace TELDETRO
                 {
                     AppState.ResetInterface();
                     i = i + 1;
-                    AppState.AppendLog("Envoi demande nbr d'essais : " + i.ToString() + " : " + AppState.TestsListView.Message_OFF, true);
-                    AppState.SendCommand(AppState.TestsListView.Message_OFF);
+                    AppState.AppendLog("Envoi demande nbr d'essais : " + i.ToString() + " : " + AppState.this_test.Message2, true);
+                    AppState.SendCommand(AppState.this_test.Message2);
                     AppState.ReadResponseFrame(out t, 500);
 
-                    Is_reponse = (t.title.Contains(AppState.TestsListView.Message_OFF_answer));
+                    Is_reponse = (t.title.Contains(AppState.this_test.Message2_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
                 } while ((Is_reponse == false) & (i < 5));
 
@@ -404,16 +410,15 @@ namespace TELDETRO
 
                 do
                 {
-                    AppState.Device.CloseInterface();
-
                     //Attente de reception de fin de test
                     i = i + 1;
-                    AppState.AppendLog("Envoi demande de sortie de com nbr d'essais : " + i.ToString() + " : " + AppState.TestsListView.Close, true);
-                    AppState.SendCommand(AppState.TestsListView.Close);
+                    AppState.AppendLog("Envoi demande de sortie de com nbr d'essais : " + i.ToString() + " : " + AppState.this_test.Close, true);
+                    AppState.SendCommand(AppState.this_test.Close);
                     AppState.ReadResponseFrame(out t, 1000);
-                    Is_reponse = (t.title.Contains(AppState.TestsListView.Close_answer));
+                    Is_reponse = (t.title.Contains(AppState.this_test.Close_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
                 } while ((Is_reponse == false) & (i < 5));
+                AppState.Device.Close();
 
             }
             catch { }
@@ -491,7 +496,7 @@ namespace TELDETRO
                 StringSplitOptions splitOptions2 = StringSplitOptions.RemoveEmptyEntries;
                 char[] charsToSplit2 = { '\\' };
                 // Action_result uses the same backslash line breaks as Consigne.
-                string[] words2 = AppState.TestsListView.Action_result.Split(charsToSplit2, splitOptions2);
+                string[] words2 = AppState.this_test.Action_result.Split(charsToSplit2, splitOptions2);
                 consigneTextBox.Clear();
                 foreach (string a in words2)
                 {
@@ -624,13 +629,13 @@ namespace TELDETRO
                 {
                     AppState.ResetInterface();
                     i = i + 1;
-                    AppState.AppendLog("Envoi demande nbr d'essais : " + i + " : " + AppState.TestsListView.Message_ON, true);
-                    AppState.SendCommand(AppState.TestsListView.Message_ON);
+                    AppState.AppendLog("Envoi demande nbr d'essais : " + i + " : " + AppState.this_test.Message, true);
+                    AppState.SendCommand(AppState.this_test.Message);
                     AppState.ReadResponseFrame(out t, 500);
 
-                    Is_reponse = (t.title.Contains(AppState.TestsListView.Message_ON_answer));
+                    Is_reponse = (t.title.Contains(AppState.this_test.Message_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
-                } while ((Is_reponse == false) & (i < 5) & (Is_en_appel = false));
+                } while ((Is_reponse == false) & (i < 5) & (Is_en_appel == false));
                 // Read by fonction_test_fnt on the UI thread after this worker completes.
                 Is_test_OK = Is_reponse;
 
@@ -638,16 +643,16 @@ namespace TELDETRO
                 i = 0;
                 // The hold-on exchange happens only when the test defines it. Its 250 ms replies
                 // never change Is_test_OK.
-                if (AppState.TestsListView.IsHoldOn)
+                if (AppState.this_test.IsHoldOn)
                 {
                     do
                     {
-                        AppState.AppendLog("Envoi demande d'hold on " + i + " : " + AppState.TestsListView.HoldOnMessage, true);
-                        AppState.SendCommand(AppState.TestsListView.HoldOnMessage);
+                        AppState.AppendLog("Envoi demande d'hold on " + i + " : " + AppState.this_test.HoldOnMessage, true);
+                        AppState.SendCommand(AppState.this_test.HoldOnMessage);
                         AppState.ReadResponseFrame(out t, 250);
                         AppState.AppendLog("Résultat " + t.title, true);
-                        Is_reponse = (t.title.Contains(AppState.TestsListView.HoldOnMessage_answer));
-                    } while (Is_reponse & (Is_en_appel = false));
+                        Is_reponse = (t.title.Contains(AppState.this_test.HoldOnMessage_answer));
+                    } while (Is_reponse & (Is_en_appel == false));
                 }
                 
             
@@ -701,13 +706,13 @@ namespace TELDETRO
                     AppState.ResetInterface();
                     i = i + 1;
           
-                    AppState.AppendLog("Envoi demande nbr d'essais : " + i + " : " + AppState.TestsListView.Message_OFF, true);
-                    AppState.SendCommand(AppState.TestsListView.Message_OFF);
+                    AppState.AppendLog("Envoi demande nbr d'essais : " + i + " : " + AppState.this_test.Message2, true);
+                    AppState.SendCommand(AppState.this_test.Message2);
                     AppState.ReadResponseFrame(out t, 1000);
 
-                    Is_reponse = (t.title.Contains(AppState.TestsListView.Message_OFF_answer));
+                    Is_reponse = (t.title.Contains(AppState.this_test.Message2_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
-                } while ((Is_reponse == false) & (i < 5) & (Is_en_appel = false));
+                } while ((Is_reponse == false) & (i < 5) & (Is_en_appel == false));
                 Is_test_OK = Is_reponse;
 
                 this.isBusy = false; //libére le verou

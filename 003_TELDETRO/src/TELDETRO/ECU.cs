@@ -97,5 +97,68 @@ namespace TELDETRO
             EcuController c = Controleur();
             return c == null ? string.Empty : c.GetVersion();
         }
+
+        /// <summary>
+        /// Vrai pour un calculateur déclaré présent (la détection l'a trouvé) : Menu_Select_ECU ne
+        /// liste que ceux-là.
+        /// </summary>
+        public bool getFlagDeclarationPresComposantViaCLIP()
+        {
+            return ECU_ECU_Position_OK;
+        }
+
+        /// <summary>
+        /// Référence d'écran qui choisit le logo de Menu_Select_ECU : le nom du calculateur.
+        /// </summary>
+        public string getRef_Ecran()
+        {
+            return ECU_ECU_Name;
+        }
+
+        /// <summary>
+        /// Modèle et version du véhicule de ce calculateur.
+        /// </summary>
+        public string getCarName()
+        {
+            return AppState.Vehicle.Alias;
+        }
+
+        public string getCarRef()
+        {
+            return AppState.Vehicle.CarModel;
+        }
+
+        /// <summary>
+        /// Equipement du calculateur dans le véhicule : son niveau (variante), son protocole actif
+        /// (version), la version de multiplexage (BSI) et le type d'identification (option), tels que
+        /// Selection_Vehicle_Step2 les a lus.
+        /// </summary>
+        public int get_pEquipementVariante()
+        {
+            return CP_ECU_Level;
+        }
+
+        public int get_pEquipementVersion()
+        {
+            return ECU_Protocol;
+        }
+
+        public int get_pEquipementBSI()
+        {
+            return GENECU_VersMUX;
+        }
+
+        public int get_pEquipementOption()
+        {
+            return GENECU_TypeIDM;
+        }
+
+        /// <summary>
+        /// Protocoles du calculateur, le protocole actif en tête.
+        /// </summary>
+        public List<int> getlisteIDPerfCode()
+        {
+            return ECU_ProtocolList;
+        }
     }
 }

@@ -89,13 +89,13 @@ namespace TELDETRO
         }
 
         /// <summary>
-        /// Fichier de description (ODX) du calculateur actif, qui porte le modèle de véhicule; vide
-        /// tant qu'il n'est pas détecté.
+        /// Fichier de description (ODX) du calculateur actif, qui porte le modèle de véhicule : la
+        /// version du contrôleur détecté; vide tant que la détection ne l'a pas donnée.
         /// </summary>
         public string getActiveEcuFichierOdx()
         {
             EcuController c = Controleur();
-            return c == null ? string.Empty : c.GetVersion();
+            return c == null || c.GetVersion() == null ? string.Empty : c.GetVersion();
         }
 
         /// <summary>

@@ -22,6 +22,6 @@ namespace TELDETRO
         public static string cst_ABS_restart = "Les calculateurs du véhicule n'ont pas encore été détectés. Lancer la détection ?";
         public static string cst_warning = "Attention";
 
-        public static string et171 = "BSI";
+        public static string et171 = "BSI2010";
     }
 }

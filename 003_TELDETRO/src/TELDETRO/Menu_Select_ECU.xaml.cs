@@ -65,7 +65,7 @@ namespace TELDETRO
 				// Uniquement pour les ECU déclarés par CLIP
 					this.value_selected_ECU = new MaClasse_Select_ECU_ListView();
 
-					this.value_selected_ECU.Name = suivantI.get_name();
+					this.value_selected_ECU.Name = suivantI.Get_ECU_Name();
 					string valTemp_0 = suivantI.getRef_Ecran();
 
 					switch (valTemp_0)
@@ -147,7 +147,7 @@ namespace TELDETRO
 			// past the end and throws, so this relies on every shown name coming from that list.
 			do
 			{
-				valueComp = String.Compare(AppState.CarModelEcu[ii].get_name(),this.value_selected_ECU.Name);
+				valueComp = String.Compare(AppState.CarModelEcu[ii].Get_ECU_Name(),this.value_selected_ECU.Name);
 				ii++;
 			}
 			while (valueComp != 0);

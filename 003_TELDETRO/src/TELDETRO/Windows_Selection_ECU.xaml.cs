@@ -140,15 +140,15 @@ namespace TELDETRO
 			{
 				i ++;
 
-			}while(string.Compare(AppState.Ecus[i].GetName(), Global.et171) != 0);
+			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.et171) != 0);
 
-			AppState.TesterAddress= AppState.Ecus[i].GetTesterAddress();
-			AppState.EcuAddress= AppState.Ecus[i].GetEcuAddress();
-			AppState.LastCommand= AppState.Ecus[i].GetLastCommand();
-			AppState.LastResponse= AppState.Ecus[i].GetLastResponse();
-			AppState.ProtocolName= AppState.Ecus[i].GetProtocolName();
-			AppState.ProtocolLabel= AppState.Ecus[i].GetProtocolLabel();
-			AppState.ResponseBuffer= AppState.Ecus[i].GetResponseBuffer();
+			AppState.TesterAddress= AppState.Ecus[i].GetAddress();
+			AppState.EcuAddress= AppState.Ecus[i].GetChannel();
+			AppState.LastCommand= AppState.Ecus[i].GetSource();
+			AppState.LastResponse= AppState.Ecus[i].GetTarget();
+			AppState.ProtocolName= AppState.Ecus[i].GetStatus();
+			AppState.ProtocolLabel= AppState.Ecus[i].GetMode();
+			AppState.ResponseBuffer= AppState.Ecus[i].GetTag();
 
 			if( AppState.IsAutoDetect == false )
 			{
@@ -205,17 +205,17 @@ namespace TELDETRO
 			{
 				i ++;
 
-			}while(string.Compare(AppState.Ecus[i].GetName(), Global.et171) != 0);
+			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.et171) != 0);
 
-			AppState.ConnectionMode = AppState.Ecus[i].GetConnectionMode();
-			AppState.TesterAddress = AppState.Ecus[i].GetTesterAddress();
-			AppState.EcuAddress = AppState.Ecus[i].GetEcuAddress();
-			AppState.LastCommand = AppState.Ecus[i].GetLastCommand();
-			AppState.LastResponse = AppState.Ecus[i].GetLastResponse();
-			AppState.ProtocolName = AppState.Ecus[i].GetProtocolName();
-			AppState.ProtocolLabel = AppState.Ecus[i].GetProtocolLabel();
-			AppState.ResponseBuffer = AppState.Ecus[i].GetResponseBuffer();
-			AppState.CommandBuffer = AppState.Ecus[i].GetCommandBuffer();
+			AppState.ConnectionMode = AppState.Ecus[i].GetProtocol();
+			AppState.TesterAddress = AppState.Ecus[i].GetAddress();
+			AppState.EcuAddress = AppState.Ecus[i].GetChannel();
+			AppState.LastCommand = AppState.Ecus[i].GetSource();
+			AppState.LastResponse = AppState.Ecus[i].GetTarget();
+			AppState.ProtocolName = AppState.Ecus[i].GetStatus();
+			AppState.ProtocolLabel = AppState.Ecus[i].GetMode();
+			AppState.ResponseBuffer = AppState.Ecus[i].GetTag();
+			AppState.CommandBuffer = AppState.Ecus[i].GetCode();
 
 			AppState.AppendLog(Global.it_csp4, false);
 			AppState.AppendLog(Global.wt_csp4, false);

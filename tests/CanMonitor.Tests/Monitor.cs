@@ -96,6 +96,7 @@ namespace CanMonitor.Tests
             Process p = Process.Start(new ProcessStartInfo("python3", Path.Combine(root, "stubs/stn_responder.py") + " " + link) { UseShellExecute = false });
             for (int i = 0; i < 100 && !File.Exists(link); i++)
                 Thread.Sleep(50);
+            Thread.Sleep(300);
             return p;
         }
     }

@@ -40,10 +40,12 @@ namespace CanMonitor.Tests
         public void ReadMsgs_tells_a_full_answer_from_no_answer_and_a_missing_prompt()
         {
             Process adapter = Monitor.StartAdapter(Link);
-            Form_maitre f = Monitor.Open(true, Link, 38400, 6, Program.Interface.STN_Usb_16_bits);
+            // The Bluetooth adapter keeps its speed, so no speed switch takes part here.
+            Form_maitre f = Monitor.Open(true, Link, 38400, 6, Program.Interface.STN_Bluetooth_16bits);
             try
             {
                 Monitor.Press(f, 0);
+                Assert.True(Monitor.Get<bool>(f, "Connect_flag"));
                 Assert.Equal(Form_maitre.SUCCESS, Read(f, "ATE0", 1));
                 Assert.Equal(Form_maitre.ERR_MSG_ELM_NOT_READY, Read(f, null, 1));
                 Assert.Equal(Form_maitre.ERR_FAILED, Read(f, null, 0));

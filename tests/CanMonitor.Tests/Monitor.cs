@@ -94,7 +94,7 @@ namespace CanMonitor.Tests
             File.Delete(link);
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
             Process p = Process.Start(new ProcessStartInfo("python3", Path.Combine(root, "stubs/stn_responder.py") + " " + link) { UseShellExecute = false });
-            for (int i = 0; i < 100 && !File.Exists(link); i++)
+            for (int i = 0; i < 400 && !File.Exists(link); i++)
                 Thread.Sleep(50);
             Thread.Sleep(300);
             return p;

@@ -20,8 +20,9 @@ public class AdapterTests : IDisposable
     {
         string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         adapter = Process.Start(new ProcessStartInfo("python3", Path.Combine(root, "stubs/stn_responder.py") + " " + link) { UseShellExecute = false });
-        for (int i = 0; i < 100 && !File.Exists(link); i++)
+        for (int i = 0; i < 400 && !File.Exists(link); i++)
             Thread.Sleep(50);
+        Thread.Sleep(300);
     }
 
     public void Dispose()

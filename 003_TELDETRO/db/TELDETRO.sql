@@ -51,9 +51,10 @@ CREATE TABLE ECUID (
     WELRATIXLevel TEXT NOT NULL,
     ECUEngineLevel INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL,
-    ECUAirbagLevel INTEGER NOT NULL
+    ECUAirbagLevel INTEGER NOT NULL,
+    ECUDirAssistLevel INTEGER NOT NULL
 );
-INSERT INTO ECUID VALUES ('DEX', 1, 1, 1);
+INSERT INTO ECUID VALUES ('DEX', 1, 1, 1, 1);
 
 -- The protocols of a position are the ProtocolValue of the rows where <Pos>Level = <Pos>.
 CREATE TABLE ECUProtocol (
@@ -61,11 +62,12 @@ CREATE TABLE ECUProtocol (
     WELRATIXLevel INTEGER NOT NULL, WELRATIX INTEGER NOT NULL,
     ECUEngineLevel INTEGER NOT NULL, ECUEngine INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL, ECUABS INTEGER NOT NULL,
-    ECUAirbagLevel INTEGER NOT NULL, ECUAirbag INTEGER NOT NULL
+    ECUAirbagLevel INTEGER NOT NULL, ECUAirbag INTEGER NOT NULL,
+    ECUDirAssistLevel INTEGER NOT NULL, ECUDirAssist INTEGER NOT NULL
 );
-INSERT INTO ECUProtocol VALUES (1, 1, 1, 0, 1, 1, 1, 0, 1);
-INSERT INTO ECUProtocol VALUES (2, 1, 1, 1, 1, 1, 1, 1, 1);
-INSERT INTO ECUProtocol VALUES (3, 0, 1, 1, 1, 0, 1, 1, 1);
+INSERT INTO ECUProtocol VALUES (1, 1, 1, 0, 1, 1, 1, 0, 1, 1, 1);
+INSERT INTO ECUProtocol VALUES (2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1);
+INSERT INTO ECUProtocol VALUES (3, 0, 1, 1, 1, 0, 1, 1, 1, 0, 1);
 
 -- The ECU fitted at each position (<Pos>Level = 1) and the name of its own table.
 CREATE TABLE ECU (
@@ -74,12 +76,14 @@ CREATE TABLE ECU (
     WELRATIXLevel INTEGER NOT NULL DEFAULT 0,
     ECUEngineLevel INTEGER NOT NULL DEFAULT 0,
     ECUABSLevel INTEGER NOT NULL DEFAULT 0,
-    ECUAirbagLevel INTEGER NOT NULL DEFAULT 0
+    ECUAirbagLevel INTEGER NOT NULL DEFAULT 0,
+    ECUDirAssistLevel INTEGER NOT NULL DEFAULT 0
 );
-INSERT INTO ECU VALUES ('752', 'BSI2010', 1, 0, 0, 0);
-INSERT INTO ECU VALUES ('7E0', 'VP37', 0, 1, 0, 0);
-INSERT INTO ECU VALUES ('6AD', 'ABS81', 0, 0, 1, 0);
-INSERT INTO ECU VALUES ('772', 'AIRBAG10', 0, 0, 0, 1);
+INSERT INTO ECU VALUES ('752', 'BSI2010', 1, 0, 0, 0, 0);
+INSERT INTO ECU VALUES ('7E0', 'VP37', 0, 1, 0, 0, 0);
+INSERT INTO ECU VALUES ('6AD', 'ABS81', 0, 0, 1, 0, 0);
+INSERT INTO ECU VALUES ('772', 'AIRBAG10', 0, 0, 0, 1, 0);
+INSERT INTO ECU VALUES ('6B5', 'DAE2010', 0, 0, 0, 0, 1);
 
 -- Fuel tables (named after DetailPromo.Carburant): the protocol level of each position for each
 -- model, 0 when the model has no ECU there.
@@ -88,18 +92,20 @@ CREATE TABLE Diesel (
     WELRATIXLevel INTEGER NOT NULL,
     ECUEngineLevel INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL,
-    ECUAirbagLevel INTEGER NOT NULL
+    ECUAirbagLevel INTEGER NOT NULL,
+    ECUDirAssistLevel INTEGER NOT NULL
 );
-INSERT INTO Diesel VALUES ('WX3', 2, 3, 2, 3);
+INSERT INTO Diesel VALUES ('WX3', 2, 3, 2, 3, 1);
 
 CREATE TABLE Electrique (
     ShortDescrModel TEXT NOT NULL,
     WELRATIXLevel INTEGER NOT NULL,
     ECUEngineLevel INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL,
-    ECUAirbagLevel INTEGER NOT NULL
+    ECUAirbagLevel INTEGER NOT NULL,
+    ECUDirAssistLevel INTEGER NOT NULL
 );
-INSERT INTO Electrique VALUES ('WX5', 2, 0, 1, 2);
+INSERT INTO Electrique VALUES ('WX5', 2, 0, 1, 2, 0);
 
 -- One table per ECU (ECU.CP_ECU_Name): its identification per protocol level.
 CREATE TABLE BSI2010 (
@@ -140,6 +146,15 @@ CREATE TABLE AIRBAG10 (
 );
 INSERT INTO AIRBAG10 VALUES (2, 2, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00');
 INSERT INTO AIRBAG10 VALUES (3, 3, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00');
+
+CREATE TABLE DAE2010 (
+    ECUDirAssistLevel INTEGER NOT NULL,
+    VersIPCAN INTEGER, VersIPCCAN INTEGER, VersVP37SDir INTEGER, VersMUX INTEGER,
+    TypeIDM INTEGER, TypeIDP INTEGER, TypeIDF INTEGER,
+    VendorIDM INTEGER, VendorIDP INTEGER, VendorIDF INTEGER,
+    Identification TEXT, Faults TEXT, Parameters TEXT
+);
+INSERT INTO DAE2010 VALUES (1, 1, 0, 2, 0, 80, 81, 82, 5, 5, 5, '21 80', '18 00 FF 00', '21 D0');
 
 -- issue 6
 -- DTC_Generic: the fault-code page of each ECU (ECU.CP_ECU_Name) and the key of its row in the
@@ -271,7 +286,8 @@ INSERT INTO Description_Software VALUES (1, 'B', '04', '10 C0', '50 C0', '21 FE'
 -- issue 7
 -- Menu_Actions (Strings.LANG_MENU_ACTIONS_SQLLOADER): the actions offered, Calculateur being the ECU
 -- position (ECUID column without "Level"); Action_Name_Can/Uds name the row of Table_Name (titre)
--- used on that protocol, 'NULL' when there is none.
+-- used on that protocol, 'NULL' when there is none. Entretien takes the row of ID 12000, whose
+-- Protocol chooses its requests in utils_sum_up_tmp.
 CREATE TABLE SELECT_ACTION (
     ID INTEGER NOT NULL,
     Designation TEXT NOT NULL,
@@ -280,12 +296,13 @@ CREATE TABLE SELECT_ACTION (
     Table_Name TEXT NOT NULL,
     Action_Name_Can TEXT NOT NULL,
     Action_Name_Uds TEXT NOT NULL,
-    Action_Name_Kwp TEXT NOT NULL
+    Action_Name_Kwp TEXT NOT NULL,
+    Protocol TEXT NOT NULL
 );
-INSERT INTO SELECT_ACTION VALUES (1, 'Régénération du filtre à particules', 'ECUEngine', 'Diesel', 'ACTION_COMMANDES', 'REGEN_FAP', 'REGEN_FAP_UDS', 'NULL');
-INSERT INTO SELECT_ACTION VALUES (2, 'Codage des injecteurs', 'ECUEngine', 'Diesel', 'ACTION_COMMANDES', 'INJECTOR_CODING', 'INJECTOR_CODING_NEW', 'NULL');
-INSERT INTO SELECT_ACTION VALUES (3, 'Remise à zéro de l''entretien', 'WELRATIX', 'Tous', 'ACTION_COMMANDES', 'RESET_ENTRETIEN', 'RESET_ENTRETIEN', 'NULL');
-INSERT INTO SELECT_ACTION VALUES (4, 'Codage de l''autoradio', 'ECURadio', 'Tous', 'ACTION_COMMANDES', 'RADIO_CODING', 'NULL', 'NULL');
+INSERT INTO SELECT_ACTION VALUES (1, 'Régénération du filtre à particules', 'ECUEngine', 'Diesel', 'ACTION_COMMANDES', 'REGEN_FAP', 'REGEN_FAP_UDS', 'NULL', '1');
+INSERT INTO SELECT_ACTION VALUES (2, 'Codage des injecteurs', 'ECUEngine', 'Diesel', 'ACTION_COMMANDES', 'INJECTOR_CODING', 'INJECTOR_CODING_NEW', 'NULL', '1');
+INSERT INTO SELECT_ACTION VALUES (12000, 'Remise à zéro de l''entretien', 'WELRATIX', 'Tous', 'ACTION_COMMANDES', 'RESET_ENTRETIEN', 'RESET_ENTRETIEN', 'NULL', '1');
+INSERT INTO SELECT_ACTION VALUES (4, 'Codage de l''autoradio', 'ECURadio', 'Tous', 'ACTION_COMMANDES', 'RADIO_CODING', 'NULL', 'NULL', '1');
 
 -- The frames of each action (Menu_Actions, then Action_Generic / TelecodageInjecteur /
 -- TelecodageAutoradio): requests and the text their answer must contain; 'NULL' = no such step.
@@ -308,9 +325,9 @@ INSERT INTO ACTION_COMMANDES VALUES ('INJECTOR_CODING', '10 C0', '50 C0', '10 81
 INSERT INTO ACTION_COMMANDES VALUES ('INJECTOR_CODING_NEW', '10 03', '50 03', '10 01', '50 01', '3E 00', '7E 00', '2E 04 10', '6E 04 10', 1, 'Contact mis, moteur arrêté\Saisir le code gravé sur l''injecteur', '22 04 10', '62 04 10', '27 01', '67 01', 0, 'NULL', 'NULL', '', 0, 0, 0);
 INSERT INTO ACTION_COMMANDES VALUES ('RADIO_CODING', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '3B 20', '7B 20', 1, 'Autoradio allumé\Saisir le code de la carte autoradio', 'NULL', 'NULL', 'NULL', 'NULL', 0, 'NULL', 'NULL', 'Eteindre puis rallumer l''autoradio', 0, 0, 0);
 
--- Entretien: the requests of the maintenance reset for the protocol of the maintenance ECU (its
--- controller's tag). Action_Name_Can is the text the answer must contain, '0' = the request's
--- service + 0x40; Action_Name_Uds is logged as the wake-up step, Action_Name_Kwp as the label.
+-- Entretien: the requests of the maintenance reset for the protocol of its action row.
+-- Action_Name_Can is the text the answer must contain, '0' = the request's service + 0x40;
+-- Action_Name_Uds is logged as the wake-up step, Action_Name_Kwp as the label.
 CREATE TABLE utils_sum_up_tmp (
     ID INTEGER NOT NULL,
     Calculateur TEXT NOT NULL,

@@ -173,20 +173,10 @@ public sealed class Record
 		}
 		SQLiteCommand sqliteCommand = new SQLiteCommand();
 		sqliteCommand.CommandText = StringTable.lo(-1675281213) + this.Id + StringTable.lo(-1675236530);
-		// This uses the shared connection AppState.DbConnection. A failure of this first query
-		// (no connection, no such table) gets the failure Title, like the second one below.
+		// This uses the shared connection AppState.DbConnection. This first query runs outside any
+		// try, so its exceptions leave the constructor.
 		sqliteCommand.Connection = AppState.DbConnection;
-		SQLiteDataReader sqliteDataReader;
-		try
-		{
-			sqliteDataReader = sqliteCommand.ExecuteReader();
-		}
-		catch
-		{
-			this.Title = StringTable.lo(-1675281050);
-			this.Found = false;
-			return;
-		}
+		SQLiteDataReader sqliteDataReader = sqliteCommand.ExecuteReader();
 		// This pass only checks whether any row exists. The reader is closed and the same query
 		// runs again before any field is read.
 		bool flag = sqliteDataReader != null && sqliteDataReader.HasRows;

@@ -80,13 +80,15 @@ public class ActionsTests : IDisposable
     }
 
     [Fact]
-    public void MaintenanceReset_TakesTheRequestsOfTheMaintenanceEcuProtocol()
+    public void MaintenanceReset_TakesTheRequestsOfItsActionRowProtocol()
     {
-        // Entretien.on_btStopEntretien_Click, then the query of its worker.
-        AppState.Ecus.Add(Detected("ECUEngineLevel", "7E0", "CAN", "3", true));
-        AppState.Ecus.Add(Detected("WELRATIXLevel", "12000", "CAN", "1", true));
-        int index = AppState.Ecus.FindIndex(c => string.Compare(c.GetDeviceName(), "12000") == 0);
-        AppState.ResponseBuffer = AppState.Ecus[index].GetTag();
+        // Menu_Actions.worker_DoWork reads the rows, Entretien.on_btStopEntretien_Click takes the
+        // protocol of the row of ID 12000, then its worker runs the query.
+        Run(Strings.LANG_MENU_ACTIONS_SQLLOADER);
+        while (AppState.DbReader.Read())
+            if (AppState.ReadIntField(Strings.LANG_ID_STR).ToString() == "12000")
+                AppState.ResponseBuffer = AppState.ReadStringField(Strings.LANG_PROTOCOL_STR);
+        AppState.DbReader.Close();
         Run("SELECT * , ifnull(pending_reason , '--') as pending_reasonP FROM utils_sum_up_tmp WHERE ((Action_Name ='SysNameISO' OR Action_Name ='SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC) AND (baby_hawk_mode =0 OR baby_hawk_mode is NULL)) OR ((Action_Name <>'SysNameISO' AND Action_Name <>'SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC))", "@protocol", AppState.ResponseBuffer);
         List<string> requests = new List<string>();
         List<bool> forced = new List<bool>();

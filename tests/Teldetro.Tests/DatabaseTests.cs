@@ -108,7 +108,7 @@ public class DatabaseTests : IDisposable
             foreach (DataRow row in AppState.DbReader.GetSchemaTable().Rows)
                 if (row["ColumnName"].ToString().Contains("Level"))
                     positions.Add(row["ColumnName"].ToString());
-        Assert.Equal(new[] { "WELRATIXLevel", "ECUEngineLevel", "ECUABSLevel", "ECUAirbagLevel" }, positions);
+        Assert.Equal(new[] { "WELRATIXLevel", "ECUEngineLevel", "ECUABSLevel", "ECUAirbagLevel", "ECUDirAssistLevel" }, positions);
 
         AppState.DbCommand.CommandText = "SELECT ProtocolValue FROM ECUProtocol WHERE ECUEngineLevel=ECUEngine";
         var protocols = new List<int>();

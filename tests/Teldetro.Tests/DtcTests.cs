@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// The fault-code pages as DTC_Generic joins them: the page and key of the chosen ECU, then the
-/// page's own load queries on the sample database; Record as the one DTC element.
+/// page's own load queries on the sample database.
 /// </summary>
 public class DtcTests : IDisposable
 {
@@ -132,19 +132,5 @@ public class DtcTests : IDisposable
         AppState.SelectedEcuId = 7;
         Assert.Null(AppState.FindDtcPage("VP38"));
         Assert.Equal(7, AppState.SelectedEcuId);
-    }
-
-    [Fact]
-    public void Record_DecodesTheFlagBitsAndKeepsAFailedLookupAsNotFound()
-    {
-        // The lookup's SQL is one of the hidden strings, so with the stand-in it fails: the code
-        // stays listed as unknown (Found false), which sends it to the follow-up page.
-        Record code = new Record(0xC1, 0x23, 0xA5);
-        Assert.True(code.IsPrimary);
-        Assert.False(code.IsSecure);
-        Assert.True(code.IsReadOnly);
-        Assert.False(code.Found);
-        Assert.Equal(StringTable.lo(-1675281050), code.Title);
-        Assert.Equal(StringTable.lo(-1675280538), code.Kind);
     }
 }

@@ -36,6 +36,11 @@ namespace TELDETRO
             AppState.DbCommand = new SQLiteCommand(AppState.DbConnection);
             string pageName = AppState.FindDtcPage(ecuName);
             AppState.AppendLog("DTC_Generic : " + ecuName + " => " + pageName + " (" + AppState.SelectedEcuId.ToString() + ")", false);
+            // Requests go to the chosen ECU: the airbag, BSI and power-steering pages have no
+            // address in their tables, the engine and ABS pages set theirs again.
+            ECU ecu = AppState.CarModelEcu.Find(c => c.ECU_ECU_Name == ecuName);
+            if (ecu != null)
+                AppState.InitDiagMode(ecu.ECU_ECU_Address, string.Empty);
             Page next;
             switch (pageName)
             {

@@ -74,15 +74,15 @@ namespace TELDETRO
                     lastOne = NavigationService.RemoveBackEntry();                    
                 }
             }
-            // Linear search for the entry whose name is "12000". The loop has no bound of its own,
-            // so Ecus must contain such an entry. '\x2' is char code 2, equal to the int 2, so the
-            // loop runs until a match sets Not_Implemented to 0.
+            // Linear search for the action row whose ID is 12000, among those Menu_Actions read.
+            // The loop has no bound of its own, so the list must contain such a row. '\x2' is char
+            // code 2, equal to the int 2, so the loop runs until a match sets Not_Implemented to 0.
             int Index = -1;
             int Not_Implemented = 2;
             do
             {
                 Index++;
-                if (0 == String.Compare(AppState.Ecus[Index].GetDeviceName(), "12000"))
+                if (0 == String.Compare(AppState.ActionList[Index].ID.ToString(), "12000"))
                 {
                     Not_Implemented = 0;
                 }
@@ -91,15 +91,15 @@ namespace TELDETRO
                     Not_Implemented = 2;
                 }
             } while ('\x2' == Not_Implemented);
-            // These copies are read later. ResponseBuffer receives the entry's protocol (its tag)
-            // and becomes the query's @protocol parameter.
-            AppState.TesterAddress = AppState.Ecus[Index].GetAddress();
-            AppState.EcuAddress = AppState.Ecus[Index].GetChannel();
-            AppState.LastCommand = AppState.Ecus[Index].GetSource();
-            AppState.LastResponse = AppState.Ecus[Index].GetTarget();
-            AppState.ProtocolName = AppState.Ecus[Index].GetStatus();
-            AppState.ProtocolLabel = AppState.Ecus[Index].GetMode();
-            AppState.ResponseBuffer = AppState.Ecus[Index].GetTag();
+            // These copies are read later. ResponseBuffer receives the row's Protocol and
+            // becomes the query's @protocol parameter.
+            AppState.TesterAddress = AppState.ActionList[Index].Designation;
+            AppState.EcuAddress = AppState.ActionList[Index].Calculateur;
+            AppState.LastCommand = AppState.ActionList[Index].Carburant;
+            AppState.LastResponse = AppState.ActionList[Index].Table_Name;
+            AppState.ProtocolName = AppState.ActionList[Index].Action_Name;
+            AppState.ProtocolLabel = AppState.ActionList[Index].Consigne;
+            AppState.ResponseBuffer = AppState.ActionList[Index].Protocol;
             AppState.WriteBoxedLine("SESSION STOPPEE PAR L'UTILISATEUR\r\nInterruption en cours de l'entretien");
             AppState.AppendLog("\r\n" + AppState.Vehicle.CarModelGroup + AppState.Vehicle.CarModel, true);
             AppState.AppendLog("Designation : " + AppState.TesterAddress, true);

@@ -75,6 +75,7 @@ namespace TELDETRO
             // even when the same page instance is shown again.
             ma_liste_actions = new List<MaClasse_Select_Menu_Actions_ListView>();
             ma_liste_actions_brute = new List<MaClasse_Select_Menu_Actions_ListView>();
+            AppState.ActionList = ma_liste_actions_brute;
             ma_liste_actions_filtree = new List<MaClasse_Select_Menu_Actions_ListView>();
 
             // Clears rows from a previous load before the worker fills the table again.
@@ -397,6 +398,7 @@ namespace TELDETRO
                     data.Action_Name_Can = AppState.ReadStringField(Strings.LANG_ACTIONNAME_CAN_STR);
                     data.Action_Name_Uds = AppState.ReadStringField(Strings.LANG_ACTIONNAME_UDS_STR);
                     data.Action_Name_Kwp = AppState.ReadStringField(Strings.LANG_ACTIONNAME_KWP_STR);
+                    data.Protocol = AppState.ReadStringField(Strings.LANG_PROTOCOL_STR);
                     ma_liste_actions_brute.Add(data);
                 }
                 AppState.DbReader.Close();

@@ -10,7 +10,7 @@ namespace TELDETRO
     public static class Strings
     {
         #region Requêtes et colonnes
-        public const string LANG_MENU_ACTIONS_SQLLOADER = "SELECT ID, Designation, Calculateur, Carburant, Table_Name, Action_Name_Can, Action_Name_Uds, Action_Name_Kwp FROM SELECT_ACTION";
+        public const string LANG_MENU_ACTIONS_SQLLOADER = "SELECT ID, Designation, Calculateur, Carburant, Table_Name, Action_Name_Can, Action_Name_Uds, Action_Name_Kwp, Protocol FROM SELECT_ACTION";
         public const string LANG_ID_STR = "ID";
         public const string LANG_DESIGNATION_STR = "Designation";
         public const string LANG_CALCULATEUR_STR = "Calculateur";
@@ -19,6 +19,7 @@ namespace TELDETRO
         public const string LANG_ACTIONNAME_CAN_STR = "Action_Name_Can";
         public const string LANG_ACTIONNAME_UDS_STR = "Action_Name_Uds";
         public const string LANG_ACTIONNAME_KWP_STR = "Action_Name_Kwp";
+        public const string LANG_PROTOCOL_STR = "Protocol";
         /// <summary>
         /// Marque "pas de commande" dans les colonnes d'action, et nom provisoire d'une ligne.
         /// </summary>

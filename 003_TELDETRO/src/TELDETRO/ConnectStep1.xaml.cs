@@ -6,10 +6,11 @@ using EcuCommunication;
 namespace TELDETRO
 {
     /// <summary>
-    /// Logique d'interaction pour ConnectStep1.xaml : premier pas de l'interface STN Bluetooth. Le port
-    /// série de l'interface appairée est choisi dans la liste, puis UsbEtape4 la recherche.
+    /// Logique d'interaction pour ConnectStep1.xaml : premier pas des interfaces STN et BTM
+    /// Bluetooth. Le port série de l'interface appairée est choisi dans la liste, puis UsbEtape4 la
+    /// recherche.
     /// </summary>
-    public sealed partial class ConnectStep1 : Page
+    public partial class ConnectStep1 : Page
     {
         public ConnectStep1()
         {

@@ -1,44 +1,14 @@
-using System;
-using System.Windows;
-using System.Windows.Controls;
-using EcuCommunication;
-
 namespace TELDETRO
 {
     /// <summary>
-    /// Logique d'interaction pour Connect_BTM_Bluetooth_Step1.xaml : premier pas de l'interface BTM Bluetooth. Le port
-    /// série de l'interface appairée est choisi dans la liste, puis UsbEtape4 la recherche.
+    /// Premier pas de l'interface BTM Bluetooth : la page de ConnectStep1, à son nom.
     /// </summary>
-    public sealed partial class Connect_BTM_Bluetooth_Step1 : Page
+    public sealed class Connect_BTM_Bluetooth_Step1 : ConnectStep1
     {
         public Connect_BTM_Bluetooth_Step1()
         {
-            InitializeComponent();
+            headerLabel.Content = "BTM Bluetooth";
+            instructionText.Text = "Appairez l'interface BTM Bluetooth dans Windows et branchez-la sur le véhicule contact mis, puis choisissez son port COM.";
         }
-
-        private void Page_Loaded(object sender, RoutedEventArgs e)
-        {
-            AppState.InterfaceNames = System.IO.Ports.SerialPort.GetPortNames();
-            portComboBox.ItemsSource = AppState.InterfaceNames;
-            // The last port listed is proposed, as UsbEtape1 takes it for a new device.
-            portComboBox.SelectedIndex = AppState.InterfaceNames.Length - 1;
-        }
-        #region //////////////////////////////////Programmation evenements boutons//////////////////////
-        private void Cliquer(object sender, RoutedEventArgs e)
-        {
-            // No port: the adapter is not paired, which DialogBluetoothProblem explains.
-            if (portComboBox.SelectedItem == null)
-            {
-                DialogBluetoothProblem dialog = new DialogBluetoothProblem();
-                dialog.ShowDialog();
-                return;
-            }
-            AppState.TempFolder = (string)portComboBox.SelectedItem;
-            AppState.AppendLog("Device connected on" + " " + AppState.TempFolder, false);
-            AppState.StartTicks = DateTime.Now.Ticks;
-            UsbEtape4 test = new UsbEtape4();
-            NavigationService.Navigate(test);
-        }
-        #endregion ////////////////////////////////////FIN////////////////////////////////////////
     }
 }

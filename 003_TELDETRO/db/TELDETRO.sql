@@ -52,9 +52,10 @@ CREATE TABLE ECUID (
     ECUEngineLevel INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL,
     ECUAirbagLevel INTEGER NOT NULL,
-    ECUDirAssistLevel INTEGER NOT NULL
+    ECUDirAssistLevel INTEGER NOT NULL,
+    ECURadioLevel INTEGER NOT NULL
 );
-INSERT INTO ECUID VALUES ('DEX', 1, 1, 1, 1);
+INSERT INTO ECUID VALUES ('DEX', 1, 1, 1, 1, 1);
 
 -- The protocols of a position are the ProtocolValue of the rows where <Pos>Level = <Pos>.
 CREATE TABLE ECUProtocol (
@@ -63,11 +64,12 @@ CREATE TABLE ECUProtocol (
     ECUEngineLevel INTEGER NOT NULL, ECUEngine INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL, ECUABS INTEGER NOT NULL,
     ECUAirbagLevel INTEGER NOT NULL, ECUAirbag INTEGER NOT NULL,
-    ECUDirAssistLevel INTEGER NOT NULL, ECUDirAssist INTEGER NOT NULL
+    ECUDirAssistLevel INTEGER NOT NULL, ECUDirAssist INTEGER NOT NULL,
+    ECURadioLevel INTEGER NOT NULL, ECURadio INTEGER NOT NULL
 );
-INSERT INTO ECUProtocol VALUES (1, 1, 1, 0, 1, 1, 1, 0, 1, 1, 1);
-INSERT INTO ECUProtocol VALUES (2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1);
-INSERT INTO ECUProtocol VALUES (3, 0, 1, 1, 1, 0, 1, 1, 1, 0, 1);
+INSERT INTO ECUProtocol VALUES (1, 1, 1, 0, 1, 1, 1, 0, 1, 1, 1, 1, 1);
+INSERT INTO ECUProtocol VALUES (2, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 0, 1);
+INSERT INTO ECUProtocol VALUES (3, 0, 1, 1, 1, 0, 1, 1, 1, 0, 1, 0, 1);
 
 -- The ECU fitted at each position (<Pos>Level = 1) and the name of its own table.
 CREATE TABLE ECU (
@@ -77,13 +79,15 @@ CREATE TABLE ECU (
     ECUEngineLevel INTEGER NOT NULL DEFAULT 0,
     ECUABSLevel INTEGER NOT NULL DEFAULT 0,
     ECUAirbagLevel INTEGER NOT NULL DEFAULT 0,
-    ECUDirAssistLevel INTEGER NOT NULL DEFAULT 0
+    ECUDirAssistLevel INTEGER NOT NULL DEFAULT 0,
+    ECURadioLevel INTEGER NOT NULL DEFAULT 0
 );
-INSERT INTO ECU VALUES ('752', 'BSI2010', 1, 0, 0, 0, 0);
-INSERT INTO ECU VALUES ('7E0', 'VP37', 0, 1, 0, 0, 0);
-INSERT INTO ECU VALUES ('6AD', 'ABS81', 0, 0, 1, 0, 0);
-INSERT INTO ECU VALUES ('772', 'AIRBAG10', 0, 0, 0, 1, 0);
-INSERT INTO ECU VALUES ('6B5', 'DAE2010', 0, 0, 0, 0, 1);
+INSERT INTO ECU VALUES ('752', 'BSI2010', 1, 0, 0, 0, 0, 0);
+INSERT INTO ECU VALUES ('7E0', 'VP37', 0, 1, 0, 0, 0, 0);
+INSERT INTO ECU VALUES ('6AD', 'ABS81', 0, 0, 1, 0, 0, 0);
+INSERT INTO ECU VALUES ('772', 'AIRBAG10', 0, 0, 0, 1, 0, 0);
+INSERT INTO ECU VALUES ('762', 'DAE2010', 0, 0, 0, 0, 1, 0);
+INSERT INTO ECU VALUES ('7A0', 'RD45', 0, 0, 0, 0, 0, 1);
 
 -- Fuel tables (named after DetailPromo.Carburant): the protocol level of each position for each
 -- model, 0 when the model has no ECU there.
@@ -93,9 +97,10 @@ CREATE TABLE Diesel (
     ECUEngineLevel INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL,
     ECUAirbagLevel INTEGER NOT NULL,
-    ECUDirAssistLevel INTEGER NOT NULL
+    ECUDirAssistLevel INTEGER NOT NULL,
+    ECURadioLevel INTEGER NOT NULL
 );
-INSERT INTO Diesel VALUES ('WX3', 2, 3, 2, 3, 1);
+INSERT INTO Diesel VALUES ('WX3', 2, 3, 2, 3, 1, 1);
 
 CREATE TABLE Electrique (
     ShortDescrModel TEXT NOT NULL,
@@ -103,19 +108,21 @@ CREATE TABLE Electrique (
     ECUEngineLevel INTEGER NOT NULL,
     ECUABSLevel INTEGER NOT NULL,
     ECUAirbagLevel INTEGER NOT NULL,
-    ECUDirAssistLevel INTEGER NOT NULL
+    ECUDirAssistLevel INTEGER NOT NULL,
+    ECURadioLevel INTEGER NOT NULL
 );
-INSERT INTO Electrique VALUES ('WX5', 2, 0, 1, 2, 0);
+INSERT INTO Electrique VALUES ('WX5', 2, 0, 1, 2, 0, 1);
 
--- One table per ECU (ECU.CP_ECU_Name): its identification per protocol level.
+-- One table per ECU (ECU.CP_ECU_Name): its identification per protocol level, and its description
+-- file, whose name holds the models it serves (Menu_Tests).
 CREATE TABLE BSI2010 (
     WELRATIXLevel INTEGER NOT NULL,
     VersIPCAN INTEGER, VersIPCCAN INTEGER, VersVP37SDir INTEGER, VersMUX INTEGER,
     TypeIDM INTEGER, TypeIDP INTEGER, TypeIDF INTEGER,
     VendorIDM INTEGER, VendorIDP INTEGER, VendorIDF INTEGER,
-    Identification TEXT, Faults TEXT, Parameters TEXT
+    Identification TEXT, Faults TEXT, Parameters TEXT, FichierOdx TEXT
 );
-INSERT INTO BSI2010 VALUES (2, 4, 2, 0, 7, 16, 17, 18, 1, 1, 1, '21 80', '17 FF 00', '21 A0');
+INSERT INTO BSI2010 VALUES (2, 4, 2, 0, 7, 16, 17, 18, 1, 1, 1, '21 80', '17 FF 00', '21 A0', 'KWP_CAN_BSI2010_WX3_WX5');
 
 CREATE TABLE VP37 (
     ECUEngineLevel INTEGER NOT NULL,
@@ -123,38 +130,47 @@ CREATE TABLE VP37 (
     TypeIDM INTEGER, TypeIDP INTEGER, TypeIDF INTEGER,
     VendorIDM INTEGER, VendorIDP INTEGER, VendorIDF INTEGER,
     VersVP37 INTEGER, TypeVP37 INTEGER,
-    Identification TEXT, Faults TEXT, Parameters TEXT
+    Identification TEXT, Faults TEXT, Parameters TEXT, FichierOdx TEXT
 );
-INSERT INTO VP37 VALUES (3, 3, 1, 5, 0, 32, 33, 34, 2, 2, 2, 37, 1, '22 F1 90', '19 02 FF', '22 F4 0D');
+INSERT INTO VP37 VALUES (3, 3, 1, 5, 0, 32, 33, 34, 2, 2, 2, 37, 1, '22 F1 90', '19 02 FF', '22 F4 0D', 'UDS_CAN_VP37_WX3');
 
 CREATE TABLE ABS81 (
     ECUABSLevel INTEGER NOT NULL,
     VersIPCAN INTEGER, VersIPCCAN INTEGER, VersVP37SDir INTEGER, VersMUX INTEGER,
     TypeIDM INTEGER, TypeIDP INTEGER, TypeIDF INTEGER,
     VendorIDM INTEGER, VendorIDP INTEGER, VendorIDF INTEGER,
-    Identification TEXT, Faults TEXT, Parameters TEXT
+    Identification TEXT, Faults TEXT, Parameters TEXT, FichierOdx TEXT
 );
-INSERT INTO ABS81 VALUES (1, 1, 0, 0, 2, 48, 49, 50, 3, 3, 3, '21 80', '17 FF 00', '21 C0');
-INSERT INTO ABS81 VALUES (2, 2, 1, 0, 2, 48, 49, 50, 3, 3, 3, '21 80', '17 FF 00', '21 C0');
+INSERT INTO ABS81 VALUES (1, 1, 0, 0, 2, 48, 49, 50, 3, 3, 3, '21 80', '17 FF 00', '21 C0', 'KWP_CAN_ABS81_WX3_WX5');
+INSERT INTO ABS81 VALUES (2, 2, 1, 0, 2, 48, 49, 50, 3, 3, 3, '21 80', '17 FF 00', '21 C0', 'KWP_CAN_ABS81_WX3_WX5');
 
 CREATE TABLE AIRBAG10 (
     ECUAirbagLevel INTEGER NOT NULL,
     VersIPCAN INTEGER, VersIPCCAN INTEGER, VersVP37SDir INTEGER, VersMUX INTEGER,
     TypeIDM INTEGER, TypeIDP INTEGER, TypeIDF INTEGER,
     VendorIDM INTEGER, VendorIDP INTEGER, VendorIDF INTEGER,
-    Identification TEXT, Faults TEXT, Parameters TEXT
+    Identification TEXT, Faults TEXT, Parameters TEXT, FichierOdx TEXT
 );
-INSERT INTO AIRBAG10 VALUES (2, 2, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00');
-INSERT INTO AIRBAG10 VALUES (3, 3, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00');
+INSERT INTO AIRBAG10 VALUES (2, 2, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00', 'UDS_CAN_AIRBAG10_WX3_WX5');
+INSERT INTO AIRBAG10 VALUES (3, 3, 1, 0, 3, 64, 65, 66, 4, 4, 4, '22 F1 80', '19 02 09', '22 D4 00', 'UDS_CAN_AIRBAG10_WX3_WX5');
 
 CREATE TABLE DAE2010 (
     ECUDirAssistLevel INTEGER NOT NULL,
     VersIPCAN INTEGER, VersIPCCAN INTEGER, VersVP37SDir INTEGER, VersMUX INTEGER,
     TypeIDM INTEGER, TypeIDP INTEGER, TypeIDF INTEGER,
     VendorIDM INTEGER, VendorIDP INTEGER, VendorIDF INTEGER,
-    Identification TEXT, Faults TEXT, Parameters TEXT
+    Identification TEXT, Faults TEXT, Parameters TEXT, FichierOdx TEXT
 );
-INSERT INTO DAE2010 VALUES (1, 1, 0, 2, 0, 80, 81, 82, 5, 5, 5, '21 80', '18 00 FF 00', '21 D0');
+INSERT INTO DAE2010 VALUES (1, 1, 0, 2, 0, 80, 81, 82, 5, 5, 5, '21 80', '18 00 FF 00', '21 D0', 'KWP_CAN_DAE2010_WX3');
+
+CREATE TABLE RD45 (
+    ECURadioLevel INTEGER NOT NULL,
+    VersIPCAN INTEGER, VersIPCCAN INTEGER, VersVP37SDir INTEGER, VersMUX INTEGER,
+    TypeIDM INTEGER, TypeIDP INTEGER, TypeIDF INTEGER,
+    VendorIDM INTEGER, VendorIDP INTEGER, VendorIDF INTEGER,
+    Identification TEXT, Faults TEXT, Parameters TEXT, FichierOdx TEXT
+);
+INSERT INTO RD45 VALUES (1, 1, 0, 0, 0, 96, 97, 98, 6, 6, 6, '21 80', '18 00 FF 00', '21 E0', 'KWP_CAN_RD45_WX3_WX5');
 
 -- issue 6
 -- DTC_Generic: the fault-code page of each ECU (ECU.CP_ECU_Name) and the key of its row in the
@@ -196,6 +212,7 @@ INSERT INTO protocols VALUES (1, '81', '7F 81', '10 C0', '50 C0', '67 01', '27 0
     '8A 00', '1A 80', '1A 91', '14 FF 00', '54 FF 00', '31 01', '71 01', '4A', '8A');
 
 -- dtc_Abs (ABS, UDS): the ECU (Id = Ecu_Id) and its exchange set (UDS_log.Id = Id_log_UDS).
+-- The fault read answers "58 <count> <3 bytes per code>".
 CREATE TABLE UDS_ECU (
     Id INTEGER NOT NULL,
     Starting_session_UDS TEXT NOT NULL,
@@ -215,7 +232,7 @@ CREATE TABLE UDS_log (
     Read_battery_volt_req_UDS_log TEXT NOT NULL, Read_battery_volt_rep_UDS_log TEXT NOT NULL,
     Read_ReplVolt_req_UDS_log TEXT NOT NULL, Read_ReplVolt_rep_UDS_log TEXT NOT NULL
 );
-INSERT INTO UDS_log VALUES (1, '6AD', '68D', '19 02 09', '59', '14 FF FF FF', '54', '10 03', '50 03', '10 01',
+INSERT INTO UDS_log VALUES (1, '6AD', '6B5', '18 00 FF 00', '58', '14 FF 00', '54', '10 03', '50 03', '10 01',
     '3E 00', '7E 00', '22 D4 0C', '62 D4 0C', '22 D4 0D', '62 D4 0D');
 
 -- dtc_Airbag: the ECU (ID = Ecu_Id), its document and protocol, and its requests (DB_ECU.ID = ID_ECU).
@@ -362,8 +379,8 @@ CREATE TABLE SELECT_TEST (
     Kwp TEXT NOT NULL
 );
 INSERT INTO SELECT_TEST VALUES (1, 'Feux de détresse', 'WELRATIX', 'All', 'TEST_COMMANDES', 'FEUX_DETRESSE', 'FEUX_DETRESSE_UDS', 'NAME');
-INSERT INTO SELECT_TEST VALUES (2, 'Groupe motoventilateur', 'ECUEngine', 'Diesel', 'TEST_COMMANDES', 'GMV', 'NAME', 'NAME');
-INSERT INTO SELECT_TEST VALUES (3, 'Essuie-vitre arrière', 'BCM_REAR', 'All', 'TEST_COMMANDES', 'ESSUIE_AR', 'ESSUIE_AR', 'NAME');
+INSERT INTO SELECT_TEST VALUES (2, 'Groupe motoventilateur', 'ECUEngine', 'Diesel', 'TEST_COMMANDES', 'GMV', 'GMV_UDS', 'NAME');
+INSERT INTO SELECT_TEST VALUES (3, 'Essuie-vitre arrière', 'WELRATIX', 'All', 'TEST_COMMANDES', 'ESSUIE_AR', 'ESSUIE_AR', 'NAME');
 
 -- The frames of each test (Test_Generic): on (Message_ON), off (Message_OFF), tester present,
 -- with an optional hold-on repeated while its answer comes back.
@@ -382,4 +399,5 @@ CREATE TABLE TEST_COMMANDES (
 INSERT INTO TEST_COMMANDES VALUES ('FEUX_DETRESSE', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '30 A1 03 01', '70 A1 03', '30 A1 00', '70 A1 00', 'Contact mis\Valider pour allumer les feux de détresse', 'Les feux de détresse clignotent\Valider pour les éteindre', NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL);
 INSERT INTO TEST_COMMANDES VALUES ('FEUX_DETRESSE_UDS', '10 03', '50 03', '10 01', '50 01', '3E 00', '7E 00', '2F D1 10 03 01', '6F D1 10 03', '2F D1 10 00', '6F D1 10 00', 'Contact mis\Valider pour allumer les feux de détresse', 'Les feux de détresse clignotent\Valider pour les éteindre', '10 03', '50 03', 1, '2F D1 10 03 01', '6F D1 10 03', '', 0, 0);
 INSERT INTO TEST_COMMANDES VALUES ('GMV', '1080', '50 80', '1081', '50 81', '3E', '7E', '30 B2 03 01', '70 B2 03', '30 B2 00', '70 B2 00', 'Moteur arrêté, capot ouvert\Valider pour lancer le ventilateur', 'Le ventilateur tourne\Valider pour l''arrêter', NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL);
+INSERT INTO TEST_COMMANDES VALUES ('GMV_UDS', '10 03', '50 03', '10 01', '50 01', '3E 00', '7E 00', '2F D2 20 03 01', '6F D2 20 03', '2F D2 20 00', '6F D2 20 00', 'Moteur arrêté, capot ouvert\Valider pour lancer le ventilateur', 'Le ventilateur tourne\Valider pour l''arrêter', NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL);
 INSERT INTO TEST_COMMANDES VALUES ('ESSUIE_AR', '10 C0', '50 C0', '10 81', '50 81', '3E 00', '7E', '30 C3 03 01', '70 C3 03', '30 C3 00', '70 C3 00', 'Valider pour lancer l''essuie-vitre arrière', 'L''essuie-vitre balaie\Valider pour l''arrêter', NULL, NULL, 0, NULL, NULL, NULL, NULL, NULL);

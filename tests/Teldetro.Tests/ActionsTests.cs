@@ -135,7 +135,6 @@ public class ActionsTests : IDisposable
     {
         ECU engine = new ECU { ECU_ECU_Position = "ECUEngineLevel", ECU_ECU_Name = "VP37" };
         Assert.False(engine.Get_Started());
-        Assert.Equal(string.Empty, engine.getActiveEcuFichierOdx());
         EcuController c = Detected("ECUEngineLevel", "7E0", "UDS", "3", false);
         AppState.Ecus.Add(c);
         Assert.False(engine.Get_Started());

@@ -108,7 +108,7 @@ public class DatabaseTests : IDisposable
             foreach (DataRow row in AppState.DbReader.GetSchemaTable().Rows)
                 if (row["ColumnName"].ToString().Contains("Level"))
                     positions.Add(row["ColumnName"].ToString());
-        Assert.Equal(new[] { "WELRATIXLevel", "ECUEngineLevel", "ECUABSLevel", "ECUAirbagLevel", "ECUDirAssistLevel" }, positions);
+        Assert.Equal(new[] { "WELRATIXLevel", "ECUEngineLevel", "ECUABSLevel", "ECUAirbagLevel", "ECUDirAssistLevel", "ECURadioLevel" }, positions);
 
         AppState.DbCommand.CommandText = "SELECT ProtocolValue FROM ECUProtocol WHERE ECUEngineLevel=ECUEngine";
         var protocols = new List<int>();
@@ -122,6 +122,8 @@ public class DatabaseTests : IDisposable
             Assert.True(AppState.DbReader.Read());
             Assert.Equal(37, AppState.ReadIntField("VersVP37"));
             Assert.Equal("19 02 FF", AppState.ReadStringField("Faults"));
+            // Menu_Tests enables a test of this ECU when its description file names the model.
+            Assert.Contains("WX3", AppState.ReadStringField("FichierOdx"));
         }
         AppState.DbConnection.Close();
     }

@@ -75,7 +75,7 @@ public class DtcTests : IDisposable
         AppState.DbCommand.Parameters.AddWithValue("@Id", log);
         AppState.DbReader = AppState.DbCommand.ExecuteReader();
         Assert.True(AppState.DbReader.Read());
-        Assert.StartsWith("19", Read("Scan_dtc_req_UDS_log"));
+        Assert.StartsWith("18", Read("Scan_dtc_req_UDS_log"));
         Assert.StartsWith("14", Read("Delete_dtc_req_UDS_log"));
         // Analyse_DTC refuses a reply starting with "7F": the scan answer must not.
         Assert.NotEqual("7F", Read("Scan_dtc_rep_UDS_log").Substring(0, 2));

@@ -19,6 +19,9 @@ namespace TELDETRO
             AppState.SetStatus("StepPasFixe", false);
             AppState.SetStatus("LaunchMaintenance", false);
             AppState.SetStatus("StepPasFixe", false);
+            // The VIN page reads the detected BSI's addressing and request, as the main menu's BSI
+            // button copies them.
+            AppState.Ecus.Find(c => c.GetDeviceName() == Global.et171).SaveState();
             // When IsAutoDetect is false the chosen page opens at once; otherwise the connection
             // technology is asked for first.
             if (!AppState.IsAutoDetect)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using EcuCommunication;
@@ -82,29 +81,11 @@ namespace TELDETRO
                     controller.SetTarget(positive);
                     // ReadDataByIdentifier (22) is UDS; the other identification requests are KWP on CAN.
                     controller.SetProtocol(service == 0x22 ? "UDS" : "CAN");
-                    // After the echo of the request, the identification names in ASCII the ECU's
-                    // description file, in which Menu_Tests looks for the vehicle's model.
-                    controller.SetVersion(AsciiText(reply.title.Substring(reply.title.IndexOf(positive)), request.Split(' ').Length));
                     controller.SetIsConnected(true);
                     found.Add(controller);
                 }
             }
             e.Result = found;
-        }
-
-        /// <summary>
-        /// Text of the reply's bytes ("61 80 57 58 33") from the byte numbered skip on; the line
-        /// numbers of a reply in several frames ("1:") are not bytes.
-        /// </summary>
-        private static string AsciiText(string reply, int skip)
-        {
-            string text = string.Empty;
-            string[] bytes = reply.Split(new char[] { ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            int value;
-            for (int i = skip; i < bytes.Length; i++)
-                if (bytes[i].Length == 2 && int.TryParse(bytes[i], NumberStyles.HexNumber, null, out value))
-                    text += (char)value;
-            return text;
         }
 
         private void Detection_Completed(object sender, RunWorkerCompletedEventArgs e)

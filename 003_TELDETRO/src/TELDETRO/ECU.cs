@@ -35,6 +35,7 @@ namespace TELDETRO
         public string GENECU_Identification;
         public string GENECU_Faults;
         public string GENECU_Parameters;
+        public string GENECU_FichierOdx = string.Empty;
 
         /// <summary>
         /// Position sans "Level" (ECUEngineLevel donne ECUEngine) : la colonne Calculateur des actions
@@ -89,13 +90,12 @@ namespace TELDETRO
         }
 
         /// <summary>
-        /// Fichier de description (ODX) du calculateur actif, qui porte le modèle de véhicule : la
-        /// version du contrôleur détecté; vide tant que la détection ne l'a pas donnée.
+        /// Fichier de description (ODX) du calculateur, qui porte le modèle de véhicule : colonne
+        /// FichierOdx de sa table (Selection_Vehicle_Step2).
         /// </summary>
         public string getActiveEcuFichierOdx()
         {
-            EcuController c = Controleur();
-            return c == null || c.GetVersion() == null ? string.Empty : c.GetVersion();
+            return GENECU_FichierOdx;
         }
 
         /// <summary>

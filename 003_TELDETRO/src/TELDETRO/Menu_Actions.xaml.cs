@@ -110,6 +110,8 @@ namespace TELDETRO
 
             // Saved before the cable logic because the FAP check below reads it.
             AppState.Dernier_Calculateur = ecu_trouve.Get_ECU_Name();
+            // The action's requests go to its ECU.
+            AppState.InitDiagMode(ecu_trouve.ECU_ECU_Address, string.Empty);
 
             // The MPM_COM and BTM Bluetooth interfaces skip the cable prompts entirely. Every
             // other interface may ask the user to plug or unplug the cable.

@@ -481,6 +481,7 @@ namespace TELDETRO
                     ecu.GENECU_Identification = AppState.ReadStringField("Identification");
                     ecu.GENECU_Faults = AppState.ReadStringField("Faults");
                     ecu.GENECU_Parameters = AppState.ReadStringField("Parameters");
+                    ecu.GENECU_FichierOdx = AppState.ReadStringField("FichierOdx");
 
                     AppState.AppendLog("ECU : " + ecu.ECU_ECU_Position.Replace("Level", string.Empty) + " added to ECU Model", false);
                     // The level added first becomes the active protocol, so ECU_Protocol equals

@@ -179,7 +179,8 @@ namespace TELDETRO
                 int i = 0;
                 this.Dispatcher.Invoke(d, new object[] { statusLabel, (db1.GetDeviceName() + " début du test") });
                 this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (db1.GetDeviceName() + " en cours du test...") });
-                AppState.OpenInterface();
+                // Opens the link to the ECU whose addressing db1.SaveState() copied.
+                AppState.InitDiagMode(AppState.EcuAddress, AppState.TesterAddress);
 
 
                 this.Dispatcher.Invoke(d, new object[] { statusLabel, (db1.GetDeviceName() + " en cours d'envoi de messages...") });

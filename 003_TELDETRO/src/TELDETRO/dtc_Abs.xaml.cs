@@ -266,6 +266,7 @@ namespace TELDETRO
             } while (!(Reponse_ok | I1 >= 5));
             // This parses the reply from the last attempt even when none of the five attempts
             // matched ez.
+            bool lu = Reponse_ok;
             Analyse_DTC(Reponse.title, out Mise_en_defaut, out Nombre_DTC, out Liste_DTC);
             this.Dispatcher.Invoke(method, SL1, "Changement de session diagnostique");
 
@@ -282,6 +283,7 @@ namespace TELDETRO
                 Reponse_ok = RST_UDS.Contains(fl);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
+            Reponse_ok = lu;
         }
 
         private void Lecture_Completed(
@@ -312,8 +314,7 @@ namespace TELDETRO
             // the read worker is still running.
             BT_efface_DTC.IsEnabled = true;
 
-            // Reponse_ok is overwritten by every retry loop in Lecture_DoWork, so here it holds
-            // only the outcome of the last session-change loop.
+            // Reponse_ok holds the outcome of the fault read in Lecture_DoWork.
             if (Reponse_ok)
             {
                 // on affiche l'etat ok

@@ -205,9 +205,10 @@ namespace TELDETRO
             }
             while ((!_Réponse_TRUE) && (j < 5));
             decode_request_dtc(getTesterPresent.title, out _defautPresent, out _nbrdefaut, out _dtcelt);
+            bool lectureOk = _Réponse_TRUE;
 
-            // j is the number of attempts used, from 1 to 5. _Réponse_TRUE is overwritten by the
-            // restore and stop loops that follow.
+            // j is the number of attempts used, from 1 to 5. The restore and stop loops that
+            // follow reuse _Réponse_TRUE; the read's result is put back after them.
             if (_Réponse_TRUE)
             {
                 Dispatcher.Invoke(deleg, new Object[] { UIOutputStatus, "Request Read DTC Success " + j.ToString() });
@@ -254,7 +255,7 @@ namespace TELDETRO
                     AppState.AppendLog("----------------------------------------------------", false);
                 }
             } while ((!_Réponse_TRUE) && (j < 5));
-
+            _Réponse_TRUE = lectureOk;
         }
 
         void bworker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -286,7 +287,7 @@ namespace TELDETRO
             UIetape2.IsEnabled = true;
 
 
-            // This flag is the value left by the last loop run in bworker1_DoWork.
+            // This flag is the result of the fault read in bworker1_DoWork.
             if (_Réponse_TRUE) //REQUETTE OK
             {
                 UIPrecedent.IsEnabled = true;

@@ -6,7 +6,7 @@ using System.Windows.Media;
 
 using System.Windows.Navigation;
 using System.Windows.Threading;
-using J2534DotNet;
+using EcuCommunication;
 
 using System.Windows.Media.Animation;
 using System.Data.SQLite;
@@ -37,9 +37,9 @@ namespace TELDETRO
             // Initialisation avec la valeur par défaut, si une autre est choisie elle sera changée
 
            
-            Donneesdiag.fo = GetTypeInterface();
-            Donneesdiag.Log(Dico._528 + Donneesdiag.fo.ToString(),false);
-            switch (Donneesdiag.fo)
+            AppState.SelectedInterface = GetTypeInterface();
+            AppState.AppendLog(Dico._528 + AppState.SelectedInterface.ToString(),false);
+            switch (AppState.SelectedInterface)
             {
 
             case Interface.GODIAG_J2534:
@@ -61,12 +61,12 @@ namespace TELDETRO
                     bt_usb_stn1110.Background = couleurcarre_Espace_perso;
                     break;
 
-                // Nothing is highlighted, and Donneesdiag.fo keeps the value read until a button
+                // Nothing is highlighted, and AppState.SelectedInterface keeps the value read until a button
                 // is clicked.
                 default:
                 bt_usb_mvci.Background = couleurcarre_Autres;
                 bt_usb_stn1110.Background = couleurcarre_Autres;
-                Donneesdiag.Log(Dico._529, false);
+                AppState.AppendLog(Dico._529, false);
                 break;
 
             }
@@ -95,7 +95,7 @@ namespace TELDETRO
                 // The enum is boxed and is neither an int nor a string, so SetValue stores its
                 // name as a registry string. GetTypeInterface depends on this when it casts the
                 // value to string and parses it back.
-                rkAjustementsStn.SetValue("Interface_choisie", Donneesdiag.fo);
+                rkAjustementsStn.SetValue("Interface_choisie", AppState.SelectedInterface);
             }
             catch
             {
@@ -115,7 +115,7 @@ namespace TELDETRO
         private void Bt_usb_mvci_Click(object sender, RoutedEventArgs e)
         {
             // The choice stays in memory only until the validate button writes it to the registry.
-            Donneesdiag.fo = Interface.GODIAG_J2534;
+            AppState.SelectedInterface = Interface.GODIAG_J2534;
             Com.Content = Dico._530;
             bt_usb_stn1110.Background = couleurcarre_Autres;
             bt_usb_mvci.Background = couleurcarre_Espace_perso;
@@ -125,7 +125,7 @@ namespace TELDETRO
 
         private void Bt_usb_stn1110_Click(object sender, RoutedEventArgs e)
         {
-            Donneesdiag.fo = Interface.STN_Usb_16_bits;
+            AppState.SelectedInterface = Interface.STN_Usb_16_bits;
             Com.Content = Dico._531;
             bt_usb_mvci.Background = couleurcarre_Autres;
             bt_usb_stn1110.Background = couleurcarre_Espace_perso;

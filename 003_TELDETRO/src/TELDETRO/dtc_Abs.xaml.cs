@@ -298,7 +298,7 @@ namespace TELDETRO
             {
                 BitmapImage Logo_1 = new BitmapImage();
                 Logo_1.BeginInit();
-                Logo_1.UriSource = new Uri(Logo);
+                Logo_1.UriSource = new Uri(Logo, UriKind.Relative);
                 Logo_1.EndInit();
                 ImageBehavior.SetAnimatedSource(Logo_welratix, Logo_1);
             }

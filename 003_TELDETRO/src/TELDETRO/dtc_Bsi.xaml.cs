@@ -342,7 +342,7 @@ namespace TELDETRO
             {
                 bitmap = new BitmapImage();
                 bitmap.BeginInit();
-                bitmap.UriSource = new Uri(imgPath);
+                bitmap.UriSource = new Uri(imgPath, UriKind.Relative);
                 bitmap.EndInit();
                 ImageBehavior.SetAnimatedSource(loadImageId, bitmap);
             }

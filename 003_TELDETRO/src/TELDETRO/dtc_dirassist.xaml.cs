@@ -268,7 +268,7 @@ namespace TELDETRO
             {
                 image = new BitmapImage();
                 image.BeginInit();
-                image.UriSource = new Uri(path);
+                image.UriSource = new Uri(path, UriKind.Relative);
                 image.EndInit();
                 ImageBehavior.SetAnimatedSource(UIgif, image);
             }

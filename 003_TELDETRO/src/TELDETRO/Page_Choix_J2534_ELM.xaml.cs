@@ -61,8 +61,8 @@ namespace TELDETRO
                     bt_usb_stn1110.Background = couleurcarre_Espace_perso;
                     break;
 
-                // Nothing is highlighted, and AppState.SelectedInterface keeps the value read until a button
-                // is clicked.
+                // Nothing is highlighted, and AppState.SelectedInterface keeps the value read until a
+                // button is clicked.
                 default:
                 bt_usb_mvci.Background = couleurcarre_Autres;
                 bt_usb_stn1110.Background = couleurcarre_Autres;

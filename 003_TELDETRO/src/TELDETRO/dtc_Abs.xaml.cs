@@ -264,9 +264,9 @@ namespace TELDETRO
                 }
 
             } while (!(Reponse_ok | I1 >= 5));
+            bool lu = Reponse_ok;
             // This parses the reply from the last attempt even when none of the five attempts
             // matched ez.
-            bool lu = Reponse_ok;
             Analyse_DTC(Reponse.title, out Mise_en_defaut, out Nombre_DTC, out Liste_DTC);
             this.Dispatcher.Invoke(method, SL1, "Changement de session diagnostique");
 

@@ -1,57 +1,27 @@
 using System.Windows;
-using System.Windows.Controls;
 
 namespace TELDETRO
 {
     /// <summary>
-    /// Logique d'interaction pour Connect_GoDiag_Setp1.xaml : premier pas de l'interface GODIAG
-    /// J2534, dont AppState.OpenInterface ouvre l'appareil (DeviceId) et un canal CAN à 500 kbit/s.
+    /// Premier pas de l'interface GODIAG J2534 : la page de Connect_UsbCan_Step1, à son nom, dont
+    /// AppState.OpenInterface ouvre l'appareil (DeviceId) et un canal CAN; son pilote est vérifié
+    /// d'abord.
     /// </summary>
-    public sealed partial class Connect_GoDiag_Setp1 : Page
+    public sealed class Connect_GoDiag_Setp1 : Connect_UsbCan_Step1
     {
         public Connect_GoDiag_Setp1()
         {
-            InitializeComponent();
+            headerLabel.Content = "GODIAG J2534";
+            instructionText.Text = "Installez le pilote GODIAG J2534, branchez l'interface sur le PC et sur la prise diagnostic du véhicule, mettez le contact, puis cliquez sur Suivant.";
         }
-        #region //////////////////////////////////Programmation evenements boutons//////////////////////
-        private void Cliquer(object sender, RoutedEventArgs e)
+
+        protected override bool PiloteInstalle()
         {
-            if (!EcuCommunication.WrapperGodiagJ2534.IsDriverInstalled())
-            {
-                AppState.AppendLog("Godiag J2534API not Found !", false);
-                MessageBox.Show("Pilote GODIAG J2534 non installé.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Hand);
-                return;
-            }
-            bool ouverte = false;
-            try
-            {
-                ouverte = AppState.OpenInterface();
-            }
-            catch (System.Exception ex)
-            {
-                AppState.AppendLog(ex.ToString(), false);
-            }
-            if (!ouverte)
-            {
-                AppState.AppendLog("GODIAG J2534 non trouvée", false);
-                MessageBox.Show("Interface GODIAG J2534 non trouvée.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Hand);
-                return;
-            }
-            AppState.AppendLog("GODIAG J2534 ouverte, DeviceId " + AppState.DeviceId, false);
-            // Same licence gate as the end of UsbEtape4.
-            if (AppState.IsLogging)
-            {
-                AppState.IsAutoDetect = false;
-                NavigationService.Navigate(AppState.LastResult);
-                return;
-            }
-            MessageBox.Show("Car Check Non Present.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-            Registration registration = new Registration();
-            registration.Show();
-            registration.Activate();
-            Selection_ECU nextpage_selection_ECU_DTC_ON = new Selection_ECU(true);
-            NavigationService.Navigate(nextpage_selection_ECU_DTC_ON);
+            if (EcuCommunication.WrapperGodiagJ2534.IsDriverInstalled())
+                return true;
+            AppState.AppendLog("Godiag J2534API not Found !", false);
+            MessageBox.Show("Pilote GODIAG J2534 non installé.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Hand);
+            return false;
         }
-        #endregion ////////////////////////////////////FIN////////////////////////////////////////
     }
 }

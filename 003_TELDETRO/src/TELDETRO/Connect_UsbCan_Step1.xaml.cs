@@ -4,18 +4,29 @@ using System.Windows.Controls;
 namespace TELDETRO
 {
     /// <summary>
-    /// Logique d'interaction pour Connect_UsbCan_Step1.xaml : premier pas de l'interface
-    /// USBCAN-2A (ControlCAN.dll), ouverte à 500 kbit/s par AppState.OpenInterface.
+    /// Logique d'interaction pour Connect_UsbCan_Step1.xaml : premier pas des interfaces
+    /// USBCAN-2A (ControlCAN.dll) et GODIAG J2534 (Connect_GoDiag_Setp1), ouvertes à 500 kbit/s
+    /// par AppState.OpenInterface; l'interface est nommée par le titre de la page.
     /// </summary>
-    public sealed partial class Connect_UsbCan_Step1 : Page
+    public partial class Connect_UsbCan_Step1 : Page
     {
         public Connect_UsbCan_Step1()
         {
             InitializeComponent();
         }
+        /// <summary>
+        /// Vrai quand le pilote de l'interface est là (ControlCAN.dll est livré avec le programme).
+        /// </summary>
+        protected virtual bool PiloteInstalle()
+        {
+            return true;
+        }
         #region //////////////////////////////////Programmation evenements boutons//////////////////////
         private void Cliquer(object sender, RoutedEventArgs e)
         {
+            string nom = (string)headerLabel.Content;
+            if (!PiloteInstalle())
+                return;
             bool ouverte = false;
             try
             {
@@ -27,11 +38,11 @@ namespace TELDETRO
             }
             if (!ouverte)
             {
-                AppState.AppendLog("USBCAN-2A non trouvée", false);
-                MessageBox.Show("Interface USBCAN-2A non trouvée.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Hand);
+                AppState.AppendLog(nom + " non trouvée", false);
+                MessageBox.Show("Interface " + nom + " non trouvée.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
-            AppState.AppendLog("USBCAN-2A ouverte", false);
+            AppState.AppendLog(nom + " ouverte", false);
             // Same licence gate as the end of UsbEtape4.
             if (AppState.IsLogging)
             {

@@ -58,8 +58,6 @@ namespace CanMonitor
 
             this.AcceptButton = this.button1;
             this.CancelButton = this.button2;
-            this.AutoSize = true;
-            this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.ClientSize = new Size(400, 170);
             this.Controls.Add(this.layoutPanel);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;

@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -52,6 +53,12 @@ namespace CanMonitor.Tests
                 Monitor.Get<CheckBox>(d, "checkBox1").Checked = true;
                 Assert.True(ok.Enabled);
                 Assert.Equal(DialogResult.OK, ok.DialogResult);
+                // Opened, the window holds its whole layout: both buttons lie inside it.
+                d.Show();
+                Rectangle inside = d.RectangleToScreen(d.ClientRectangle);
+                Assert.True(inside.Contains(ok.RectangleToScreen(ok.ClientRectangle)));
+                Button cancel = Monitor.Get<Button>(d, "button2");
+                Assert.True(inside.Contains(cancel.RectangleToScreen(cancel.ClientRectangle)));
             }
         }
     }

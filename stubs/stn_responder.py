@@ -9,7 +9,8 @@ STFAP/STFAB, ST M and data lines; anything else gets "?". Every answer ends with
 The bus it listens to carries 0x7E8, 0x123 and the 29-bit 0x18DAF110, 20 frames a second made
 from its clock; ST M prints those that pass the filters until any byte arrives. A data line goes
 out under the current header, and a single-frame request to 0x7DF/0x7E0 (0x18DB33F1/0x18DA10F1)
-is answered from 0x7E8 (0x18DAF110); other headers get NO DATA.
+is answered from 0x7E8 (0x18DAF110); a request to any other 11-bit header gets that ECU's
+positive answer from the header + 8, and other 29-bit headers get NO DATA.
 Mono's SerialPort needs stubs/build/ptyserial.so preloaded to open the pty.
 """
 import os
@@ -86,11 +87,15 @@ class Adapter:
 
     @staticmethod
     def reply(ident, data):
-        """An ECU's answer to a single-frame request: service 01 gives the PID and a value
-        from the clock, any other service a negative response (7F, service, 11)."""
+        """An ECU's answer to a single-frame request. On the OBD addresses service 01 gives the
+        PID and a value from the clock, any other service a negative response (7F, service, 11).
+        Any other 11-bit header is an ECU that answers from the header + 8 with its positive
+        response: the service + 0x40, then the request's parameter bytes."""
         to = {0x7DF: 0x7E8, 0x7E0: 0x7E8, 0x18DB33F1: 0x18DAF110, 0x18DA10F1: 0x18DAF110}.get(ident)
-        if to is None or len(data) < 2 or not 1 <= data[0] <= len(data) - 1:
+        if (to is None and ident > 0x7FF) or len(data) < 2 or not 1 <= data[0] <= len(data) - 1:
             return None
+        if to is None:
+            return ident + 8, [data[0], data[1] + 0x40] + data[2:data[0] + 1]
         if data[1] == 0x01 and data[0] >= 2:
             return to, [3, 0x41, data[2], (int(time.monotonic() * 10) + data[2]) % 256]
         return to, [3, 0x7F, data[1], 0x11]
@@ -152,6 +157,8 @@ class Adapter:
                 return "?"
             ext = self.protocol in (7, 9, 0xA)
             r = self.reply(self.cp << 24 | self.sh29 if ext else self.sh11, data)
+            if r and self.caf and not self.headers:
+                r = r[0], r[1][1:]  # formatted without headers: the length byte is not shown
             return self.show(*r) if r else "NO DATA"
         return "?"
 

@@ -10,8 +10,9 @@ public static partial class AppState
 {
     #region Interface
     /// <summary>
-    /// Lecteur de l'adaptateur série ELM/STN : ouvert par UsbEtape4 (Open sur le port TempFolder au
-    /// débit du groupe essayé), libéré par Close avant le lancement des programmes de calibration.
+    /// Lecteur de l'adaptateur série ELM/STN : ouvert par UsbEtape4 (SwitchGroupIso sur le port
+    /// TempFolder au débit du groupe essayé), libéré par Close avant le lancement des programmes de
+    /// calibration.
     /// </summary>
     public static SerialCanReader Device = new SerialCanReader();
 
@@ -169,7 +170,7 @@ public static partial class AppState
     public static uint ReadResponseFrame(out Bookmark response, uint timeout)
     {
         if (SelectedInterface != Interface.USBCAN_2A && SelectedInterface != Interface.GODIAG_J2534)
-            return Device.ReadResponse(out response, timeout);
+            return Device.ReadByInterface(out response, timeout, SelectedInterface);
         response = new Bookmark(string.Empty, 0u);
         if (canAnswer != null)
         {

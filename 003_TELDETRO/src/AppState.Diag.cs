@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using EcuCommunication;
 
 /// <summary>
 /// Couche diagnostic de AppState : calculateurs détectés, calculateur choisi pour la lecture des
@@ -64,12 +65,26 @@ public static partial class AppState
     /// <summary>
     /// Ouvre l'interface et adresse les requêtes suivantes au calculateur : en-tête d'émission
     /// (ATSH) puis identifiant des réponses acceptées (ATCRA); la réponse de l'adaptateur à chacune
-    /// est lue et journalisée.
+    /// est lue et journalisée. Un adaptateur série répond d'abord sans écho (ATE0), comme
+    /// ReadByInterface lit ses réponses; MPM COM et BTM y donnent aussi l'identifiant et l'octet de
+    /// contrôle de chaque trame (ATH1).
     /// </summary>
     public static void InitDiagMode(string header, string receive)
     {
         Bookmark answer;
         OpenInterface();
+        if (SelectedInterface != Interface.USBCAN_2A && SelectedInterface != Interface.GODIAG_J2534)
+        {
+            bool headers = SelectedInterface == Interface.MPM_COM_Usb || SelectedInterface == Interface.BTM_Bluetooth;
+            foreach (string setup in headers ? new[] { "ATE0", "ATH1" } : new[] { "ATE0" })
+            {
+                // La réponse de l'adaptateur lui-même (son écho, puis OK) est une ligne, pas une trame.
+                ResetInterface();
+                SendCommand(setup);
+                Device.ReadResponse(out answer, ShortTimeoutMs);
+                AppendLog(setup + " : " + answer.title, true);
+            }
+        }
         ResetInterface();
         SendCommand("ATSH" + header);
         ReadResponseFrame(out answer, ShortTimeoutMs);

@@ -83,6 +83,19 @@ public sealed class SerialCanReader
         referenceTicks = DateTime.Now.Ticks;
     }
 
+    /// <summary>
+    /// Moves to another speed group (UsbEtape4): the port left open by the last group is closed
+    /// first, so a retry does not open the same port twice, then it is opened at speed.
+    /// </summary>
+    public void SwitchGroupIso(string port, int speed)
+    {
+        if (Port != null && Port.IsOpen)
+        {
+            Close();
+        }
+        Open(port, speed);
+    }
+
     public void Close()
     {
         // Port stays assigned after Dispose, so Open must run again before any other call.

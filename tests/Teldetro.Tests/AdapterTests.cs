@@ -34,22 +34,37 @@ public class AdapterTests : IDisposable
         File.Delete(link);
     }
 
-    [Fact]
-    public void Request_and_reply_go_through_the_serial_adapter()
+    [Theory]
+    [InlineData(Interface.STN_Usb_16_bits)]
+    [InlineData(Interface.MPM_COM_Usb)]
+    public void An_ECU_request_reads_back_its_answer_not_the_echo(Interface adapter)
     {
         StartAdapter();
-        AppState.SelectedInterface = Interface.STN_Usb_16_bits;
+        AppState.SelectedInterface = adapter;
         AppState.TempFolder = link;
         AppState.DefaultBaudRate = 38400;
-        Assert.True(AppState.OpenInterface());
+        // As a page does before its exchanges: addressed to the BSI of the sample model.
+        AppState.InitDiagMode("752", string.Empty);
         AppState.ResetInterface();
+        AppState.SendCommand("21 80");
         Bookmark reply;
-        AppState.SendCommand("ATE0");
         Assert.Equal(0u, AppState.ReadResponseFrame(out reply, 1000u));
+        // The bytes are the BSI's positive answer; MPM COM's reassembly joins them with a hidden string.
+        Assert.Equal(new[] { "61", "80" }, reply.title.Split(new[] { " ", StringTable.lo(-1675255690) }, StringSplitOptions.RemoveEmptyEntries));
+        // Nothing more was asked: the read gives up with 7 (9 on MPM COM) once its timeout has run out.
+        Assert.NotEqual(0u, AppState.ReadResponseFrame(out reply, 300u));
+    }
+
+    [Fact]
+    public void An_OBD_request_goes_through_the_J2534_adapter()
+    {
+        AppState.SelectedInterface = Interface.GODIAG_J2534;
+        AppState.InitDiagMode("7E0", "7E8");
+        AppState.ResetInterface();
+        AppState.SendCommand("01 0D");
+        Bookmark reply;
         Assert.Equal(0u, AppState.ReadResponseFrame(out reply, 1000u));
-        Assert.Equal("OK", reply.title);
-        // Nothing more was asked: the read gives up with 7 once its timeout has run out.
-        Assert.Equal(7u, AppState.ReadResponseFrame(out reply, 300u));
+        Assert.StartsWith("41 0D ", reply.title);
     }
 
     [Fact]

@@ -176,7 +176,7 @@ namespace EcuCommunication
             AppState.DefaultBaudRate = val_touch_group;
             try
             {
-                AppState.Device.Open(AppState.TempFolder, val_touch_group);
+                AppState.Device.SwitchGroupIso(AppState.TempFolder, val_touch_group);
             }
             catch (Exception ex)
             {
@@ -200,6 +200,10 @@ namespace EcuCommunication
                 do
                 {
                     AppState.Device.Flush();
+                    // The adapter speaks only when spoken to, and the purge drops what came
+                    // before it: its reset command goes now, so its echo, banner and prompt are
+                    // what the read below waits for.
+                    AppState.Device.WriteLine("ATZ");
                     AppState.AppendLog("reset le 27-11-18", true);
                     AppState.MessageCount = 2u;
                     // MessageCount goes in by ref and is overwritten by the read, so it is reset

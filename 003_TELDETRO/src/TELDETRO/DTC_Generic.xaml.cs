@@ -73,6 +73,14 @@ namespace TELDETRO
             navigation.Navigate(next);
         }
 
+        /// <summary>
+        /// Retour à la page qui l'a ouverte, pour un calculateur sans page de défauts.
+        /// </summary>
+        private void bt_retour_Click(object sender, RoutedEventArgs e)
+        {
+            NavigationService.GoBack();
+        }
+
         private void LeaveJournal(object sender, NavigationEventArgs e)
         {
             navigation.Navigated -= LeaveJournal;

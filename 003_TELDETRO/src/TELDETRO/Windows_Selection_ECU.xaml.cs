@@ -134,6 +134,11 @@ namespace TELDETRO
 
 		private void cmdInstallationCumin_Click(object sender, RoutedEventArgs e)
 		{
+			if( !BsiDetecte() )
+			{
+				return;
+			}
+
 			int i = -1;
 
 			do
@@ -199,6 +204,11 @@ namespace TELDETRO
 
 		private void cmdAutoScan_Click(object sender, RoutedEventArgs e)
 		{
+			if( !BsiDetecte() )
+			{
+				return;
+			}
+
 			int i = -1;
 
 			do
@@ -249,6 +259,25 @@ namespace TELDETRO
 			}
 
 			Retour_Connecteur();
+		}
+
+		/// <summary>
+		/// Vrai quand la détection a trouvé le BSI; sinon, comme ECU, Tests et Actions avant la
+		/// détection : la question, puis Retour_Connecteur.
+		/// </summary>
+		private bool BsiDetecte()
+		{
+			if( AppState.Ecus.Exists(ecu => string.Compare(ecu.GetDeviceName(), Global.et171) == 0) )
+			{
+				return true;
+			}
+
+			if( MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes )
+			{
+				Retour_Connecteur();
+			}
+
+			return false;
 		}
 
 		private void Retour_Connecteur()

@@ -184,7 +184,8 @@ namespace EcuCommunication
                 AppState.AppendLog(ex.ToString(), false);
                 MessageBox.Show(ex.Message, "Erreur Interface", MessageBoxButton.OK, MessageBoxImage.Hand);
                 AppState.IsRetryEnabled = false;
-                Application.Current.Shutdown();
+                // toto runs on the detection worker: the shutdown goes to the UI thread.
+                base.Dispatcher.Invoke(new Action(Application.Current.Shutdown));
             }
         }
 
@@ -243,7 +244,10 @@ namespace EcuCommunication
                 // A missing key throws here and lands in the catch, giving 0. A missing value
                 // converts from null to 0. A non-numeric string throws FormatException and also
                 // gives 0.
-                result = Convert.ToInt32(currentUser.OpenSubKey("Software\\FichiersConfig\\InterfaceVoiture", writable: true).GetValue("TechnoVoiture"));
+                using (RegistryKey registryKey = currentUser.OpenSubKey("Software\\FichiersConfig\\InterfaceVoiture", writable: true))
+                {
+                    result = Convert.ToInt32(registryKey.GetValue("TechnoVoiture"));
+                }
                 return result;
             }
             catch
@@ -267,6 +271,7 @@ namespace EcuCommunication
             // The group is stored as a string. ReadStoredCode converts it back with
             // Convert.ToInt32.
             registryKey.SetValue("TechnoVoiture", groupe.ToString());
+            registryKey.Close();
         }
 
         protected void SelectTechnology()
@@ -420,6 +425,7 @@ namespace EcuCommunication
             // SetValue stores a bool through ToString. Both values end up as the strings "True" or
             // "False".
             registryKey.SetValue("Car_Check_Machine", AppState.UseLongWait);
+            registryKey.Close();
         }
     }
 }

@@ -143,6 +143,9 @@ namespace TELDETRO
             // saves the setting, then opens its own first connection page.
             switch (AppState.SelectedInterface)
             {
+                // A saved ELM Bluetooth choice is shown on the STN Bluetooth button, so it goes on
+                // to that button's page.
+                case Interface.ELM_Bluetooth_8bits:
                 case Interface.STN_Bluetooth_16bits:
 
                     // FindResource throws if the key is missing, unlike the indexer used in the
@@ -155,6 +158,14 @@ namespace TELDETRO
                     AppState.SaveInterfaceSetting();
                     ConnectStep1 Page_COMMUNICATION_STN_Bluetooth_16bits = new ConnectStep1();
                     NavigationService.Navigate(Page_COMMUNICATION_STN_Bluetooth_16bits);
+                    break;
+                case Interface.STN_Usb_16_bits:
+                    AppState.AppendLog((string)Application.Current.FindResource("ConnexionFil"), false);
+                    AppState.AppendLog("STN_Usb_16_bits", false);
+                    AppState.AppendLog((string)Application.Current.FindResource("ConnexionFil"), false);
+                    AppState.SaveInterfaceSetting();
+                    UsbEtape0 Page_COMMUNICATION_STN_Usb_16_bits = new UsbEtape0();
+                    NavigationService.Navigate(Page_COMMUNICATION_STN_Usb_16_bits);
                     break;
                 case Interface.MPM_COM_Usb:
 
@@ -313,10 +324,10 @@ namespace TELDETRO
                         break;
 
                     }
-                // Inconnue and any value without its own case end up here.
+                // Inconnue, STN USB and any value without its own case end up here.
                 default:
                     {
-                        StatusLabel.Content = (String)Application.Current.Resources["STN_Bluetooth_16bits"];
+                        StatusLabel.Content = (String)Application.Current.Resources["STN_Usb_16_bits"];
 
                         StnBluetoothButton.Background = p_DefBrush;
                         MpmComUsbButton.Background = p_DefBrush;

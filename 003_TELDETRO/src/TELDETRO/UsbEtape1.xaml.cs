@@ -27,8 +27,9 @@ namespace TELDETRO
 				this.NavigationService.GoBack();
 				return;
 			}
-			// The last port name listed is taken as the new device's port.
-			AppState.TempFolder = AppState.InterfaceNames[AppState.InterfaceNames.Length - 1];
+			// The port name that the earlier snapshot did not list is the new device's port (the
+			// list comes in no set order).
+			AppState.TempFolder = Array.Find(AppState.InterfaceNames, port => Array.IndexOf(AppState.PortNames, port) < 0);
 			AppState.AppendLog("Device connected on" + " " + AppState.TempFolder, false);
 			selectedPortLabel.Content = "Device connected on" + " " + AppState.TempFolder;
 			AppState.StartTicks = DateTime.Now.Ticks;

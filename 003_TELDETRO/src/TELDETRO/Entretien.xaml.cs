@@ -115,6 +115,9 @@ namespace TELDETRO
 
         private void on_btStartEntretien_Click(object sender, RoutedEventArgs e)
         {
+            // One run at a time: the worker shares the reader, the interface and the flags.
+            if (worker_Entretien != null && worker_Entretien.IsBusy)
+                return;
             // IsChecked is bool?, so null and false are both refused. The button starts enabled,
             // so this check matters even before the box is first toggled.
             if (confirmCheckBox.IsChecked != true)
@@ -266,8 +269,9 @@ namespace TELDETRO
                             {
                                 AppState.AppendLog("Erreur dans la requête WELRATIX format Hexa", false);
                             }
-                            // Substring match anywhere in the response title.
-                            _bool = response.title.Contains(s_Hexa_Req_WELRATIX);
+                            // Substring match anywhere in the response title; a request that could
+                            // not be parsed has no expected answer and matches nothing.
+                            _bool = s_Hexa_Req_WELRATIX != string.Empty && response.title.Contains(s_Hexa_Req_WELRATIX);
                         }
                         else
                         {

@@ -305,6 +305,7 @@ namespace TELDETRO
                 }
                 catch
                 {
+                    try { AppState.DbReader.Close(); } catch { }
                     // If loading fails, the engine-error page is navigated to.
                     tacheerreurmoteur = new ErreurMoteurAce();
                     NavigationService.Navigate(tacheerreurmoteur);
@@ -362,7 +363,16 @@ namespace TELDETRO
             // The connection is closed before going back because the page being returned to
             // reopens it.
             try { AppState.DbConnection.Close(); }catch{ };
-            NavigationService.GoBack();
+            // With the history purged on load there is no back entry: a new Selection_ECU opens.
+            try
+            {
+                NavigationService.GoBack();
+            }
+            catch
+            {
+                Selection_ECU selection_ECU = new Selection_ECU(true);
+                NavigationService.Navigate(selection_ECU);
+            }
         }
 
         /// <summary>

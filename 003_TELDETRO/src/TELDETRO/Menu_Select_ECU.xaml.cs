@@ -71,37 +71,36 @@ namespace TELDETRO
 					switch (valTemp_0)
 					{
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_MM_ECU:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Mms.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Mms.png";
 							break;
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_SDB_320_AM17:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Sdb_AM17.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Sdb_AM17.png";
 							break;
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_SDB_600_AM17:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Sdb_AM17.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Sdb_AM17.png";
 							break;
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_SDB_320_AM20:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Sdb_AM20.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Sdb_AM20.png";
 							break;
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_SDB_600_AM20:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Sdb_AM20.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Sdb_AM20.png";
 							break;
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_RCC:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Rcc.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Rcc.png";
 							break;
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_VISIO_84:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Visio.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Visio.png";
 							break;
 						// Unknown screen references get the generic logo, so every listed unit has
 						// an image.
 						default:
-							imageURI = System.IO.Directory.GetCurrentDirectory() + "/Resources/Logo_ECU_Null.png";
+							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Null.png";
 							break;
 					}
 
 					this.value_selected_ECU.Img = new BitmapImage();
 					this.value_selected_ECU.Img.BeginInit();
-                    // The logo path is built from the working directory, so it breaks if the
-                    // process starts elsewhere.
+                    // siteoforigin is the application's own folder, whatever the working directory.
                     this.value_selected_ECU.Img.UriSource = new Uri(imageURI, UriKind.RelativeOrAbsolute);
                     this.value_selected_ECU.Img.EndInit();
 

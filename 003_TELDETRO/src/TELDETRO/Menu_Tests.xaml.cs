@@ -48,7 +48,7 @@ namespace TELDETRO
             AppState.DbConnection.Open();
 
             // Purging empties the back stack one entry at a time until RemoveBackEntry returns
-            // null. After that, GoBack from this page has nowhere to go.
+            // null. After that, Retour opens a new Selection_ECU.
             if (_purge_historique)
             {
                 for (JournalEntry entry = NavigationService.RemoveBackEntry(); entry != null; entry = NavigationService.RemoveBackEntry()) ;
@@ -119,7 +119,16 @@ namespace TELDETRO
             catch { }
 
 
-            NavigationService.GoBack();
+            // With the history purged on load there is no back entry: a new Selection_ECU opens.
+            try
+            {
+                NavigationService.GoBack();
+            }
+            catch
+            {
+                Selection_ECU selection_ECU = new Selection_ECU(true);
+                NavigationService.Navigate(selection_ECU);
+            }
         }
         #endregion
 
@@ -744,10 +753,12 @@ namespace TELDETRO
         #region Checkbox CallBack
         private void Checkbox_test_filter_Checked(object sender, RoutedEventArgs e)
         {
+            // The filter switches between the two lists built by the worker. While the worker is
+            // still filling them nothing is switched: its completion shows the filtered list.
+            if (worker.IsBusy)
+                return;
             try
             {
-                // The filter switches between the two lists built by the worker. Before the worker
-                // has finished, these lists may still be empty or partly filled.
                 ma_liste_tests = new List<MaClasse_Select_Menu_Actions_ListView>(ma_liste_tests_filtree);
                 Configure_Affichage();
             }
@@ -756,6 +767,8 @@ namespace TELDETRO
 
         private void Checkbox_test_filter_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (worker.IsBusy)
+                return;
             try
             {
                 ma_liste_tests = new List<MaClasse_Select_Menu_Actions_ListView>(ma_liste_tests_brute);

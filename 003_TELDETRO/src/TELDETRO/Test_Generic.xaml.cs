@@ -35,9 +35,11 @@ namespace TELDETRO
         /// <summary>
         /// Set while a worker or a tick is exchanging frames with the unit; the keep-alive tick
         /// does nothing while it is true, so its frames do not land in the middle of another
-        /// sequence.
+        /// sequence. The tick holds verrou for its whole exchange and the workers raise isBusy
+        /// under it, so a worker waits for a tick in progress and later ticks see the flag.
         /// </summary>
         public bool isBusy;
+        private readonly object verrou = new object();
 
         //Variables ecu
         private EcuController db1;
@@ -173,7 +175,7 @@ namespace TELDETRO
             try
             {
                 AppState.AppendLog("Tache thread gestion ecu initialisation", false);
-                this.isBusy = true;
+                lock (verrou) this.isBusy = true;
                 SetLabelTextDelegate d = SetText;
                 AppendTextDelegate d2 = SetTextBox;
                 int i = 0;
@@ -328,25 +330,28 @@ namespace TELDETRO
         /// </summary>
         public void OnTesterPresentTick(object source, System.Timers.ElapsedEventArgs e)
         {
-            if (isBusy == false)
+            lock (verrou)
             {
-                try
+                if (isBusy == false)
                 {
+                    try
+                    {
                 
-                    this.isBusy = true; //initialise le verou
-                    AppState.ResetInterface();
-                    AppState.AppendLog("Envoi tester présent :" + AppState.this_test.Tester_present, true);
-                    AppState.SendCommand(AppState.this_test.Tester_present);
-                    bool Is_reponse = false;
-                    Bookmark t2;
-                    AppState.ReadResponseFrame(out t2, 1000);
-                    Is_reponse = (t2.title.Contains(AppState.this_test.Tester_present_answer));
-                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t2.title, true);
-                    this.isBusy = false; // libère le verou 
-                }
-                catch (Exception ex)
-                {
-                    Init_ecu_Demarrage_fonctions(ex.ToString());
+                        this.isBusy = true; //initialise le verou
+                        AppState.ResetInterface();
+                        AppState.AppendLog("Envoi tester présent :" + AppState.this_test.Tester_present, true);
+                        AppState.SendCommand(AppState.this_test.Tester_present);
+                        bool Is_reponse = false;
+                        Bookmark t2;
+                        AppState.ReadResponseFrame(out t2, 1000);
+                        Is_reponse = (t2.title.Contains(AppState.this_test.Tester_present_answer));
+                        AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t2.title, true);
+                        this.isBusy = false; // libère le verou 
+                    }
+                    catch (Exception ex)
+                    {
+                        Init_ecu_Demarrage_fonctions(ex.ToString());
+                    }
                 }
             }
             return;
@@ -613,7 +618,7 @@ namespace TELDETRO
        
             try
             {
-                this.isBusy = true; //initialise le verou
+                lock (verrou) this.isBusy = true; //initialise le verou
             
                 int i = 0;
                 bool Is_reponse;
@@ -696,7 +701,7 @@ namespace TELDETRO
 
             try
             {
-                this.isBusy = true; //initialise le verou
+                lock (verrou) this.isBusy = true; //initialise le verou
                 this.Dispatcher.Invoke(d, new object[] { statusLabel, ("Activation de la désactivation de la signalisation ...") });
                 this.Dispatcher.Invoke(d2, new object[] { statusTextBox, ("Demande de signalisation...") });
 

@@ -22,7 +22,8 @@ namespace TELDETRO
 			InitializeComponent();
 
 			tempo_display = tempo;
-
+			// Each load starts a new timer: the one of the load being left stops with it.
+			Unloaded += delegate { _timer.Stop(); };
 		}
 
 		private void Page_Loaded(object sender, RoutedEventArgs e)
@@ -248,7 +249,7 @@ namespace TELDETRO
 
 		private void cmdChoixModele_Click(object sender, RoutedEventArgs e)
 		{
-			if( AppState.IsSimulation )
+			if( AppState.IsSimulation == false )
 			{
 				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
 

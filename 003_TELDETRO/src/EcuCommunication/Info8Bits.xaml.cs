@@ -31,7 +31,7 @@ namespace EcuCommunication
             RegistryKey key2 = key.OpenSubKey(StringTable.Get(-1675259278), true);
             if (key2 == null)
             {
-                key.CreateSubKey(StringTable.Get(-1675259278));
+                key.CreateSubKey(StringTable.Get(-1675259278)).Close();
                 key2 = key.OpenSubKey(StringTable.Get(-1675259278), true);
             }
             bool? isChecked = this.DontShowAgainCheckBox.IsChecked;
@@ -47,6 +47,7 @@ namespace EcuCommunication
             {
                 key2.SetValue(StringTable.Get(-1675245663), StringTable.Get(-1675245634));
             }
+            key2.Close();
             this.Close();
         }
 

@@ -35,12 +35,13 @@ namespace TELDETRO
                 // the value is stored.
                 RegistryKey softwareKey = parametersKey.OpenSubKey("Software\\TELDETRO", true);
                 if (softwareKey == null) {
-                    parametersKey.CreateSubKey("Software\\TELDETRO");
+                    parametersKey.CreateSubKey("Software\\TELDETRO").Close();
                     softwareKey = parametersKey.OpenSubKey("Software\\TELDETRO", true);
                 }
                 // This is stored as the string "True", not a number, so readers must compare
                 // strings.
                 softwareKey.SetValue("S_DONTASKEXIT", "True");
+                softwareKey.Close();
             }
             DialogResult = true;
         }

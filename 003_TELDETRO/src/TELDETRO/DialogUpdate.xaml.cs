@@ -34,7 +34,7 @@ namespace TELDETRO {
             // remember gives "None", otherwise "NoUpdate".
             if (FirstOptionRadio.IsChecked == true) {
                 if (softwareKey == null) {
-                    parametersKey.CreateSubKey("Software\\TELDETRO");
+                    parametersKey.CreateSubKey("Software\\TELDETRO").Close();
                     softwareKey = parametersKey.OpenSubKey("Software\\TELDETRO", true);
                 }
                 if (RememberChoiceCheckBox.IsChecked == true) {
@@ -47,7 +47,7 @@ namespace TELDETRO {
             // written.
             if (SecondOptionRadio.IsChecked == true) {
                 if (softwareKey == null) {
-                    parametersKey.CreateSubKey("Software\\TELDETRO");
+                    parametersKey.CreateSubKey("Software\\TELDETRO").Close();
                     softwareKey = parametersKey.OpenSubKey("Software\\TELDETRO", true);
                 }
 
@@ -57,6 +57,8 @@ namespace TELDETRO {
                     softwareKey.SetValue("S_UPDATE_TYPE", "NoUpdate");
                 }
             }
+            if (softwareKey != null)
+                softwareKey.Close();
             // This is always true, so the choice reaches the caller only through the registry.
             DialogResult = true;
         }

@@ -360,6 +360,7 @@ namespace TELDETRO
             SetControlTextHandler cvd = new SetControlTextHandler(SetStatusText);
             Version LocVer = null;
             string path = string.Empty;
+            StreamReader updatefile = null;
             try
             {
                 // init du reader xml
@@ -441,7 +442,7 @@ namespace TELDETRO
                     }
                 }
                 // Envoi des statistiques de lancement
-                StreamReader updatefile = new StreamReader(AppState.ErrorReportPath);
+                updatefile = new StreamReader(AppState.ErrorReportPath);
                 string sss;
                 while ((sss = updatefile.ReadLine()) != null)
                 {
@@ -463,7 +464,7 @@ namespace TELDETRO
                 try
                 {
                     File.Delete(AppState.ErrorReportPath);
-                    File.CreateText(AppState.ErrorReportPath);
+                    File.CreateText(AppState.ErrorReportPath).Close();
                 }
                 catch
                 {
@@ -490,7 +491,7 @@ namespace TELDETRO
                 try
                 {
                     File.Delete(AppState.FallbackLogPath);
-                    File.CreateText(AppState.FallbackLogPath);
+                    File.CreateText(AppState.FallbackLogPath).Close();
                 }
                 catch
                 {
@@ -498,6 +499,9 @@ namespace TELDETRO
             }
             catch
             {
+                // A failed upload leaves the file being read open.
+                if (updatefile != null)
+                    updatefile.Close();
             }
 
 
@@ -506,6 +510,11 @@ namespace TELDETRO
         private void CheckVersionAvailableDownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
             SetControlTextHandler cvd = new SetControlTextHandler(SetStatusText);
+            if (e.Error != null || e.Cancelled)
+            {
+                MessageBox.Show(LocRM.GetString("LocTran_MAJ_Install_KO"), LocRM.GetString("LocTran_icp_Error_Init"), MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             AppState.AppendLog(LocRM.GetString("LocTran_MAJ_Install_OK"), false);
             progressLabel.Dispatcher.Invoke(cvd, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_INSTALL") });
             string ProgConsoleUpdateUrl = Path.GetTempPath() + LocRM.GetString("LocTran_MAJ_Install_Path");

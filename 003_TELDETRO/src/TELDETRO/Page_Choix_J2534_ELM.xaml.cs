@@ -96,6 +96,7 @@ namespace TELDETRO
                 // name as a registry string. GetTypeInterface depends on this when it casts the
                 // value to string and parses it back.
                 rkAjustementsStn.SetValue("Interface_choisie", AppState.SelectedInterface);
+                rkAjustementsStn.Close();
             }
             catch
             {
@@ -146,6 +147,7 @@ namespace TELDETRO
                 // that Enum.Parse rejects. An unknown name also fails to parse. Each of these ends
                 // in the catch and returns Inconnue.
                 Interface_choisie = rkAjustementsStn.GetValue("Interface_choisie");
+                rkAjustementsStn.Close();
 
                 string resultat = (string)Interface_choisie;
                 return (Interface)Enum.Parse(typeof(Interface), resultat);

@@ -168,6 +168,7 @@ namespace TELDETRO
                 selectedYear = Convert.ToString(SelectionVehicle.GetValue("Year"));
                 selectedModel = Convert.ToString(SelectionVehicle.GetValue("Model"));
                 selectedVersion = Convert.ToString(SelectionVehicle.GetValue("Version"));
+                SelectionVehicle.Close();
             }
             catch { selectedVersion = string.Empty; selectedModel = string.Empty; selectedYear = string.Empty; }
 
@@ -325,12 +326,13 @@ namespace TELDETRO
             // the values are set.
             if (SelectionVehicle == null)
             {
-                key.CreateSubKey("Software\\Garage Suite#WELRATIX");
+                key.CreateSubKey("Software\\Garage Suite#WELRATIX").Close();
                 SelectionVehicle = key.OpenSubKey("Software\\Garage Suite#WELRATIX", true);
             }
             SelectionVehicle.SetValue("Year", AppState.Vehicle.CarYear);
             SelectionVehicle.SetValue("Model", AppState.Vehicle.CarModelGroup);
             SelectionVehicle.SetValue("Version", AppState.Vehicle.CarModel);
+            SelectionVehicle.Close();
             #endregion
 
             AppState.AppendLog(AppState.AppFolder, false);
@@ -416,9 +418,9 @@ namespace TELDETRO
                 try
                 { AppState.DbReader.Close(); }
                 catch { }
-                // The fuel alias is used as a table name, so each alias must match a table in the
-                // database.
-                AppState.DbCommand.CommandText = "SELECT * FROM " + AppState.Vehicle.FuelAlias + " WHERE ShortDescrModel = @alias";
+                // The fuel alias is used as a table name, quoted since some hold a space or a dash,
+                // so each alias must match a table in the database.
+                AppState.DbCommand.CommandText = "SELECT * FROM \"" + AppState.Vehicle.FuelAlias + "\" WHERE ShortDescrModel = @alias";
                 AppState.DbCommand.Parameters.Clear();
                 AppState.DbCommand.Parameters.AddWithValue("@alias", AppState.Vehicle.Alias ?? string.Empty);
                 AppState.DbReader = AppState.DbCommand.ExecuteReader();
@@ -505,7 +507,15 @@ namespace TELDETRO
         /// </summary>
         void complete_Update(object sender, RunWorkerCompletedEventArgs e)
         {
-
+            // A failed load keeps the page, so the vehicle can be confirmed again.
+            if (e.Error != null)
+            {
+                AppState.AppendLog(e.Error.ToString(), false);
+                StatusPopup.IsOpen = false;
+                MessageBox.Show(e.Error.Message);
+                ConfirmButton.IsEnabled = true;
+                return;
+            }
 
             // Any XML failure is logged and swallowed, so navigation to the ECU page still happens
             // with the file unchanged.

@@ -203,11 +203,12 @@ public sealed partial class Selection_Vehicule : Page
         RegistryKey key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true);
         if (key_WELRATIX == null)
         {
-            key_registre.CreateSubKey(@"SOFTWARE\\WELRATIX");
+            key_registre.CreateSubKey(@"SOFTWARE\\WELRATIX").Close();
             key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true);
         }
         // Stores the model name read back by TestRecommencer to preselect it next time.
         key_WELRATIX.SetValue(@"LastVehicleStep_2", AppState.Vehicle.Alias);
+        key_WELRATIX.Close();
         try { AppState.DbConnection.Close(); } catch { }
         NavigationService.Navigate(new Selection_Vehicle_Step2());
     }
@@ -227,7 +228,8 @@ public sealed partial class Selection_Vehicule : Page
         RegistryKey key_registre = Microsoft.Win32.Registry.CurrentUser;
         try
         {
-            key_value_recommencer = Convert.ToString(key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true).GetValue("LastVehicleStep_2"));
+            using (RegistryKey key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true))
+                key_value_recommencer = Convert.ToString(key_WELRATIX.GetValue("LastVehicleStep_2"));
         }
         catch
         {

@@ -61,8 +61,8 @@ namespace TELDETRO
 
         private void button_Retour_Click(object sender, RoutedEventArgs e)
         {
-            // Disabled while the prompt is shown; bg_thread2_subRunWorkerCompleted enables it
-            // again after the stop sequence.
+            // Disabled while the prompt is shown; enabled again on "No", or by
+            // bg_thread2_subRunWorkerCompleted after the stop sequence.
             button_Retour.IsEnabled = false;
             MessageBoxResult messageBoxResult = MessageBox.Show(resx.Default.panneIntructions2, resx.Default.appName, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
             if (messageBoxResult == MessageBoxResult.Yes)
@@ -75,6 +75,10 @@ namespace TELDETRO
                 bg_thread2.DoWork += new System.ComponentModel.DoWorkEventHandler(bg_thread2_subDoWork);
                 bg_thread2.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bg_thread2_subRunWorkerCompleted);
                 bg_thread2.RunWorkerAsync();
+            }
+            else
+            {
+                button_Retour.IsEnabled = true;
             }
         }
 
@@ -334,6 +338,12 @@ namespace TELDETRO
 
         private void bg_thread_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            // A worker that threw did not finish the read: it is shown as a failed one.
+            if (e.Error != null)
+            {
+                AppState.AppendLog(e.Error.ToString(), true);
+                rccm_ok = false;
+            }
             string imgPath = "Data/images/" + resx.Default.loadImageId + ".gif";
             BitmapImage bitmap;
             // Any failure loading the animated image is ignored, so the results below still
@@ -357,7 +367,7 @@ namespace TELDETRO
             button_Retour.IsEnabled = true;
 
             // rccm_ok here is the outcome of the DTC read, restored at the end of
-            // bg_thread_DoWork.
+            // bg_thread_DoWork (false when the worker threw).
             if (rccm_ok)
             {
                 //Authentify OK

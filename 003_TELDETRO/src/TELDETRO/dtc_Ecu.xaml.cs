@@ -453,8 +453,7 @@ namespace TELDETRO
         private void bt_cloture_Click(object sender, RoutedEventArgs e)
         {
             // The button is disabled before the prompt so a second clearing cannot start while one
-            // runs. It is re-enabled only when the clearing worker completes, so after a "No" it
-            // stays disabled.
+            // runs. It is re-enabled on "No", or when the clearing worker completes.
             bt_cloture.IsEnabled = false;
 
             MessageBoxResult result = MessageBox.Show("Do you wish to clear the faults ?", "WELRATIX-COM", MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
@@ -467,11 +466,15 @@ namespace TELDETRO
                 bw_2.RunWorkerCompleted += new RunWorkerCompletedEventHandler(MyBackgroundWorker_2);
                 bw_2.RunWorkerAsync();
             }
+            else
+            {
+                bt_cloture.IsEnabled = true;
+            }
         }  
         /// <summary>
         /// A failed step does not stop the sequence, because every later step still runs. isOk is
-        /// overwritten by each step, so the completed handler sees only the result of the final
-        /// service request.
+        /// overwritten by each step and set back to the clear step's result at the end, so the
+        /// completed handler shows whether the faults were cleared.
         /// </summary>
         private void MyBackgroundWorker_2(object sender, DoWorkEventArgs e)
         {
@@ -504,6 +507,7 @@ namespace TELDETRO
             {
                 this.Dispatcher.Invoke(dele, new object[] { lb_status, "Clear faults failed : " + i.ToString() });
             }
+            bool cleared = isOk;
 
             // Second request
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Send request" });
@@ -631,6 +635,7 @@ namespace TELDETRO
                 this.Dispatcher.Invoke(dele, new object[] { lb_status, "Service failed : " + i.ToString() });
             }
 
+            isOk = cleared;
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Clearing finished" });
         }
 
@@ -638,7 +643,7 @@ namespace TELDETRO
         {
             bt_cloture.IsEnabled = true;
             // On success the list is replaced by a single "No Codes Retrieved" entry without
-            // parsing the last read. Result keeps the codes from the page load.
+            // parsing the last read, and Result by the same placeholder as a read with no code.
             if (isOk)
             {
                 uri = new Uri("pack://application:,,,/Images/duration_time_icon.png");
@@ -654,6 +659,7 @@ namespace TELDETRO
                 ListBoxItem item = new ListBoxItem();
                 item.Content = "No Codes Retrieved";
                 lb_codemotor.Items.Add(item);
+                Result = new List<Record> { new Record("No Codes Retrieved") };
                 textBox_descriptor.Text = "The error code(s) received is/are not integrated into the tool.";
             }
             else

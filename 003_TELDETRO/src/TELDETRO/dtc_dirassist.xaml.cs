@@ -471,11 +471,11 @@ namespace TELDETRO
                 return true;
             }
 
-            // The bytes after the count are read as records of three, so they must come in whole
-            // groups of three. A record whose first two bytes are both zero is skipped. For
-            // example, the bytes [2, a, b, c, 0, 0, 0] keep one record (a, b, c) and drop the
-            // all-zero one.
-            for (isbit = 1; isbit < chainehex.Length; isbit = isbit + 3)
+            // The bytes after the count are read as records of three, and a trailing group of
+            // fewer than three bytes is ignored. A record whose first two bytes are both zero is
+            // skipped. For example, the bytes [2, a, b, c, 0, 0, 0] keep one record (a, b, c) and
+            // drop the all-zero one.
+            for (isbit = 1; isbit + 2 < chainehex.Length; isbit = isbit + 3)
             {
                 if (!((chainehex[isbit] == 0) && (chainehex[(isbit + 1)] == 0)))
                 {
@@ -635,12 +635,15 @@ namespace TELDETRO
 
         private void Valider(object sender, RoutedEventArgs e)
         {
-            // The button is disabled before the questions. Only bworker2_RunWorkerCompleted sets
-            // it enabled again.
+            // The button is disabled before the questions. "No" or bworker2_RunWorkerCompleted
+            // sets it enabled again.
             UIetape2.IsEnabled = false;
             MessageBoxResult m = System.Windows.MessageBox.Show("YOU CAN RESOLVE THE DEFECT ?", "CLEAR DTC", MessageBoxButton.YesNo, MessageBoxImage.Information);
             if (m != MessageBoxResult.Yes)
+            {
+                UIetape2.IsEnabled = true;
                 return;
+            }
 
             // This notice is shown before the clear request starts, and the worker starts only
             // after it is dismissed.

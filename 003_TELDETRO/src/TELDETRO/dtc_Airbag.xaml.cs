@@ -212,6 +212,12 @@ namespace TELDETRO
         // Visualizzo il risultato dell'analisi
         private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A worker that threw did not finish the analysis: it is shown as a command error.
+            if (e.Error != null)
+            {
+                AppState.AppendLog(e.Error.ToString(), true);
+                boResponseOK = false;
+            }
             string sLoadingGif = "pack://application:,,,/Resources/loading.gif";
             BitmapImage biLoading;
             // A failure loading the animation is ignored, so the results below are still shown.
@@ -381,7 +387,7 @@ namespace TELDETRO
             else
             //stringa con inizio XXXX
             {
-                string Header = inp.Substring(0, 2);
+                string Header = inp.Substring(0, 4);
                 if (Header == "XXXX")
                 {
                     boComplete = false;
@@ -435,7 +441,8 @@ namespace TELDETRO
                     else
                     {
 
-                        for (int index = 1; index < byBuffer.Length; index = index + 2)
+                        // Pairs start at index 1; a trailing byte without its pair is ignored.
+                        for (int index = 1; index + 1 < byBuffer.Length; index = index + 2)
                         {
                             // A 00 00 pair is an empty slot. It is skipped, so it does not count
                             // toward Length.
@@ -585,7 +592,7 @@ namespace TELDETRO
         private void ButtonClearAnalysis_Click(object sender, RoutedEventArgs e)
         {
             // The button is disabled so a second clear cannot start while one is running.
-            // WorkerStart_RunWorkerCompleted enables it again.
+            // "No" or WorkerStart_RunWorkerCompleted enables it again.
             this.ButtonClearAnalysis.IsEnabled = false;
             MessageBoxResult result = MessageBox.Show("Do you wanto to eliminate the Trouble Code?", "DTC AIRBAG", MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
             if (result == MessageBoxResult.Yes)
@@ -596,6 +603,10 @@ namespace TELDETRO
                 workerStart.DoWork += new DoWorkEventHandler(WorkerStart_DoWork);
                 workerStart.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkerStart_RunWorkerCompleted);
                 workerStart.RunWorkerAsync();
+            }
+            else
+            {
+                this.ButtonClearAnalysis.IsEnabled = true;
             }
         }
     }

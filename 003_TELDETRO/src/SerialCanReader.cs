@@ -149,7 +149,7 @@ public sealed class SerialCanReader
             }
             long nowTicks = DateTime.Now.Ticks;
             // Gives each frame's offset in milliseconds since Open or the last Flush.
-            sinceReset = (uint)(nowTicks - referenceTicks) / 10000u;
+            sinceReset = (uint)((nowTicks - referenceTicks) / 10000);
             elapsed = (uint)(nowTicks - startTicks) / 10000u;
             if (text == string.Empty)
             {
@@ -536,17 +536,16 @@ public sealed class SerialCanReader
             line = line.Replace('\r', ' ');
             line = line.Trim();
             // Each line must start with its zero-based index followed by the same mark used in the
-            // log text above. That two-character prefix is stripped.
-            string prefix = line.Substring(0, 2);
+            // log text above. That prefix is stripped; from index ten on it has one more digit.
             string expectedPrefix = index.ToString() + StringTable.lo(-1675260974);
-            if (!(prefix == expectedPrefix))
+            if (!line.StartsWith(expectedPrefix, StringComparison.Ordinal))
             {
                 Console.WriteLine(StringTable.lo(-1675295949));
                 result = 7u;
                 AppState.AppendLog(StringTable.lo(-1675295781), false);
                 return result;
             }
-            response.title += line.Substring(2);
+            response.title += line.Substring(expectedPrefix.Length);
         }
         response.title = response.title.Trim();
         AppState.AppendLog(StringTable.lo(-1675295766), false);
@@ -688,14 +687,13 @@ public sealed class SerialCanReader
             Console.WriteLine(StringTable.lo(-1675295978) + line);
             line = line.Replace('\r', ' ');
             line = line.Trim();
-            string prefix = line.Substring(0, 2);
             string expectedPrefix = i.ToString() + StringTable.lo(-1675260974);
-            if (!(prefix == expectedPrefix))
+            if (!line.StartsWith(expectedPrefix, StringComparison.Ordinal))
             {
                 Console.WriteLine(StringTable.lo(-1675295949));
                 return 7u;
             }
-            response.title += line.Substring(2);
+            response.title += line.Substring(expectedPrefix.Length);
         }
         response.title = response.title.Trim();
         return 0u;
@@ -724,7 +722,7 @@ public sealed class SerialCanReader
             {
             }
             long nowTicks = DateTime.Now.Ticks;
-            sinceReset = (uint)(nowTicks - referenceTicks) / 10000u;
+            sinceReset = (uint)((nowTicks - referenceTicks) / 10000);
             elapsed = (uint)(nowTicks - startTicks) / 10000u;
             if (text == string.Empty)
             {
@@ -759,7 +757,7 @@ public sealed class SerialCanReader
             case 0:
                 {
                     response.offset = sinceReset;
-                    for (int j = 2; j < frameControl; j++)
+                    for (int j = 2; j < 2 + frameControl; j++)
                     {
                         response.title = response.title + parts[j] + StringTable.lo(-1675255690);
                     }
@@ -771,7 +769,7 @@ public sealed class SerialCanReader
                     response.offset = sinceReset;
                     int totalLength = AppState.ParseHexByte(parts[2]);
                     int receivedLength = 6;
-                    for (int i = 3; i < 10; i++)
+                    for (int i = 3; i < 9; i++)
                     {
                         response.title = response.title + parts[i] + StringTable.lo(-1675255690);
                     }
@@ -786,7 +784,7 @@ public sealed class SerialCanReader
                         {
                         }
                         long nowTicks = DateTime.Now.Ticks;
-                        sinceReset = (uint)(nowTicks - referenceTicks) / 10000u;
+                        sinceReset = (uint)((nowTicks - referenceTicks) / 10000);
                         elapsed = (uint)(nowTicks - startTicks) / 10000u;
                         if (text == string.Empty)
                         {

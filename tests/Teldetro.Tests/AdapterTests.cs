@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using EcuCommunication;
 using Microsoft.Win32;
@@ -9,7 +12,9 @@ using Xunit;
 
 /// <summary>
 /// The adapter layer as the pages use it (AppState over SerialCanReader) on the serial adapter's
-/// stand-in, the licence flag UsbEtape4 reads, and the camera calibration's command line.
+/// stand-in, SerialCanReader's reassembly of replies written to it line by line (a numbered line
+/// carries the hidden mark, which only the test can write), the licence flag UsbEtape4 reads, and
+/// the camera calibration's command line.
 /// </summary>
 public class AdapterTests : IDisposable
 {
@@ -53,6 +58,68 @@ public class AdapterTests : IDisposable
         Assert.Equal(new[] { "61", "80" }, reply.title.Split(new[] { " ", StringTable.lo(-1675255690) }, StringSplitOptions.RemoveEmptyEntries));
         // Nothing more was asked: the read gives up with 7 (9 on MPM COM) once its timeout has run out.
         Assert.NotEqual(0u, AppState.ReadResponseFrame(out reply, 300u));
+    }
+
+    [DllImport("libc")] static extern int posix_openpt(int flags);
+    [DllImport("libc")] static extern int grantpt(int fd);
+    [DllImport("libc")] static extern int unlockpt(int fd);
+    [DllImport("libc")] static extern IntPtr ptsname(int fd);
+    [DllImport("libc")] static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
+    [DllImport("libc")] static extern int close(int fd);
+
+    /// <summary>
+    /// Gives read, on a SerialCanReader opened on a pseudo-terminal, the lines an adapter sends,
+    /// and returns read's title split into its bytes.
+    /// </summary>
+    static string[] ReadReply(string lines, Func<SerialCanReader, Bookmark> read)
+    {
+        int master = posix_openpt(0x102);   // O_RDWR | O_NOCTTY
+        grantpt(master);
+        unlockpt(master);
+        SerialCanReader reader = new SerialCanReader();
+        try
+        {
+            reader.Open(Marshal.PtrToStringAnsi(ptsname(master)), 38400);
+            byte[] bytes = Encoding.ASCII.GetBytes(lines + "\r");
+            write(master, bytes, (IntPtr)bytes.Length);
+            return read(reader).title.Split(new[] { " ", StringTable.lo(-1675255690) }, StringSplitOptions.RemoveEmptyEntries);
+        }
+        finally
+        {
+            reader.Close();
+            close(master);
+        }
+    }
+
+    [Theory]
+    [InlineData("7E8 03 41 0D 20", "41 0D 20")]
+    [InlineData("7E8 10 08 62 F1 90 41 42 43\r7E8 21 44 45", "62 F1 90 41 42 43 44 45")]
+    public void A_command_response_keeps_every_data_byte(string lines, string bytes)
+    {
+        Assert.Equal(bytes.Split(' '), ReadReply(lines, r =>
+        {
+            Bookmark reply;
+            Assert.Equal(0u, r.ReadCommandResponse(out reply, 1000u));
+            return reply;
+        }));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void A_reply_of_eleven_numbered_lines_is_read_whole(bool byInterface)
+    {
+        // 70 bytes (0x46), line feeds on: 6 on line 0, 7 on each of lines 1 to 9, 1 on line 10.
+        string[] bytes = Enumerable.Range(1, 70).Select(b => b.ToString("X2")).ToArray();
+        string lines = "\n046";
+        for (int line = 0; line <= 10; line++)
+            lines += "\r\n" + line + StringTable.lo(-1675260974) + " " + string.Join(" ", bytes.Skip(line == 0 ? 0 : 7 * line - 1).Take(line == 0 ? 6 : 7));
+        Assert.Equal(bytes, ReadReply(lines, r =>
+        {
+            Bookmark reply;
+            Assert.Equal(0u, byInterface ? r.ReadByInterface(out reply, 1000u, Interface.STN_Usb_16_bits) : r.ReadFrameResponse(out reply, 1000u));
+            return reply;
+        }));
     }
 
     [Fact]

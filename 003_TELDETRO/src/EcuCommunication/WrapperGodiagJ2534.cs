@@ -145,9 +145,6 @@ namespace EcuCommunication
 		private static extern uint PassThruStopMsgFilter(uint ChannelID, uint MsgID);
 
 		[DllImport("C:\\Program Files (x86)\\GODIAG\\GODIAG J2534 Driver\\GODIAG_PT32.dll")]
-		private static extern uint PassThruStartMsgFilter(uint ChannelID, uint FilterType, uint pPatternMsg);
-
-		[DllImport("C:\\Program Files (x86)\\GODIAG\\GODIAG J2534 Driver\\GODIAG_PT32.dll")]
 		private static extern uint PassThruReadVersion(uint DeviceId, uint FirmwareVersion, uint DllVersion, uint ApiVersion);
 
 		[DllImport("C:\\Program Files (x86)\\GODIAG\\GODIAG J2534 Driver\\GODIAG_PT32.dll")]
@@ -300,9 +297,13 @@ namespace EcuCommunication
 			return PassThruStopMsgFilter(ChannelID, MsgID);
 		}
 
-		public static uint StartMessageFilterBasic(uint ChannelID, uint FilterType, uint pPatternMsg)
+		/// <summary>
+		/// The driver's own six arguments, as pointers the caller has allocated: mask, pattern,
+		/// flow control (null for pass and block filters) and the 4-byte slot for the filter id.
+		/// </summary>
+		public static uint StartMessageFilterBasic(uint ChannelID, uint FilterType, uint pMaskMsg, uint pPatternMsg, uint pFlowControlMsg, uint pMsgID)
 		{
-			return PassThruStartMsgFilter(ChannelID, FilterType, pPatternMsg);
+			return PassThruStartMsgFilter(ChannelID, FilterType, pMaskMsg, pPatternMsg, pFlowControlMsg, pMsgID);
 		}
 
 		/// <summary>
@@ -357,14 +358,29 @@ namespace EcuCommunication
 			return result;
 		}
 
+		/// <summary>
+		/// Ioctl 4 takes SBYTE_ARRAYs, not messages: the input one covers the DataSize bytes of
+		/// txPassThruMsg, the output one the 4128 data bytes of rxPassThruMsg, whose DataSize is
+		/// the count the driver writes back.
+		/// </summary>
 		public static uint IoctlWithMessage(uint ChannelID, PASSTHRU_MSG txPassThruMsg, out PASSTHRU_MSG rxPassThruMsg)
 		{
 			rxPassThruMsg = new PASSTHRU_MSG(4128);
 			IntPtr txPtr = Marshal.AllocHGlobal(Marshal.SizeOf(txPassThruMsg));
 			IntPtr rxPtr = Marshal.AllocHGlobal(Marshal.SizeOf(rxPassThruMsg));
 			Marshal.StructureToPtr(txPassThruMsg, txPtr, fDeleteOld: false);
-			uint result = PassThruIoctl(ChannelID, 4u, (uint)(int)txPtr, (uint)(int)rxPtr);
+			Marshal.StructureToPtr(rxPassThruMsg, rxPtr, fDeleteOld: false);
+			SBYTE_ARRAY inputArray = new SBYTE_ARRAY(txPassThruMsg.DataSize, new IntPtr((uint)(int)txPtr + 24u));
+			SBYTE_ARRAY outputArray = new SBYTE_ARRAY(4128u, new IntPtr((uint)(int)rxPtr + 24u));
+			IntPtr inputArrayPtr = Marshal.AllocHGlobal(Marshal.SizeOf(inputArray));
+			IntPtr outputArrayPtr = Marshal.AllocHGlobal(Marshal.SizeOf(outputArray));
+			Marshal.StructureToPtr(inputArray, inputArrayPtr, fDeleteOld: false);
+			Marshal.StructureToPtr(outputArray, outputArrayPtr, fDeleteOld: false);
+			uint result = PassThruIoctl(ChannelID, 4u, (uint)(int)inputArrayPtr, (uint)(int)outputArrayPtr);
 			rxPassThruMsg = (PASSTHRU_MSG)Marshal.PtrToStructure(rxPtr, typeof(PASSTHRU_MSG));
+			rxPassThruMsg.DataSize = ((SBYTE_ARRAY)Marshal.PtrToStructure(outputArrayPtr, typeof(SBYTE_ARRAY))).NumOfBytes;
+			Marshal.FreeHGlobal(inputArrayPtr);
+			Marshal.FreeHGlobal(outputArrayPtr);
 			Marshal.FreeHGlobal(txPtr);
 			Marshal.FreeHGlobal(rxPtr);
 			return result;
@@ -409,8 +425,11 @@ namespace EcuCommunication
 			IntPtr bytePtr = Marshal.AllocHGlobal(1);
 			SBYTE_ARRAY byteArray = new SBYTE_ARRAY(1u, bytePtr);
 			Marshal.WriteByte(bytePtr, OutputByteParameter);
+			IntPtr byteArrayPtr = Marshal.AllocHGlobal(Marshal.SizeOf(byteArray));
+			Marshal.StructureToPtr(byteArray, byteArrayPtr, fDeleteOld: false);
 			IntPtr output = new IntPtr(null);
-			uint result = PassThruIoctl(ChannelID, 12u, (uint)(int)bytePtr, (uint)(int)output);
+			uint result = PassThruIoctl(ChannelID, 12u, (uint)(int)byteArrayPtr, (uint)(int)output);
+			Marshal.FreeHGlobal(byteArrayPtr);
 			Marshal.FreeHGlobal(bytePtr);
 			Marshal.FreeHGlobal(output);
 			return result;

@@ -47,7 +47,10 @@ public sealed partial class EntryValidator : HashAlgorithm
 
     protected override byte[] HashFinal()
     {
-        // GetBytes always yields eight bytes in machine byte order, whatever HashSize is.
-        return BitConverter.GetBytes(currentValue ^ ek().od());
+        // GetBytes yields eight bytes, low byte first on the little-endian machines the program
+        // runs on; the digest keeps the (HashSize + 7) / 8 that hold the width's bits.
+        byte[] digest = BitConverter.GetBytes(currentValue ^ ek().od());
+        Array.Resize(ref digest, (HashSize + 7) / 8);
+        return digest;
     }
 }

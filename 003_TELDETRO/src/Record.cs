@@ -171,7 +171,7 @@ public sealed class Record
 			this.Kind = StringTable.lo(-1675281360);
 			break;
 		}
-		SQLiteCommand sqliteCommand = new SQLiteCommand();
+		using SQLiteCommand sqliteCommand = new SQLiteCommand();
 		sqliteCommand.CommandText = StringTable.lo(-1675281213) + this.Id + StringTable.lo(-1675236530);
 		// This uses the shared connection AppState.DbConnection. This first query runs outside any
 		// try, so its exceptions leave the constructor.

@@ -145,6 +145,9 @@ namespace EcuCommunication
 		private static extern uint PassThruStopMsgFilter(uint ChannelID, uint MsgID);
 
 		[DllImport("C:\\Program Files (x86)\\GODIAG\\GODIAG J2534 Driver\\GODIAG_PT32.dll")]
+		private static extern uint PassThruStartMsgFilter(uint ChannelID, uint FilterType, uint pPatternMsg);
+
+		[DllImport("C:\\Program Files (x86)\\GODIAG\\GODIAG J2534 Driver\\GODIAG_PT32.dll")]
 		private static extern uint PassThruReadVersion(uint DeviceId, uint FirmwareVersion, uint DllVersion, uint ApiVersion);
 
 		[DllImport("C:\\Program Files (x86)\\GODIAG\\GODIAG J2534 Driver\\GODIAG_PT32.dll")]

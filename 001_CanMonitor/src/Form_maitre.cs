@@ -175,11 +175,12 @@ namespace CanMonitor
         public static int Convert_hexa_to_dec(string data)
         {
             int erreur = 0;
-            // Only the first three characters are read, and anything shorter gives 0. So an empty
-            // data box, sent as "0" + "", becomes byte 00.
+            // Only the first three characters are read, and anything shorter is left-padded with
+            // zeros. So an empty data box, sent as "0" + "", becomes byte 00, and a single digit,
+            // "0" + "5", becomes "005" = 5.
             if (data.Length < 3)
             {
-                return (0);
+                data = data.PadLeft(3, '0');
             }
             // Each digit is found by scanning hexa: "07F" gives 0*256 + 7*16 + 15 = 127. A
             // character that is not in hexa, lower case included, makes the scan read past the
@@ -1197,6 +1198,7 @@ namespace CanMonitor
             else
             {
                 affiche("Périphérique Non reconnu !");
+                _serialPort.Close();
                 MessageBox.Show("Connexion impossible \n Veuillez débrancher le périphérique, puis re-brancher et essayez à nouveau !", "Périphérique non reconnu", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return(false);
             }
@@ -1398,6 +1400,7 @@ namespace CanMonitor
             if (!Message[0].message.Contains("OK"))
             {
                 affiche("Impossible de mettre en place le filtre passe tout");
+                _serialPort.Close();
                 return (false);
             }
             affiche("Connexion réussie !");
@@ -1565,7 +1568,12 @@ namespace CanMonitor
             { }
 
             // on traite les trames contenues dans le buffer
-            TraitementBuffer();
+            // Under the lock that timer_datagrid_Tick holds while it walks the lists, as on the
+            // J2534 path.
+            lock (_lock_list)
+            {
+                TraitementBuffer();
+            }
         }
 
 
@@ -2279,11 +2287,10 @@ namespace CanMonitor
 		    //on emmet - tout d'abord on demande un STOP
 
 
-		    bool un_coup_de_trop = true;
+		    bool un_coup_de_trop = false;
 
-            // On the J2534 path the body runs once and breaks. On the serial path the first pass
-            // sets un_coup_de_trop to false and loops, so the stop, header and send sequence runs
-            // a second time before the break.
+            // The body runs once on both paths: the J2534 path breaks, and on the serial path
+            // un_coup_de_trop is false, so the stop, header and send sequence runs once.
             while (true)
             {
                 WriteLogFile("Message validé à emmettre:" + message + " " + ID);
@@ -2500,10 +2507,14 @@ namespace CanMonitor
 		            {
 		                    //envoi des données du message
 		                    _serialPort.WriteLine(ID);
-		                    // When the header is unchanged, only the data line is written and ST M
-		                    // is not sent again here.
+		                    // When the header is unchanged, only the data line is written; its reply
+		                    // is awaited and monitoring resumes, as in the branch above.
 		                    WriteLogFile("Message emis !");
+		                    nombre_message = 1;
+		                    Resultat = ReadMsgs(out Message, ref nombre_message, 250);
+		                    _serialPort.WriteLine("ST M");
 		                    is_stopped = false;
+		                    WriteLogFile("ST M émis ");
 		            }
 
                     if (un_coup_de_trop == false)

@@ -25,10 +25,12 @@ namespace CanMonitor.Tests
             DataRow row = received.Select("[ID hex] = '0x7E8'").Single();
             Assert.True(int.Parse(row["Nombre"].ToString()) > 1);
 
+            // A data byte typed as a single digit is that byte: "2" goes out as 02.
+            Monitor.Get<TextBox>(f, "textBox_data0").Text = "2";
             Monitor.Send(f, "07DF");
             Monitor.Pump(400);
             Assert.Single(Monitor.Get<DataTable>(f, "laTable_transmit").Select("[ID hex] = '0x07DF'"));
-            Assert.Contains("7DF", Monitor.CapturedIDs());
+            Assert.Contains(Form_maitre.Stockage_frame.Single(g => g.ID == "7DF").Stockage, m => m.message.StartsWith("7DF 02 01 "));
 
             Monitor.Press(f, 1);
             Monitor.Press(f, 0);

@@ -498,18 +498,29 @@ namespace CanMonitor
         //Click Scan Tool Ioctl FIVE_BAUD
         public static uint Ioctl_FIVE_BAUD_INIT2(uint ChannelID, PASSTHRU_MSG Input, out PASSTHRU_MSG Output)
         {
-            // Output is set first so the out parameter is assigned, and it is then replaced by
+            // Output is set first so the out parameter is assigned, and its Data then receives
             // what the driver wrote.
             Output = new PASSTHRU_MSG(4128);
             IntPtr ptrInput;
             IntPtr ptrOutput;
-            ptrInput = Marshal.AllocHGlobal(Marshal.SizeOf(Input));
-            ptrOutput = Marshal.AllocHGlobal(Marshal.SizeOf(Output));
-            Marshal.StructureToPtr(Input, ptrInput, false);
+            // The driver takes byte-array descriptors, as in Ioctl_FIVE_BAUD_INIT: the DataSize
+            // bytes of Input go in, and the two key bytes come back into Output.Data.
+            IntPtr ptrDataInput = Marshal.AllocHGlobal((int)Input.DataSize);
+            Marshal.Copy(Input.Data, 0, ptrDataInput, (int)Input.DataSize);
+            IntPtr ptrDataOutput = Marshal.AllocHGlobal(2);
+            SBYTE_ARRAY InputList = new SBYTE_ARRAY(Input.DataSize, ptrDataInput);
+            SBYTE_ARRAY OutputList = new SBYTE_ARRAY(2, ptrDataOutput);
+            ptrInput = Marshal.AllocHGlobal(Marshal.SizeOf(InputList));
+            ptrOutput = Marshal.AllocHGlobal(Marshal.SizeOf(OutputList));
+            Marshal.StructureToPtr(InputList, ptrInput, false);
+            Marshal.StructureToPtr(OutputList, ptrOutput, false);
             uint result = PassThruIoctl(ChannelID, FIVE_BAUD_INIT, (uint)ptrInput, (uint)ptrOutput);
-            Output = (PASSTHRU_MSG)Marshal.PtrToStructure(ptrOutput, typeof(PASSTHRU_MSG));
+            Marshal.Copy(ptrDataOutput, Output.Data, 0, 2);
+            Output.DataSize = 2;
             Marshal.FreeHGlobal(ptrInput);
             Marshal.FreeHGlobal(ptrOutput);
+            Marshal.FreeHGlobal(ptrDataInput);
+            Marshal.FreeHGlobal(ptrDataOutput);
             return result;
         }
 
@@ -554,8 +565,12 @@ namespace CanMonitor
             IntPtr PtrInput = Marshal.AllocHGlobal(1);
             SBYTE_ARRAY Input = new SBYTE_ARRAY(1, PtrInput);
             Marshal.WriteByte(PtrInput, Funct_Message);
+            // The driver takes the byte-array descriptor, which points at the one byte.
+            IntPtr PtrList = Marshal.AllocHGlobal(Marshal.SizeOf(Input));
+            Marshal.StructureToPtr(Input, PtrList, false);
             IntPtr NullPointer = new IntPtr(null);
-            uint result = PassThruIoctl(ChannelID, ADD_TO_FUNCT_MSG_LOOKUP_TABLE, (uint)PtrInput, (uint)NullPointer);
+            uint result = PassThruIoctl(ChannelID, ADD_TO_FUNCT_MSG_LOOKUP_TABLE, (uint)PtrList, (uint)NullPointer);
+            Marshal.FreeHGlobal(PtrList);
             Marshal.FreeHGlobal(PtrInput);
             Marshal.FreeHGlobal(NullPointer);
             return result;
@@ -572,6 +587,7 @@ namespace CanMonitor
             IntPtr NullPointer = new IntPtr(null);
             uint result = PassThruIoctl(ChannelID, ADD_TO_FUNCT_MSG_LOOKUP_TABLE, (uint)PtrInput, (uint)NullPointer);
             Marshal.FreeHGlobal(PtrInput);
+            Marshal.FreeHGlobal(PtrMessage);
             Marshal.FreeHGlobal(NullPointer);
             return result;
         }

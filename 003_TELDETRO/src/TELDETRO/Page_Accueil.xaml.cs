@@ -499,7 +499,7 @@ namespace TELDETRO
             }
             catch
             {
-                // A failed upload leaves the file being read open.
+                // A failed upload still closes the file being read.
                 if (updatefile != null)
                     updatefile.Close();
             }

@@ -13,21 +13,17 @@ internal sealed class AppResources
 
     internal static ResourceManager GetResourceManager()
     {
-        bool	flag	= ReferenceEquals(resourceMan, null);
-        if (flag)
+        if (ReferenceEquals(resourceMan, null))
         {
-            ResourceManager	resourceManager	= new ResourceManager(k.gi(618837788), typeof(AppResources).Assembly);
-            resourceMan = resourceManager;
+            resourceMan = new ResourceManager(k.gi(618837788), typeof(AppResources).Assembly);
         }
 
-        ResourceManager	result	= resourceMan;
-        return result;
+        return resourceMan;
     }
 
     internal static CultureInfo GetResourceCulture()
     {
-        CultureInfo	result	= resourceCulture;
-        return result;
+        return resourceCulture;
     }
 
     internal static void SetResourceCulture(CultureInfo p_Culture)
@@ -37,8 +33,7 @@ internal sealed class AppResources
 
     internal static Bitmap GetImage()
     {
-        object	@object	= GetResourceManager().GetObject(k.gi(618837875), resourceCulture);
-        return (Bitmap)@object;
+        return (Bitmap)GetResourceManager().GetObject(k.gi(618837875), resourceCulture);
     }
 
     private static ResourceManager	resourceMan;

@@ -7,13 +7,12 @@ public sealed partial class CanMainForm : Form
 {
     public CanMainForm()
     {
-        fc();
+        InitializeComponent();
     }
 
     protected override void Dispose(bool disposing)
     {
-        bool	flag	= disposing && components != null;
-        if (flag)
+        if (disposing && components != null)
             components.Dispose();
 
         base.Dispose(disposing);
@@ -24,7 +23,7 @@ public sealed partial class CanMainForm : Form
     /// </summary>
     private readonly object	syncRoot	= new object();
     private IContainer	components	= null;
-    private DeviceSelectForm	deviceSelectForm;
+    private Form_Parameter	deviceSelectForm;
     private ConfigForm	configForm;
     private DataSet	dataSet1;
     private DataSet	dataSet2;

@@ -5,12 +5,12 @@ public sealed partial class ConfigForm : Form
 {
     public ConfigForm()
     {
-        cv();
-        // Each form's Source has its own marker text, "+" here and "-" in DeviceSelectForm.
-        Source = new MessageSource("+");
+        InitializeComponent();
+        // Each form's Source has its own marker text, "+" for this one.
+        Source = new émetteur("+");
     }
 
-    public MessageSource Source;
+    public émetteur Source;
 
     private IContainer components	= null;
     protected override CreateParams CreateParams
@@ -58,8 +58,7 @@ public sealed partial class ConfigForm : Form
     {
         // The components container is disposed only on an explicit Dispose() call, never from the
         // finalizer path.
-        bool	flag	= disposing && components != null;
-        if (flag)
+        if (disposing && components != null)
             components.Dispose();
 
         base.Dispose(disposing);

@@ -12,8 +12,7 @@ public sealed class MessageEventArgs : EventArgs
 
     public override string ToString()
     {
-        string	result	= message;
-        return result;
+        return message;
     }
 
     private string	message;

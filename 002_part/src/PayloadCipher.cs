@@ -8,14 +8,13 @@ internal static class PayloadCipher
         byte	seed	= key[1];
         int	length	= data.Length;
         byte	previous	= (byte)(length + 11 ^ seed + 7);
-        uint	state	= (uint)(key[0] | (uint)key[2] << 8) + (uint)((uint)previous << 3);
+        uint	state	= (key[0] | (uint)key[2] << 8) + ((uint)previous << 3);
         ushort	bits	= 0;
         for (int i = 0; i < length; i++)
         {
             // A new 16-bit value is drawn every second byte; even i uses its low byte, odd i its
             // high byte.
-            bool	flag	= (i & 1) == 0;
-            if (flag)
+            if ((i & 1) == 0)
             {
                 state = state * 214013U + 2531011U;
                 bits = (ushort)(state >> 16);

@@ -16,7 +16,7 @@ namespace EcuCommunication
         /// </summary>
         private delegate void ControlTextUpdater(Control control, string valeur);
 
-        private BackgroundWorker bw_Check_TYpe_Interface;
+        private BackgroundWorker bw_DetectInterface;
 
         private bool test;
 
@@ -32,10 +32,10 @@ namespace EcuCommunication
             test = false;
             try
             {
-                bw_Check_TYpe_Interface = new BackgroundWorker();
-                bw_Check_TYpe_Interface.DoWork += Bw_Check_TYpe_Interface_DoWork;
-                bw_Check_TYpe_Interface.RunWorkerCompleted += Bw_Check_TYpe_Interface_RunWorkerCompleted;
-                bw_Check_TYpe_Interface.RunWorkerAsync();
+                bw_DetectInterface = new BackgroundWorker();
+                bw_DetectInterface.DoWork += Bw_DetectInterface_DoWork;
+                bw_DetectInterface.RunWorkerCompleted += Bw_DetectInterface_RunWorkerCompleted;
+                bw_DetectInterface.RunWorkerAsync();
             }
             catch (Exception ex)
             {
@@ -47,7 +47,7 @@ namespace EcuCommunication
             }
         }
 
-        private void Bw_Check_TYpe_Interface_DoWork(object sender, DoWorkEventArgs e)
+        private void Bw_DetectInterface_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {
@@ -55,13 +55,13 @@ namespace EcuCommunication
                 // Labels belong to the UI thread, so the worker updates them through the
                 // Dispatcher.
                 base.Dispatcher.Invoke(method, statusLabel, "Recherche du PassThru Usb.");
-                int num = ReadStoredCode();
+                int num = ReadStoredGroup();
                 if (num != 0)
                 {
                     // The group saved last is tried first. When it answers, the full scan is
                     // skipped.
-                    toto(num);
-                    if (verification_technologie_sauvegarde())
+                    SwitchGroup(num);
+                    if (ProbeGroup())
                     {
                         test = true;
                         AppState.AppendLog("Changement Groupe " + num + ".", false);
@@ -80,8 +80,8 @@ namespace EcuCommunication
                 // if it is in BaudRates.
                 for (int i = 0; i < AppState.BaudRates.Length; i++)
                 {
-                    toto(AppState.BaudRates[i]);
-                    if (!verification_technologie_sauvegarde())
+                    SwitchGroup(AppState.BaudRates[i]);
+                    if (!ProbeGroup())
                     {
                         AppState.AppendLog("\nGroupe " + AppState.BaudRates[i] + " non reconnu.", false);
                         // Close and pause only when another group is still to be tried. After the
@@ -96,16 +96,16 @@ namespace EcuCommunication
                     test = true;
                     AppState.AppendLog("Changement Groupe " + AppState.BaudRates[i] + ".", false);
                     base.Dispatcher.Invoke(method, statusLabel, "Changement Groupe " + AppState.BaudRates[i] + ".");
-                    // toto has just set DefaultBaudRate to BaudRates[i], so this stores the group
+                    // SwitchGroup has just set DefaultBaudRate to BaudRates[i], so this stores the group
                     // that answered.
-                    WriteStoredCode(AppState.DefaultBaudRate);
+                    WriteStoredGroup(AppState.DefaultBaudRate);
                     AppState.AppendLog("\nGroupe enregistre : " + AppState.DefaultBaudRate, false);
                     return;
                 }
                 AppState.AppendLog("\nErreur Technologie Non reconnue.", false);
                 // 0 is read back as "no saved group", so the next run skips the direct try and
                 // scans every group.
-                WriteStoredCode(0);
+                WriteStoredGroup(0);
                 // This runs on the worker thread and blocks it until dismissed. RunWorkerCompleted
                 // therefore fires only after the user closes the box.
                 MessageBox.Show("Technologie non reconnue.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -118,7 +118,7 @@ namespace EcuCommunication
             }
         }
 
-        private void Bw_Check_TYpe_Interface_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void Bw_DetectInterface_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // test is written only on the worker thread. It is read here after DoWork has
             // finished, and it stays false if no group answered or DoWork threw.
@@ -169,14 +169,14 @@ namespace EcuCommunication
             }
         }
 
-        private void toto(int val_touch_group)
+        private void SwitchGroup(int groupe)
         {
             // DefaultBaudRate is set before the switch, so it names the group being tried even if
             // the switch throws. A failed switch shuts the application down.
-            AppState.DefaultBaudRate = val_touch_group;
+            AppState.DefaultBaudRate = groupe;
             try
             {
-                AppState.Device.SwitchGroupIso(AppState.TempFolder, val_touch_group);
+                AppState.Device.SwitchGroupIso(AppState.TempFolder, groupe);
             }
             catch (Exception ex)
             {
@@ -184,12 +184,12 @@ namespace EcuCommunication
                 AppState.AppendLog(ex.ToString(), false);
                 MessageBox.Show(ex.Message, "Erreur Interface", MessageBoxButton.OK, MessageBoxImage.Hand);
                 AppState.IsRetryEnabled = false;
-                // toto runs on the detection worker: the shutdown goes to the UI thread.
+                // SwitchGroup runs on the detection worker: the shutdown goes to the UI thread.
                 base.Dispatcher.Invoke(new Action(Application.Current.Shutdown));
             }
         }
 
-        private bool verification_technologie_sauvegarde()
+        private bool ProbeGroup()
         {
             try
             {
@@ -219,7 +219,7 @@ namespace EcuCommunication
                     }
                     if (AppState.LastError == 0)
                     {
-                        WriteStoredCode(AppState.DefaultBaudRate);
+                        WriteStoredGroup(AppState.DefaultBaudRate);
                         return true;
                     }
                     num++;
@@ -235,7 +235,7 @@ namespace EcuCommunication
             }
         }
 
-        protected int ReadStoredCode()
+        protected int ReadStoredGroup()
         {
             int result = 0;
             RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
@@ -260,7 +260,7 @@ namespace EcuCommunication
         /// The key is created when it does not exist yet, so the first write on a new profile
         /// succeeds.
         /// </summary>
-        protected void WriteStoredCode(int groupe)
+        protected void WriteStoredGroup(int groupe)
         {
             RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
             RegistryKey registryKey = currentUser.OpenSubKey("Software\\FichiersConfig\\InterfaceVoiture", writable: true);
@@ -268,7 +268,7 @@ namespace EcuCommunication
             {
                 registryKey = currentUser.CreateSubKey("Software\\FichiersConfig\\InterfaceVoiture");
             }
-            // The group is stored as a string. ReadStoredCode converts it back with
+            // The group is stored as a string. ReadStoredGroup converts it back with
             // Convert.ToInt32.
             registryKey.SetValue("TechnoVoiture", groupe.ToString());
             registryKey.Close();

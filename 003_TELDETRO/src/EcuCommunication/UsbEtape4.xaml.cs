@@ -18,7 +18,7 @@ namespace EcuCommunication
 
         private BackgroundWorker bw_DetectInterface;
 
-        private bool test;
+        private bool groupFound;
 
         public UsbEtape4()
         {
@@ -29,7 +29,7 @@ namespace EcuCommunication
         {
             // Loaded can fire again when the page is shown again. Each time, a fresh worker is
             // created and the result flag is cleared.
-            test = false;
+            groupFound = false;
             try
             {
                 bw_DetectInterface = new BackgroundWorker();
@@ -55,20 +55,20 @@ namespace EcuCommunication
                 // Labels belong to the UI thread, so the worker updates them through the
                 // Dispatcher.
                 base.Dispatcher.Invoke(method, statusLabel, "Recherche du PassThru Usb.");
-                int num = ReadStoredGroup();
-                if (num != 0)
+                int savedGroup = ReadStoredGroup();
+                if (savedGroup != 0)
                 {
                     // The group saved last is tried first. When it answers, the full scan is
                     // skipped.
-                    SwitchGroup(num);
+                    SwitchGroup(savedGroup);
                     if (ProbeGroup())
                     {
-                        test = true;
-                        AppState.AppendLog("Changement Groupe " + num + ".", false);
-                        base.Dispatcher.Invoke(method, statusLabel, "Changement Groupe " + num + ".");
+                        groupFound = true;
+                        AppState.AppendLog("Changement Groupe " + savedGroup + ".", false);
+                        base.Dispatcher.Invoke(method, statusLabel, "Changement Groupe " + savedGroup + ".");
                         return;
                     }
-                    AppState.AppendLog("\nGroupe " + num + ".", false);
+                    AppState.AppendLog("\nGroupe " + savedGroup + ".", false);
                     AppState.Device.Close();
                     Thread.Sleep(1000);
                 }
@@ -93,7 +93,7 @@ namespace EcuCommunication
                         }
                         continue;
                     }
-                    test = true;
+                    groupFound = true;
                     AppState.AppendLog("Changement Groupe " + AppState.BaudRates[i] + ".", false);
                     base.Dispatcher.Invoke(method, statusLabel, "Changement Groupe " + AppState.BaudRates[i] + ".");
                     // SwitchGroup has just set DefaultBaudRate to BaudRates[i], so this stores the group
@@ -120,9 +120,9 @@ namespace EcuCommunication
 
         private void Bw_DetectInterface_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // test is written only on the worker thread. It is read here after DoWork has
+            // groupFound is written only on the worker thread. It is read here after DoWork has
             // finished, and it stays false if no group answered or DoWork threw.
-            if (!test)
+            if (!groupFound)
             {
                 ChoixTechno ct = new ChoixTechno();
                 NavigationService.Navigate(ct);
@@ -193,7 +193,7 @@ namespace EcuCommunication
         {
             try
             {
-                int num = 1;
+                int attempt = 1;
                 ControlTextUpdater method = ModifyUserInterface;
                 base.Dispatcher.Invoke(method, statusLabel, "Recherche ECU sur le Groupe " + AppState.DefaultBaudRate + ".");
                 // Each group gets two reads of up to 3000 ms each, so a silent group costs about 6
@@ -222,9 +222,9 @@ namespace EcuCommunication
                         WriteStoredGroup(AppState.DefaultBaudRate);
                         return true;
                     }
-                    num++;
+                    attempt++;
                 }
-                while (num < 3);
+                while (attempt < 3);
                 return false;
             }
             catch (Exception ex)

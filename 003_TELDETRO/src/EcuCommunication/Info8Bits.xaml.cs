@@ -19,8 +19,8 @@ namespace EcuCommunication
         /// </summary>
         public static bool IsWanted()
         {
-            RegistryKey key2 = Registry.CurrentUser.OpenSubKey(StringTable.Get(-1675259278));
-            return key2 == null || Convert.ToString(key2.GetValue(StringTable.Get(-1675245663))) != StringTable.Get(-1675245647);
+            RegistryKey subKey = Registry.CurrentUser.OpenSubKey(StringTable.Get(-1675259278));
+            return subKey == null || Convert.ToString(subKey.GetValue(StringTable.Get(-1675245663))) != StringTable.Get(-1675245647);
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
@@ -28,26 +28,24 @@ namespace EcuCommunication
             RegistryKey key = Registry.CurrentUser;
             // Opened writable. If the subkey is missing it is created and then opened again,
             // because the key returned by CreateSubKey is not kept.
-            RegistryKey key2 = key.OpenSubKey(StringTable.Get(-1675259278), true);
-            if (key2 == null)
+            RegistryKey subKey = key.OpenSubKey(StringTable.Get(-1675259278), true);
+            if (subKey == null)
             {
                 key.CreateSubKey(StringTable.Get(-1675259278)).Close();
-                key2 = key.OpenSubKey(StringTable.Get(-1675259278), true);
+                subKey = key.OpenSubKey(StringTable.Get(-1675259278), true);
             }
-            bool? isChecked = this.DontShowAgainCheckBox.IsChecked;
-            bool flag = true;
             // IsChecked is nullable, so only a definite true stores the first value. False and
             // null store the other. A value is written on every OK, so unticking replaces an
             // earlier choice.
-            if ((isChecked.GetValueOrDefault() == flag) && isChecked.HasValue)
+            if (this.DontShowAgainCheckBox.IsChecked == true)
             {
-                key2.SetValue(StringTable.Get(-1675245663), StringTable.Get(-1675245647));
+                subKey.SetValue(StringTable.Get(-1675245663), StringTable.Get(-1675245647));
             }
             else
             {
-                key2.SetValue(StringTable.Get(-1675245663), StringTable.Get(-1675245634));
+                subKey.SetValue(StringTable.Get(-1675245663), StringTable.Get(-1675245634));
             }
-            key2.Close();
+            subKey.Close();
             this.Close();
         }
 

@@ -75,7 +75,7 @@ namespace TELDETRO
             NextButton.IsEnabled = true;
         }
 
-        private void BoutonELM_Usb_16bits_Click(object sender, RoutedEventArgs e)
+        private void BoutonMPM_COM_Usb_Click(object sender, RoutedEventArgs e)
         {
             StatusLabel.Content = (String)Application.Current.Resources["MPM_COM-USB"];
 
@@ -90,7 +90,7 @@ namespace TELDETRO
             NextButton.IsEnabled = true;
         }
 
-        private void BoutonELM_Bluetooth_8bits_Click(object sender, RoutedEventArgs e)
+        private void BoutonBTM_Bluetooth_Click(object sender, RoutedEventArgs e)
         {
             StatusLabel.Content = (String)Application.Current.Resources["BTM_Bluetooth"];
 

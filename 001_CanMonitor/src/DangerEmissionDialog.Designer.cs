@@ -9,7 +9,7 @@ namespace CanMonitor
         /// Lays out the warning: icon and two texts, the risk box, then Emettre (OK, enabled only
         /// while the box is ticked) and Annuler.
         /// </summary>
-        private void bn()
+        private void InitializeComponent()
         {
             this.iconPictureBox = new PictureBox();
             this.layoutPanel = new TableLayoutPanel();

@@ -13,8 +13,8 @@ namespace CanMonitor
         {
             Font = SystemFonts.MessageBoxFont;
             ForeColor = SystemColors.WindowText;
-            bn();
-            // Assigned after bn() so the caller's caption is the one the window keeps.
+            InitializeComponent();
+            // Assigned after InitializeComponent() so the caller's caption is the one the window keeps.
             Text = caption;
         }
 

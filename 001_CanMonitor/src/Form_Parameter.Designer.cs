@@ -8,7 +8,7 @@ namespace CanMonitor
         /// <summary>
         /// Port, speed, protocol and interface, one row each, then Valider and Annuler.
         /// </summary>
-        private void ft()
+        private void InitializeComponent()
         {
             this.groupBox1 = new GroupBox();
             this.pictureBox1 = new PictureBox();

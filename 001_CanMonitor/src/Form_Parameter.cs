@@ -9,7 +9,7 @@ namespace CanMonitor
     {
         public Form_Parameter()
         {
-            ft();
+            InitializeComponent();
             sender = new émetteur("Form_Parameter");
         }
 

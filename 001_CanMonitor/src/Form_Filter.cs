@@ -245,7 +245,7 @@ namespace CanMonitor
 
             // A non-zero return only adds the count to the log; the reply loop runs either way
             // over the lenMSG left by ReadMsgs.
-            if (0 != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
+            if (Form_maitre.SUCCESS != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
             {
                 Form_maitre.WriteLogFile("Nombre de messages recus:" + lenMSG);
             }
@@ -261,7 +261,7 @@ namespace CanMonitor
             Form_maitre.WriteLogFile("ST FCB");
             lenMSG = 1;
 
-            if (0 != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
+            if (Form_maitre.SUCCESS != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
             {
                 Form_maitre.WriteLogFile("Nombre de messages recus:" + lenMSG);
             }
@@ -277,7 +277,7 @@ namespace CanMonitor
             Form_maitre.WriteLogFile("ST FCFC");
             lenMSG = 1;
 
-            if (0 != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
+            if (Form_maitre.SUCCESS != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
             {
                 Form_maitre.WriteLogFile("Nombre de messages recus:" + lenMSG);
             }
@@ -407,7 +407,7 @@ namespace CanMonitor
                             lenMSG = 1;
 
                             // Vérification du retour utilisateur
-                            if (0 != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
+                            if (Form_maitre.SUCCESS != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
                             {
                                 Form_maitre.WriteLogFile("Nombre de messages recus:" + lenMSG);
                             }
@@ -503,7 +503,7 @@ namespace CanMonitor
                             lenMSG = 1;
 
                             // Vérification du retour utilisateur
-                            if (0 != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
+                            if (Form_maitre.SUCCESS != (Form_maitre.ReadMsgs(out Form_maitre.Message, ref lenMSG, 1000)))
                             {
                                 Form_maitre.WriteLogFile("Nombre de messages recus:" + lenMSG);
                             }

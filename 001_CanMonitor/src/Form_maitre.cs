@@ -31,7 +31,7 @@ namespace CanMonitor
 		#region Variable globales
 		public const uint SUCCESS = 0;
 		/// <summary>
-		/// Return codes of ReadMsgs. SUCCESS is 0, so callers test Resultat != 0 to log how many
+		/// Return codes of ReadMsgs. Callers test Resultat != SUCCESS to log how many
 		/// lines arrived in an incomplete exchange.
 		/// </summary>
 		public const uint ERR_ELM_NOT_READY = 1;
@@ -597,14 +597,14 @@ namespace CanMonitor
                             Resultat = WrapperClickJ2534.Disconnect(Program.ChannelID);
                             // An error from Disconnect is shown and logged, and Close is still
                             // attempted.
-                            if (Resultat != 0)
+                            if (Resultat != WrapperClickJ2534.NO_ERROR)
                             {
                                 affiche("Erreur Disconnect [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                                 WriteLogFile("Erreur Disconnect [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                             }
                             WriteLogFile("Disconnect OK");
                             Resultat = WrapperClickJ2534.Close(Program.DeviceID);
-                            if (Resultat != 0)
+                            if (Resultat != WrapperClickJ2534.NO_ERROR)
                             {
                                 affiche("Erreur Close [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                                 WriteLogFile("Erreur Close [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -689,7 +689,7 @@ namespace CanMonitor
 					        // Waits up to 3000 ms for one reply before the receive handler is
 					        // removed.
 					        Resultat = ReadMsgs(out Message, ref nombre_message, 3000);
-                            if (Resultat != 0)
+                            if (Resultat != SUCCESS)
                             {
                                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                             }
@@ -875,7 +875,7 @@ namespace CanMonitor
 		        // on vide les buffers
 
                 Resultat = WrapperClickJ2534.Ioctl_CLEAR_RX_BUFFER(Program.ChannelID);
-                if (Resultat != 0)
+                if (Resultat != WrapperClickJ2534.NO_ERROR)
                 {
                     affiche("Erreur Clear Rx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                     WriteLogFile("Erreur Clear Rx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -884,7 +884,7 @@ namespace CanMonitor
                 WriteLogFile("Clear Rx_Buffer OK");
 
                 Resultat = WrapperClickJ2534.Ioctl_CLEAR_TX_BUFFER(Program.ChannelID);
-                if (Resultat != 0)
+                if (Resultat != WrapperClickJ2534.NO_ERROR)
                 {
                     affiche("Erreur Clear Tx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                     WriteLogFile("Erreur Clear Tx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1006,7 +1006,7 @@ namespace CanMonitor
 		    // on vide les buffers
 
             Resultat = WrapperClickJ2534.Ioctl_CLEAR_RX_BUFFER(Program.ChannelID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 affiche("Erreur Clear Rx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 WriteLogFile("Erreur Clear Rx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1015,7 +1015,7 @@ namespace CanMonitor
             WriteLogFile("Clear Rx_Buffer OK");
 
             Resultat = WrapperClickJ2534.Ioctl_CLEAR_TX_BUFFER(Program.ChannelID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 affiche("Erreur Clear Tx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 WriteLogFile("Erreur Clear Tx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1071,7 +1071,7 @@ namespace CanMonitor
             WriteLogFile("ATZ");
             nombre_message = 2;
             Resultat = ReadMsgs(out Message, ref nombre_message, 3000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1088,7 +1088,7 @@ namespace CanMonitor
             WriteLogFile("ATE0");
             nombre_message = 2;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1105,7 +1105,7 @@ namespace CanMonitor
             WriteLogFile("ATCAF0");
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1126,7 +1126,7 @@ namespace CanMonitor
                 WriteLogFile("STBRT 1000");
                 nombre_message = 1;
                 Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-                if (Resultat != 0)
+                if (Resultat != SUCCESS)
                 {
                     WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                 }
@@ -1140,7 +1140,7 @@ namespace CanMonitor
                 WriteLogFile("STBR 1000000");
                 nombre_message = 1;
                 Resultat = ReadMsgs(out Message, ref nombre_message, 100);
-                if (Resultat != 0)
+                if (Resultat != SUCCESS)
                 {
                     WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                 }
@@ -1164,7 +1164,7 @@ namespace CanMonitor
                 WriteLogFile("CR Envoyé");
                 nombre_message = 1;
                 Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-                if (Resultat != 0)
+                if (Resultat != SUCCESS)
                 {
                     WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                 }
@@ -1180,7 +1180,7 @@ namespace CanMonitor
             WriteLogFile("STI");
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1210,7 +1210,7 @@ namespace CanMonitor
             WriteLogFile("AT SP" + Program.ProtocolID.ToString());
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1227,7 +1227,7 @@ namespace CanMonitor
             WriteLogFile("ATH1");
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1249,7 +1249,7 @@ namespace CanMonitor
                 pause(250);
                 nombre_message = 1;
                 Resultat = ReadMsgs(out Message, ref nombre_message, 100);
-                if (Resultat != 0)
+                if (Resultat != SUCCESS)
                 {
                     WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                 }
@@ -1268,7 +1268,7 @@ namespace CanMonitor
                 pause(250);
                 nombre_message = 1;
                 Resultat = ReadMsgs(out Message, ref nombre_message, 100);
-                if (Resultat != 0)
+                if (Resultat != SUCCESS)
                 {
                     WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                 }
@@ -1282,7 +1282,7 @@ namespace CanMonitor
                 pause(250);
                 nombre_message = 1;
                 Resultat = ReadMsgs(out Message, ref nombre_message, 100);
-                if (Resultat != 0)
+                if (Resultat != SUCCESS)
                 {
                     WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                 }
@@ -1299,7 +1299,7 @@ namespace CanMonitor
             WriteLogFile("ST FCP");
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1311,7 +1311,7 @@ namespace CanMonitor
             WriteLogFile("ST FCB");
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1324,7 +1324,7 @@ namespace CanMonitor
             WriteLogFile("ST FCFC");
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1387,7 +1387,7 @@ namespace CanMonitor
             WriteLogFile(Start_Process);
             nombre_message = 1;
             Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-            if (Resultat != 0)
+            if (Resultat != SUCCESS)
             {
                 WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
             }
@@ -1425,7 +1425,7 @@ namespace CanMonitor
             // PassThru order: open the device, connect a channel, then set filters. A CAN channel
             // delivers no frames until a filter is set.
             Resultat = WrapperClickJ2534.Open(out Program.DeviceID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 affiche("Erreur Open [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 WriteLogFile("Erreur Open [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1435,7 +1435,7 @@ namespace CanMonitor
 
             // read the versions
             Resultat = WrapperClickJ2534.ReadVersion(Program.DeviceID, out szFirmwareVer, out szDllVer, out szApiVer);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 affiche("Erreur Readversion [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 WriteLogFile("Erreur Readversion [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1448,7 +1448,7 @@ namespace CanMonitor
 
             // configuer la connexion.
             Resultat = WrapperClickJ2534.Connect(Program.DeviceID, (uint)WrapperClickJ2534.PROTOCOL_ID.CAN, 0, 500000, out Program.ChannelID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 affiche("Erreur Connect [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 WriteLogFile("Erreur Connect [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1458,7 +1458,7 @@ namespace CanMonitor
 
 
             Resultat = WrapperClickJ2534.Ioctl_CLEAR_MSG_FILTERS(Program.ChannelID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 WriteLogFile("Erreur Clear Msg Filters [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 affiche("Erreur Clear Msg Filters [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1515,7 +1515,7 @@ namespace CanMonitor
             Program.msgFlowControl.Data[3] = 0;
 
             Resultat = WrapperClickJ2534.StartMsgFilter(Program.ChannelID, (uint)WrapperClickJ2534.FLAGS_MESSAGE_FILTER.PASS_FILTER, Program.msgMask, Program.msgPattern, Program.msgFlowControl, out Program.FilterID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 WriteLogFile("Erreur StartMsgFilter [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 affiche("Erreur StartMsgFilter [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1528,7 +1528,7 @@ namespace CanMonitor
             // on vide les buffers
 
             Resultat = WrapperClickJ2534.Ioctl_CLEAR_RX_BUFFER(Program.ChannelID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 affiche("Erreur Clear Rx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 WriteLogFile("Erreur Clear Rx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1537,7 +1537,7 @@ namespace CanMonitor
             WriteLogFile("Clear Rx_Buffer OK");
 
             Resultat = WrapperClickJ2534.Ioctl_CLEAR_TX_BUFFER(Program.ChannelID);
-            if (Resultat != 0)
+            if (Resultat != WrapperClickJ2534.NO_ERROR)
             {
                 affiche("Erreur Clear Tx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                 WriteLogFile("Erreur Clear Tx Bufer[" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -1790,7 +1790,7 @@ namespace CanMonitor
                 WriteLogFile("ATZ");
                 nombre_message = 1;
                 Resultat = ReadMsgs(out Message, ref nombre_message, 1000);
-                if (Resultat != 0)
+                if (Resultat != SUCCESS)
                 {
                     WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
                 }
@@ -2358,7 +2358,7 @@ namespace CanMonitor
                         // WriteMsgs waits up to 200 ms for the frame to go out, and numMsgs comes
                         // back as the number sent.
                         Resultat = WrapperClickJ2534.WriteMsgs(Program.ChannelID, Program.tx_Message, ref numMsgs, 200);
-                        if (Resultat != 0)
+                        if (Resultat != WrapperClickJ2534.NO_ERROR)
                         {
                             WriteLogFile("Erreur WriteMsg [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
                             affiche("Erreur WriteMsg [" + Resultat.ToString("X8") + "] : " + (WrapperClickJ2534.Error_Description)Resultat);
@@ -2442,7 +2442,7 @@ namespace CanMonitor
 		    		            WriteLogFile("ATSH" + message.Substring(1, 3));
 		    		            nombre_message = 1;
 		    		            Resultat = ReadMsgs(out Message, ref nombre_message, 250);
-		    		            if (Resultat != 0)
+		    		            if (Resultat != SUCCESS)
 		    		            {
 		    		                WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
 		    		            }
@@ -2459,7 +2459,7 @@ namespace CanMonitor
 		    		            WriteLogFile("ATSH" + message.Substring(2, 6));
 		    		            nombre_message = 1;
 		    		            Resultat = ReadMsgs(out Message, ref nombre_message, 250);
-		    		            if (Resultat != 0)
+		    		            if (Resultat != SUCCESS)
 		    		            {
 		    		                WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
 		    		            }
@@ -2473,7 +2473,7 @@ namespace CanMonitor
 		    		            pause(250);
 		    		            nombre_message = 1;
 		    		            Resultat = ReadMsgs(out Message, ref nombre_message, 250);
-		    		            if (Resultat != 0)
+		    		            if (Resultat != SUCCESS)
 		    		            {
 		    		                WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
 		    		            }
@@ -2488,7 +2488,7 @@ namespace CanMonitor
 		                    WriteLogFile("Message emis !");
 		                    nombre_message = 1;
 		                    Resultat = ReadMsgs(out Message, ref nombre_message, 250);
-		                    if (Resultat != 0)
+		                    if (Resultat != SUCCESS)
 		                    {
 		                        WriteLogFile("Nombre de messages recus:" + nombre_message.ToString());
 		                    }

@@ -22,10 +22,10 @@ namespace TELDETRO
 
         //Paramettres fonctionnt
         private bool Is_OK = false;
-        private bool Is_en_appel = false;
+        private bool Is_arret_demande = false;
         private BitmapImage Image_source;
         private Uri Uri;
-        private bool Is_demande_tout = false;
+        private bool _purge_historique = false;
 
         //Variable thread
         private System.ComponentModel.BackgroundWorker Worker_fonction_test;
@@ -35,14 +35,14 @@ namespace TELDETRO
         /// <summary>
         /// Set while a worker or a tick is exchanging frames with the unit; the keep-alive tick
         /// does nothing while it is true, so its frames do not land in the middle of another
-        /// sequence. The tick holds verrou for its whole exchange and the workers raise isBusy
+        /// sequence. The tick holds busyLock for its whole exchange and the workers raise isBusy
         /// under it, so a worker waits for a tick in progress and later ticks see the flag.
         /// </summary>
         public bool isBusy;
-        private readonly object verrou = new object();
+        private readonly object busyLock = new object();
 
         //Variables ecu
-        private EcuController db1;
+        private EcuController testEcu;
 
         /// <summary>
         /// Worker threads update the label and text box through these delegates with
@@ -55,13 +55,13 @@ namespace TELDETRO
 
         #region ///Constructeur//////////////////////////////////////////////////////
         /// <summary>
-        /// When b is true, Page_Loaded empties the navigation journal so Back cannot return to
+        /// When purge_historique is true, Page_Loaded empties the navigation journal so Back cannot return to
         /// earlier pages.
         /// </summary>
-        public Test_Generic(bool b)
+        public Test_Generic(bool purge_historique)
         {
             InitializeComponent();
-            this.Is_demande_tout = b;
+            this._purge_historique = purge_historique;
         }
         #endregion //////////////////////////////////////////////////////////////////////fin de constructeur///////////////////////////////////////////////////////////
 
@@ -79,7 +79,7 @@ namespace TELDETRO
             try { AppState.DbConnection.Close(); } catch {};
             AppState.DbConnection.Open();
             //Clear backDest pages
-            if (Is_demande_tout)
+            if (_purge_historique)
             {
                 // RemoveBackEntry returns null once the journal is empty, which ends the loop.
                 for (JournalEntry t = NavigationService.RemoveBackEntry() ; t != null; t = NavigationService.RemoveBackEntry()) { }
@@ -89,23 +89,23 @@ namespace TELDETRO
             string debut = "######################## " + AppState.this_test.Designation + " ########################";
             // Padding line for the banner: "#" followed by debut.Length - 2 spaces, one character
             // shorter than debut. For a 50-character debut it is "#" plus 48 spaces.
-            string hashtag = "#";
+            string bannerPadding = "#";
 
             for (int i = 0; i < debut.Length - 2; i++)
             {
-                hashtag = hashtag.Insert(1, " ");
+                bannerPadding = bannerPadding.Insert(1, " ");
             }
 
-            AppState.AppendLog(hashtag, false);
+            AppState.AppendLog(bannerPadding, false);
             AppState.AppendLog(debut, false);
-            AppState.AppendLog(hashtag, false);
+            AppState.AppendLog(bannerPadding, false);
             // Matching is by substring on the key column, and the first ECU that matches wins.
-            db1 = AppState.Ecus.Find(ecu => ecu.GetKeyColumn().Contains(AppState.this_test.Calculateur));
+            testEcu = AppState.Ecus.Find(ecu => ecu.GetKeyColumn().Contains(AppState.this_test.Calculateur));
 
-            AppState.AppendLog("       Désignation :        " + db1.GetChannel(), true);
-            AppState.AppendLog("        Consigne :            " + db1.GetAddress(), true);
+            AppState.AppendLog("       Désignation :        " + testEcu.GetChannel(), true);
+            AppState.AppendLog("        Consigne :            " + testEcu.GetAddress(), true);
 
-            db1.SaveState();
+            testEcu.SaveState();
             // Validate stays disabled until Test_Generic_Init_Test runs after the opening
             // sequence.
             startButton.IsEnabled = false;
@@ -154,7 +154,7 @@ namespace TELDETRO
             // The send/read calls block, so the opening runs on a BackgroundWorker. Its completion
             // handler runs back on the UI thread because the worker is started from it.
             Worker_init = new System.ComponentModel.BackgroundWorker();
-            Worker_init.DoWork += new System.ComponentModel.DoWorkEventHandler(init_test_threadee);
+            Worker_init.DoWork += new System.ComponentModel.DoWorkEventHandler(init_test);
             Worker_init.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(Test_Generic_Init_Test);
             Worker_init.RunWorkerAsync();
 
@@ -168,25 +168,25 @@ namespace TELDETRO
         /// each reply for 500 ms, until a reply contains Open_answer. Running out of attempts is
         /// only logged; the page still goes on to Test_Generic_Init_Test.
         /// </summary>
-        private void init_test_threadee(object sender, DoWorkEventArgs e)
+        private void init_test(object sender, DoWorkEventArgs e)
         {
 
 
             try
             {
                 AppState.AppendLog("Tache thread gestion ecu initialisation", false);
-                lock (verrou) this.isBusy = true;
+                lock (busyLock) this.isBusy = true;
                 SetLabelTextDelegate d = SetText;
                 AppendTextDelegate d2 = SetTextBox;
                 int i = 0;
-                this.Dispatcher.Invoke(d, new object[] { statusLabel, (db1.GetDeviceName() + " début du test") });
-                this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (db1.GetDeviceName() + " en cours du test...") });
-                // Opens the link to the ECU whose addressing db1.SaveState() copied.
+                this.Dispatcher.Invoke(d, new object[] { statusLabel, (testEcu.GetDeviceName() + " début du test") });
+                this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (testEcu.GetDeviceName() + " en cours du test...") });
+                // Opens the link to the ECU whose addressing testEcu.SaveState() copied.
                 AppState.InitDiagMode(AppState.EcuAddress, AppState.TesterAddress);
 
 
-                this.Dispatcher.Invoke(d, new object[] { statusLabel, (db1.GetDeviceName() + " en cours d'envoi de messages...") });
-                this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (db1.GetDeviceName() + " en cours d'envoi de messages...") });
+                this.Dispatcher.Invoke(d, new object[] { statusLabel, (testEcu.GetDeviceName() + " en cours d'envoi de messages...") });
+                this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (testEcu.GetDeviceName() + " en cours d'envoi de messages...") });
                 bool Is_reponse;
                 Bookmark t;
 
@@ -253,7 +253,7 @@ namespace TELDETRO
             }
             catch (Exception ex)
             {
-                this.Init_ecu_Demarrage_fonctions(ex.ToString());
+                this.Erreur_gestion_ecu(ex.ToString());
                 
             }
         }
@@ -262,7 +262,7 @@ namespace TELDETRO
         /// Logs the error, warns the operator, closes the session through Fermeture_conn and
         /// returns to ECU selection with a fresh Selection_ECU(true).
         /// </summary>
-        private void Init_ecu_Demarrage_fonctions(string a)
+        private void Erreur_gestion_ecu(string a)
         {
             AppState.AppendLog("Erreur dans l'init de la gestion de l'ecu :", false);
             AppState.AppendLog(a, false);
@@ -330,7 +330,7 @@ namespace TELDETRO
         /// </summary>
         public void OnTesterPresentTick(object source, System.Timers.ElapsedEventArgs e)
         {
-            lock (verrou)
+            lock (busyLock)
             {
                 if (isBusy == false)
                 {
@@ -350,7 +350,7 @@ namespace TELDETRO
                     }
                     catch (Exception ex)
                     {
-                        Init_ecu_Demarrage_fonctions(ex.ToString());
+                        Erreur_gestion_ecu(ex.ToString());
                     }
                 }
             }
@@ -409,8 +409,8 @@ namespace TELDETRO
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
                 } while ((Is_reponse == false) & (i < 5));
 
-                this.Dispatcher.Invoke(d, new object[] { statusLabel, (db1.GetDeviceName() + " Test terminé") });
-                this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (db1.GetDeviceName() + " Fin du test. Attente reception signal vert...") });
+                this.Dispatcher.Invoke(d, new object[] { statusLabel, (testEcu.GetDeviceName() + " Test terminé") });
+                this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (testEcu.GetDeviceName() + " Fin du test. Attente reception signal vert...") });
             
                 i=0;
 
@@ -432,10 +432,10 @@ namespace TELDETRO
         }
 
         //Touche de retour pour recommencer le test
-        private void Retour_Acceuil(object sender, RoutedEventArgs e)
+        private void Retour_Click(object sender, RoutedEventArgs e)
         {
    
-            this.Is_en_appel = true;
+            this.Is_arret_demande = true;
             int n = 0;
 
             try
@@ -509,21 +509,21 @@ namespace TELDETRO
                     consigneTextBox.AppendText(a + Environment.NewLine);
                 }
                 
-                Is_en_appel = false;
+                Is_arret_demande = false;
                 Worker_fonction_test = new System.ComponentModel.BackgroundWorker();
-                Worker_fonction_test.DoWork += new System.ComponentModel.DoWorkEventHandler(message_ON_OFF);
-                Worker_fonction_test.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(fonction_test_fnt);
+                Worker_fonction_test.DoWork += new System.ComponentModel.DoWorkEventHandler(message_ON);
+                Worker_fonction_test.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(message_ON_termine);
                 Worker_fonction_test.RunWorkerAsync();
 
-                System.Uri Imag7;
-                Imag7 = new System.Uri("pack://application:,,,/IMAGES/valide.png");
-                BitmapImage Imagen7 = new BitmapImage();
-                Imagen7.BeginInit();
-                Imagen7.UriSource = Imag7;
-                Imagen7.EndInit();
+                System.Uri uriValide;
+                uriValide = new System.Uri("pack://application:,,,/IMAGES/valide.png");
+                BitmapImage imageValide = new BitmapImage();
+                imageValide.BeginInit();
+                imageValide.UriSource = uriValide;
+                imageValide.EndInit();
                 // The valid image is shown as soon as the worker starts, before its result is
                 // known.
-                resultImage.Source = Imagen7;
+                resultImage.Source = imageValide;
                 Is_OK = false;
                 // Validate is re-enabled at once. The next click goes to the deactivation branch,
                 // which waits for this worker first.
@@ -535,7 +535,7 @@ namespace TELDETRO
 
                 AppState.AppendLog("Choix NON OK", false); 
                 
-                Is_en_appel = true;
+                Is_arret_demande = true;
                 // Is_OK stays false, so later clicks repeat this branch.
                 Is_OK = false;
 
@@ -599,7 +599,7 @@ namespace TELDETRO
                 // leaves disabled.
                 Worker_fin_test = new System.ComponentModel.BackgroundWorker();
                 Worker_fin_test.DoWork += new System.ComponentModel.DoWorkEventHandler(message_OFF);
-                Worker_fin_test.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(fonction_test_fnt_message_off);
+                Worker_fin_test.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(message_OFF_termine);
                 Worker_fin_test.RunWorkerAsync();
             
             }
@@ -610,15 +610,15 @@ namespace TELDETRO
         #region /////////////////////////////////////////////////Worker et ses fonctions///////////////////////////////////////////////////////////////
         /// <summary>
         /// Runs on a worker thread and sends Message_ON. Whether the reply contained
-        /// Message_ON_answer is kept in Is_test_OK for fonction_test_fnt.
+        /// Message_ON_answer is kept in Is_test_OK for message_ON_termine.
         /// </summary>
-        private void message_ON_OFF(object sender, DoWorkEventArgs e)
+        private void message_ON(object sender, DoWorkEventArgs e)
         {
             AppState.AppendLog("Tache thread initiale controle auto des sorties débutée", false);
        
             try
             {
-                lock (verrou) this.isBusy = true; //initialise le verou
+                lock (busyLock) this.isBusy = true; //initialise le verou
             
                 int i = 0;
                 bool Is_reponse;
@@ -641,8 +641,8 @@ namespace TELDETRO
 
                     Is_reponse = (t.title.Contains(AppState.this_test.Message_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
-                } while ((Is_reponse == false) & (i < 5) & (Is_en_appel == false));
-                // Read by fonction_test_fnt on the UI thread after this worker completes.
+                } while ((Is_reponse == false) & (i < 5) & (Is_arret_demande == false));
+                // Read by message_ON_termine on the UI thread after this worker completes.
                 Is_test_OK = Is_reponse;
 
                 //Première demande hold on
@@ -658,7 +658,7 @@ namespace TELDETRO
                         AppState.ReadResponseFrame(out t, 250);
                         AppState.AppendLog("Résultat " + t.title, true);
                         Is_reponse = (t.title.Contains(AppState.this_test.HoldOnMessage_answer));
-                    } while (Is_reponse & (Is_en_appel == false));
+                    } while (Is_reponse & (Is_arret_demande == false));
                 }
                 
             
@@ -666,7 +666,7 @@ namespace TELDETRO
 
                 this.isBusy = false;  //libére le verou
 
-                if (Is_en_appel)
+                if (Is_arret_demande)
                 {
                     AppState.AppendLog("_______ mot passe valide : fin de la tache d'énvoi signalisation. Lancer une requete pour savoir si c'est vert", false);
 
@@ -676,11 +676,11 @@ namespace TELDETRO
                     AppState.AppendLog("________ tache activation signalisation failed: attente 9s autorisation acces ", false);
 
                 }
-                Is_en_appel = false;
+                Is_arret_demande = false;
             }
             catch (Exception ex)
             {
-                Init_ecu_Demarrage_fonctions(ex.ToString());
+                Erreur_gestion_ecu(ex.ToString());
             
             }
 
@@ -688,7 +688,7 @@ namespace TELDETRO
 
         /// <summary>
         /// Runs on a worker thread and sends Message_OFF with 1000 ms reads. The match against
-        /// Message_OFF_answer goes to Is_test_OK for fonction_test_fnt_message_off.
+        /// Message_OFF_answer goes to Is_test_OK for message_OFF_termine.
         /// </summary>
         private void message_OFF(object sender, DoWorkEventArgs e)
         {
@@ -701,7 +701,7 @@ namespace TELDETRO
 
             try
             {
-                lock (verrou) this.isBusy = true; //initialise le verou
+                lock (busyLock) this.isBusy = true; //initialise le verou
                 this.Dispatcher.Invoke(d, new object[] { statusLabel, ("Activation de la désactivation de la signalisation ...") });
                 this.Dispatcher.Invoke(d2, new object[] { statusTextBox, ("Demande de signalisation...") });
 
@@ -718,20 +718,20 @@ namespace TELDETRO
 
                     Is_reponse = (t.title.Contains(AppState.this_test.Message2_answer));
                     AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
-                } while ((Is_reponse == false) & (i < 5) & (Is_en_appel == false));
+                } while ((Is_reponse == false) & (i < 5) & (Is_arret_demande == false));
                 Is_test_OK = Is_reponse;
 
                 this.isBusy = false; //libére le verou
             }
             catch (Exception ex)
             {
-                Init_ecu_Demarrage_fonctions(ex.ToString());
+                Erreur_gestion_ecu(ex.ToString());
             }
 
         }
 
         //valider la signalsation
-        private void fonction_test_fnt(object sender, RunWorkerCompletedEventArgs e)
+        private void message_ON_termine(object sender, RunWorkerCompletedEventArgs e)
         {
             // Completion of the activation worker, on the UI thread. Is_test_OK picks the ok GIF,
             // otherwise the hold GIF.
@@ -772,7 +772,7 @@ namespace TELDETRO
         }
 
         //valider le message de sortie
-        private void fonction_test_fnt_message_off(object sender, RunWorkerCompletedEventArgs e)
+        private void message_OFF_termine(object sender, RunWorkerCompletedEventArgs e)
         {
             // Completion of the deactivation worker. Whatever the result, Retour is re-enabled and
             // Validate disabled, so the only remaining action is to leave the page.

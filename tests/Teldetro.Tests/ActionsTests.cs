@@ -82,7 +82,7 @@ public class ActionsTests : IDisposable
     [Fact]
     public void MaintenanceReset_TakesTheRequestsOfItsActionRowProtocol()
     {
-        // Menu_Actions.worker_DoWork reads the rows, Entretien.on_btStopEntretien_Click takes the
+        // Menu_Actions.worker_DoWork reads the rows, Entretien.Page_Loaded takes the
         // protocol of the row of ID 12000, then its worker runs the query.
         Run(Strings.LANG_MENU_ACTIONS_SQLLOADER);
         while (AppState.DbReader.Read())

@@ -16,8 +16,8 @@ namespace TELDETRO
     public partial class Entretien : Page
     {
         /// <summary>
-        /// labelstatue decides whether the completed run is reported OK or failed. _bool holds the
-        /// match result of the latest request, and the worker copies it into labelstatue at the
+        /// Is_entretien_OK decides whether the completed run is reported OK or failed. Is_reponse holds the
+        /// match result of the latest request, and the worker copies it into Is_entretien_OK at the
         /// end.
         /// </summary>
         BitmapImage imgEntretien;
@@ -27,22 +27,22 @@ namespace TELDETRO
         /// When true, loading the page empties the navigation back stack, so Retour falls through
         /// to a new Selection_ECU.
         /// </summary>
-        bool sortie;
-        bool labelstatue = false;
-        bool _bool = false;
+        bool _purge_historique;
+        bool Is_entretien_OK = false;
+        bool Is_reponse = false;
 
         /// <summary>
         /// Used with Dispatcher.Invoke so the worker thread can set label text on the UI thread.
         /// </summary>
         private delegate void LabelSetter(System.Windows.Controls.Control label, string value);
 
-        public Entretien(bool lastsortie)
+        public Entretien(bool purge_historique)
         {
             InitializeComponent();            
-            sortie = lastsortie;
+            _purge_historique = purge_historique;
         }
 
-        private void on_btStopEntretien_Click(object sender, RoutedEventArgs e)
+        private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             // Close errors are ignored, e.g. when nothing has been opened yet. The Open below is
             // not guarded, so its failure propagates.
@@ -66,7 +66,7 @@ namespace TELDETRO
            
             // Empties the back stack, so a later GoBack throws and OnClick_Retour shows a new
             // Selection_ECU instead.
-            if (sortie)
+            if (_purge_historique)
             {
                 JournalEntry lastOne = NavigationService.RemoveBackEntry();
                 while (lastOne != null)
@@ -76,21 +76,21 @@ namespace TELDETRO
             }
             // Linear search for the action row whose ID is 12000, among those Menu_Actions read.
             // The loop has no bound of its own, so the list must contain such a row. '\x2' is char
-            // code 2, equal to the int 2, so the loop runs until a match sets Not_Implemented to 0.
+            // code 2, equal to the int 2, so the loop runs until a match sets Not_Found to 0.
             int Index = -1;
-            int Not_Implemented = 2;
+            int Not_Found = 2;
             do
             {
                 Index++;
                 if (0 == String.Compare(AppState.ActionList[Index].ID.ToString(), "12000"))
                 {
-                    Not_Implemented = 0;
+                    Not_Found = 0;
                 }
                 else
                 {
-                    Not_Implemented = 2;
+                    Not_Found = 2;
                 }
-            } while ('\x2' == Not_Implemented);
+            } while ('\x2' == Not_Found);
             // These copies are read later. ResponseBuffer receives the row's Protocol and
             // becomes the query's @protocol parameter.
             AppState.TesterAddress = AppState.ActionList[Index].Designation;
@@ -109,8 +109,8 @@ namespace TELDETRO
             AppState.AppendLog("PROTOCOLE : " + AppState.ResponseBuffer, true);
             AppState.AppendLog("END ACTION", true);
             // Both flags start a run from a failed state.
-            labelstatue = false;
-            _bool = false;
+            Is_entretien_OK = false;
+            Is_reponse = false;
         }
 
         private void on_btStartEntretien_Click(object sender, RoutedEventArgs e)
@@ -134,14 +134,14 @@ namespace TELDETRO
             // siteoforigin resolves against the application's launch folder, so
             // Ressources/loading.gif must be deployed there. A load failure only leaves the images
             // as they were.
-            string statuepath = "pack://siteoforigin:,,,/Ressources/loading.gif";
+            string gifPath = "pack://siteoforigin:,,,/Ressources/loading.gif";
             try
             {
 
 
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();
-                image.UriSource = new Uri(statuepath);
+                image.UriSource = new Uri(gifPath);
                 image.EndInit();
                 // One BitmapImage drives both animated images.
                 WpfAnimatedGif.ImageBehavior.SetAnimatedSource(gifImageTop, image);
@@ -215,7 +215,7 @@ namespace TELDETRO
                     int ID = AppState.ReadIntField("ID");
                     string Calculateur = AppState.ReadStringField("Calculateur");
                     string Action_Can = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Action_Name_Can"));
-                    string Action_Status = AppState.ReadStringField("Action_Result");
+                    string Action_Result = AppState.ReadStringField("Action_Result");
                     string Action_Uds = AppState.ReadStringField("Action_Name_Uds");
                     string Action_Kwp = AppState.ReadStringField("Action_Name_Kwp");
                     bool Action_Force = AppState.ReadBoolField("Action_Force");
@@ -248,22 +248,22 @@ namespace TELDETRO
                         // 0x22 + 0x40 = 0x62, so "62 80 00"; "1A 80 00" gives "5A 80 00".
                         if (Action_Can == "0")
                         {
-                            string s_Hexa_Req_WELRATIX = string.Empty;
+                            string s_Hexa_Answer_WELRATIX = string.Empty;
                             try
                             {
                                 string[] array = Calculateur.Split(new char[]
                                 {
                                     ' '
                                 }, StringSplitOptions.RemoveEmptyEntries);
-                                int SID_req_WELRATIX = int.Parse(array[0], System.Globalization.NumberStyles.HexNumber) + 64;
+                                int SID_answer_WELRATIX = int.Parse(array[0], System.Globalization.NumberStyles.HexNumber) + 64;
                                 // X2 is a minimum of two digits. A first byte of C0 or above gives
                                 // three, e.g. C0 becomes "100".
-                                s_Hexa_Req_WELRATIX = SID_req_WELRATIX.ToString("X2") + " ";
+                                s_Hexa_Answer_WELRATIX = SID_answer_WELRATIX.ToString("X2") + " ";
                                 for (int i = 1; i < array.Length; i++)
                                 {
-                                    s_Hexa_Req_WELRATIX = s_Hexa_Req_WELRATIX + array[i] + " ";
+                                    s_Hexa_Answer_WELRATIX = s_Hexa_Answer_WELRATIX + array[i] + " ";
                                 }
-                                s_Hexa_Req_WELRATIX = s_Hexa_Req_WELRATIX.Trim();
+                                s_Hexa_Answer_WELRATIX = s_Hexa_Answer_WELRATIX.Trim();
                             }
                             catch
                             {
@@ -271,19 +271,19 @@ namespace TELDETRO
                             }
                             // Substring match anywhere in the response title; a request that could
                             // not be parsed has no expected answer and matches nothing.
-                            _bool = s_Hexa_Req_WELRATIX != string.Empty && response.title.Contains(s_Hexa_Req_WELRATIX);
+                            Is_reponse = s_Hexa_Answer_WELRATIX != string.Empty && response.title.Contains(s_Hexa_Answer_WELRATIX);
                         }
                         else
                         {
-                            _bool = response.title.Contains(Action_Can);
+                            Is_reponse = response.title.Contains(Action_Can);
                         }
-                        AppState.AppendLog("calc_status = " + _bool.ToString() + " - " + response.title, true);
+                        AppState.AppendLog("calc_status = " + Is_reponse.ToString() + " - " + response.title, true);
                     }
-                    while (!_bool & s_Retry < 3 & calc_status & !(CaN_fail));
+                    while (!Is_reponse & s_Retry < 3 & calc_status & !(CaN_fail));
                     // Only for these two reads: when one form got no match, the other form is
                     // tried up to 3 times, ignoring calc_status and CaN_fail. The comparison is
                     // exact, so a Calculateur with extra spaces skips the fallback.
-                    if (!_bool & (string.Compare(Calculateur, "22 80 00") == 0 | string.Compare(Calculateur, "1A 80 00") == 0))
+                    if (!Is_reponse & (string.Compare(Calculateur, "22 80 00") == 0 | string.Compare(Calculateur, "1A 80 00") == 0))
                     {
                         string s_Replace_Req = string.Empty;
                         string s_Replace_Answer = string.Empty;
@@ -306,27 +306,27 @@ namespace TELDETRO
                             AppState.AppendLog("TENTATIVE: " + s_Retry.ToString() + " - " + s_Replace_Req, true);
                             AppState.SendCommand(s_Replace_Req.Trim());
                             AppState.ReadResponseFrame(out response, 1000u);
-                            _bool = response.title.Contains(s_Replace_Answer);
-                            AppState.AppendLog("calc_status = " + _bool.ToString() + " - " + response.title, true);
+                            Is_reponse = response.title.Contains(s_Replace_Answer);
+                            AppState.AppendLog("calc_status = " + Is_reponse.ToString() + " - " + response.title, true);
                         }
-                        while (!_bool & s_Retry < 3);
+                        while (!Is_reponse & s_Retry < 3);
                     }
                     // A forced action with no match stops the whole run. The remaining rows are
                     // skipped and the run is reported as failed.
-                    if (!_bool & Action_Force)
+                    if (!Is_reponse & Action_Force)
                     {
                         AppState.AppendLog("Action avec DeepDive ou sans connexion au  réseau CAN avant : ARRET.", false);
                         AppState.AppendLog("Echec de l'entretien ou sous diagnostic incomplet.", false);
                         AppState.AppendLog("Action avec DeepDive ou sans connexion au  réseau CAN avant : ARRET.", false);
                         (AppState.DbReader).Close();
-                        labelstatue = false;
+                        Is_entretien_OK = false;
                         return;
                     }
                     // The name is decoded from the last response read, by either loop.
                     if (action_pending)
                     {
-                        AppState.AppendLog("Réveil du calculateur ID " + Action_Status, false);
-                        if (Action_Status == "action_ok")
+                        AppState.AppendLog("Réveil du calculateur ID " + Action_Result, false);
+                        if (Action_Result == "action_ok")
                         {
                             SysName(response.title);
                         }
@@ -337,13 +337,13 @@ namespace TELDETRO
             {
                 AppState.AppendLog("\r\n" + "Erreur lors de la lecture des mises à jour." + "\r\nRaison : ", false);
                 AppState.AppendLog(ex.ToString(), false);
-                labelstatue = false;
-                _bool = false;
+                Is_entretien_OK = false;
+                Is_reponse = false;
             }
             // Only the last row decides the outcome; earlier rows without a match do not count.
-            // With no rows, _bool keeps its previous value: false after page load, or the last
+            // With no rows, Is_reponse keeps its previous value: false after page load, or the last
             // run's result when Start is pressed again.
-            labelstatue = _bool;
+            Is_entretien_OK = Is_reponse;
             try
             {
                 (AppState.DbReader).Close();
@@ -365,21 +365,21 @@ namespace TELDETRO
             ri.SetLabel("SysName");
             ri.SetItems(new List<object>());
             messageLabel.Content = "Entretien terminé !";
-           string statuepath = "pack://siteoforigin:,,,/Ressources/Frank.gif";
+           string gifPath = "pack://siteoforigin:,,,/Ressources/Frank.gif";
             try
             {
 
 
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();
-                image.UriSource = new Uri(statuepath);
+                image.UriSource = new Uri(gifPath);
                 image.EndInit();
                 WpfAnimatedGif.ImageBehavior.SetAnimatedSource(gifImageTop, image);
                 WpfAnimatedGif.ImageBehavior.SetAnimatedSource(gifImageBottom, image);
             }
             catch { }
       
-            if (labelstatue)
+            if (Is_entretien_OK)
             {
                 ri.GetItems().Add("Entretien OK !");
                 urlimgEntretien = new Uri("pack://siteoforigin:,,,/Ressources/statusok.png");
@@ -445,7 +445,7 @@ namespace TELDETRO
         }
 
         /// <summary>
-        /// GoBack throws when the back stack is empty, which is the case after a load with sortie
+        /// GoBack throws when the back stack is empty, which is the case after a load with _purge_historique
         /// true. A new Selection_ECU is then shown instead.
         /// </summary>
         private void OnClick_Retour(object sender, RoutedEventArgs e)

@@ -223,8 +223,7 @@ namespace TELDETRO
                     bool CaN_fail = AppState.ReadBoolField("CaN_fail");
                     bool DeepDiveDiag = AppState.ReadBoolField("DeepDiveDiag");
 
-                    bool action_pending;
-                    action_pending = AppState.ReadBoolField("action_pending");
+                    bool action_pending = AppState.ReadBoolField("action_pending");
                     AppState.AppendLog("\r\nTentative: 0", false);
                     AppState.AppendLog("ACTION ID N°" + ID.ToString() + " - " + Action_Kwp, true);
                     this.Dispatcher.Invoke(labelSetter, new object[] { messageLabel, "Questionnement du calduleur:\r\n" + ID.ToString() + " - " });

@@ -111,8 +111,7 @@ namespace TELDETRO
             startButton.IsEnabled = false;
 
             //Chargement des images 
-            string image;
-            image = "pack://application:,,,/IMAGES/Testeur-300x300 -.gif";
+            string image = "pack://application:,,,/IMAGES/Testeur-300x300 -.gif";
                             
             // A failed image load is ignored and leaves the images as they were. The same pattern
             // is used for every GIF swap on this page.
@@ -133,11 +132,9 @@ namespace TELDETRO
             titleLabel.Content = AppState.this_test.Designation;
             
             //Affichage de la consigne
-            StringSplitOptions splitOptions = StringSplitOptions.RemoveEmptyEntries;
-            char[] charsToSplit = { '\\' };
             // A backslash in Consigne marks a line break. RemoveEmptyEntries drops empty segments,
             // so "A\B\\C\" shows three lines: A, B, C.
-            string[] words = AppState.this_test.Consigne.Split(charsToSplit, splitOptions);
+            string[] words = AppState.this_test.Consigne.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
             consigneTextBox.Clear();
             foreach (string a in words)
             {
@@ -288,8 +285,7 @@ namespace TELDETRO
         /// </summary>
         private void Test_Generic_Init_Test(object sender, RunWorkerCompletedEventArgs e)
         {
-            string image;
-            image = "pack://application:,,,/IMAGES/Testeur-300x300 -gray.gif";
+            string image = "pack://application:,,,/IMAGES/Testeur-300x300 -gray.gif";
 
             try
             {
@@ -475,8 +471,7 @@ namespace TELDETRO
                 stopButton.IsEnabled = false;
                 startButton.IsEnabled = false;
                 
-                string image;
-                image = "pack://application:,,,/IMAGES/Testeur-300x300 -.gif";
+                string image = "pack://application:,,,/IMAGES/Testeur-300x300 -.gif";
 
                 try
                 {
@@ -499,10 +494,8 @@ namespace TELDETRO
 
                 //Affichage consigne 2
 
-                StringSplitOptions splitOptions2 = StringSplitOptions.RemoveEmptyEntries;
-                char[] charsToSplit2 = { '\\' };
                 // Action_result uses the same backslash line breaks as Consigne.
-                string[] words2 = AppState.this_test.Action_result.Split(charsToSplit2, splitOptions2);
+                string[] words2 = AppState.this_test.Action_result.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
                 consigneTextBox.Clear();
                 foreach (string a in words2)
                 {
@@ -515,8 +508,7 @@ namespace TELDETRO
                 Worker_fonction_test.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(message_ON_termine);
                 Worker_fonction_test.RunWorkerAsync();
 
-                System.Uri uriValide;
-                uriValide = new System.Uri("pack://application:,,,/IMAGES/valide.png");
+                System.Uri uriValide = new System.Uri("pack://application:,,,/IMAGES/valide.png");
                 BitmapImage imageValide = new BitmapImage();
                 imageValide.BeginInit();
                 imageValide.UriSource = uriValide;
@@ -543,8 +535,7 @@ namespace TELDETRO
                 stopButton.IsEnabled = false;
 
                 
-                string image;
-                image = "pack://application:,,,/IMAGES/Testeur-300x300 -.gif";
+                string image = "pack://application:,,,/IMAGES/Testeur-300x300 -.gif";
 
                 try
                 {

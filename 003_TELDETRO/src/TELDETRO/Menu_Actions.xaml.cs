@@ -79,7 +79,7 @@ namespace TELDETRO
             ma_liste_actions_filtree = new List<MaClasse_Select_Menu_Actions_ListView>();
 
             // Clears rows from a previous load before the worker fills the table again.
-            myListView_ECU.Items.Clear();
+            myListView_Menu.Items.Clear();
 
             //On scanne les actions à afficher en tâche de fond
             worker = new BackgroundWorker();
@@ -585,11 +585,11 @@ namespace TELDETRO
             {
                 string limage;
                 //Attribution d'une image en fonction du calculateur
-                foreach (MaClasse_Select_Menu_Actions_ListView myvar in ma_liste_actions)
+                foreach (MaClasse_Select_Menu_Actions_ListView monItem in ma_liste_actions)
                 {
                     // The icon path is the working directory plus a name chosen per ECU. Any ECU
                     // not listed gets the missing-image icon, so every row has a source.
-                    switch (myvar.Calculateur)
+                    switch (monItem.Calculateur)
                     {
                         case Strings.LANG_ECU_BSI:
                             path_Image = Directory.GetCurrentDirectory() + Strings.LANG_BSIPNG;
@@ -626,18 +626,18 @@ namespace TELDETRO
                     }
 
                     //Affiche dans un tableau la liste des actions pouvant être réalisées 
-                    myvar.Img = new BitmapImage();
+                    monItem.Img = new BitmapImage();
                     // The source must be set between BeginInit and EndInit, or the bitmap cannot
                     // be initialised.
-                    myvar.Img.BeginInit();
-                    myvar.Img.UriSource = new Uri(path_Image);
-                    myvar.Img.EndInit();
-                    myListView_ECU.Items.Add(myvar);
+                    monItem.Img.BeginInit();
+                    monItem.Img.UriSource = new Uri(path_Image);
+                    monItem.Img.EndInit();
+                    myListView_Menu.Items.Add(monItem);
                 }
                 // Selecting the first row fires SelectionChanged, which sets the current action
                 // and the state of the Valider button. With an empty list, no item is selected.
-                myListView_ECU.SelectedIndex = 0;
-                myListView_ECU.ScrollIntoView(myListView_ECU.SelectedItem);
+                myListView_Menu.SelectedIndex = 0;
+                myListView_Menu.ScrollIntoView(myListView_Menu.SelectedItem);
             }
         }
 
@@ -650,12 +650,12 @@ namespace TELDETRO
             string limage;
 
             // The table is cleared first so rows are not added twice.
-            myListView_ECU.Items.Clear();
+            myListView_Menu.Items.Clear();
 
             //Attribution d'une image en fonction du calculateur
-            foreach (MaClasse_Select_Menu_Actions_ListView myvar in ma_liste_actions)
+            foreach (MaClasse_Select_Menu_Actions_ListView monItem in ma_liste_actions)
             {
-                switch (myvar.Calculateur)
+                switch (monItem.Calculateur)
                 {
                     case Strings.LANG_ECU_BSI:
                         path_Image = Directory.GetCurrentDirectory() + Strings.LANG_BSIPNG;
@@ -692,14 +692,14 @@ namespace TELDETRO
                 }
 
                 //Affiche dans un tableau la liste des actions pouvant être réalisées
-                myvar.Img = new BitmapImage();
-                myvar.Img.BeginInit();
-                myvar.Img.UriSource = new Uri(path_Image);
-                myvar.Img.EndInit();
-                myListView_ECU.Items.Add(myvar);
+                monItem.Img = new BitmapImage();
+                monItem.Img.BeginInit();
+                monItem.Img.UriSource = new Uri(path_Image);
+                monItem.Img.EndInit();
+                myListView_Menu.Items.Add(monItem);
             }
-            myListView_ECU.SelectedIndex = 0;
-            myListView_ECU.ScrollIntoView(myListView_ECU.SelectedItem);
+            myListView_Menu.SelectedIndex = 0;
+            myListView_Menu.ScrollIntoView(myListView_Menu.SelectedItem);
         }
 
         /// <summary>
@@ -710,16 +710,16 @@ namespace TELDETRO
             // Column widths scale from an 800-unit design. For example, at 1200 the first two
             // columns are 150 each and the designation column is 825. The icon column is not
             // resized.
-            double widthactual = WindowWidth;
-            Colone1.Width = widthactual * 100 / 800;
-            Colone2.Width = widthactual * 100 / 800;
-            Colone3.Width = widthactual * 550 / 800;
+            double width = WindowWidth;
+            Colone1.Width = width * 100 / 800;
+            Colone2.Width = width * 100 / 800;
+            Colone3.Width = width * 550 / 800;
         }
 
         /// <summary>
         /// Attribution de la variable de session avec le nom de l'action sélectionnée dans le menu
         /// </summary>
-        private void myListView_ECU_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void myListView_Menu_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             try
             {
@@ -727,7 +727,7 @@ namespace TELDETRO
                 // the action becomes null and the Designation read throws, so the catch shows an
                 // error and disables the button.
                 AppState.action = new MaClasse_Select_Menu_Actions_ListView();
-                AppState.action = (MaClasse_Select_Menu_Actions_ListView)myListView_ECU.SelectedItem;
+                AppState.action = (MaClasse_Select_Menu_Actions_ListView)myListView_Menu.SelectedItem;
 
                 monStatusLabel.Content = Strings.LANG_ACTION_SELECTED + AppState.action.Designation;
 
@@ -757,7 +757,7 @@ namespace TELDETRO
         /// with their reasons. Errors are swallowed, for example when the event fires before the
         /// lists are created.
         /// </summary>
-        private void Checkbox_test_filter_Checked(object sender, RoutedEventArgs e)
+        private void Checkbox_filter_Checked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -769,7 +769,7 @@ namespace TELDETRO
             catch { };
         }
 
-        private void Checkbox_test_filter_Unchecked(object sender, RoutedEventArgs e)
+        private void Checkbox_filter_Unchecked(object sender, RoutedEventArgs e)
         {
             try
             {

@@ -61,7 +61,7 @@ namespace TELDETRO
 
             // The list is refilled only from worker_RunWorkerCompleted. Clearing it here stops a
             // reload from showing stale rows during the background read.
-            myListView_ECU.Items.Clear();
+            myListView_Menu.Items.Clear();
 
             AppState.AppendLog(Langue.getString("Myballoon8"), false);
 
@@ -75,7 +75,7 @@ namespace TELDETRO
 
 
         #region MyListView
-        private void myListView_ECU_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void myListView_Menu_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             try
             {
@@ -83,7 +83,7 @@ namespace TELDETRO
                 // is null, so the Designation access throws and the catch shows "No test
                 // selected".
                 AppState.this_test = new MaClasse_Select_Menu_Actions_ListView();
-                AppState.this_test = (MaClasse_Select_Menu_Actions_ListView)myListView_ECU.SelectedItem;
+                AppState.this_test = (MaClasse_Select_Menu_Actions_ListView)myListView_Menu.SelectedItem;
 
                 monStatusLabel.Content = Langue.getString("Select_Test") + AppState.this_test.Designation;
 
@@ -139,11 +139,11 @@ namespace TELDETRO
         /// </summary>
         private void Page_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            double zX = this.WindowWidth;
+            double width = this.WindowWidth;
 
-            Colone1.Width = zX * 100 / 800;
-            Colone2.Width = zX * 100 / 800;
-            Colone3.Width = zX * 550 / 800;
+            Colone1.Width = width * 100 / 800;
+            Colone2.Width = width * 100 / 800;
+            Colone3.Width = width * 550 / 800;
         }
         #endregion
 
@@ -202,22 +202,22 @@ namespace TELDETRO
                 {
                     // Lookup here uses Get_ECU() (the position) only. An ECU known only by another of its names
                     // counts as unknown.
-                    ECU monECU = AppState.CarModelEcu.Find(e2 => e2.Get_ECU() == test.Calculateur);
+                    ECU ecu_trouve = AppState.CarModelEcu.Find(e2 => e2.Get_ECU() == test.Calculateur);
 
 
-                    if (monECU == null)
+                    if (ecu_trouve == null)
                     {
                         test.IsEnabled = false;
                         test.pending_reason = Langue.getString("Unknow") + test.Calculateur + ")";
                         AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Szab1") + test.Calculateur + ")", false);
                     }
-                    else if (!monECU.Get_Started())
+                    else if (!ecu_trouve.Get_Started())
                     {
                         test.IsEnabled = false;
                         test.pending_reason = Langue.getString("Unresponsive") + test.Calculateur + Langue.getString("Unresponsive_End");
                         AppState.AppendLog(Langue.getString("Global1") + test.Designation + Langue.getString("Myngly120") + test.Calculateur + Langue.getString("Szab2"), false);
                     }
-                    else if (!monECU.getActiveEcuFichierOdx().Contains(AppState.Vehicle.Alias))
+                    else if (!ecu_trouve.getActiveEcuFichierOdx().Contains(AppState.Vehicle.Alias))
                     {
                         test.IsEnabled = false;
                         test.pending_reason = Langue.getString("Unknow_Project") + test.Calculateur + Langue.getString("Unknow_Project_End");
@@ -227,7 +227,7 @@ namespace TELDETRO
                     {                   
                         // A functional ECU is driven with the Uds command column, otherwise with
                         // the Can column. A "NAME" in the chosen column disables the test.
-                        if(monECU.Get_Suspect_ECU_Selected())
+                        if(ecu_trouve.Get_Suspect_ECU_Selected())
                         {
                             if (test.Action_Name_Uds.Contains("NAME")) //Si pas de fonctionnel Uds
                             {
@@ -375,16 +375,16 @@ namespace TELDETRO
 
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // monURL is reassigned on every pass by the switch, whose default covers any unlisted
+            // path_Image is reassigned on every pass by the switch, whose default covers any unlisted
             // ECU.
-            string monURL = string.Empty;
+            string path_Image = string.Empty;
 
             // IsUpdating is false only if the worker hit an exception, and the lists may then
             // be partly filled.
             if(! AppState.IsUpdating)
             {
-                ErreurMoteurAce zzz = new ErreurMoteurAce();
-                NavigationService.Navigate(zzz);
+                ErreurMoteurAce tacheerreurmoteur = new ErreurMoteurAce();
+                NavigationService.Navigate(tacheerreurmoteur);
                 return;
             }
 
@@ -396,43 +396,43 @@ namespace TELDETRO
                 {
                     case "6H_MMI":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_mpm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_mpm.png";
                             break;
                         }
                     case "RT6":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_rt6.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_rt6.png";
                             break;
                         }
                     case "NAC":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_nac.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_nac.png";
                             break;
                         }
                     case "BSI":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_bsi.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_bsi.png";
                             break;
                         }
                     case "HFM":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_hfm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_hfm.png";
                             break;
                         }
                     case "BCM_FRONT":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
                             break;
                         }
                     // BCM_FRONT and BCM_REAR share one icon.
                     case "BCM_REAR":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
                             break;
                         }
                     default:
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\unknown.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\unknown.png";
                             break;
                         }
                 }
@@ -441,17 +441,17 @@ namespace TELDETRO
                 monItem.Img.BeginInit();
                 // The path comes from the current working directory, not the executable's folder.
                 // Another working directory breaks the icons.
-                monItem.Img.UriSource = new Uri(monURL);
+                monItem.Img.UriSource = new Uri(path_Image);
                 monItem.Img.EndInit();
 
                 //On ajoute le test à la liste des Run
-                myListView_ECU.Items.Add(monItem);
+                myListView_Menu.Items.Add(monItem);
             }
 
             // With an empty list, index 0 leaves nothing selected, so SelectionChanged shows "No
             // test selected" and disables the Test button.
-            myListView_ECU.SelectedIndex = 0;
-            myListView_ECU.ScrollIntoView(myListView_ECU.SelectedItem);
+            myListView_Menu.SelectedIndex = 0;
+            myListView_Menu.ScrollIntoView(myListView_Menu.SelectedItem);
         }
 
 
@@ -462,9 +462,9 @@ namespace TELDETRO
         private void Configure_Affichage()
         {
             //On affecte les images et on rempli le ListView graphique
-            string monURL = string.Empty;
+            string path_Image = string.Empty;
 
-            myListView_ECU.Items.Clear();
+            myListView_Menu.Items.Clear();
 
             //Affectation des images
             foreach (MaClasse_Select_Menu_Actions_ListView monItem in ma_liste_tests)
@@ -473,57 +473,57 @@ namespace TELDETRO
                 {
                     case "6H_MMI":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_mpm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_mpm.png";
                             break;
                         }
                     case "RT6":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_rt6.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_rt6.png";
                             break;
                         }
                     case "NAC":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_nac.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_nac.png";
                             break;
                         }
                     case "BSI":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_bsi.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_bsi.png";
                             break;
                         }
                     case "HFM":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_hfm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_hfm.png";
                             break;
                         }
                     case "BCM_FRONT":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
                             break;
                         }
                     case "BCM_REAR":
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\test_bcm.png";
                             break;
                         }
                     default:
                         {
-                            monURL = Directory.GetCurrentDirectory() + "\\Images\\unknown.png";
+                            path_Image = Directory.GetCurrentDirectory() + "\\Images\\unknown.png";
                             break;
                         }
                 }
 
                 monItem.Img = new BitmapImage();
                 monItem.Img.BeginInit();
-                monItem.Img.UriSource = new Uri(monURL);
+                monItem.Img.UriSource = new Uri(path_Image);
                 monItem.Img.EndInit();
 
                 //On ajoute le test à la liste des Run
-                myListView_ECU.Items.Add(monItem);
+                myListView_Menu.Items.Add(monItem);
             }
 
-            myListView_ECU.SelectedIndex = 0;
-            myListView_ECU.ScrollIntoView(myListView_ECU.SelectedItem);
+            myListView_Menu.SelectedIndex = 0;
+            myListView_Menu.ScrollIntoView(myListView_Menu.SelectedItem);
         }
         #endregion
 
@@ -539,12 +539,12 @@ namespace TELDETRO
 
             #region Set Default parameters of the Vehicle
             // The ECU is matched by any of its names via getEcuNames(), not only by Get_ECU() as in
-            // worker_DoWork. If no ECU matches, monECU is null and the next line throws outside
+            // worker_DoWork. If no ECU matches, ecu_trouve is null and the next line throws outside
             // any try.
-            ECU monECU = AppState.CarModelEcu.Find(ecu2 => ecu2.getEcuNames().Contains(AppState.this_test.Calculateur));
+            ECU ecu_trouve = AppState.CarModelEcu.Find(ecu2 => ecu2.getEcuNames().Contains(AppState.this_test.Calculateur));
             // v_canal_dialogue takes the active ODX file name. It is tested below for "3E" to
             // decide whether the wake-up dialog is shown.
-            AppState.v_canal_dialogue = monECU.getActiveEcuFichierOdx();
+            AppState.v_canal_dialogue = ecu_trouve.getActiveEcuFichierOdx();
             #endregion
 
 
@@ -648,8 +648,8 @@ namespace TELDETRO
                 AppState.AppendLog("(!) Request failed", false);
                 AppState.AppendLog(ex.ToString(), true);
 
-                ErreurMoteurAce zzz = new ErreurMoteurAce();
-                NavigationService.Navigate(zzz);
+                ErreurMoteurAce tacheerreurmoteur = new ErreurMoteurAce();
+                NavigationService.Navigate(tacheerreurmoteur);
                 return;
             }
 
@@ -657,7 +657,7 @@ namespace TELDETRO
             if (AppState.SelectedInterface != Interface.MPM_COM_Usb && AppState.SelectedInterface != Interface.MPM_COM_Bluetooth && AppState.SelectedInterface !=Interface.BTM_Bluetooth)
             {
                 //On vérifie si on doit faire l'alimentation UDS ou CAN
-                switch (monECU.getActiveEcuFichierOdx())
+                switch (ecu_trouve.getActiveEcuFichierOdx())
                 {
                     // This ODX file needs the UDS wiring. The dialog is shown only when the cable
                     // is currently in CAN state, so a test repeated on the same wiring does not
@@ -667,11 +667,11 @@ namespace TELDETRO
                             if (AppState.test_canal == CableState.CAN)
                             {
                                 //On alimente en UDS
-                                DialogCable dc_CAN = new DialogCable(Langue.getString("Set_On_CAN"), Langue.getString("UDS_Cable_Connection"), Langue.getString("Press_to_Run"), false);
+                                DialogCable dlg = new DialogCable(Langue.getString("Set_On_CAN"), Langue.getString("UDS_Cable_Connection"), Langue.getString("Press_to_Run"), false);
                                 // ShowDialog blocks until the user confirms the wiring. test_canal
                                 // is updated only afterwards, so the stored state follows what the
                                 // user was told to do.
-                                dc_CAN.ShowDialog();
+                                dlg.ShowDialog();
 
                                 AppState.test_canal = CableState.UDS;
                                 AppState.AppendLog(Langue.getString("Vehicle_Connect_as_UDS"), true);
@@ -683,8 +683,8 @@ namespace TELDETRO
                             if (AppState.test_canal == CableState.UDS)
                             {
                                 //On alimente en CAN
-                                DialogCable dc_UDS = new DialogCable(Langue.getString("Set_Off_CAN"), Langue.getString("CAN_Cable_Disconnection"), Langue.getString("Press_to_Run"), false);
-                                dc_UDS.ShowDialog();
+                                DialogCable dlg = new DialogCable(Langue.getString("Set_Off_CAN"), Langue.getString("CAN_Cable_Disconnection"), Langue.getString("Press_to_Run"), false);
+                                dlg.ShowDialog();
 
                                 AppState.test_canal = CableState.CAN;
                                 AppState.AppendLog(Langue.getString("Vehicle_Connect_as_CAN"), true);
@@ -700,8 +700,8 @@ namespace TELDETRO
                                 if (AppState.test_canal == CableState.CAN)
                                 {
                                     //On alimente en UDS
-                                    DialogCable dc_CAN = new DialogCable(Langue.getString("Set_On_CAN"), Langue.getString("UDS_Cable_Connection"), Langue.getString("Press_to_Run"), false);
-                                    dc_CAN.ShowDialog();
+                                    DialogCable dlg = new DialogCable(Langue.getString("Set_On_CAN"), Langue.getString("UDS_Cable_Connection"), Langue.getString("Press_to_Run"), false);
+                                    dlg.ShowDialog();
 
                                     AppState.test_canal = CableState.UDS;
                                     AppState.AppendLog(Langue.getString("Vehicle_Connect_as_UDS"), true);
@@ -712,8 +712,8 @@ namespace TELDETRO
                                 if (AppState.test_canal == CableState.UDS)
                                 {
                                     //On alimente en CAN
-                                    DialogCable dc_UDS = new DialogCable(Langue.getString("Set_Off_CAN"), Langue.getString("CAN_Cable_Disconnection"), Langue.getString("Press_to_Run"), false);
-                                    dc_UDS.ShowDialog();
+                                    DialogCable dlg = new DialogCable(Langue.getString("Set_Off_CAN"), Langue.getString("CAN_Cable_Disconnection"), Langue.getString("Press_to_Run"), false);
+                                    dlg.ShowDialog();
 
                                     AppState.test_canal = CableState.CAN;
                                     AppState.AppendLog(Langue.getString("Vehicle_Connect_as_CAN"), true);
@@ -729,8 +729,8 @@ namespace TELDETRO
             //Activation de la couche supérieure TP
             if ((AppState.Minimode_wakeup == true) || ((AppState.v_canal_dialogue.Contains("3E") == true) && (AppState.v_canal_reponse.Contains("3E") == true)))
             {
-                DialogCable dc = new DialogCable(Langue.getString("Set_Off_Wakeup"), Langue.getString("Vehicle_Disconnection"), Langue.getString("Press_to_Run"), false);
-                dc.ShowDialog();
+                DialogCable dlg = new DialogCable(Langue.getString("Set_Off_Wakeup"), Langue.getString("Vehicle_Disconnection"), Langue.getString("Press_to_Run"), false);
+                dlg.ShowDialog();
 
                 AppState.AppendLog(Langue.getString("Req_If_Tp"), false);
             }
@@ -751,7 +751,7 @@ namespace TELDETRO
         }
 
         #region Checkbox CallBack
-        private void Checkbox_test_filter_Checked(object sender, RoutedEventArgs e)
+        private void Checkbox_filter_Checked(object sender, RoutedEventArgs e)
         {
             // The filter switches between the two lists built by the worker. While the worker is
             // still filling them nothing is switched: its completion shows the filtered list.
@@ -765,7 +765,7 @@ namespace TELDETRO
             catch { }
         }
 
-        private void Checkbox_test_filter_Unchecked(object sender, RoutedEventArgs e)
+        private void Checkbox_filter_Unchecked(object sender, RoutedEventArgs e)
         {
             if (worker.IsBusy)
                 return;

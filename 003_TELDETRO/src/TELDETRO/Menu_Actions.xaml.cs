@@ -583,7 +583,6 @@ namespace TELDETRO
             //Affichage standard
             else
             {
-                string limage;
                 //Attribution d'une image en fonction du calculateur
                 foreach (MaClasse_Select_Menu_Actions_ListView monItem in ma_liste_actions)
                 {
@@ -620,8 +619,7 @@ namespace TELDETRO
                             break;
 
                         default:
-                            limage = Strings.LANG_EVAF_MISSING_PNG;
-                            path_Image = Directory.GetCurrentDirectory() + limage;
+                            path_Image = Directory.GetCurrentDirectory() + Strings.LANG_EVAF_MISSING_PNG;
                             break;
                     }
 
@@ -647,7 +645,6 @@ namespace TELDETRO
         private void Configure_Affichage()
         {
             string path_Image = string.Empty;
-            string limage;
 
             // The table is cleared first so rows are not added twice.
             myListView_Menu.Items.Clear();
@@ -686,8 +683,7 @@ namespace TELDETRO
                         break;
 
                     default:
-                        limage = Strings.LANG_EVAF_MISSING_PNG;
-                        path_Image = Directory.GetCurrentDirectory() + limage;
+                        path_Image = Directory.GetCurrentDirectory() + Strings.LANG_EVAF_MISSING_PNG;
                         break;
                 }
 

@@ -27,7 +27,7 @@ namespace TELDETRO
 			enableBackEntryRemove = remove_back_nav_entry;
 		}
 
-		private void MetroWindow_Loaded(object sender, RoutedEventArgs e)
+		private void Page_Loaded(object sender, RoutedEventArgs e)
 		{
 			try
 			{
@@ -55,20 +55,19 @@ namespace TELDETRO
 			// Générer la la liste des calculateurs pour un véhicule donné
 			ecuListView.Items.Clear();
 
-			foreach (ECU suivantI in AppState.CarModelEcu)
+			foreach (ECU ecu in AppState.CarModelEcu)
 			{
 				string imageURI = string.Empty;
 
 				// Only units with the CLIP declaration flag are listed, so the list may be empty.
-				if (suivantI.getFlagDeclarationPresComposantViaCLIP() == true)
+				if (ecu.getFlagDeclarationPresComposantViaCLIP() == true)
 				{
 				// Uniquement pour les ECU déclarés par CLIP
 					this.value_selected_ECU = new MaClasse_Select_ECU_ListView();
 
-					this.value_selected_ECU.Name = suivantI.Get_ECU_Name();
-					string valTemp_0 = suivantI.getRef_Ecran();
+					this.value_selected_ECU.Name = ecu.Get_ECU_Name();
 
-					switch (valTemp_0)
+					switch (ecu.getRef_Ecran())
 					{
 						case TeldeTromonDictionary.S_ECUS_INFOTAINMENT_MM_ECU:
 							imageURI = "pack://siteoforigin:,,,/Resources/Logo_ECU_Mms.png";
@@ -113,7 +112,7 @@ namespace TELDETRO
 			ecuListView.ScrollIntoView(ecuListView.SelectedItem);  
 		}
 
-		private void MetroWindow_SizeChanged(object sender, SizeChangedEventArgs e)
+		private void Page_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			// Column widths are 100/800 and 650/800 of the width. Example: at 1600 px they are 200
 			// and 1300.
@@ -122,7 +121,7 @@ namespace TELDETRO
 			detailColumn.Width = width * 650 / 800;				
 		}
 
-		private void lv_selected_ECU_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		private void ecuListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			this.value_selected_ECU = (MaClasse_Select_ECU_ListView)ecuListView.SelectedItem;
 			if (this.value_selected_ECU == null)
@@ -135,7 +134,7 @@ namespace TELDETRO
 			this.nextButton.IsEnabled = true;
 		}
 
-		private void bt_configure_selected_ECU_Click(object sender, RoutedEventArgs e)
+		private void nextButton_Click(object sender, RoutedEventArgs e)
 		{
 			int valueComp;
 			int ii = 0;

@@ -25,7 +25,7 @@ namespace TELDETRO
         /// <summary>
         /// Yellow marks the selected adapter button and white marks the other.
         /// </summary>
-        SolidColorBrush couleurcarre_Espace_perso = new SolidColorBrush(Colors.Yellow);
+        SolidColorBrush couleurcarre_Selection = new SolidColorBrush(Colors.Yellow);
         SolidColorBrush couleurcarre_Autres = new SolidColorBrush(Colors.White);
         public Page_Choix_J2534_ELM()
         {
@@ -45,12 +45,12 @@ namespace TELDETRO
             case Interface.GODIAG_J2534:
                 bt_Valider_Type_Interface.IsEnabled = true;
                 bt_usb_stn1110.Background = couleurcarre_Autres;
-                bt_usb_mvci.Background = couleurcarre_Espace_perso;
+                bt_usb_mvci.Background = couleurcarre_Selection;
                 break;
             case Interface.STN_Usb_16_bits:
                 bt_Valider_Type_Interface.IsEnabled = true;
                 bt_usb_mvci.Background = couleurcarre_Autres;
-                bt_usb_stn1110.Background = couleurcarre_Espace_perso;
+                bt_usb_stn1110.Background = couleurcarre_Selection;
                 break;
 
                 // A stored ELM choice is shown on the STN button, since this page has only the two
@@ -58,7 +58,7 @@ namespace TELDETRO
                 case Interface.ELM_Usb_8bits:
                     bt_Valider_Type_Interface.IsEnabled = true;
                     bt_usb_mvci.Background = couleurcarre_Autres;
-                    bt_usb_stn1110.Background = couleurcarre_Espace_perso;
+                    bt_usb_stn1110.Background = couleurcarre_Selection;
                     break;
 
                 // Nothing is highlighted, and AppState.SelectedInterface keeps the value read until a
@@ -74,7 +74,7 @@ namespace TELDETRO
 
         }
 
-        private void Page_écran_perso_Loaded(object sender, RoutedEventArgs e)
+        private void Page_Choix_J2534_ELM_Loaded(object sender, RoutedEventArgs e)
         {
 
         }
@@ -82,21 +82,21 @@ namespace TELDETRO
         private void Bt_Valider_Type_Interface_Click(object sender, RoutedEventArgs e)
         {
 
-            RegistryKey rkAdvanced = Registry.CurrentUser;
+            RegistryKey rkCurrentUser = Registry.CurrentUser;
             // Registry errors are ignored, so navigation to the first USB step still happens.
             try
             {
-                RegistryKey rkAjustementsStn = rkAdvanced.OpenSubKey(@"Software\ReproTeldeTro", true);
+                RegistryKey rkSettings = rkCurrentUser.OpenSubKey(@"Software\ReproTeldeTro", true);
 
-                if (rkAjustementsStn == null)
-                    rkAjustementsStn = rkAdvanced.CreateSubKey(@"Software\ReproTeldeTro");
+                if (rkSettings == null)
+                    rkSettings = rkCurrentUser.CreateSubKey(@"Software\ReproTeldeTro");
 
 
                 // The enum is boxed and is neither an int nor a string, so SetValue stores its
                 // name as a registry string. GetTypeInterface depends on this when it casts the
                 // value to string and parses it back.
-                rkAjustementsStn.SetValue("Interface_choisie", AppState.SelectedInterface);
-                rkAjustementsStn.Close();
+                rkSettings.SetValue("Interface_choisie", AppState.SelectedInterface);
+                rkSettings.Close();
             }
             catch
             {
@@ -104,7 +104,7 @@ namespace TELDETRO
             }
             finally
             {
-                rkAdvanced.Close();
+                rkCurrentUser.Close();
             }
 
     
@@ -119,7 +119,7 @@ namespace TELDETRO
             AppState.SelectedInterface = Interface.GODIAG_J2534;
             Com.Content = Dico._530;
             bt_usb_stn1110.Background = couleurcarre_Autres;
-            bt_usb_mvci.Background = couleurcarre_Espace_perso;
+            bt_usb_mvci.Background = couleurcarre_Selection;
             bt_Valider_Type_Interface.IsEnabled = true;
                 
         }
@@ -129,7 +129,7 @@ namespace TELDETRO
             AppState.SelectedInterface = Interface.STN_Usb_16_bits;
             Com.Content = Dico._531;
             bt_usb_mvci.Background = couleurcarre_Autres;
-            bt_usb_stn1110.Background = couleurcarre_Espace_perso;
+            bt_usb_stn1110.Background = couleurcarre_Selection;
             bt_Valider_Type_Interface.IsEnabled = true;
 
         }
@@ -138,16 +138,16 @@ namespace TELDETRO
         {
             try
             {
-                RegistryKey rkAdvanced = Registry.CurrentUser;
+                RegistryKey rkCurrentUser = Registry.CurrentUser;
                 object Interface_choisie = "";
 
-                RegistryKey rkAjustementsStn = rkAdvanced.OpenSubKey(@"Software\ReproTeldeTro", true);
+                RegistryKey rkSettings = rkCurrentUser.OpenSubKey(@"Software\ReproTeldeTro", true);
 
                 // A missing key gives a null reference, and a missing value gives a null string
                 // that Enum.Parse rejects. An unknown name also fails to parse. Each of these ends
                 // in the catch and returns Inconnue.
-                Interface_choisie = rkAjustementsStn.GetValue("Interface_choisie");
-                rkAjustementsStn.Close();
+                Interface_choisie = rkSettings.GetValue("Interface_choisie");
+                rkSettings.Close();
 
                 string resultat = (string)Interface_choisie;
                 return (Interface)Enum.Parse(typeof(Interface), resultat);

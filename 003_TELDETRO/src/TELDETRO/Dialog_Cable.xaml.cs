@@ -11,7 +11,7 @@ namespace TELDETRO
         private BitmapImage   myBitmapImage;
         private Uri            myUriSource;
 
-        public DialogCable(string uri, string name, string title, bool actif)
+        public DialogCable(string uri, string message, string title, bool actif)
         {
             InitializeComponent();
 
@@ -26,7 +26,7 @@ namespace TELDETRO
             myBitmapImage.EndInit();
             PreviewImage.Source = myBitmapImage;
 
-            MessageText.Text = name;
+            MessageText.Text = message;
             // With actif false, closing the window still makes ShowDialog return false.
             CancelButton.IsEnabled = actif;
             

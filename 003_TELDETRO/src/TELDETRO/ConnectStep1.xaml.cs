@@ -37,8 +37,8 @@ namespace TELDETRO
             AppState.TempFolder = (string)portComboBox.SelectedItem;
             AppState.AppendLog("Device connected on" + " " + AppState.TempFolder, false);
             AppState.StartTicks = DateTime.Now.Ticks;
-            UsbEtape4 test = new UsbEtape4();
-            NavigationService.Navigate(test);
+            UsbEtape4 nextPage = new UsbEtape4();
+            NavigationService.Navigate(nextPage);
         }
         #endregion ////////////////////////////////////FIN////////////////////////////////////////
     }

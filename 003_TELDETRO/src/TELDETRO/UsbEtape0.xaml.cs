@@ -27,7 +27,7 @@ namespace TELDETRO
         private List<StringTriple> ObtenirListePorts()
         {
           
-                List<StringTriple> portC = new List<StringTriple>();
+                List<StringTriple> ports = new List<StringTriple>();
 
                 try
                 {
@@ -36,7 +36,7 @@ namespace TELDETRO
                         ManagementObjectCollection collection = searcher.Get();
                         foreach (ManagementObject device in collection)
                         {
-                            portC.Add(new StringTriple((string)device.GetPropertyValue("Caption"), (string)device.GetPropertyValue("Name"), (string)device.GetPropertyValue("Description")));
+                            ports.Add(new StringTriple((string)device.GetPropertyValue("Caption"), (string)device.GetPropertyValue("Name"), (string)device.GetPropertyValue("Description")));
                         }
                         collection.Dispose();
 
@@ -46,7 +46,7 @@ namespace TELDETRO
 
                 }
                 catch { };
-                return portC;
+                return ports;
             
         }
 
@@ -79,8 +79,8 @@ namespace TELDETRO
             // device check above failed.
             AppState.PortNames = System.IO.Ports.SerialPort.GetPortNames();// memorise les ports avant l'installtion du peack
 
-            UsbEtape1 test = new UsbEtape1();
-            NavigationService.Navigate(test);
+            UsbEtape1 nextPage = new UsbEtape1();
+            NavigationService.Navigate(nextPage);
         }
 
 

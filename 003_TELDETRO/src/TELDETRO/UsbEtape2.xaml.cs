@@ -18,8 +18,8 @@ namespace TELDETRO
         {
             // Set on every click, before UsbEtape3 is created.
             AppState.ReportStyleSetting = CableState.Installation;
-            UsbEtape3 test = new UsbEtape3();
-            NavigationService.Navigate(test);
+            UsbEtape3 nextPage = new UsbEtape3();
+            NavigationService.Navigate(nextPage);
         }
         #endregion ////////////////////////////////////FIN////////////////////////////////////////
     }

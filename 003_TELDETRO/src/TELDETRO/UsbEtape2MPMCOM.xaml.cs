@@ -23,8 +23,8 @@ namespace TELDETRO
         private void Cliquer(object sender, RoutedEventArgs e)
         {
             AppState.ReportStyleSetting = CableState.Installation;
-            UsbEtape3 test = new UsbEtape3();
-            NavigationService.Navigate(test);
+            UsbEtape3 nextPage = new UsbEtape3();
+            NavigationService.Navigate(nextPage);
         }
         #endregion ////////////////////////////////////FIN////////////////////////////////////////
     }

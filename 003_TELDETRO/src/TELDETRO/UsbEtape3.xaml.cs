@@ -17,8 +17,8 @@ namespace TELDETRO
         #region //////////////////////////////////Programmation evenements boutons//////////////////////
         private void Cliquer(object sender, RoutedEventArgs e)
         {
-            UsbEtape4 test = new UsbEtape4();
-            NavigationService.Navigate(test);
+            UsbEtape4 nextPage = new UsbEtape4();
+            NavigationService.Navigate(nextPage);
         }
         #endregion ////////////////////////////////////FIN////////////////////////////////////////
     }

@@ -237,7 +237,6 @@ namespace EcuCommunication
 
         protected int ReadStoredGroup()
         {
-            int result = 0;
             RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser;
             try
             {
@@ -246,9 +245,8 @@ namespace EcuCommunication
                 // gives 0.
                 using (RegistryKey registryKey = currentUser.OpenSubKey("Software\\FichiersConfig\\InterfaceVoiture", writable: true))
                 {
-                    result = Convert.ToInt32(registryKey.GetValue("TechnoVoiture"));
+                    return Convert.ToInt32(registryKey.GetValue("TechnoVoiture"));
                 }
-                return result;
             }
             catch
             {

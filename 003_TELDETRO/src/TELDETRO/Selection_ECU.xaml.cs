@@ -11,31 +11,31 @@ namespace TELDETRO
 	/// </summary>
 	public partial class Selection_ECU : Page
 	{
-		private bool tempo_display;
+		private bool _purge_historique;
 
 		private bool _IncrementBar = true;
 
 		private DispatcherTimer _timer;
 
-		public Selection_ECU(bool tempo)
+		public Selection_ECU(bool purge_historique)
 		{
 			InitializeComponent();
 
-			tempo_display = tempo;
+			_purge_historique = purge_historique;
 			// Each load starts a new timer: the one of the load being left stops with it.
 			Unloaded += delegate { _timer.Stop(); };
 		}
 
 		private void Page_Loaded(object sender, RoutedEventArgs e)
 		{
-			if( tempo_display )
+			if( _purge_historique )
 			{
 				while( this.NavigationService.RemoveBackEntry() != null );
 			}
 
 			_timer = new DispatcherTimer();
 
-			_timer.Tick      += new EventHandler(Page_Loaded);
+			_timer.Tick      += new EventHandler(Timer_Tick);
 			_timer.Interval   = new TimeSpan(0, 0, 0, 0, 200);
 			_timer.Start();
 
@@ -58,7 +58,7 @@ namespace TELDETRO
 			}
 		}
 
-		private void Page_Loaded(object sender, EventArgs e)
+		private void Timer_Tick(object sender, EventArgs e)
 		{
 			if( _IncrementBar )
 			{
@@ -98,14 +98,14 @@ namespace TELDETRO
 
 			if( AppState.IsAutoDetect == false )
 			{
-				Page_redirection a = new Page_redirection(false, Global.it_csp1);
-				this.NavigationService.Navigate(a);
+				Page_redirection redirection = new Page_redirection(false, Global.it_csp1);
+				this.NavigationService.Navigate(redirection);
 
 			}
 			else
 			{
-				Page_redirection a = new Page_redirection(true,Global.it_csp1);
-				AppState.LastResult      = a;
+				Page_redirection redirection = new Page_redirection(true,Global.it_csp1);
+				AppState.LastResult      = redirection;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
 			}
@@ -120,14 +120,14 @@ namespace TELDETRO
 
 			if( AppState.IsAutoDetect == false )
 			{
-				Page_redirection a = new Page_redirection(false,Global.it_csp2);
-				this.NavigationService.Navigate(a);
+				Page_redirection redirection = new Page_redirection(false,Global.it_csp2);
+				this.NavigationService.Navigate(redirection);
 
 			}
 			else
 			{
-				Page_redirection a = new Page_redirection(true, Global.it_csp2);
-				AppState.LastResult        = a;
+				Page_redirection redirection = new Page_redirection(true, Global.it_csp2);
+				AppState.LastResult        = redirection;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
 			}
@@ -158,14 +158,14 @@ namespace TELDETRO
 
 			if( AppState.IsAutoDetect == false )
 			{
-				Entretien a = new Entretien(false);
-				this.NavigationService.Navigate(a);
+				Entretien entretien = new Entretien(false);
+				this.NavigationService.Navigate(entretien);
 
 			}
 			else
 			{
-				Entretien a = new Entretien(true);
-				AppState.LastResult = a;
+				Entretien entretien = new Entretien(true);
+				AppState.LastResult = entretien;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
 			}
@@ -176,9 +176,9 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-				if( tdr != MessageBoxResult.Yes )
+				if( answer != MessageBoxResult.Yes )
 				{
 					return;
 				}
@@ -251,9 +251,9 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-				if( tdr != MessageBoxResult.Yes )
+				if( answer != MessageBoxResult.Yes )
 				{
 					return;
 				}
@@ -305,9 +305,9 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-				if( tdr != MessageBoxResult.Yes )
+				if( answer != MessageBoxResult.Yes )
 				{
 					return;
 				}
@@ -336,9 +336,9 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult tdr = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
-				if( tdr != MessageBoxResult.Yes )
+				if( answer != MessageBoxResult.Yes )
 				{
 					return;
 				}

@@ -16,7 +16,7 @@ namespace TELDETRO
         private BitmapImage bitmapimage;
         private Uri myUri;
         private BackgroundWorker worker;
-        private BackgroundWorker workerStart;
+        private BackgroundWorker workerClear;
         private bool boResponseOK;
         private string sResponse;
         private bool boFaultFound;
@@ -24,22 +24,22 @@ namespace TELDETRO
         private List<Record> DTCList;
         private int iItem;
         // Requests and expected answers of the airbag ECU, read from DB_OBD and DB_ECU on load.
-        private string Part_2_DTC_Path, Part_2_Protocol, Part_2_DTC_Cmd, Part_2_SOL_Cmd, Part_2_UBAT_Width, Part_2_UBAT_WidthOK;
-        private string Part_2_Request_Flash_Erase, Part_2_Pulisci_Memoria, Part_2_Pulisci_MemoriaOK, Part_2_SOL_State, Part_2_SOL_StateOK;
-        private string Part_2_EOL_Cmd, Part_2_EOL_CmdOK, Part_2_EOL_Data, Part_2_Leggi_Memoria, Part_2_Leggi_MemoriaOK;
-        private int Current_ECU_ID;
-        private bool NOT_File = false;
+        private string Doc, Protocol, Read_DTC, SOL_Cmd, UBAT_Width, UBAT_Width_OK;
+        private string Request_Flash_Erase, Pulisci_Fault_Cmd, Pulisci_Fault_OK, SOL_State_Cmd, SOL_State_OK;
+        private string EOL_Allowed_Cmd, EOL_Allowed_OK, EOL_Data, Leggi_Memoria_Cmd, Leggi_Memoria_OK;
+        private int ID_ECU;
+        private bool clearHistory = false;
         private delegate void UpdateUIDelegate(System.Windows.Controls.Control ctlControl, string Text);
-        public dtc_Airbag(bool EntryMenu)
+        public dtc_Airbag(bool clearHistory)
         {
             this.InitializeComponent();
             // When true, Page_Loaded clears the navigation history.
-            NOT_File = EntryMenu;
+            this.clearHistory = clearHistory;
         }
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            if (NOT_File == true)
+            if (clearHistory == true)
             {
                 // Cancello tutti i riferimenti alle pagine precedenti in modo che indietro porti il menù utente senza passare per l'analisi
                 NavigationService.RemoveBackEntry();
@@ -58,29 +58,29 @@ namespace TELDETRO
             // it.
             AppState.DbReader = AppState.DbCommand.ExecuteReader();
             AppState.DbReader.Read();
-            Part_2_DTC_Path = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DOC"));
-            Part_2_Protocol = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PROTOCOL"));
-            Current_ECU_ID = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("ID_ECU"));
+            Doc = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DOC"));
+            Protocol = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PROTOCOL"));
+            ID_ECU = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("ID_ECU"));
             AppState.DbReader.Close();
 
 
             // Memorizzo tutti i parametri relativi alla ECU
-            AppState.DbCommand.CommandText = "SELECT * FROM DB_ECU " + "WHERE ID = " + Current_ECU_ID.ToString();
+            AppState.DbCommand.CommandText = "SELECT * FROM DB_ECU " + "WHERE ID = " + ID_ECU.ToString();
             AppState.DbReader = AppState.DbCommand.ExecuteReader();
             AppState.DbReader.Read();
-            Part_2_DTC_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("READ_DTC"));
-            Part_2_SOL_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_CMD"));
-            Part_2_UBAT_Width = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("UBAT_WIDTH"));
-            Part_2_UBAT_WidthOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("UBAT_WIDTH_OK"));
-            Part_2_Request_Flash_Erase = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_FLASH_ERASE"));
-            Part_2_Pulisci_Memoria = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PULISCI_FAULT_CMD"));
-            Part_2_Pulisci_MemoriaOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PULISCI_FAULT_OK"));
-            Part_2_SOL_State = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_STATE_CMD"));
-            Part_2_SOL_StateOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_STATE_OK"));
-            Part_2_EOL_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("EOL_ALLOWED_CMD"));
-            Part_2_EOL_CmdOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("EOL_ALLOWED_OK"));
-            Part_2_Leggi_Memoria = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("LEGGI_MEMORIA_CMD"));
-            Part_2_Leggi_MemoriaOK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("LEGGI_MEMORIA_OK"));
+            Read_DTC = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("READ_DTC"));
+            SOL_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_CMD"));
+            UBAT_Width = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("UBAT_WIDTH"));
+            UBAT_Width_OK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("UBAT_WIDTH_OK"));
+            Request_Flash_Erase = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_FLASH_ERASE"));
+            Pulisci_Fault_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PULISCI_FAULT_CMD"));
+            Pulisci_Fault_OK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("PULISCI_FAULT_OK"));
+            SOL_State_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_STATE_CMD"));
+            SOL_State_OK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SOL_STATE_OK"));
+            EOL_Allowed_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("EOL_ALLOWED_CMD"));
+            EOL_Allowed_OK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("EOL_ALLOWED_OK"));
+            Leggi_Memoria_Cmd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("LEGGI_MEMORIA_CMD"));
+            Leggi_Memoria_OK = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("LEGGI_MEMORIA_OK"));
             AppState.DbReader.Close();
 
 
@@ -97,85 +97,85 @@ namespace TELDETRO
 
         private void DoWork(object sender, DoWorkEventArgs e)
         {
-            UpdateUIDelegate thisAssignment = new UpdateUIDelegate(UpdateUIElement);
+            UpdateUIDelegate updateLabel = new UpdateUIDelegate(UpdateUIElement);
             Bookmark canResponse;
             string sAnswer;
 
             // DoWork runs off the UI thread, so label updates go through the Dispatcher. Invoke
             // blocks until the label is set, so the text shows before the bus step starts.
-            Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "RESET USB COMMUNICATION..." });
+            Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "RESET USB COMMUNICATION..." });
             // Communication is opened; the path and protocol loaded in Page_Loaded go to the log.
             // Page_Loaded must have filled these values before the worker starts.
             AppState.OpenInterface();
-            AppState.AppendLog(Part_2_DTC_Path + " " + Part_2_Protocol, true);
+            AppState.AppendLog(Doc + " " + Protocol, true);
 
-            Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "Evaluating VBAT2..." });
+            Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "Evaluating VBAT2..." });
             int count = 0;
             do
             {
                 // Zero manage Timer, Dispacher and Semaphore
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(Part_2_UBAT_Width);
-                AppState.AppendLog("Attempt " + count.ToString() + " - " + Part_2_UBAT_Width, true);
+                AppState.SendCommand(UBAT_Width);
+                AppState.AppendLog("Attempt " + count.ToString() + " - " + UBAT_Width, true);
                 sAnswer = AppState.ReadResponse(false).title;
-                boResponseOK = sAnswer.Contains(Part_2_UBAT_WidthOK);
+                boResponseOK = sAnswer.Contains(UBAT_Width_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
 
 
             // A failed supply check does not stop the sequence. Only the last step, the trouble
             // code read, decides what RunWorkerCompleted shows.
-            Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "Checking EolAllowed..." });
+            Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "Checking EolAllowed..." });
             count = 0;
             do
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(Part_2_EOL_Cmd);
-                AppState.AppendLog("Attempt " + count.ToString() + " - " + Part_2_EOL_Cmd, true);
+                AppState.SendCommand(EOL_Allowed_Cmd);
+                AppState.AppendLog("Attempt " + count.ToString() + " - " + EOL_Allowed_Cmd, true);
                 AppState.ReadResponseFrame(out canResponse, 1000u);
-                boResponseOK = canResponse.title.Contains(Part_2_EOL_CmdOK);
+                boResponseOK = canResponse.title.Contains(EOL_Allowed_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.title, true);
                 if (boResponseOK)
                 {
                     // Concateno i byte della risposta a partire dal terzo valore
-                    Part_2_EOL_Data = string.Empty;
+                    EOL_Data = string.Empty;
                     string[] sValues = canResponse.title.Split(new char[] { ' ' });
                     // Tokens from the third one on are joined with no separator. For example, "A B
                     // C D" gives "CD".
                     for (int i = 2; i < sValues.Length; i++)
                     {
-                        Part_2_EOL_Data += sValues[i];
+                        EOL_Data += sValues[i];
                     }
                     AppState.AppendLog("------------------------------", true);
-                    AppState.AppendLog("EOL data: " + Part_2_EOL_Data, true);
+                    AppState.AppendLog("EOL data: " + EOL_Data, true);
                     AppState.AppendLog("------------------------------", true);
                 }
             } while (!boResponseOK & count < 5);
 
             if (boResponseOK)
             {
-                Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "EolAllowed OK, attempts: " + count.ToString() });
+                Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "EolAllowed OK, attempts: " + count.ToString() });
             }
             else
             {
-                Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "EolAllowed NOT OK, attempts: " + count.ToString() });
+                Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "EolAllowed NOT OK, attempts: " + count.ToString() });
             }
 
 
             // Same command and expected reply as the first supply check. This result is
             // overwritten by the trouble code read below.
-            Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "VBAT_MIN Check..." });
+            Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "VBAT_MIN Check..." });
             count = 0;
             do
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(Part_2_UBAT_Width);
-                AppState.AppendLog("Attempt " + count.ToString() + " - " + Part_2_UBAT_Width, true);
+                AppState.SendCommand(UBAT_Width);
+                AppState.AppendLog("Attempt " + count.ToString() + " - " + UBAT_Width, true);
                 sAnswer = AppState.ReadResponse(false).title;
-                boResponseOK = sAnswer.Contains(Part_2_UBAT_WidthOK);
+                boResponseOK = sAnswer.Contains(UBAT_Width_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
 
@@ -184,15 +184,15 @@ namespace TELDETRO
             // **** Lettura delle anomalie presenti nella ECU ****
             // ***************************************************
             count = 0;
-            Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "Determinig CDTC ..." });
+            Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "Determinig CDTC ..." });
             do
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(Part_2_Leggi_Memoria);
-                AppState.AppendLog("Read DTC attempt " + count.ToString() + " - " + Part_2_Leggi_Memoria, true);
+                AppState.SendCommand(Leggi_Memoria_Cmd);
+                AppState.AppendLog("Read DTC attempt " + count.ToString() + " - " + Leggi_Memoria_Cmd, true);
                 AppState.ReadResponseFrame(out canResponse, 1000u);
-                boResponseOK = canResponse.title.Contains(Part_2_Leggi_MemoriaOK);
+                boResponseOK = canResponse.title.Contains(Leggi_Memoria_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.title, true);
                 if (boResponseOK)
                 {
@@ -233,7 +233,7 @@ namespace TELDETRO
             {
             }
 
-            // Clearing the items raises SelectionChanged with index -1. CBresults handles that
+            // Clearing the items raises SelectionChanged with index -1. FillTextBoxes handles that
             // through its catch and shows "-".
             listBox.Items.Clear();
             textBox1.Text = string.Empty;
@@ -286,13 +286,13 @@ namespace TELDETRO
                         // triggers the lookup prompt.
                         boOK = boOK & Fault.Found;
                     }
-                    // Setting the index raises SelectionChanged, which also calls CBresults for
+                    // Setting the index raises SelectionChanged, which also calls FillTextBoxes for
                     // entry 0.
                     listBox.SelectedIndex = 0;
                     textBox1.Text = DTCList[0].Id;
                     iItem = 0;
 
-                    CBresults(iItem);
+                    FillTextBoxes(iItem);
 
                     if (boOK == false)
                     {
@@ -485,7 +485,7 @@ namespace TELDETRO
         // *******************************
         // ***** VISUALIZZA ERRORI *******
         // *******************************
-        private void CBresults(int index)
+        private void FillTextBoxes(int index)
         {
             try
             {
@@ -504,43 +504,43 @@ namespace TELDETRO
 
 
         /// <summary>
-        /// SelectedIndex is -1 when the list is cleared. CBresults handles that case.
+        /// SelectedIndex is -1 when the list is cleared. FillTextBoxes handles that case.
         /// </summary>
         private void listBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             iItem = listBox.SelectedIndex;
-            CBresults(iItem);
+            FillTextBoxes(iItem);
         }
 
 
 
         //worker thread per cancellare i DTC
-        void WorkerStart_DoWork(object sender, DoWorkEventArgs e)
+        void WorkerClear_DoWork(object sender, DoWorkEventArgs e)
         {
-            UpdateUIDelegate thisAssignment = new UpdateUIDelegate(UpdateUIElement);
+            UpdateUIDelegate updateLabel = new UpdateUIDelegate(UpdateUIElement);
             int count = 0;
             string sAnswer;
 
             // This shares boResponseOK with the read worker. The completion handler reads the
             // value left by the last clear attempt.
-            this.Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "Deleting trouble codes" });
+            this.Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "Deleting trouble codes" });
             do
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(Part_2_Pulisci_Memoria);
-                AppState.AppendLog("Clear attempt " + count.ToString() + " - " + Part_2_Pulisci_Memoria, true);
+                AppState.SendCommand(Pulisci_Fault_Cmd);
+                AppState.AppendLog("Clear attempt " + count.ToString() + " - " + Pulisci_Fault_Cmd, true);
                 sAnswer = AppState.ReadResponse(false).title;
-                boResponseOK = sAnswer.Contains(Part_2_Pulisci_MemoriaOK);
+                boResponseOK = sAnswer.Contains(Pulisci_Fault_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
 
-            Dispatcher.Invoke(thisAssignment, new object[] { this.LabelResult, "VERIFICA OPERAZIONE ..." });
+            Dispatcher.Invoke(updateLabel, new object[] { this.LabelResult, "VERIFICA OPERAZIONE ..." });
         }
 
 
 
-        void WorkerStart_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void WorkerClear_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.ButtonClearAnalysis.IsEnabled = true;
 
@@ -592,17 +592,17 @@ namespace TELDETRO
         private void ButtonClearAnalysis_Click(object sender, RoutedEventArgs e)
         {
             // The button is disabled so a second clear cannot start while one is running.
-            // "No" or WorkerStart_RunWorkerCompleted enables it again.
+            // "No" or WorkerClear_RunWorkerCompleted enables it again.
             this.ButtonClearAnalysis.IsEnabled = false;
             MessageBoxResult result = MessageBox.Show("Do you wanto to eliminate the Trouble Code?", "DTC AIRBAG", MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
             if (result == MessageBoxResult.Yes)
             {
                 MessageBox.Show("Keep the ignition on while the trouble codes are deleted", "DTC AIRBAG", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 //Worker che mi invia un dato asincrono mentre il processo continua
-                workerStart = new BackgroundWorker();
-                workerStart.DoWork += new DoWorkEventHandler(WorkerStart_DoWork);
-                workerStart.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkerStart_RunWorkerCompleted);
-                workerStart.RunWorkerAsync();
+                workerClear = new BackgroundWorker();
+                workerClear.DoWork += new DoWorkEventHandler(WorkerClear_DoWork);
+                workerClear.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkerClear_RunWorkerCompleted);
+                workerClear.RunWorkerAsync();
             }
             else
             {

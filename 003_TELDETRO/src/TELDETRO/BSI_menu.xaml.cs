@@ -12,13 +12,12 @@ namespace TELDETRO
 		private void BSI_Menu_Loaded(object sender, RoutedEventArgs e)
         {
         }
-		private void BtnFrameLecture_Click(object sender, RoutedEventArgs e)
+		private void LectureButton_Click(object sender, RoutedEventArgs e)
 		{
             // These flags are cleared on every menu choice, so the next page starts with both
             // false.
             AppState.SetStatus("StepPasFixe", false);
             AppState.SetStatus("LaunchMaintenance", false);
-            AppState.SetStatus("StepPasFixe", false);
             // The VIN page reads the detected BSI's addressing and request, as the main menu's BSI
             // button copies them.
             AppState.Ecus.Find(c => c.GetDeviceName() == Global.et171).SaveState();
@@ -44,11 +43,10 @@ namespace TELDETRO
                 this.NavigationService.Navigate(choixTechno);
             }
 		}
-		private void BtnFrameControlePA_Click(object sender, RoutedEventArgs e)
+		private void DtcButton_Click(object sender, RoutedEventArgs e)
 		{
             AppState.SetStatus("StepPasFixe", false);
             AppState.SetStatus("LaunchMaintenance", false);
-            AppState.SetStatus("StepPasFixe", false);
             if (!AppState.IsAutoDetect)
             {
                 DTC_Generic dTC_Generic = new DTC_Generic(false, "BSI_menu");
@@ -65,7 +63,7 @@ namespace TELDETRO
                 this.NavigationService.Navigate(choixTechno);
             }
 		}
-		private void BtnFrameRetour_Click(object sender, RoutedEventArgs e)
+		private void BackButton_Click(object sender, RoutedEventArgs e)
 		{
 			this.NavigationService.GoBack();
 		}

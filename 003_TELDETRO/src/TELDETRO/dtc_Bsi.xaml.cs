@@ -20,38 +20,38 @@ namespace TELDETRO
         /// <summary>
         /// When true, Page_Loaded removes every back entry, so this page cannot navigate back.
         /// </summary>
-        private bool _IsBonjour = false;
+        private bool clearHistory = false;
 
-        public dtc_Bsi(bool IsBonjour)
+        public dtc_Bsi(bool clearHistory)
         {
             this.InitializeComponent();
-            _IsBonjour = IsBonjour;
+            this.clearHistory = clearHistory;
         }
 
         BitmapImage bmp;
         Uri myImageUri;
 
-        System.ComponentModel.BackgroundWorker bg_thread;
-        System.ComponentModel.BackgroundWorker bg_thread2;
+        System.ComponentModel.BackgroundWorker bg_read;
+        System.ComponentModel.BackgroundWorker bg_clear;
         bool rccm_ok;
         bool dtc_ok;
         string dtc_values;
         bool defautPresent;
         int int_dtc_count;
         /// <summary>
-        /// Null until the first parse in bg_thread_DoWork.
+        /// Null until the first parse in bg_read_DoWork.
         /// </summary>
         List<Record> bsi_dtc;
         int int_ListBox_index = 0;
 
         // The BSI's name and its commands with the answer (sid) each expects, read on load.
-        string CPM_DTC_strECU_name, CPM_DTC_strECU_decsription, CPM_DTC_strCmd_result;
-        int CPM_DTC_intDvrcs_ref_cmd_group_id;
-        string CPM_DTC_strRCCM_strCmd_name, CPM_DTC_strRCCM_strCmd_sid, CPM_DTC_strDTCDesc_strCmd_name, CPM_DTC_strDTCDesc_strCmd_sid;
-        string CPM_DTC_strClear_strCmd_name, CPM_DTC_strECU_stop_name, CPM_DTC_strECU_stop_sid, CPM_DTC_strSTAR_strCmd_name, CPM_DTC_strSTAR_strCmd_sid;
-        string CPM_DTC_strDTC_strCmd_name, CPM_DTC_strDTC_strCmd_sid, CPM_DTC_strECU_before_scan_name, CPM_DTC_strECU_before_scan_sid;
-        string CPM_DTC_strQuery_strCmd_name, CPM_DTC_strQuery_strCmd_sid, CPM_DTC_strECU_after_scan_name, CPM_DTC_strECU_after_scan_sid;
-        string CPM_DTC_strSession_strCmd_name, CPM_DTC_strSession_strCmd_sid;
+        string ecu_name, ecu_description, cmd_result;
+        int evcs_cp00_cq_get_evcs_id;
+        string cmd_name, cmd_sid, qh, qh_sid;
+        string ex_c800_clear, ex_c902_stop, ex_c902_stop_sid, ex_c800_query34_36, ex_c800_query34_36_sid;
+        string ex_c800_read, ex_c800_read_sid, ex_c900_write, ex_c900_write_sid;
+        string ex_c800_query30, ex_c800_query30_sid, ex_c901_set, ex_c901_set_sid;
+        string ex_c903_session, ex_c903_session_sid;
 
         /// <summary>
         /// Lets worker threads pass a control and its text to LabelControlUpdate through
@@ -62,7 +62,7 @@ namespace TELDETRO
         private void button_Retour_Click(object sender, RoutedEventArgs e)
         {
             // Disabled while the prompt is shown; enabled again on "No", or by
-            // bg_thread2_subRunWorkerCompleted after the stop sequence.
+            // bg_clear_RunWorkerCompleted after the stop sequence.
             button_Retour.IsEnabled = false;
             MessageBoxResult messageBoxResult = MessageBox.Show(resx.Default.panneIntructions2, resx.Default.appName, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
             if (messageBoxResult == MessageBoxResult.Yes)
@@ -71,10 +71,10 @@ namespace TELDETRO
                 // message is dismissed.
                 MessageBox.Show(resx.Default.panneDebrancherInterface, resx.Default.appName, MessageBoxButton.OK, MessageBoxImage.Asterisk);
 
-                bg_thread2 = new System.ComponentModel.BackgroundWorker();
-                bg_thread2.DoWork += new System.ComponentModel.DoWorkEventHandler(bg_thread2_subDoWork);
-                bg_thread2.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bg_thread2_subRunWorkerCompleted);
-                bg_thread2.RunWorkerAsync();
+                bg_clear = new System.ComponentModel.BackgroundWorker();
+                bg_clear.DoWork += new System.ComponentModel.DoWorkEventHandler(bg_clear_DoWork);
+                bg_clear.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bg_clear_RunWorkerCompleted);
+                bg_clear.RunWorkerAsync();
             }
             else
             {
@@ -109,7 +109,7 @@ namespace TELDETRO
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            if (_IsBonjour)
+            if (clearHistory)
             {
                 while (NavigationService.RemoveBackEntry() != null) ;
             }
@@ -124,60 +124,60 @@ namespace TELDETRO
             // GetString throws on an empty result, here on the UI thread.
             AppState.DbReader = AppState.DbCommand.ExecuteReader();
             AppState.DbReader.Read();
-            CPM_DTC_strECU_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("name"));
-            CPM_DTC_strECU_decsription = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("description"));
-            CPM_DTC_intDvrcs_ref_cmd_group_id = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("evcs_cp00_cq_get_evcs_id"));
+            ecu_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("name"));
+            ecu_description = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("description"));
+            evcs_cp00_cq_get_evcs_id = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("evcs_cp00_cq_get_evcs_id"));
             // The reader is closed before the command runs the next one.
             AppState.DbReader.Close();
 
             // Parameters read per cmd_id
-            AppState.DbCommand.CommandText = sql_command.reqsql_dtc_read_cmd_from_cmd_table + CPM_DTC_intDvrcs_ref_cmd_group_id.ToString();
+            AppState.DbCommand.CommandText = sql_command.reqsql_dtc_read_cmd_from_cmd_table + evcs_cp00_cq_get_evcs_id.ToString();
             AppState.DbReader = AppState.DbCommand.ExecuteReader();
             AppState.DbReader.Read();
             // Read RCCM Params
-            CPM_DTC_strRCCM_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("name"));
-            CPM_DTC_strRCCM_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("sid"));
+            cmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("name"));
+            cmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("sid"));
             // Read DTC Description Params
-            CPM_DTC_strDTCDesc_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("qh"));
-            CPM_DTC_strDTCDesc_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("qh_sid"));
+            qh = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("qh"));
+            qh_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("qh_sid"));
             // Read clear Params
-            CPM_DTC_strClear_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_clear"));
+            ex_c800_clear = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_clear"));
             // Read stop Params
-            CPM_DTC_strECU_stop_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c902_stop"));
-            CPM_DTC_strECU_stop_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c902_stop_sid"));
+            ex_c902_stop = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c902_stop"));
+            ex_c902_stop_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c902_stop_sid"));
             // Read STAR Params
-            CPM_DTC_strSTAR_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query34_36"));
-            CPM_DTC_strSTAR_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query34_36_sid"));
+            ex_c800_query34_36 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query34_36"));
+            ex_c800_query34_36_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query34_36_sid"));
             // Read DTC Params
-            CPM_DTC_strDTC_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_read"));
-            CPM_DTC_strDTC_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_read_sid"));
+            ex_c800_read = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_read"));
+            ex_c800_read_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_read_sid"));
             // SID before scan
-            CPM_DTC_strECU_before_scan_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c900_write"));
-            CPM_DTC_strECU_before_scan_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c900_write_sid"));
+            ex_c900_write = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c900_write"));
+            ex_c900_write_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c900_write_sid"));
             // Read query Params
-            CPM_DTC_strQuery_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query30"));
-            CPM_DTC_strQuery_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query30_sid"));
+            ex_c800_query30 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query30"));
+            ex_c800_query30_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c800_query30_sid"));
             // SID after scan
-            CPM_DTC_strECU_after_scan_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c901_set"));
-            CPM_DTC_strECU_after_scan_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c901_set_sid"));
+            ex_c901_set = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c901_set"));
+            ex_c901_set_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c901_set_sid"));
             // Read session Params
-            CPM_DTC_strSession_strCmd_name = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c903_session"));
-            CPM_DTC_strSession_strCmd_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c903_session_sid"));
+            ex_c903_session = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c903_session"));
+            ex_c903_session_sid = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ex_c903_session_sid"));
 
             AppState.DbReader.Close();
 
             // Indicate that RCCM is ok
             rccm_ok = false;
 
-            bg_thread = new System.ComponentModel.BackgroundWorker();
-            bg_thread.DoWork += new System.ComponentModel.DoWorkEventHandler(bg_thread_DoWork);
-            bg_thread.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bg_thread_RunWorkerCompleted);
-            // The CAN exchange runs on a worker, and bg_thread_RunWorkerCompleted reads its
+            bg_read = new System.ComponentModel.BackgroundWorker();
+            bg_read.DoWork += new System.ComponentModel.DoWorkEventHandler(bg_read_DoWork);
+            bg_read.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(bg_read_RunWorkerCompleted);
+            // The CAN exchange runs on a worker, and bg_read_RunWorkerCompleted reads its
             // results on the UI thread.
-            bg_thread.RunWorkerAsync();
+            bg_read.RunWorkerAsync();
         }
 
-        private void bg_thread_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        private void bg_read_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             Bookmark resultcmdInBytes;
             Object Control = label_StatusBar;
@@ -190,7 +190,7 @@ namespace TELDETRO
 
             //Authentify
             AppState.OpenInterface();
-            AppState.AppendLog(CPM_DTC_strECU_name + " " + CPM_DTC_strECU_decsription, true);
+            AppState.AppendLog(ecu_name + " " + ecu_description, true);
 
             int count = 0;
 
@@ -206,10 +206,10 @@ namespace TELDETRO
                 // most five tries are made.
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(CPM_DTC_strDTCDesc_strCmd_name);
-                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + CPM_DTC_strDTCDesc_strCmd_name, true);
+                AppState.SendCommand(qh);
+                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + qh, true);
                 resultcmdInBytes = AppState.ReadResponse(false);
-                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strDTCDesc_strCmd_sid);
+                rccm_ok = resultcmdInBytes.title.Contains(qh_sid);
 
                 AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
@@ -224,27 +224,27 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(CPM_DTC_strDTC_strCmd_name);
-                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + CPM_DTC_strDTC_strCmd_name, true);
-                // This loop reads the answer with MTSReadCANAnswer and a 1000u timeout instead of
-                // fn_Send_Obdcmd_and_wait_answer.
+                AppState.SendCommand(ex_c800_read);
+                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + ex_c800_read, true);
+                // This loop reads the answer with ReadResponseFrame and a 1000u timeout instead of
+                // ReadResponse.
                 AppState.ReadResponseFrame(out resultcmdInBytes, 1000u);
-                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strDTC_strCmd_sid);
+                rccm_ok = resultcmdInBytes.title.Contains(ex_c800_read_sid);
                 AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
                 if (rccm_ok)
                 {
                     // keep the bytes after the answer header
-                    CPM_DTC_strCmd_result = string.Empty;
+                    cmd_result = string.Empty;
                     // Drops the first two space-separated tokens and joins the rest without
                     // separators. Example: "AA BB 12 34" gives "1234".
                     string[] tab_str_bytes = resultcmdInBytes.title.Split(new char[] { ' ' });
                     for (int index = 2; index < tab_str_bytes.Length; index++)
                     {
-                        CPM_DTC_strCmd_result += tab_str_bytes[index];
+                        cmd_result += tab_str_bytes[index];
                     }
                     AppState.AppendLog("----------------------------------------", true);
-                    AppState.AppendLog("DTC : " + CPM_DTC_strCmd_result, true);
+                    AppState.AppendLog("DTC : " + cmd_result, true);
                     AppState.AppendLog("----------------------------------------", true);
                 }
 
@@ -279,10 +279,10 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(CPM_DTC_strDTCDesc_strCmd_name);
-                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + CPM_DTC_strDTCDesc_strCmd_name, true);
+                AppState.SendCommand(qh);
+                AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + qh, true);
                 resultcmdInBytes = AppState.ReadResponse(false);
-                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strDTCDesc_strCmd_sid);
+                rccm_ok = resultcmdInBytes.title.Contains(qh_sid);
                 AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
             } while (!rccm_ok & count < 5);
@@ -297,10 +297,10 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(CPM_DTC_strECU_before_scan_name);
-                AppState.AppendLog("P3_F  Param ECU essai " + count.ToString() + " : " + CPM_DTC_strECU_before_scan_name, true);
+                AppState.SendCommand(ex_c900_write);
+                AppState.AppendLog("P3_F  Param ECU essai " + count.ToString() + " : " + ex_c900_write, true);
                 AppState.ReadResponseFrame(out resultcmdInBytes, 1000u);
-                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strECU_before_scan_sid);
+                rccm_ok = resultcmdInBytes.title.Contains(ex_c900_write_sid);
                 AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
                 if (rccm_ok)
@@ -323,10 +323,10 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(CPM_DTC_strECU_after_scan_name);
-                AppState.AppendLog("P3_G  Param ECU essai " + count.ToString() + " : " + CPM_DTC_strECU_after_scan_name, true);
+                AppState.SendCommand(ex_c901_set);
+                AppState.AppendLog("P3_G  Param ECU essai " + count.ToString() + " : " + ex_c901_set, true);
                 resultcmdInBytes = AppState.ReadResponse(false);
-                rccm_ok = resultcmdInBytes.title.Contains(CPM_DTC_strECU_after_scan_sid);
+                rccm_ok = resultcmdInBytes.title.Contains(ex_c901_set_sid);
                 AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
 
             } while (!rccm_ok & count < 5);      
@@ -336,7 +336,7 @@ namespace TELDETRO
             rccm_ok = dtc_ok;
         }
 
-        private void bg_thread_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        private void bg_read_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             // A worker that threw did not finish the read: it is shown as a failed one.
             if (e.Error != null)
@@ -367,7 +367,7 @@ namespace TELDETRO
             button_Retour.IsEnabled = true;
 
             // rccm_ok here is the outcome of the DTC read, restored at the end of
-            // bg_thread_DoWork (false when the worker threw).
+            // bg_read_DoWork (false when the worker threw).
             if (rccm_ok)
             {
                 //Authentify OK
@@ -409,7 +409,7 @@ namespace TELDETRO
                 else
                 {
                     // all dtc confirmed ?
-                    bool bool_AllDtcImd = true;
+                    bool bool_AllDtcFound = true;
 
                     foreach (Record defaut in bsi_dtc)
                     {
@@ -418,7 +418,7 @@ namespace TELDETRO
                         LB_DTC.Items.Add(item);
 
                         // A single unconfirmed fault is enough to offer the clear prompt below.
-                        bool_AllDtcImd &= defaut.Found;
+                        bool_AllDtcFound &= defaut.Found;
                     }
 
                     // Setting SelectedIndex raises LB_DTC_SelectionChanged, which also calls
@@ -428,7 +428,7 @@ namespace TELDETRO
                     int_ListBox_index = 0;
                     FillTextBoxes(int_ListBox_index);
 
-                    if (!bool_AllDtcImd)
+                    if (!bool_AllDtcFound)
                     {
                         MessageBoxResult messageBoxResult = MessageBox.Show(resx.Default.panneRapidVerificationDTCAlertMsg, resx.Default.appName, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
                         if (messageBoxResult == MessageBoxResult.Yes)
@@ -480,18 +480,16 @@ namespace TELDETRO
         /// Parses the DTC read answer as "7F", then a declared count byte, then two-byte fault
         /// codes. Returns false only on the early error paths.
         /// </summary>
-        private bool format_dtc_read_ok(string str_dao, out bool bool_isBsiBf, out int int_dtc_count, out List<Record> liste_dtc)
+        private bool format_dtc_read_ok(string str, out bool bool_isComplete, out int int_dtc_count, out List<Record> liste_dtc)
         {
             bool bool_return;
 
-            bool_isBsiBf = false;
+            bool_isComplete = false;
             // Every early return leaves a count of 0 and a single placeholder entry, so the list
             // is never empty after this method.
             int_dtc_count = 0;
             liste_dtc = new List<Record>();
             liste_dtc.Clear();
-
-            string str = str_dao;
 
             // Carriage returns and '>' become spaces, so they act as separators or trim away at
             // the ends.
@@ -506,7 +504,7 @@ namespace TELDETRO
 
             if (str == string.Empty)
             {
-                bool_isBsiBf = false;
+                bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
                 bool_return = false;
@@ -520,7 +518,7 @@ namespace TELDETRO
             // always exists.
             if (str.Length < int_Header_Size)
             {
-                bool_isBsiBf = false;
+                bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record());
                 bool_return = false;
@@ -533,7 +531,7 @@ namespace TELDETRO
 
             if (cmd_ok_head != cmd_expected_head)
             {
-                bool_isBsiBf = false;
+                bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
                 bool_return = false;
@@ -542,7 +540,7 @@ namespace TELDETRO
 
             string[] tab_str_dtc_hex;
             byte[] tab_byteDTC;
-            int int_tel_index;
+            int int_byte_index;
 
             // convert strings to bytes
             try
@@ -558,20 +556,20 @@ namespace TELDETRO
                 tab_str_dtc_hex = dtc_values.Split(splitParams, option);
 
                 // declare array of raw DTC
-                int_tel_index = 0;
+                int_byte_index = 0;
                 tab_byteDTC = new byte[tab_str_dtc_hex.Length];
 
                 foreach (string str_byteDTC_str in tab_str_dtc_hex)
                 {
                     // Any exception while splitting or converting a token ends in the error entry
                     // below.
-                    tab_byteDTC[int_tel_index] = (byte)AppState.ParseHexByte(str_byteDTC_str);
-                    int_tel_index++;
+                    tab_byteDTC[int_byte_index] = (byte)AppState.ParseHexByte(str_byteDTC_str);
+                    int_byte_index++;
                 }
             }
             catch
             {
-                bool_isBsiBf = false;
+                bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
                 bool_return = false;
@@ -587,7 +585,7 @@ namespace TELDETRO
             if (value == 0)
             {
                 // no DTC
-                bool_isBsiBf = true;
+                bool_isComplete = true;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.nodefoundbsidtc));
                 bool_return = true;
@@ -595,40 +593,40 @@ namespace TELDETRO
             }
             else
             {
-                int_tel_index = 1;
+                int_byte_index = 1;
 
                 // Bytes after the count are read in pairs from index 1, and a trailing odd byte is
                 // ignored. Example: "7F 02 12 34 00 00 56 78" gives entries (12,34) and (56,78),
                 // the 00 00 slot is skipped, and the count of 2 matches.
-                while ((int_tel_index + 1) < tab_byteDTC.Length)
+                while ((int_byte_index + 1) < tab_byteDTC.Length)
                 {
-                    byte ecu_id_0 = tab_byteDTC[int_tel_index];
-                    byte ecu_id_1 = tab_byteDTC[int_tel_index + 1];
-                    if (ecu_id_0 == 0 & ecu_id_1 == 0)
+                    byte dtc_byte_0 = tab_byteDTC[int_byte_index];
+                    byte dtc_byte_1 = tab_byteDTC[int_byte_index + 1];
+                    if (dtc_byte_0 == 0 & dtc_byte_1 == 0)
                     {
                         // empty slot
-                        int_tel_index += 2;
+                        int_byte_index += 2;
 
                         continue;
                     }
 
-                    liste_dtc.Add(new Record(ecu_id_0, ecu_id_1, 0));
-                    int_tel_index += 2;
+                    liste_dtc.Add(new Record(dtc_byte_0, dtc_byte_1, 0));
+                    int_byte_index += 2;
                 }
 
                 // A declared count that differs from the decoded entries still returns true with
-                // the decoded count; only bool_isBsiBf turns false. Example: "7F 03 12 34 00 00"
+                // the decoded count; only bool_isComplete turns false. Example: "7F 03 12 34 00 00"
                 // decodes one entry against a declared 3, giving false and a count of 1.
                 if (liste_dtc.Count == value)
                 {
-                    bool_isBsiBf = true;
+                    bool_isComplete = true;
                     int_dtc_count = liste_dtc.Count;
                     bool_return = true;
                     return bool_return;
                 }
                 else
                 {
-                    bool_isBsiBf = false;
+                    bool_isComplete = false;
                     int_dtc_count = liste_dtc.Count;
                     bool_return = true;
                     return bool_return;
@@ -655,9 +653,9 @@ namespace TELDETRO
         /// <summary>
         /// Sends the clear command once, then the stop command with the same five-try pattern as
         /// the read. It reuses the rccm_ok
-        /// field, which bg_thread2_subRunWorkerCompleted then reads.
+        /// field, which bg_clear_RunWorkerCompleted then reads.
         /// </summary>
-        private void bg_thread2_subDoWork(object sender, DoWorkEventArgs e)
+        private void bg_clear_DoWork(object sender, DoWorkEventArgs e)
         {
             dg_ControlTool_Update delUpdate = new dg_ControlTool_Update(LabelControlUpdate);
             int count = 0;
@@ -667,17 +665,17 @@ namespace TELDETRO
                     new object[] { label_StatusBar, resx.Default.panneRefreshStart });
 
             AppState.ResetInterface();
-            AppState.SendCommand(CPM_DTC_strClear_strCmd_name);
-            AppState.AppendLog("P3_C  Effacement : " + CPM_DTC_strClear_strCmd_name + " : " + AppState.ReadResponse(false).title, true);
+            AppState.SendCommand(ex_c800_clear);
+            AppState.AppendLog("P3_C  Effacement : " + ex_c800_clear + " : " + AppState.ReadResponse(false).title, true);
             count = 0;
             do
             {
                 AppState.ResetInterface();
                 count++;
-                AppState.SendCommand(CPM_DTC_strECU_stop_name);
-                AppState.AppendLog("P3_H  Fin session essai " + count.ToString() + " : " + CPM_DTC_strECU_stop_name, true);
+                AppState.SendCommand(ex_c902_stop);
+                AppState.AppendLog("P3_H  Fin session essai " + count.ToString() + " : " + ex_c902_stop, true);
                 var defaut = AppState.ReadResponse(false);
-                rccm_ok = defaut.title.Contains(CPM_DTC_strECU_stop_sid);
+                rccm_ok = defaut.title.Contains(ex_c902_stop_sid);
                 AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + defaut.title, true);
 
             } while (!rccm_ok & count < 5);
@@ -687,7 +685,7 @@ namespace TELDETRO
                     new object[] { label_StatusBar, resx.Default.panneRefreshStop });
         }
 
-        private void bg_thread2_subRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void bg_clear_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             button_Retour.IsEnabled = true;
 

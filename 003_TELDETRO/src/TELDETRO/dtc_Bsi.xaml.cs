@@ -482,8 +482,6 @@ namespace TELDETRO
         /// </summary>
         private bool format_dtc_read_ok(string str, out bool bool_isComplete, out int int_dtc_count, out List<Record> liste_dtc)
         {
-            bool bool_return;
-
             bool_isComplete = false;
             // Every early return leaves a count of 0 and a single placeholder entry, so the list
             // is never empty after this method.
@@ -507,8 +505,7 @@ namespace TELDETRO
                 bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
-                bool_return = false;
-                return bool_return;
+                return false;
             }
 
             // if len < 5 => error
@@ -521,8 +518,7 @@ namespace TELDETRO
                 bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record());
-                bool_return = false;
-                return bool_return;
+                return false;
             }
 
             // is request cmd really accepted (= starts by the expected answer header)
@@ -534,8 +530,7 @@ namespace TELDETRO
                 bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
-                bool_return = false;
-                return bool_return;
+                return false;
             }
 
             string[] tab_str_dtc_hex;
@@ -572,8 +567,7 @@ namespace TELDETRO
                 bool_isComplete = false;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.panneDefautRetourColon));
-                bool_return = false;
-                return bool_return;
+                return false;
             }
 
             // decode DTC
@@ -588,8 +582,7 @@ namespace TELDETRO
                 bool_isComplete = true;
                 int_dtc_count = 0;
                 liste_dtc.Add(new Record(resx.Default.nodefoundbsidtc));
-                bool_return = true;
-                return bool_return;
+                return true;
             }
             else
             {
@@ -621,15 +614,13 @@ namespace TELDETRO
                 {
                     bool_isComplete = true;
                     int_dtc_count = liste_dtc.Count;
-                    bool_return = true;
-                    return bool_return;
+                    return true;
                 }
                 else
                 {
                     bool_isComplete = false;
                     int_dtc_count = liste_dtc.Count;
-                    bool_return = true;
-                    return bool_return;
+                    return true;
                 }
             }
         }

@@ -155,15 +155,15 @@ namespace CanMonitor
                     // Positionnement dans le datagrid
                     switch (Form_maitre.Stockage_filtre[i].Type)
                     {
-                        case 2:
+                        case Filter.BLOCK:
                             DataMyRow[1] = "Block";
                             break;
 
-                        case 1:
+                        case Filter.PASS:
                             DataMyRow[1] = "Pass";
                             break;
 
-                        case 3:
+                        case Filter.FLOWCONTROL:
                             DataMyRow[1] = "Flow Control";
                             break;
                     }
@@ -316,7 +316,7 @@ namespace CanMonitor
                 // The serial path never stops on a reply.
                 switch (temp.Type)
                 {
-                    case 1: // Pass
+                    case Filter.PASS:
 
                         if (Program.Current_Interface == Program.Interface.GODIAG_J2534)
                         {
@@ -420,7 +420,7 @@ namespace CanMonitor
                             }                            
                         }
                         break;
-                    case 2: // Block
+                    case Filter.BLOCK:
                         // Same construction as the pass branch; only the filter type given to
                         // StartMsgFilter differs.
                         if (Program.Current_Interface == Program.Interface.GODIAG_J2534)
@@ -577,8 +577,8 @@ namespace CanMonitor
             }
 
             // Only Pass (1) and Block (2) can be created here; type 3 is never produced.
-            if(radioButton_Pass.Checked){ TYPE_FILTRE = 1; }
-            else{ TYPE_FILTRE = 2;}
+            if(radioButton_Pass.Checked){ TYPE_FILTRE = Filter.PASS; }
+            else{ TYPE_FILTRE = Filter.BLOCK;}
 
             // For a protocol outside 6 to 10 this parameterless Filter is what gets stored and
             // shown.
@@ -639,15 +639,15 @@ namespace CanMonitor
             // Positionnement dans le datagrid
             switch (temporaire.Type)
             {
-                case 2:
+                case Filter.BLOCK:
                     MyRow[1] = "Block";
                     break;
 
-                case 1:
+                case Filter.PASS:
                     MyRow[1] = "Pass";
                     break;
 
-                case 3:
+                case Filter.FLOWCONTROL:
                     MyRow[1] = "Flow Control";
                     break;
             }

@@ -1336,41 +1336,41 @@ namespace CanMonitor
             // Default used when no case matches. The 11-bit modes use a three-digit filter and the
             // 29-bit modes an eight-digit one.
             Start_Process = "STFAP 7FF,000";
-            connect_ELM = new Filter(1, "7FF", "000");
+            connect_ELM = new Filter(Filter.PASS, "7FF", "000");
             switch (Program.ProtocolID)
             {
                 case 6:
             		// protocole 11 bit
                     Start_Process = "STFAP 7FF,000";
-                    connect_ELM = new Filter(1, "7FF", "000");
+                    connect_ELM = new Filter(Filter.PASS, "7FF", "000");
                     break;
 
 
                 case 7:
             		// protocole 29 bit
                     Start_Process = "STFAP 1FFFFFFF,00000000";
-                    connect_ELM = new Filter(1, "1FFFFFFF", "00000000");
+                    connect_ELM = new Filter(Filter.PASS, "1FFFFFFF", "00000000");
                     break;
 
 
                 case 8:
             		// protocole 11 bit a 125 kbaud
                     Start_Process = "STFAP 7FF,000";
-                    connect_ELM = new Filter(1, "7FF", "000");
+                    connect_ELM = new Filter(Filter.PASS, "7FF", "000");
                      break;
 
 
                 case 9:
             		// protocole 29 bit a 125 kbaud
                     Start_Process = "STFAP 1FFFFFFF,00000000";
-                    connect_ELM = new Filter(1, "1FFFFFFF", "00000000");
+                    connect_ELM = new Filter(Filter.PASS, "1FFFFFFF", "00000000");
                     break;
 
 
                 case 10:
                     // protocole 29 bit a 250 kbaud
                     Start_Process = "STFAP 1FFFFFFF,00000000";
-                    connect_ELM = new Filter(1, "1FFFFFFF", "00000000");
+                    connect_ELM = new Filter(Filter.PASS, "1FFFFFFF", "00000000");
                     break;
 
 

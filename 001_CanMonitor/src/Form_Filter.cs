@@ -328,7 +328,7 @@ namespace CanMonitor
                             Program.msgFlowControl = new WrapperClickJ2534.PASSTHRU_MSG(4128);
                             // Every filter message carries protocol 5; Program.ProtocolID only
                             // chooses the byte layout below.
-                            Program.msgMask.ProtocolID = 5;
+                            Program.msgMask.ProtocolID = (uint)WrapperClickJ2534.PROTOCOL_ID.CAN;
                             Program.msgMask.RxStatus = (uint)WrapperClickJ2534.RxStatus.NONE;
                             Program.msgMask.TxFlags = (uint)WrapperClickJ2534.TxPASSTHRUSTRUCT.NONE;
                             Program.msgMask.Timestamp = 0;
@@ -351,7 +351,7 @@ namespace CanMonitor
                                 Program.msgMask.Data[2] = (byte)(Form_maitre.Convert_hexa_to_dec("0" + temp.Mask.Substring(4, 2)));
                                 Program.msgMask.Data[3] = (byte)(Form_maitre.Convert_hexa_to_dec("0" + temp.Mask.Substring(6, 2)));
                             }
-                            Program.msgPattern.ProtocolID = 5;
+                            Program.msgPattern.ProtocolID = (uint)WrapperClickJ2534.PROTOCOL_ID.CAN;
                             Program.msgPattern.RxStatus = (uint)WrapperClickJ2534.RxStatus.NONE;
                             Program.msgPattern.TxFlags = (uint)WrapperClickJ2534.TxPASSTHRUSTRUCT.NONE;
                             Program.msgPattern.Timestamp = 0;
@@ -373,7 +373,7 @@ namespace CanMonitor
                                 Program.msgPattern.Data[3] = (byte)(Form_maitre.Convert_hexa_to_dec("0" + temp.Pattern.Substring(6, 2)));
                             }
 
-                            Program.msgFlowControl.ProtocolID = 5;
+                            Program.msgFlowControl.ProtocolID = (uint)WrapperClickJ2534.PROTOCOL_ID.CAN;
                             Program.msgFlowControl.RxStatus = (uint)WrapperClickJ2534.RxStatus.NONE;
                             Program.msgFlowControl.TxFlags = (uint)WrapperClickJ2534.TxPASSTHRUSTRUCT.NONE;
                             Program.msgFlowControl.Timestamp = 0;
@@ -428,7 +428,7 @@ namespace CanMonitor
                             Program.msgMask = new WrapperClickJ2534.PASSTHRU_MSG(4128);
                             Program.msgPattern = new WrapperClickJ2534.PASSTHRU_MSG(4128);
                             Program.msgFlowControl = new WrapperClickJ2534.PASSTHRU_MSG(4128);
-                            Program.msgMask.ProtocolID = 5;
+                            Program.msgMask.ProtocolID = (uint)WrapperClickJ2534.PROTOCOL_ID.CAN;
                             Program.msgMask.RxStatus = (uint)WrapperClickJ2534.RxStatus.NONE;
                             Program.msgMask.TxFlags = (uint)WrapperClickJ2534.TxPASSTHRUSTRUCT.NONE;
                             Program.msgMask.Timestamp = 0;
@@ -449,7 +449,7 @@ namespace CanMonitor
                                 Program.msgMask.Data[2] = (byte)(Form_maitre.Convert_hexa_to_dec("0" + temp.Mask.Substring(4, 2)));
                                 Program.msgMask.Data[3] = (byte)(Form_maitre.Convert_hexa_to_dec("0" + temp.Mask.Substring(6, 2)));
                             }
-                            Program.msgPattern.ProtocolID = 5;
+                            Program.msgPattern.ProtocolID = (uint)WrapperClickJ2534.PROTOCOL_ID.CAN;
                             Program.msgPattern.RxStatus = (uint)WrapperClickJ2534.RxStatus.NONE;
                             Program.msgPattern.TxFlags = (uint)WrapperClickJ2534.TxPASSTHRUSTRUCT.NONE;
                             Program.msgPattern.Timestamp = 0;
@@ -471,7 +471,7 @@ namespace CanMonitor
                                 Program.msgPattern.Data[3] = (byte)(Form_maitre.Convert_hexa_to_dec("0" + temp.Pattern.Substring(6, 2)));
                             }
 
-                            Program.msgFlowControl.ProtocolID = 5;
+                            Program.msgFlowControl.ProtocolID = (uint)WrapperClickJ2534.PROTOCOL_ID.CAN;
                             Program.msgFlowControl.RxStatus = (uint)WrapperClickJ2534.RxStatus.NONE;
                             Program.msgFlowControl.TxFlags = (uint)WrapperClickJ2534.TxPASSTHRUSTRUCT.NONE;
                             Program.msgFlowControl.Timestamp = 0;

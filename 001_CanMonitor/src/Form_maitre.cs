@@ -922,11 +922,11 @@ namespace CanMonitor
                             // A frame with bit 0x8 or bit 0x2 of RxStatus set is dropped before it
                             // reaches the lists. Only frames with both bits clear are grouped and
                             // shown.
-                            if ((Program.msg.RxStatus & 0x8) == 0x8)
+                            if ((Program.msg.RxStatus & WrapperClickJ2534.TX_DONE) == WrapperClickJ2534.TX_DONE)
                             {
                                 trame_valide = false;
                             }
-                            if ((Program.msg.RxStatus & 0x2) == 0x2)
+                            if ((Program.msg.RxStatus & WrapperClickJ2534.START_OF_MESSAGE) == WrapperClickJ2534.START_OF_MESSAGE)
                             {
                                 trame_valide = false;
                             }

@@ -15,8 +15,7 @@ namespace CanMonitor
 
         protected override void Dispose(bool disposing)
         {
-            bool	flag	= disposing && components != null;
-            if (flag)
+            if (disposing && components != null)
                 components.Dispose();
 
             base.Dispose(disposing);

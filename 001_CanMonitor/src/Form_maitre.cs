@@ -186,21 +186,21 @@ namespace CanMonitor
             // character that is not in hexa, lower case included, makes the scan read past the
             // array and throw IndexOutOfRangeException. Callers that wrap the call in try show
             // their own error message.
-            char local = System.Convert.ToChar(data[0]);
+            char local = data[0];
             int indice = 0;
             while ((hexa[indice] != local) && (indice < 16))
             {
                 indice++;
             }
             erreur = 256 * indice;
-            local = System.Convert.ToChar(data[1]);
+            local = data[1];
             indice = 0;
             while ((hexa[indice] != local) && (indice < 16))
             {
                 indice++;
             }
             erreur = erreur + (16 * indice);
-            local = System.Convert.ToChar(data[2]);
+            local = data[2];
             indice = 0;
             while ((hexa[indice] != local) && (indice < 16))
             {
@@ -952,13 +952,13 @@ namespace CanMonitor
                                     // "7E8 03 41 0D 00", so an 11-bit ID gets a three-digit
                                     // grouping key.
                                     if ((Program.msg.RxStatus & WrapperClickJ2534.CAN_29BIT_ID) != 0)
-                                        Program.mon_message.message = ((byte)Program.msg.Data[0]).ToString("X1") + ((byte)Program.msg.Data[1]).ToString("X2") + ((byte)Program.msg.Data[2]).ToString("X2");
+                                        Program.mon_message.message = Program.msg.Data[0].ToString("X1") + Program.msg.Data[1].ToString("X2") + Program.msg.Data[2].ToString("X2");
                                     else
-                                        Program.mon_message.message = ((byte)Program.msg.Data[2]).ToString("X1");
-                                    Program.mon_message.message += ((byte)Program.msg.Data[3]).ToString("X2") + " ";
+                                        Program.mon_message.message = Program.msg.Data[2].ToString("X1");
+                                    Program.mon_message.message += Program.msg.Data[3].ToString("X2") + " ";
                                     for (int j = 4; j < Program.msg.DataSize; j++)
                                     {
-                                        Program.mon_message.message += ((byte)Program.msg.Data[j]).ToString("X2") + " ";
+                                        Program.mon_message.message += Program.msg.Data[j].ToString("X2") + " ";
                                     }
                                     Program.mon_message.message = Program.mon_message.message.Trim();
 
@@ -1050,10 +1050,9 @@ namespace CanMonitor
                 // ReadLine in ReadMsgs splits replies on it.
                 _serialPort.NewLine = System.Convert.ToString(dataCR);
                 _serialPort.ReadTimeout = 75;
-                DateTime now = DateTime.Now;  // local date and time
                 // Timestamps returned by ReadMsgs during setup count from this instant; Start
                 // resets it.
-                Reference_ticks = now.Ticks;
+                Reference_ticks = DateTime.Now.Ticks;
 
                 affiche("Initialisation .");
             }
@@ -2017,7 +2016,7 @@ namespace CanMonitor
 		        // ID holds the payload, not the identifier: hex pairs, each followed by a space.
 		        // DLC 2 with 02 and 01 gives "02 01 ". This is the text written to the serial
 		        // adapter.
-		        for (int i = 0; i < Convert.ToInt16(DLC); i++)
+		        for (int i = 0; i < DLC; i++)
 		        {
 			        ID += data[i].ToString("X2") + " ";
 		        }

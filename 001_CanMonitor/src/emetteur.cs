@@ -15,8 +15,7 @@ namespace CanMonitor
 
         public override string ToString()
         {
-            string	result	= text;
-            return result;
+            return text;
         }
 
         public delegate void MessageEventHandler(object sender, myEventArgs e);

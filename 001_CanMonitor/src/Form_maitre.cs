@@ -174,7 +174,7 @@ namespace CanMonitor
         /// <returns>nombre en decimal</returns>
         public static int Convert_hexa_to_dec(string data)
         {
-            int erreur = 0;
+            int valeur = 0;
             // Only the first three characters are read, and anything shorter is left-padded with
             // zeros. So an empty data box, sent as "0" + "", becomes byte 00, and a single digit,
             // "0" + "5", becomes "005" = 5.
@@ -192,22 +192,22 @@ namespace CanMonitor
             {
                 indice++;
             }
-            erreur = 256 * indice;
+            valeur = 256 * indice;
             local = data[1];
             indice = 0;
             while ((hexa[indice] != local) && (indice < 16))
             {
                 indice++;
             }
-            erreur = erreur + (16 * indice);
+            valeur = valeur + (16 * indice);
             local = data[2];
             indice = 0;
             while ((hexa[indice] != local) && (indice < 16))
             {
                 indice++;
             }
-            erreur = erreur + indice;
-            return (erreur);
+            valeur = valeur + indice;
+            return (valeur);
         }
  
         /// <summary>

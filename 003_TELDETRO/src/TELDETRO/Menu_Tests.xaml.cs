@@ -564,7 +564,7 @@ namespace TELDETRO
                 AppState.DbCommand.Connection = AppState.DbConnection;
                 AppState.DbReader = AppState.DbCommand.ExecuteReader();
                 // Read() is called without checking its result. If no row matches the title, the
-                // GetFieldString calls below throw, and the outer catch sends the user to the
+                // ReadStringField calls below throw, and the outer catch sends the user to the
                 // error page.
                 AppState.DbReader.Read();
 

@@ -89,7 +89,7 @@ namespace TELDETRO
 			CommandManager.InvalidateRequerySuggested();
 		}
 
-		private void cmdEffacerCodes_Click(object sender, RoutedEventArgs e)
+		private void cmdCalibrationCamera_Click(object sender, RoutedEventArgs e)
 		{
 			AppState.AppendLog(Global.msg_enter_diag, false);
 			AppState.AppendLog(Global.wt_cl1, false);
@@ -111,7 +111,7 @@ namespace TELDETRO
 			}
 		}
 
-		private void cmdPrintReport_Click(object sender, RoutedEventArgs e)
+		private void cmdCalibrationRadar_Click(object sender, RoutedEventArgs e)
 		{
 			AppState.AppendLog(Global.wt_repo1, false);
 			AppState.AppendLog(Global.wt_srepo1, false);
@@ -203,7 +203,7 @@ namespace TELDETRO
 			}
 		}
 
-		private void cmdAutoScan_Click(object sender, RoutedEventArgs e)
+		private void cmdLectureBsi_Click(object sender, RoutedEventArgs e)
 		{
 			if( !BsiDetecte() )
 			{
@@ -247,7 +247,7 @@ namespace TELDETRO
 			}
 		}
 
-		private void cmdChoixModele_Click(object sender, RoutedEventArgs e)
+		private void cmdDetection_Click(object sender, RoutedEventArgs e)
 		{
 			if( AppState.IsSimulation == false )
 			{

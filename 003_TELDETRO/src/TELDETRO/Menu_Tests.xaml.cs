@@ -66,8 +66,8 @@ namespace TELDETRO
             AppState.AppendLog(Langue.getString("Myballoon8"), false);
 
             worker = new BackgroundWorker();
-            worker.DoWork += new DoWorkEventHandler(worker_DoWork);
-            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            worker.DoWork += worker_DoWork;
+            worker.RunWorkerCompleted += worker_RunWorkerCompleted;
             // Database and ECU checks run off the UI thread. All UI updates wait for
             // RunWorkerCompleted, which runs back on the UI thread.
             worker.RunWorkerAsync();

@@ -59,11 +59,11 @@ namespace TELDETRO
         /// </summary>
         delegate void dg_ControlTool_Update(System.Windows.Controls.Control lbl, string str);
 
-        private void button_Retour_Click(object sender, RoutedEventArgs e)
+        private void button_Terminer_Click(object sender, RoutedEventArgs e)
         {
             // Disabled while the prompt is shown; enabled again on "No", or by
             // bg_clear_RunWorkerCompleted after the stop sequence.
-            button_Retour.IsEnabled = false;
+            button_Terminer.IsEnabled = false;
             MessageBoxResult messageBoxResult = MessageBox.Show(resx.Default.panneIntructions2, resx.Default.appName, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
             if (messageBoxResult == MessageBoxResult.Yes)
             {
@@ -78,11 +78,11 @@ namespace TELDETRO
             }
             else
             {
-                button_Retour.IsEnabled = true;
+                button_Terminer.IsEnabled = true;
             }
         }
 
-        private void button_Rafraichir_Click(object sender, RoutedEventArgs e)
+        private void button_Retour_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -363,15 +363,15 @@ namespace TELDETRO
             LB_DTC.Items.Clear();
             TextBox_ListeDTC.Text = string.Empty;
 
-            button_Rafraichir.IsEnabled = true;
             button_Retour.IsEnabled = true;
+            button_Terminer.IsEnabled = true;
 
             // rccm_ok here is the outcome of the DTC read, restored at the end of
             // bg_read_DoWork (false when the worker threw).
             if (rccm_ok)
             {
                 //Authentify OK
-                button_Retour.IsEnabled = true;
+                button_Terminer.IsEnabled = true;
 
                 // Id Rcd
                 myImageUri = new Uri("pack://application:,,,/Data/Images/flash_bon.png");
@@ -678,7 +678,7 @@ namespace TELDETRO
 
         private void bg_clear_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            button_Retour.IsEnabled = true;
+            button_Terminer.IsEnabled = true;
 
             // The display is reset to the no-fault state without querying the unit again, and the
             // count shown is fixed at 0.

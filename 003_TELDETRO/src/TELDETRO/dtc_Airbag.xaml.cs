@@ -236,7 +236,7 @@ namespace TELDETRO
             // Clearing the items raises SelectionChanged with index -1. FillTextBoxes handles that
             // through its catch and shows "-".
             listBox.Items.Clear();
-            textBox1.Text = string.Empty;
+            textBoxDTCDescription.Text = string.Empty;
             ButtonBack.IsEnabled = true;
             this.ButtonClearAnalysis.IsEnabled = true;
 
@@ -270,7 +270,7 @@ namespace TELDETRO
                     ListBoxItem lbItem = new ListBoxItem();
                     lbItem.Content = "NO_FAULT_CODES_FOUND";
                     listBox.Items.Add(lbItem);
-                    textBox1.Text = "NO_FAULT";
+                    textBoxDTCDescription.Text = "NO_FAULT";
                 }
                 else
                 {
@@ -289,7 +289,7 @@ namespace TELDETRO
                     // Setting the index raises SelectionChanged, which also calls FillTextBoxes for
                     // entry 0.
                     listBox.SelectedIndex = 0;
-                    textBox1.Text = DTCList[0].Id;
+                    textBoxDTCDescription.Text = DTCList[0].Id;
                     iItem = 0;
 
                     FillTextBoxes(iItem);
@@ -324,7 +324,7 @@ namespace TELDETRO
                 ListBoxItem lbItem = new ListBoxItem();
                 lbItem.Content = "ERRORE_COMANDO";
                 listBox.Items.Add(lbItem);
-                textBox1.Text = "ERRORE_COMANDO";
+                textBoxDTCDescription.Text = "ERRORE_COMANDO";
             }
         }
 
@@ -489,13 +489,13 @@ namespace TELDETRO
         {
             try
             {
-                textBox1.Text = DTCList[index].Description;
+                textBoxDTCDescription.Text = DTCList[index].Description;
                 textBlockDTCCode.Text = DTCList[index].Code;
                 textBlockDTCDetail.Text = DTCList[index].Subtitle;
             }
             catch
             {
-                textBox1.Text = "-";
+                textBoxDTCDescription.Text = "-";
                 textBlockDTCCode.Text = "-";
                 textBlockDTCDetail.Text = "-";
             }
@@ -561,7 +561,7 @@ namespace TELDETRO
                 ListBoxItem lbItem = new ListBoxItem();
                 lbItem.Content = "NO_FAULT_CODES_FOUND";
                 listBox.Items.Add(lbItem);
-                textBox1.Text = "NO_FAULT";
+                textBoxDTCDescription.Text = "NO_FAULT";
             }
             else
             {

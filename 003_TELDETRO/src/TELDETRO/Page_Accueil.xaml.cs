@@ -31,10 +31,10 @@ namespace TELDETRO
         {
             InitializeComponent();
             // Init items
-            firstButton.Background = brush_unselected;
-            secondButton.Background = brush_unselected;
-            thirdButton.Background = brush_unselected;
-            fourthButton.Background = brush_unselected;
+            can2MscanButton.Background = brush_unselected;
+            can2FullBusButton.Background = brush_unselected;
+            hsCanButton.Background = brush_unselected;
+            gatewayButton.Background = brush_unselected;
             // Init Variables globales
             AppState.Vehicle = new ResettableRecord();
             versionLabel.Content = LocRM.GetString("LocTran_Accueil_Version") 
@@ -48,10 +48,10 @@ namespace TELDETRO
         private void BT_CAN2_MSCAN(object sender, RoutedEventArgs e)
         {
             statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_2");
-            firstButton.Background = brush_selected;
-            secondButton.Background = brush_unselected;
-            thirdButton.Background = brush_unselected;
-            fourthButton.Background = brush_unselected;
+            can2MscanButton.Background = brush_selected;
+            can2FullBusButton.Background = brush_unselected;
+            hsCanButton.Background = brush_unselected;
+            gatewayButton.Background = brush_unselected;
             // Activation du boutton Generique
             validateButton.IsEnabled = true;
             AppState.Vehicle.name = LocRM.GetString("LocTran_Accueil_Option_2");
@@ -63,10 +63,10 @@ namespace TELDETRO
         private void BT_CAN2_FB(object sender, RoutedEventArgs e)
         {
             statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_1");
-            firstButton.Background = brush_unselected;
-            secondButton.Background = brush_selected;
-            thirdButton.Background = brush_unselected;
-            fourthButton.Background = brush_unselected;
+            can2MscanButton.Background = brush_unselected;
+            can2FullBusButton.Background = brush_selected;
+            hsCanButton.Background = brush_unselected;
+            gatewayButton.Background = brush_unselected;
             // Activation du boutton Generique_FB
             validateButton.IsEnabled = true;
             AppState.Vehicle.name = LocRM.GetString("LocTran_Accueil_Option_1");
@@ -78,10 +78,10 @@ namespace TELDETRO
         private void BT_HS_CAN(object sender, RoutedEventArgs e)
         {
             statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_3");
-            firstButton.Background = brush_unselected;
-            secondButton.Background = brush_unselected;
-            thirdButton.Background = brush_selected;
-            fourthButton.Background = brush_unselected;
+            can2MscanButton.Background = brush_unselected;
+            can2FullBusButton.Background = brush_unselected;
+            hsCanButton.Background = brush_selected;
+            gatewayButton.Background = brush_unselected;
             // Activation du boutton Generique
             validateButton.IsEnabled = true;
             AppState.Vehicle.name = "HS Can Toutes Vitesses";
@@ -91,10 +91,10 @@ namespace TELDETRO
         private void BT_GATEWAY(object sender, RoutedEventArgs e)
         {
             statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_4");
-            firstButton.Background = brush_unselected;
-            secondButton.Background = brush_unselected;
-            thirdButton.Background = brush_unselected;
-            fourthButton.Background = brush_selected;
+            can2MscanButton.Background = brush_unselected;
+            can2FullBusButton.Background = brush_unselected;
+            hsCanButton.Background = brush_unselected;
+            gatewayButton.Background = brush_selected;
             // Activation du boutton Generique
             validateButton.IsEnabled = true;
             AppState.Vehicle.name = "Gateway";
@@ -106,13 +106,13 @@ namespace TELDETRO
         {
             validateButton.IsEnabled = false;
             // Ecriture du type d'analyse dans la base de registre générale au niveau utilisateur
-            RegistryKey keyHlmClassesRoot = Registry.CurrentUser;
-            RegistryKey subKeyMoteurACE = keyHlmClassesRoot.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true);
+            RegistryKey currentUserKey = Registry.CurrentUser;
+            RegistryKey subKeyMoteurACE = currentUserKey.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true);
             if (subKeyMoteurACE == null)
                 // 1ere demarrage , pas d'analyse precedente => ajout Cle
             {
-                keyHlmClassesRoot.CreateSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"));
-                subKeyMoteurACE = keyHlmClassesRoot.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true);
+                currentUserKey.CreateSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"));
+                subKeyMoteurACE = currentUserKey.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true);
             }
             subKeyMoteurACE.SetValue(LocRM.GetString("LocTran_Accueil_Value_HS_CAN"), AppState.Vehicle.name);
             progressLabel.Content = LocRM.GetString("LocTran_Demarrage_Logiciel_PSAFULLANALYSE");
@@ -121,12 +121,12 @@ namespace TELDETRO
             //s'abonne a l'evenement DoWork 
             myBackgroundWorker.DoWork += new DoWorkEventHandler(myBackgroundWorker_DoWork);
             //s'abonne a l'evenement RunWorkerCompleted 
-            myBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(myBackgroundWorker_DoWork);
+            myBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(myBackgroundWorker_RunWorkerCompleted);
             // Démarre le Backgroundworker 
             myBackgroundWorker.RunWorkerAsync();
         }
 
-        private void EXIT_PE(object sender, RoutedEventArgs e)
+        private void Page_Accueil_Loaded(object sender, RoutedEventArgs e)
         {
             // Verification des mise a jour
             CheckUpdate(); 
@@ -137,9 +137,9 @@ namespace TELDETRO
         private void myBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             // Créer un délégué pour mettre a jour l'affichage
-            SetControlTextHandler cvd = new SetControlTextHandler(SetStatusText);
+            SetControlTextHandler setStatusText = new SetControlTextHandler(SetStatusText);
             // Mise a jour de l'affichage (Labels ...)
-            progressLabel.Dispatcher.Invoke(cvd, new object[] { progressLabel, LocRM.GetString("LocTran_Checkversion_Manque_Fichiers4") });
+            progressLabel.Dispatcher.Invoke(setStatusText, new object[] { progressLabel, LocRM.GetString("LocTran_Checkversion_Manque_Fichiers4") });
             try
             {
                 // Assigne le chemin et le nom de la DB
@@ -183,7 +183,7 @@ namespace TELDETRO
             }
         }
 
-        private void myBackgroundWorker_DoWork(object sender, RunWorkerCompletedEventArgs e)
+        private void myBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Test Crash DB
             if (AppState.IsUpdating == true)
@@ -215,10 +215,10 @@ namespace TELDETRO
             // L'utilisateur peut avoir supprimer les catégories de base de regisytre, il faut utiliser un try catach pour ne pas faire crasher l'appli
             // utilisation de la base de regisytre Générale = CurrentUser
             string Res = string.Empty;
-            RegistryKey keyHlmClassesRoot = Registry.CurrentUser;
+            RegistryKey currentUserKey = Registry.CurrentUser;
             try
             {
-                Res = System.Convert.ToString(keyHlmClassesRoot.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true).GetValue(LocRM.GetString("LocTran_Accueil_Value_HS_CAN")));
+                Res = System.Convert.ToString(currentUserKey.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true).GetValue(LocRM.GetString("LocTran_Accueil_Value_HS_CAN")));
 
             }
             catch { Res = string.Empty; }
@@ -227,40 +227,40 @@ namespace TELDETRO
             {
                 case "Can2 WELRATIX MSCAN":
                     statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_2");
-                    firstButton.Background = brush_selected;
-                    secondButton.Background = brush_unselected;
-                    thirdButton.Background = brush_unselected;
-                    fourthButton.Background = brush_unselected;
+                    can2MscanButton.Background = brush_selected;
+                    can2FullBusButton.Background = brush_unselected;
+                    hsCanButton.Background = brush_unselected;
+                    gatewayButton.Background = brush_unselected;
                     // Activation du boutton Generique
                     validateButton.IsEnabled = true;
                     AppState.Vehicle.name = LocRM.GetString("LocTran_Accueil_Option_2");
                     break;
                 case "Can2 WELRATIX Fullbus":
                     statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_1");
-                    firstButton.Background = brush_unselected;
-                    secondButton.Background = brush_selected;
-                    thirdButton.Background = brush_unselected;
-                    fourthButton.Background = brush_unselected;
+                    can2MscanButton.Background = brush_unselected;
+                    can2FullBusButton.Background = brush_selected;
+                    hsCanButton.Background = brush_unselected;
+                    gatewayButton.Background = brush_unselected;
                     // Activation du boutton Generique
                     validateButton.IsEnabled = true;
                     AppState.Vehicle.name = LocRM.GetString("LocTran_Accueil_Option_1");
                     break;
                 case "HS Can Toutes Vitesses":
                     statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_3");
-                    firstButton.Background = brush_unselected;
-                    secondButton.Background = brush_unselected;
-                    thirdButton.Background = brush_selected;
-                    fourthButton.Background = brush_unselected;
+                    can2MscanButton.Background = brush_unselected;
+                    can2FullBusButton.Background = brush_unselected;
+                    hsCanButton.Background = brush_selected;
+                    gatewayButton.Background = brush_unselected;
                     // Activation du boutton Generique
                     validateButton.IsEnabled = true;
                     AppState.Vehicle.name = "HS Can Toutes Vitesses";
                     break;
                 case "Gateway":
                     statusLabel.Content = LocRM.GetString("LocTran_Accueil_Option_4");
-                    firstButton.Background = brush_unselected;
-                    secondButton.Background = brush_unselected;
-                    thirdButton.Background = brush_unselected;
-                    fourthButton.Background = brush_selected;
+                    can2MscanButton.Background = brush_unselected;
+                    can2FullBusButton.Background = brush_unselected;
+                    hsCanButton.Background = brush_unselected;
+                    gatewayButton.Background = brush_selected;
                     // Activation du boutton Generique
                     validateButton.IsEnabled = true;
                     AppState.Vehicle.name = "Gateway";
@@ -271,21 +271,21 @@ namespace TELDETRO
         void CheckUpdate()
         {
             // Suppression du fichier d'installation de la derniere mise a jour
-            string ProgConsoleUpdateUrl = Path.GetTempPath() + LocRM.GetString("LocTran_MAJ_Install_Path");
+            string installerPath = Path.GetTempPath() + LocRM.GetString("LocTran_MAJ_Install_Path");
             try
             {
-                File.Delete(ProgConsoleUpdateUrl);
+                File.Delete(installerPath);
             }
             catch
             {
             }
             // Lecture du resultat ( y a t il une mise a jour a faire )
             // Init Regsitre utilisateur
-            RegistryKey keyHlmClassesRoot = Registry.CurrentUser;
+            RegistryKey currentUserKey = Registry.CurrentUser;
             string Res = string.Empty;
             try
             {
-                Res = System.Convert.ToString(keyHlmClassesRoot.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true).GetValue(LocRM.GetString("LocTran_UPDATE_Value_Resultat")));
+                Res = System.Convert.ToString(currentUserKey.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true).GetValue(LocRM.GetString("LocTran_UPDATE_Value_Resultat")));
             }
             catch
             {
@@ -310,7 +310,7 @@ namespace TELDETRO
             // Verification du resultat
             try
             {
-                Res = System.Convert.ToString(keyHlmClassesRoot.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true).GetValue(LocRM.GetString("LocTran_UPDATE_Value_Resultat")));
+                Res = System.Convert.ToString(currentUserKey.OpenSubKey(LocRM.GetString("LocTran_Accueil_Subkey_Path"), true).GetValue(LocRM.GetString("LocTran_UPDATE_Value_Resultat")));
                 switch (Res)
                 {
                     case "None":
@@ -357,8 +357,8 @@ namespace TELDETRO
         private void CheckVersionAvailable()
         {
             // Assignation du delegué (Permet de mettre a jour l'affichage depuis un autre thread)
-            SetControlTextHandler cvd = new SetControlTextHandler(SetStatusText);
-            Version LocVer = null;
+            SetControlTextHandler setStatusText = new SetControlTextHandler(SetStatusText);
+            Version latestVersion = null;
             string path = string.Empty;
             StreamReader updatefile = null;
             try
@@ -385,7 +385,7 @@ namespace TELDETRO
                             {
                                 // Element Version , on consulte le numero de version disponible
                                 if (elementName == LocRM.GetString("LocTran_Accueil_XML_VERSION"))
-                                    LocVer = new Version(reader.Value);
+                                    latestVersion = new Version(reader.Value);
                                 // Element url , on consulte le chemin de l'adresse du fichier MAJ
                                 else if (elementName == LocRM.GetString("LocTran_Accueil_XML_URL"))
                                     path = reader.Value;
@@ -420,14 +420,14 @@ namespace TELDETRO
                     }
                 }
                 //Comparaison de la version actuelle avec la dernière version présente sur le serveur
-                Version VA = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                progressLabel.Dispatcher.Invoke(cvd, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_Label") });
+                Version runningVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+                progressLabel.Dispatcher.Invoke(setStatusText, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_Label") });
                 AppState.AppendLog(LocRM.GetString("LocTran_Accueil_CHECKVERSION_Label"), false);
-                AppState.AppendLog(LocRM.GetString("LocTran_Accueil_CHECKVERSION_Label_2") + LocVer.ToString(), false);
+                AppState.AppendLog(LocRM.GetString("LocTran_Accueil_CHECKVERSION_Label_2") + latestVersion.ToString(), false);
                 AppState.AppendLog(LocRM.GetString("LocTran_Accueil_CHECKVERSION_Label_3") + AppState.CurrentVersion.ToString(), false);
-                if (VA.CompareTo(LocVer) >= 0)
+                if (runningVersion.CompareTo(latestVersion) >= 0)
                 {
-                    progressLabel.Dispatcher.Invoke(cvd, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_UPTODATE") });
+                    progressLabel.Dispatcher.Invoke(setStatusText, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_UPTODATE") });
                 }
                 else
                 {
@@ -443,11 +443,11 @@ namespace TELDETRO
                 }
                 // Envoi des statistiques de lancement
                 updatefile = new StreamReader(AppState.ErrorReportPath);
-                string sss;
-                while ((sss = updatefile.ReadLine()) != null)
+                string line;
+                while ((line = updatefile.ReadLine()) != null)
                 {
-                    HttpWebRequest request = WebRequest.Create(LocRM.GetString("LocTran_Stats_Start_Path") + sss) as HttpWebRequest;
-                    byte[] bytes = System.Text.ASCIIEncoding.ASCII.GetBytes(sss);
+                    HttpWebRequest request = WebRequest.Create(LocRM.GetString("LocTran_Stats_Start_Path") + line) as HttpWebRequest;
+                    byte[] bytes = System.Text.ASCIIEncoding.ASCII.GetBytes(line);
                     request.Method = LocRM.GetString("LocTran_Stats_POST");
                     request.ContentType = LocRM.GetString("LocTran_Stats_Content_Type");
                     request.ContentLength = bytes.Length;
@@ -455,8 +455,8 @@ namespace TELDETRO
                     {
                         requestStream.Write(bytes, 0, bytes.Length);
                     }
-                    var Reponsestream = request.GetResponse().GetResponseStream();
-                    var reader_stats = new StreamReader(Reponsestream);
+                    var responseStream = request.GetResponse().GetResponseStream();
+                    var reader_stats = new StreamReader(responseStream);
                     string res = reader_stats.ReadToEnd();
                     AppState.AppendLog(LocRM.GetString("LocTran_Stats_Start_OK"), true);
                 }
@@ -471,10 +471,10 @@ namespace TELDETRO
                 }
                 // Envoi des logs
                 updatefile = new StreamReader(AppState.FallbackLogPath);
-                while ((sss = updatefile.ReadLine()) != null)
+                while ((line = updatefile.ReadLine()) != null)
                 {
-                    HttpWebRequest request = WebRequest.Create(LocRM.GetString("LocTran_Stats_Fin_Path") + sss) as HttpWebRequest;
-                    byte[] bytes = System.Text.ASCIIEncoding.ASCII.GetBytes(sss);
+                    HttpWebRequest request = WebRequest.Create(LocRM.GetString("LocTran_Stats_Fin_Path") + line) as HttpWebRequest;
+                    byte[] bytes = System.Text.ASCIIEncoding.ASCII.GetBytes(line);
                     request.Method = LocRM.GetString("LocTran_Stats_POST");
                     request.ContentType = LocRM.GetString("LocTran_Stats_Content_Type");
                     request.ContentLength = bytes.Length;
@@ -482,8 +482,8 @@ namespace TELDETRO
                     {
                         requestStream.Write(bytes, 0, bytes.Length);
                     }
-                    var Reponsestream = request.GetResponse().GetResponseStream();
-                    var reader_stats = new StreamReader(Reponsestream);
+                    var responseStream = request.GetResponse().GetResponseStream();
+                    var reader_stats = new StreamReader(responseStream);
                     string res = reader_stats.ReadToEnd();
                     AppState.AppendLog(LocRM.GetString("LocTran_Stats_Start_OK"), true);
                 }
@@ -509,18 +509,18 @@ namespace TELDETRO
 
         private void CheckVersionAvailableDownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            SetControlTextHandler cvd = new SetControlTextHandler(SetStatusText);
+            SetControlTextHandler setStatusText = new SetControlTextHandler(SetStatusText);
             if (e.Error != null || e.Cancelled)
             {
                 MessageBox.Show(LocRM.GetString("LocTran_MAJ_Install_KO"), LocRM.GetString("LocTran_icp_Error_Init"), MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             AppState.AppendLog(LocRM.GetString("LocTran_MAJ_Install_OK"), false);
-            progressLabel.Dispatcher.Invoke(cvd, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_INSTALL") });
-            string ProgConsoleUpdateUrl = Path.GetTempPath() + LocRM.GetString("LocTran_MAJ_Install_Path");
+            progressLabel.Dispatcher.Invoke(setStatusText, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_INSTALL") });
+            string installerPath = Path.GetTempPath() + LocRM.GetString("LocTran_MAJ_Install_Path");
             try
             {
-                System.Diagnostics.Process.Start(ProgConsoleUpdateUrl);
+                System.Diagnostics.Process.Start(installerPath);
                 AppState.IsRetryEnabled = false;
                 var app = System.Windows.Application.Current;
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
@@ -532,7 +532,7 @@ namespace TELDETRO
             {
                 try
                 {
-                    File.Delete(ProgConsoleUpdateUrl);
+                    File.Delete(installerPath);
                 }
                 catch
                 {
@@ -544,11 +544,11 @@ namespace TELDETRO
 
         void CheckVersionAvailableDownload(object sender, DownloadProgressChangedEventArgs e)
         {
-            SetControlTextHandler cvd = new SetControlTextHandler(SetStatusText);
+            SetControlTextHandler setStatusText = new SetControlTextHandler(SetStatusText);
             double bytesIn = double.Parse(e.BytesReceived.ToString());
             double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
             double percentage = bytesIn / totalBytes * 100;
-            progressLabel.Dispatcher.Invoke(cvd, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_telecharg") + Math.Truncate(percentage).ToString() + "%" });
+            progressLabel.Dispatcher.Invoke(setStatusText, new object[] { progressLabel, LocRM.GetString("LocTran_Accueil_CHECKVERSION_telecharg") + Math.Truncate(percentage).ToString() + "%" });
         }
 
     }

@@ -19,10 +19,10 @@ namespace TELDETRO
     public sealed partial class Selection_Vehicle_Step2 : Page
     {
         /// <summary>
-        /// Created anew on every confirm click; DoWork runs sdg_update off the UI thread and
+        /// Created anew on every confirm click; DoWork runs vehicleWorker_DoWork off the UI thread and
         /// RunWorkerCompleted returns to the page's dispatcher.
         /// </summary>
-        BackgroundWorker bgw_SDG_Request;
+        BackgroundWorker vehicleWorker;
 
         #region Global Vars
         /// <summary>
@@ -147,7 +147,7 @@ namespace TELDETRO
         /// <summary>
         /// Bound to the Page Loaded event in the XAML.
         /// </summary>
-        void LoadLastSelection(object sender, RoutedEventArgs e) { }
+        void Selection_Vehicle_Step2_Loaded(object sender, RoutedEventArgs e) { }
         #endregion
         #region loading_Section
         /// <summary>
@@ -282,7 +282,7 @@ namespace TELDETRO
             // Clearing the list or selecting nothing arrives here with -1; the vehicle fields are
             // only updated for a real selection.
             if (ModelList.SelectedIndex < 0) { ConfirmButton.IsEnabled = false; return; }
-            // These values are what sdg_update and complete_Update write to the registry and the
+            // These values are what vehicleWorker_DoWork and vehicleWorker_RunWorkerCompleted write to the registry and the
             // XML file.
             AppState.Vehicle.CarYear = (string)YearList.SelectedItem;
             AppState.Vehicle.CarModelGroup = (string)GroupList.SelectedItem;
@@ -299,20 +299,20 @@ namespace TELDETRO
             // on the shared command.
             ConfirmButton.IsEnabled = false;
 
-            bgw_SDG_Request = new BackgroundWorker();
+            vehicleWorker = new BackgroundWorker();
             // what to do in the background thread
-            bgw_SDG_Request.DoWork += new DoWorkEventHandler(sdg_update);
+            vehicleWorker.DoWork += new DoWorkEventHandler(vehicleWorker_DoWork);
             // what to do when worker completes
-            bgw_SDG_Request.RunWorkerCompleted += new RunWorkerCompletedEventHandler(complete_Update);
+            vehicleWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(vehicleWorker_RunWorkerCompleted);
             // launch execution
-            bgw_SDG_Request.RunWorkerAsync();
+            vehicleWorker.RunWorkerAsync();
         }
 
         /// <summary>
         /// Runs on a worker thread; UI changes go through Dispatcher.Invoke, while the shared
         /// SQLite command and reader are used directly.
         /// </summary>
-        private void sdg_update(object sender, DoWorkEventArgs e)
+        private void vehicleWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             SetLabelTextHandler UpdateGUI = new SetLabelTextHandler(UpdateGUISync);
             // Invoke blocks until the popup is shown, so the progress text is visible before the
@@ -378,13 +378,13 @@ namespace TELDETRO
             int idx = AppState.CarModelEcu.FindIndex(p => p.ECU_ECU_Position.Contains("ECUGasoline"));
             if (idx != -1)
             {
-                ECU tempStruct = AppState.CarModelEcu[idx];
-                tempStruct.ECU_ECU_Position_OK = true;
+                ECU gasolineEcu = AppState.CarModelEcu[idx];
+                gasolineEcu.ECU_ECU_Position_OK = true;
                 AppState.CarModelEcu.RemoveAt(idx);
-                AppState.CarModelEcu.Add(tempStruct);
+                AppState.CarModelEcu.Add(gasolineEcu);
             }
 
-            List<ECU> mylist = new List<ECU>();
+            List<ECU> absentEcus = new List<ECU>();
 
 
             // requete sql.
@@ -402,7 +402,7 @@ namespace TELDETRO
                 // names already present in the ECUID table.
                 AppState.DbCommand.CommandText = "SELECT ProtocolValue FROM ECUProtocol WHERE " + ecu.ECU_ECU_Position + "=" + protocolquery;
                 AppState.DbReader = AppState.DbCommand.ExecuteReader();
-                while (AppState.DbReader.Read()) ProtocolListTemp.Add((int)AppState.DbReader.GetInt16(0));
+                while (AppState.DbReader.Read()) ProtocolListTemp.Add(AppState.DbReader.GetInt16(0));
 
                 try
                 { AppState.DbReader.Close(); }
@@ -432,7 +432,7 @@ namespace TELDETRO
                 // removing from CarModelEcu during the foreach would throw.
                 if (ecu.CP_ECU_Level == 0)
                 {
-                    mylist.Add(ecu);
+                    absentEcus.Add(ecu);
                 }
                 else
                 {
@@ -441,8 +441,8 @@ namespace TELDETRO
                         // Single throws when the level is missing from the protocol list or
                         // appears more than once; the error is logged and the level is still put
                         // first.
-                        int idxFirst = ProtocolListTemp.Where(index => index == ecu.CP_ECU_Level).Single();
-                        ProtocolListTemp.Remove(idxFirst);
+                        int matchedLevel = ProtocolListTemp.Where(index => index == ecu.CP_ECU_Level).Single();
+                        ProtocolListTemp.Remove(matchedLevel);
                     }
                     catch (Exception err) // new in v2.7.9 trying to fix BOOM 
                     {
@@ -491,9 +491,9 @@ namespace TELDETRO
                     ecu.ECU_Protocol = ecu.ECU_ProtocolList[0];
                 }
             }
-            if (mylist.Count > 0)
+            if (absentEcus.Count > 0)
             {
-                foreach (ECU ecu in mylist)
+                foreach (ECU ecu in absentEcus)
                 {
                     AppState.CarModelEcu.Remove(ecu);
                     AppState.AppendLog("ECU : " + ecu.ECU_ECU_Position.Replace("Level", string.Empty) + " removed from ECU Model", false);
@@ -505,7 +505,7 @@ namespace TELDETRO
         /// <summary>
         /// Appelé à la completion de l'action BGW asynchrone
         /// </summary>
-        void complete_Update(object sender, RunWorkerCompletedEventArgs e)
+        void vehicleWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // A failed load keeps the page, so the vehicle can be confirmed again.
             if (e.Error != null)

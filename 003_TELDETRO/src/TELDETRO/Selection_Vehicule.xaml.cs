@@ -74,8 +74,8 @@ public sealed partial class Selection_Vehicule : Page
         ImagePath = Directory.GetCurrentDirectory() + @"\" + ImageFileName;
         try
         {
-            BitmapImage bi3 = new BitmapImage(new Uri(ImagePath));
-            VehicleImage.Source = bi3;
+            BitmapImage bitmap = new BitmapImage(new Uri(ImagePath));
+            VehicleImage.Source = bitmap;
         }
         catch { }
         TypeLabel.Content = AppState.Users.data_program;
@@ -93,9 +93,7 @@ public sealed partial class Selection_Vehicule : Page
         {
             if (AppState.DbReader.GetBoolean(AppState.DbReader.GetOrdinal("Affichage_Pro")))
             {
-                string intermediary = string.Empty;
-                intermediary = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ModeleVehicule"));
-                array.Add(intermediary);
+                array.Add(AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("ModeleVehicule")));
             }
         }
 
@@ -110,7 +108,7 @@ public sealed partial class Selection_Vehicule : Page
         AppState.DbReader.Close();
 
         // Positionnement à la dernière sélection enregistrée
-        string recommencer = TestRecommencer();
+        string recommencer = ReadLastVehicle();
         bool verif = false;
         int compteur = -1;
 
@@ -137,7 +135,7 @@ public sealed partial class Selection_Vehicule : Page
         }
     }
 
-    void listbox_select_vehicle_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    void VehicleList_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
         try { AppState.DbReader.Close(); } catch { }
         try
@@ -188,15 +186,15 @@ public sealed partial class Selection_Vehicule : Page
         ImagePath = Directory.GetCurrentDirectory() + @"\" + AppState.Vehicle.ImageFile;
         try
         {
-            BitmapImage bi3 = new BitmapImage(new Uri(ImagePath));
-            VehicleImage.Source = bi3;
+            BitmapImage bitmap = new BitmapImage(new Uri(ImagePath));
+            VehicleImage.Source = bitmap;
         }
         catch { }
 
         try { AppState.DbReader.Close(); } catch { }
     }
 
-    void button_suivant_Click(object sender, RoutedEventArgs e)
+    void NextButton_Click(object sender, RoutedEventArgs e)
     {
         RegistryKey key_registre = Microsoft.Win32.Registry.CurrentUser;
         // Opened writable so the last choice can be stored; the key is created on first use.
@@ -206,14 +204,14 @@ public sealed partial class Selection_Vehicule : Page
             key_registre.CreateSubKey(@"SOFTWARE\\WELRATIX").Close();
             key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true);
         }
-        // Stores the model name read back by TestRecommencer to preselect it next time.
+        // Stores the model name read back by ReadLastVehicle to preselect it next time.
         key_WELRATIX.SetValue(@"LastVehicleStep_2", AppState.Vehicle.Alias);
         key_WELRATIX.Close();
         try { AppState.DbConnection.Close(); } catch { }
         NavigationService.Navigate(new Selection_Vehicle_Step2());
     }
 
-    private void test3(object sender, RoutedEventArgs e)
+    private void Selection_Vehicule_Loaded(object sender, RoutedEventArgs e)
     {
 
     }
@@ -222,20 +220,20 @@ public sealed partial class Selection_Vehicule : Page
     /// Returns the saved model, or an empty string when the key or value is missing, so the
     /// comparison with the list simply finds no match.
     /// </summary>
-    String TestRecommencer()
+    String ReadLastVehicle()
     {
-        String key_value_recommencer = String.Empty;
+        String lastVehicle = String.Empty;
         RegistryKey key_registre = Microsoft.Win32.Registry.CurrentUser;
         try
         {
             using (RegistryKey key_WELRATIX = key_registre.OpenSubKey(@"SOFTWARE\\WELRATIX", true))
-                key_value_recommencer = Convert.ToString(key_WELRATIX.GetValue("LastVehicleStep_2"));
+                lastVehicle = Convert.ToString(key_WELRATIX.GetValue("LastVehicleStep_2"));
         }
         catch
         {
-            key_value_recommencer = String.Empty;//mettre une chaine vide pour compatibilité avec array
+            lastVehicle = String.Empty;//mettre une chaine vide pour compatibilité avec array
         }
 
-        return key_value_recommencer;
+        return lastVehicle;
     }
 }

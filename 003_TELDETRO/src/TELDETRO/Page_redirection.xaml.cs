@@ -11,26 +11,26 @@ namespace TELDETRO
     public sealed partial class Page_redirection : System.Windows.Controls.Page
     {
         #region Fields
-        private bool isRedirection;
-        private string adasValue = string.Empty;
+        private bool clearHistoryOnLoad;
+        private string calibration = string.Empty;
         #endregion
 
         #region Constructor
         /// <summary>
-        /// When v is true, the navigation history is cleared once the page loads.
+        /// When clearHistory is true, the navigation history is cleared once the page loads.
         /// </summary>
-        public Page_redirection(bool v, string dataValue)
+        public Page_redirection(bool clearHistory, string calibrationName)
         {
             InitializeComponent();
-            isRedirection = v;
-            adasValue = dataValue;
+            clearHistoryOnLoad = clearHistory;
+            calibration = calibrationName;
         }
         #endregion
 
         #region Event Handlers
         private void Page_redirection_Loaded(object sender, RoutedEventArgs e)
         {
-            if (isRedirection)
+            if (clearHistoryOnLoad)
             {
                 // Empties the whole back stack: RemoveBackEntry returns null once nothing is left,
                 // so Back cannot return to the pages before this one.
@@ -38,19 +38,18 @@ namespace TELDETRO
                 {
                 }
             }
-            string text = adasValue;
-            if (text == "Validation_Calibration")
+            if (calibration == "Validation_Calibration")
             {
                 try
                 {
-                    Interface fn = AppState.SelectedInterface;
+                    Interface selectedInterface = AppState.SelectedInterface;
                     // Camera validation is not launched for these two interfaces; the user is
                     // returned to control-unit selection instead.
-                    if (fn == Interface.USBCAN_2A || fn == Interface.GODIAG_J2534)
+                    if (selectedInterface == Interface.USBCAN_2A || selectedInterface == Interface.GODIAG_J2534)
                     {
                         MessageBox.Show(LanguageStrings.Camera_MESSAGE, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                        Selection_ECU selection_ECU2 = new Selection_ECU(true);
-                        NavigationService.Navigate(selection_ECU2);
+                        Selection_ECU selection_ECU = new Selection_ECU(true);
+                        NavigationService.Navigate(selection_ECU);
                     }
                     else
                     {
@@ -59,13 +58,13 @@ namespace TELDETRO
                         // An exception here skips the launch and is reported by the catch below,
                         // unlike the radar default branch, which ignores it.
                         AppState.Device.Close();
-                        ProcessStartInfo process2 = new ProcessStartInfo
+                        ProcessStartInfo start = new ProcessStartInfo
                         {
                             FileName = "COM_Visualisation.exe",
                             WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
                             Arguments = AppState.TempFolder + " " + LanguageStrings.camera_天
                         };
-                        Process.Start(process2);
+                        Process.Start(start);
                         AppState.IsRetryEnabled = false;
                         // Shutdown comes after Process.Start, so the started program keeps running
                         // after this tool exits.
@@ -75,22 +74,21 @@ namespace TELDETRO
                 catch
                 {
                     MessageBox.Show(LanguageStrings.camera_ADAS_camera, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Hand);
-                    Selection_ECU selection_ECU3 = new Selection_ECU(true);
-                    NavigationService.Navigate(selection_ECU3);
+                    Selection_ECU selection_ECU = new Selection_ECU(true);
+                    NavigationService.Navigate(selection_ECU);
                 }
                 return;
             }
             // Any value other than the two calibration names does nothing beyond the history
             // clearing above.
-            if (text != "Radar_Calibration")
+            if (calibration != "Radar_Calibration")
             {
                 return;
             }
             try
             {
                 ProcessStartInfo start;
-                Interface fn = AppState.SelectedInterface;
-                switch (fn)
+                switch (AppState.SelectedInterface)
                 {
                     case Interface.USBCAN_2A:
                         Thread.Sleep(500);

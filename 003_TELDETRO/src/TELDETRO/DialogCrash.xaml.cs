@@ -24,18 +24,18 @@ namespace TELDETRO {
         #endregion
 
         #region Methodes
-        private void Yes_Click(object e, RoutedEventArgs @as) {
+        private void ContinueButton_Click(object sender, RoutedEventArgs e) {
             ResultCode = 0;
             DialogResult = true;
         }
         /// <summary>
         /// Restart and quit both return false, so callers must read ResultCode to tell them apart.
         /// </summary>
-        private void No_Click(object e, RoutedEventArgs @as) {
+        private void RestartButton_Click(object sender, RoutedEventArgs e) {
             ResultCode = 1;
             DialogResult = false;
         }
-        private void Cancel_Click(object e, RoutedEventArgs @as) {
+        private void QuitButton_Click(object sender, RoutedEventArgs e) {
             ResultCode = 2;
             DialogResult = false;
         }

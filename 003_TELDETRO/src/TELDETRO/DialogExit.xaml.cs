@@ -27,7 +27,7 @@ namespace TELDETRO
         /// <summary>
         /// Only Yes records the don't-ask choice. No closes without touching the registry.
         /// </summary>
-        private void bOk_Click(object e, RoutedEventArgs @as) {
+        private void bOk_Click(object sender, RoutedEventArgs e) {
             // IsChecked is bool?, so an unset state counts as unchecked.
             if (DontAskAgainCheckBox.IsChecked == true) {
                 RegistryKey parametersKey = Registry.CurrentUser;
@@ -45,7 +45,7 @@ namespace TELDETRO
             }
             DialogResult = true;
         }
-        private void bNo_Click(object e, RoutedEventArgs @as) {
+        private void bNo_Click(object sender, RoutedEventArgs e) {
             DialogResult = false;
         }
         #endregion

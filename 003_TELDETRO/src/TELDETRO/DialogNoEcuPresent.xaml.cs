@@ -28,7 +28,7 @@ namespace TELDETRO {
         /// <summary>
         /// Closes with true. Closing from the title bar instead makes ShowDialog return false.
         /// </summary>
-        private void Ok_Click(object e, RoutedEventArgs @as) {
+        private void Ok_Click(object sender, RoutedEventArgs e) {
             DialogResult = true;
         }
         #endregion

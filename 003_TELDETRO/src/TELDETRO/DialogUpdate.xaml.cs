@@ -27,12 +27,12 @@ namespace TELDETRO {
         /// Writes S_UPDATE_TYPE under HKCU Software\TELDETRO on every OK, creating the key on first
         /// use.
         /// </summary>
-        private void bOk_Click(object e, RoutedEventArgs @as) {
+        private void bOk_Click(object sender, RoutedEventArgs e) {
             RegistryKey parametersKey = Registry.CurrentUser;
             RegistryKey softwareKey = parametersKey.OpenSubKey("Software\\TELDETRO", true);
             // Update with remember gives "Update", and without it "UpdateAsk". No update with
             // remember gives "None", otherwise "NoUpdate".
-            if (FirstOptionRadio.IsChecked == true) {
+            if (UpdateRadio.IsChecked == true) {
                 if (softwareKey == null) {
                     parametersKey.CreateSubKey("Software\\TELDETRO").Close();
                     softwareKey = parametersKey.OpenSubKey("Software\\TELDETRO", true);
@@ -45,7 +45,7 @@ namespace TELDETRO {
             }
             // Both radios share a parent, so at most one is checked. If neither were, nothing is
             // written.
-            if (SecondOptionRadio.IsChecked == true) {
+            if (NoUpdateRadio.IsChecked == true) {
                 if (softwareKey == null) {
                     parametersKey.CreateSubKey("Software\\TELDETRO").Close();
                     softwareKey = parametersKey.OpenSubKey("Software\\TELDETRO", true);

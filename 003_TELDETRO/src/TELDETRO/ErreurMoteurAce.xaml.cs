@@ -34,8 +34,7 @@ namespace TELDETRO
         /// </summary>
         private void On_Click_Quitter(object sender, RoutedEventArgs e)
         {
-            int return_code = AppState.SelectDatabase();
-            switch (return_code)
+            switch (AppState.SelectDatabase())
             {
                 case 0:
                     {

@@ -20,7 +20,7 @@ namespace TELDETRO
             AppState.SetStatus("LaunchMaintenance", false);
             // The VIN page reads the detected BSI's addressing and request, as the main menu's BSI
             // button copies them.
-            AppState.Ecus.Find(c => c.GetDeviceName() == Global.et171).SaveState();
+            AppState.Ecus.Find(c => c.GetDeviceName() == Global.BsiDeviceName).SaveState();
             // When IsAutoDetect is false the chosen page opens at once; otherwise the connection
             // technology is asked for first.
             if (!AppState.IsAutoDetect)

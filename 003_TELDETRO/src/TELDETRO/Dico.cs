@@ -6,9 +6,9 @@ namespace TELDETRO
     /// </summary>
     public static class Dico
     {
-        public const string _528 = "Interface enregistrée : ";
-        public const string _529 = "Aucune interface enregistrée";
-        public const string _530 = "GODIAG J2534";
-        public const string _531 = "STN USB";
+        public const string SavedInterfaceLog = "Interface enregistrée : ";
+        public const string NoSavedInterfaceLog = "Aucune interface enregistrée";
+        public const string GodiagJ2534Label = "GODIAG J2534";
+        public const string StnUsbLabel = "STN USB";
     }
 }

@@ -38,7 +38,7 @@ namespace TELDETRO
 
            
             AppState.SelectedInterface = GetTypeInterface();
-            AppState.AppendLog(Dico._528 + AppState.SelectedInterface.ToString(),false);
+            AppState.AppendLog(Dico.SavedInterfaceLog + AppState.SelectedInterface.ToString(),false);
             switch (AppState.SelectedInterface)
             {
 
@@ -66,7 +66,7 @@ namespace TELDETRO
                 default:
                 bt_usb_mvci.Background = couleurcarre_Autres;
                 bt_usb_stn1110.Background = couleurcarre_Autres;
-                AppState.AppendLog(Dico._529, false);
+                AppState.AppendLog(Dico.NoSavedInterfaceLog, false);
                 break;
 
             }
@@ -117,7 +117,7 @@ namespace TELDETRO
         {
             // The choice stays in memory only until the validate button writes it to the registry.
             AppState.SelectedInterface = Interface.GODIAG_J2534;
-            Com.Content = Dico._530;
+            Com.Content = Dico.GodiagJ2534Label;
             bt_usb_stn1110.Background = couleurcarre_Autres;
             bt_usb_mvci.Background = couleurcarre_Selection;
             bt_Valider_Type_Interface.IsEnabled = true;
@@ -127,7 +127,7 @@ namespace TELDETRO
         private void Bt_usb_stn1110_Click(object sender, RoutedEventArgs e)
         {
             AppState.SelectedInterface = Interface.STN_Usb_16_bits;
-            Com.Content = Dico._531;
+            Com.Content = Dico.StnUsbLabel;
             bt_usb_mvci.Background = couleurcarre_Autres;
             bt_usb_stn1110.Background = couleurcarre_Selection;
             bt_Valider_Type_Interface.IsEnabled = true;

@@ -91,20 +91,20 @@ namespace TELDETRO
 
 		private void cmdCalibrationCamera_Click(object sender, RoutedEventArgs e)
 		{
-			AppState.AppendLog(Global.msg_enter_diag, false);
-			AppState.AppendLog(Global.wt_cl1, false);
-			AppState.AppendLog(Global.msg_enter_diag, false);
+			AppState.AppendLog(Global.CameraCalibrationSeparator, false);
+			AppState.AppendLog(Global.CameraCalibrationTitle, false);
+			AppState.AppendLog(Global.CameraCalibrationSeparator, false);
 
 
 			if( AppState.IsAutoDetect == false )
 			{
-				Page_redirection redirection = new Page_redirection(false, Global.it_csp1);
+				Page_redirection redirection = new Page_redirection(false, Global.CameraCalibration);
 				this.NavigationService.Navigate(redirection);
 
 			}
 			else
 			{
-				Page_redirection redirection = new Page_redirection(true,Global.it_csp1);
+				Page_redirection redirection = new Page_redirection(true,Global.CameraCalibration);
 				AppState.LastResult      = redirection;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
@@ -113,20 +113,20 @@ namespace TELDETRO
 
 		private void cmdCalibrationRadar_Click(object sender, RoutedEventArgs e)
 		{
-			AppState.AppendLog(Global.wt_repo1, false);
-			AppState.AppendLog(Global.wt_srepo1, false);
-			AppState.AppendLog(Global.wt_repo1, false);
+			AppState.AppendLog(Global.RadarCalibrationSeparator, false);
+			AppState.AppendLog(Global.RadarCalibrationTitle, false);
+			AppState.AppendLog(Global.RadarCalibrationSeparator, false);
 
 
 			if( AppState.IsAutoDetect == false )
 			{
-				Page_redirection redirection = new Page_redirection(false,Global.it_csp2);
+				Page_redirection redirection = new Page_redirection(false,Global.RadarCalibration);
 				this.NavigationService.Navigate(redirection);
 
 			}
 			else
 			{
-				Page_redirection redirection = new Page_redirection(true, Global.it_csp2);
+				Page_redirection redirection = new Page_redirection(true, Global.RadarCalibration);
 				AppState.LastResult        = redirection;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
@@ -146,7 +146,7 @@ namespace TELDETRO
 			{
 				i ++;
 
-			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.et171) != 0);
+			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.BsiDeviceName) != 0);
 
 			AppState.TesterAddress= AppState.Ecus[i].GetAddress();
 			AppState.EcuAddress= AppState.Ecus[i].GetChannel();
@@ -176,7 +176,7 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
 				if( answer != MessageBoxResult.Yes )
 				{
@@ -216,7 +216,7 @@ namespace TELDETRO
 			{
 				i ++;
 
-			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.et171) != 0);
+			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.BsiDeviceName) != 0);
 
 			AppState.ConnectionMode = AppState.Ecus[i].GetProtocol();
 			AppState.TesterAddress = AppState.Ecus[i].GetAddress();
@@ -228,9 +228,9 @@ namespace TELDETRO
 			AppState.ResponseBuffer = AppState.Ecus[i].GetTag();
 			AppState.CommandBuffer = AppState.Ecus[i].GetCode();
 
-			AppState.AppendLog(Global.it_csp4, false);
-			AppState.AppendLog(Global.wt_csp4, false);
-			AppState.AppendLog(Global.it_csp4, false);
+			AppState.AppendLog(Global.BsiReadingSeparator, false);
+			AppState.AppendLog(Global.BsiReadingTitle, false);
+			AppState.AppendLog(Global.BsiReadingSeparator, false);
 
 
 			if( AppState.IsAutoDetect == false )
@@ -251,7 +251,7 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
 				if( answer != MessageBoxResult.Yes )
 				{
@@ -268,12 +268,12 @@ namespace TELDETRO
 		/// </summary>
 		private bool BsiDetecte()
 		{
-			if( AppState.Ecus.Exists(ecu => string.Compare(ecu.GetDeviceName(), Global.et171) == 0) )
+			if( AppState.Ecus.Exists(ecu => string.Compare(ecu.GetDeviceName(), Global.BsiDeviceName) == 0) )
 			{
 				return true;
 			}
 
-			if( MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes )
+			if( MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes )
 			{
 				Retour_Connecteur();
 			}
@@ -283,9 +283,9 @@ namespace TELDETRO
 
 		private void Retour_Connecteur()
 		{
-			AppState.AppendLog(Global.wt_info_veh1, false);
-			AppState.AppendLog(Global.wt_info_veh2, false);
-			AppState.AppendLog(Global.wt_info_veh1, false);
+			AppState.AppendLog(Global.DetectionSeparator, false);
+			AppState.AppendLog(Global.DetectionTitle, false);
+			AppState.AppendLog(Global.DetectionSeparator, false);
 
 			if( AppState.IsAutoDetect == false )
 			{
@@ -305,7 +305,7 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
 				if( answer != MessageBoxResult.Yes )
 				{
@@ -336,7 +336,7 @@ namespace TELDETRO
 		{
 			if( AppState.IsSimulation == false )
 			{
-				MessageBoxResult answer = MessageBox.Show(Global.cst_ABS_restart, Global.cst_warning, MessageBoxButton.YesNo, MessageBoxImage.Question);
+				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
 				if( answer != MessageBoxResult.Yes )
 				{

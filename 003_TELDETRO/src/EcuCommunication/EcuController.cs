@@ -28,13 +28,13 @@ namespace EcuCommunication
         /// </summary>
         private List<int> FRecordIds;
         private List<ReadingEntry> FRecords;
-        private string FAddress;
-        private string FChannel;
+        private string FTesterAddress;
+        private string FEcuAddress;
         private string FUnit;
         private string FRange;
         private string FFormat;
-        private string FSource;
-        private string FTarget;
+        private string FIdentificationRequest;
+        private string FPositiveAnswer;
         private string FStatus;
         private string FMode;
         private string FCode;
@@ -51,9 +51,7 @@ namespace EcuCommunication
             this.SetIsConnected(false);
             this.SetIsVerbose(false);
             this.SetIsBusy(false);
-            // SetNames has overloads that pick the field by element type. List<int> sets the
-            // record ids and List<string> sets the names.
-            this.SetNames(new List<int>());
+            this.SetRecordIds(new List<int>());
             this.SetNames(new List<string>());
             this.SetMessages(new List<string>());
         }
@@ -203,7 +201,7 @@ namespace EcuCommunication
             return this.FRecordIds;
         }
 
-        public void SetNames(List<int> e)
+        public void SetRecordIds(List<int> e)
         {
             this.FRecordIds = e;
         }
@@ -213,29 +211,29 @@ namespace EcuCommunication
             return this.FRecords;
         }
 
-        public void SetNames(List<ReadingEntry> e)
+        public void SetRecords(List<ReadingEntry> e)
         {
             this.FRecords = e;
         }
 
-        public string GetAddress()
+        public string GetTesterAddress()
         {
-            return this.FAddress;
+            return this.FTesterAddress;
         }
 
-        public void SetAddress(string e)
+        public void SetTesterAddress(string e)
         {
-            this.FAddress = e;
+            this.FTesterAddress = e;
         }
 
-        public string GetChannel()
+        public string GetEcuAddress()
         {
-            return this.FChannel;
+            return this.FEcuAddress;
         }
 
-        public void SetChannel(string e)
+        public void SetEcuAddress(string e)
         {
-            this.FChannel = e;
+            this.FEcuAddress = e;
         }
 
         public string GetUnit()
@@ -268,24 +266,24 @@ namespace EcuCommunication
             this.FFormat = e;
         }
 
-        public string GetSource()
+        public string GetIdentificationRequest()
         {
-            return this.FSource;
+            return this.FIdentificationRequest;
         }
 
-        public void SetSource(string e)
+        public void SetIdentificationRequest(string e)
         {
-            this.FSource = e;
+            this.FIdentificationRequest = e;
         }
 
-        public string GetTarget()
+        public string GetPositiveAnswer()
         {
-            return this.FTarget;
+            return this.FPositiveAnswer;
         }
 
-        public void SetTarget(string e)
+        public void SetPositiveAnswer(string e)
         {
-            this.FTarget = e;
+            this.FPositiveAnswer = e;
         }
 
         public string GetStatus()
@@ -387,14 +385,14 @@ namespace EcuCommunication
         public void LoadRecords(int nb)
         {
             // Records is replaced rather than appended to, so a repeated call does not grow it.
-            this.SetNames(new List<ReadingEntry>());
+            this.SetRecords(new List<ReadingEntry>());
             List<ReadingEntry> first = new List<ReadingEntry>();
             List<ReadingEntry> second = new List<ReadingEntry>();
             foreach (int num in this.GetRecordIds())
             {
-                ReadingEntry file;
-                file = new ReadingEntry();
-                file.SetId(num);
+                ReadingEntry entry;
+                entry = new ReadingEntry();
+                entry.SetId(num);
                 try
                 {
                     // The command and reader are shared through AppState, so the previous reader
@@ -409,8 +407,8 @@ namespace EcuCommunication
                 AppState.DbReader = AppState.DbCommand.ExecuteReader();
                 // Only the first row returned is advanced to before the flag is read.
                 AppState.DbReader.Read();
-                file.SetFlag(AppState.ReadBoolField(StringTable.Get(-1675243582)));
-                first.Add(file);
+                entry.SetFlag(AppState.ReadBoolField(StringTable.Get(-1675243582)));
+                first.Add(entry);
             }
             this.GetRecords().Add(first[0]);
             for (int i = 1; i < first.Count; i++)
@@ -424,9 +422,9 @@ namespace EcuCommunication
                     second.Add(first[i]);
                 }
             }
-            foreach (ReadingEntry file2 in second)
+            foreach (ReadingEntry entry in second)
             {
-                this.GetRecords().Add(file2);
+                this.GetRecords().Add(entry);
             }
             // Records has exactly one entry per id, so this overwrites the caller-visible id list
             // in place with the same count.
@@ -443,18 +441,18 @@ namespace EcuCommunication
         /// </summary>
         public void LoadMatchingRecords(int nb)
         {
-            TargetMatcher file = new TargetMatcher();
-            file.TargetValue = nb;
-            this.SetNames(new List<ReadingEntry>());
-            List<ReadingEntry> won = new List<ReadingEntry>();
-            List<ReadingEntry> MyList = new List<ReadingEntry>();
+            TargetMatcher matcher = new TargetMatcher();
+            matcher.TargetValue = nb;
+            this.SetRecords(new List<ReadingEntry>());
+            List<ReadingEntry> loaded = new List<ReadingEntry>();
+            List<ReadingEntry> others = new List<ReadingEntry>();
             try
             {
                 foreach (int num in this.GetRecordIds())
                 {
-                    ReadingEntry file2;
-                    file2 = new ReadingEntry();
-                    file2.SetId(num);
+                    ReadingEntry entry;
+                    entry = new ReadingEntry();
+                    entry.SetId(num);
                     try
                     {
                         AppState.DbReader.Close();
@@ -465,33 +463,33 @@ namespace EcuCommunication
                     AppState.DbCommand.CommandText = StringTable.Get(-1675243735) + this.GetTableName() + StringTable.Get(-1675263959) + this.GetKeyColumn() + StringTable.Get(-1675263944) + num.ToString() + StringTable.Get(-1675263808);
                     AppState.DbReader = AppState.DbCommand.ExecuteReader();
                     AppState.DbReader.Read();
-                    file2.SetFlag(AppState.ReadBoolField(StringTable.Get(-1675243582)));
-                    won.Add(file2);
+                    entry.SetFlag(AppState.ReadBoolField(StringTable.Get(-1675243582)));
+                    loaded.Add(entry);
                 }
-                // FindIndex returns -1 when nothing matches. won[-1] then throws, and the catch
+                // FindIndex returns -1 when nothing matches. loaded[-1] then throws, and the catch
                 // below logs it.
-                int index = won.FindIndex(new Predicate<ReadingEntry>(file.Matches));
-                this.GetRecords().Add(won[index]);
+                int index = loaded.FindIndex(new Predicate<ReadingEntry>(matcher.Matches));
+                this.GetRecords().Add(loaded[index]);
                 // Remove takes out the first element equal in both id and flag, so the anchor is
                 // not added a second time.
-                won.Remove(won[index]);
-                // Starts at 0 because the anchor has already been removed from won.
-                for (int i = 0; i < won.Count; i++)
+                loaded.Remove(loaded[index]);
+                // Starts at 0 because the anchor has already been removed from loaded.
+                for (int i = 0; i < loaded.Count; i++)
                 {
                     // Records[0] is the anchor, whose flag decides which group each remaining
                     // entry joins.
-                    if (won[i].GetFlag() == this.GetRecords()[0].GetFlag())
+                    if (loaded[i].GetFlag() == this.GetRecords()[0].GetFlag())
                     {
-                        this.GetRecords().Add(won[i]);
+                        this.GetRecords().Add(loaded[i]);
                     }
                     else
                     {
-                        MyList.Add(won[i]);
+                        others.Add(loaded[i]);
                     }
                 }
-                foreach (ReadingEntry file3 in MyList)
+                foreach (ReadingEntry entry in others)
                 {
-                    this.GetRecords().Add(file3);
+                    this.GetRecords().Add(entry);
                 }
                 string str = StringTable.Get(-1675243570);
                 // The log lists the ids in their new order, built while the id list is rewritten.
@@ -521,13 +519,13 @@ namespace EcuCommunication
             // itself.
             AppState.ConnectionMode = this.GetProtocol();
             AppState.ConnectionLabel = this.GetLabel();
-            AppState.TesterAddress = this.GetAddress();
-            AppState.EcuAddress = this.GetChannel();
+            AppState.TesterAddress = this.GetTesterAddress();
+            AppState.EcuAddress = this.GetEcuAddress();
             AppState.SourceId = this.GetUnit();
             AppState.TargetId = this.GetRange();
             AppState.ServiceId = this.GetFormat();
-            AppState.LastCommand = this.GetSource();
-            AppState.LastResponse = this.GetTarget();
+            AppState.LastCommand = this.GetIdentificationRequest();
+            AppState.LastResponse = this.GetPositiveAnswer();
             AppState.ProtocolName = this.GetStatus();
             AppState.ProtocolLabel = this.GetMode();
             AppState.ResponseBuffer = this.GetTag();

@@ -75,10 +75,10 @@ namespace TELDETRO
                     EcuController controller = new EcuController();
                     controller.SetKeyColumn(ecu.ECU_ECU_Position);
                     controller.SetDeviceName(ecu.ECU_ECU_Name);
-                    controller.SetChannel(ecu.ECU_ECU_Address);
-                    controller.SetAddress(string.Empty);
-                    controller.SetSource(request);
-                    controller.SetTarget(positive);
+                    controller.SetEcuAddress(ecu.ECU_ECU_Address);
+                    controller.SetTesterAddress(string.Empty);
+                    controller.SetIdentificationRequest(request);
+                    controller.SetPositiveAnswer(positive);
                     // ReadDataByIdentifier (22) is UDS; the other identification requests are KWP on CAN.
                     controller.SetProtocol(service == 0x22 ? "UDS" : "CAN");
                     controller.SetIsConnected(true);

@@ -148,10 +148,10 @@ namespace TELDETRO
 
 			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.BsiDeviceName) != 0);
 
-			AppState.TesterAddress= AppState.Ecus[i].GetAddress();
-			AppState.EcuAddress= AppState.Ecus[i].GetChannel();
-			AppState.LastCommand= AppState.Ecus[i].GetSource();
-			AppState.LastResponse= AppState.Ecus[i].GetTarget();
+			AppState.TesterAddress= AppState.Ecus[i].GetTesterAddress();
+			AppState.EcuAddress= AppState.Ecus[i].GetEcuAddress();
+			AppState.LastCommand= AppState.Ecus[i].GetIdentificationRequest();
+			AppState.LastResponse= AppState.Ecus[i].GetPositiveAnswer();
 			AppState.ProtocolName= AppState.Ecus[i].GetStatus();
 			AppState.ProtocolLabel= AppState.Ecus[i].GetMode();
 			AppState.ResponseBuffer= AppState.Ecus[i].GetTag();
@@ -219,10 +219,10 @@ namespace TELDETRO
 			}while(string.Compare(AppState.Ecus[i].GetDeviceName(), Global.BsiDeviceName) != 0);
 
 			AppState.ConnectionMode = AppState.Ecus[i].GetProtocol();
-			AppState.TesterAddress = AppState.Ecus[i].GetAddress();
-			AppState.EcuAddress = AppState.Ecus[i].GetChannel();
-			AppState.LastCommand = AppState.Ecus[i].GetSource();
-			AppState.LastResponse = AppState.Ecus[i].GetTarget();
+			AppState.TesterAddress = AppState.Ecus[i].GetTesterAddress();
+			AppState.EcuAddress = AppState.Ecus[i].GetEcuAddress();
+			AppState.LastCommand = AppState.Ecus[i].GetIdentificationRequest();
+			AppState.LastResponse = AppState.Ecus[i].GetPositiveAnswer();
 			AppState.ProtocolName = AppState.Ecus[i].GetStatus();
 			AppState.ProtocolLabel = AppState.Ecus[i].GetMode();
 			AppState.ResponseBuffer = AppState.Ecus[i].GetTag();

@@ -102,8 +102,8 @@ namespace TELDETRO
             // Matching is by substring on the key column, and the first ECU that matches wins.
             testEcu = AppState.Ecus.Find(ecu => ecu.GetKeyColumn().Contains(AppState.this_test.Calculateur));
 
-            AppState.AppendLog("       Désignation :        " + testEcu.GetChannel(), true);
-            AppState.AppendLog("        Consigne :            " + testEcu.GetAddress(), true);
+            AppState.AppendLog("       Désignation :        " + testEcu.GetEcuAddress(), true);
+            AppState.AppendLog("        Consigne :            " + testEcu.GetTesterAddress(), true);
 
             testEcu.SaveState();
             // Validate stays disabled until Test_Generic_Init_Test runs after the opening

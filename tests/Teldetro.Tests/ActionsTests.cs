@@ -116,7 +116,7 @@ public class ActionsTests : IDisposable
         AppState.Ecus.Add(Detected("WELRATIXLevel", "752", "CAN", "1", true));
         ECU bsi = new ECU { ECU_ECU_Position = "WELRATIXLevel", ECU_ECU_Name = "BSI2010" };
         Assert.Contains(ecu, bsi.getEcuNames());
-        Assert.False(bsi.Get_Suspect_ECU_Selected());
+        Assert.False(bsi.Is_Uds());
         // Test_Generic.Page_Loaded finds the controller by its key column.
         Assert.NotNull(AppState.Ecus.Find(c => c.GetKeyColumn().Contains(ecu)));
 
@@ -141,7 +141,7 @@ public class ActionsTests : IDisposable
         c.SetIsConnected(true);
         Assert.True(engine.Get_Started());
         // UDS: the Uds column of the action or test is used.
-        Assert.True(engine.Get_Suspect_ECU_Selected());
+        Assert.True(engine.Is_Uds());
     }
 
     [Fact]

@@ -152,9 +152,9 @@ public class AdapterTests : IDisposable
     {
         AppState.DefaultBaudRate = 38400;
         AppState.SelectedInterface = Interface.STN_Usb_16_bits;
-        Assert.Equal("38400 6 4", LanguageStrings.camera_天);
+        Assert.Equal("38400 6 4", LanguageStrings.CameraArguments);
         // The monitor has no BTM_Bluetooth: it is started as MPM_COM_Bluetooth.
         AppState.SelectedInterface = Interface.BTM_Bluetooth;
-        Assert.Equal("38400 6 7", LanguageStrings.camera_天);
+        Assert.Equal("38400 6 7", LanguageStrings.CameraArguments);
     }
 }

@@ -83,7 +83,7 @@ namespace TELDETRO
         /// Vrai quand le calculateur dialogue en UDS (colonnes Uds des actions et des tests), faux
         /// pour CAN.
         /// </summary>
-        public bool Get_Suspect_ECU_Selected()
+        public bool Is_Uds()
         {
             EcuController c = Controleur();
             return c != null && c.GetProtocol() == "UDS";

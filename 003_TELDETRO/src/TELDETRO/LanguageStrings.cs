@@ -7,13 +7,13 @@ namespace TELDETRO
     /// </summary>
     public static class LanguageStrings
     {
-        public static string ALL_error = "Erreur";
-        public static string Camera_MESSAGE = "La calibration caméra n'est pas disponible avec cette interface.";
-        public static string camera_ADAS_camera = "Impossible de lancer la calibration caméra (COM_Visualisation.exe).";
-        public static string camera_ramping_up = "Libération de l'interface avant la calibration";
-        public static string camera_starting = "Interface libérée, lancement de la calibration";
-        public static string radar_infinite_loop = "Lancement de la calibration radar";
-        public static string radar_UDP = "Impossible de lancer la calibration radar (ADAS_init_loading.exe).";
+        public static string ErrorCaption = "Erreur";
+        public static string CameraUnavailable = "La calibration caméra n'est pas disponible avec cette interface.";
+        public static string CameraLaunchFailed = "Impossible de lancer la calibration caméra (COM_Visualisation.exe).";
+        public static string ReleasingInterface = "Libération de l'interface avant la calibration";
+        public static string InterfaceReleased = "Interface libérée, lancement de la calibration";
+        public static string RadarLaunching = "Lancement de la calibration radar";
+        public static string RadarLaunchFailed = "Impossible de lancer la calibration radar (ADAS_init_loading.exe).";
 
         /// <summary>
         /// Les trois arguments du moniteur CAN (COM_Visualisation.exe) après le port : débit du port
@@ -21,7 +21,7 @@ namespace TELDETRO
         /// dans la numérotation du moniteur, qui n'a pas BTM_Bluetooth : celle-ci y passe comme
         /// MPM_COM_Bluetooth, et les suivantes y ont un rang de moins.
         /// </summary>
-        public static string camera_天
+        public static string CameraArguments
         {
             get
             {
@@ -38,16 +38,16 @@ namespace TELDETRO
         /// Arguments de ADAS_init_loading.exe après le port : débit et protocole comme pour le
         /// moniteur, puis le type d'interface (un des textes ci-dessous, collé derrière).
         /// </summary>
-        public static string radar_及
+        public static string RadarArguments
         {
             get { return AppState.DefaultBaudRate + " 6 "; }
         }
 
-        public static string radar = "ELM_USB";
-        public static string radar_WIFI = "ELM_BLUETOOTH";
-        public static string radar_axn_MSCAN = "STN_USB";
-        public static string radar_axn_MSCAN_WIFI = "STN_BLUETOOTH";
-        public static string radar_infinite_state = "AUTRE";
-        public static string radar_视 = "GODIAG_J2534";
+        public static string RadarElmUsb = "ELM_USB";
+        public static string RadarElmBluetooth = "ELM_BLUETOOTH";
+        public static string RadarStnUsb = "STN_USB";
+        public static string RadarStnBluetooth = "STN_BLUETOOTH";
+        public static string RadarOtherInterface = "AUTRE";
+        public static string RadarGodiagJ2534 = "GODIAG_J2534";
     }
 }

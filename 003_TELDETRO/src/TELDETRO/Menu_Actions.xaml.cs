@@ -444,7 +444,7 @@ namespace TELDETRO
                     else
                     {
                         //Filtre les actions disponibles selon le protocole (UDS ou CAN) et le carburant
-                        if (ecu_trouve.Get_Suspect_ECU_Selected())
+                        if (ecu_trouve.Is_Uds())
                         {
                             if (action.Action_Name_Uds.Contains(Strings.LANG_NULL_STR))
                             {

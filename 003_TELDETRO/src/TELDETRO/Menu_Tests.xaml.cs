@@ -227,7 +227,7 @@ namespace TELDETRO
                     {                   
                         // A functional ECU is driven with the Uds command column, otherwise with
                         // the Can column. A "NAME" in the chosen column disables the test.
-                        if(ecu_trouve.Get_Suspect_ECU_Selected())
+                        if(ecu_trouve.Is_Uds())
                         {
                             if (test.Action_Name_Uds.Contains("NAME")) //Si pas de fonctionnel Uds
                             {

@@ -47,14 +47,14 @@ namespace TELDETRO
                     // returned to control-unit selection instead.
                     if (selectedInterface == Interface.USBCAN_2A || selectedInterface == Interface.GODIAG_J2534)
                     {
-                        MessageBox.Show(LanguageStrings.Camera_MESSAGE, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        MessageBox.Show(LanguageStrings.CameraUnavailable, LanguageStrings.ErrorCaption, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         Selection_ECU selection_ECU = new Selection_ECU(true);
                         NavigationService.Navigate(selection_ECU);
                     }
                     else
                     {
                         Thread.Sleep(500);
-                        AppState.AppendLog(LanguageStrings.camera_ramping_up, false);
+                        AppState.AppendLog(LanguageStrings.ReleasingInterface, false);
                         // An exception here skips the launch and is reported by the catch below,
                         // unlike the radar default branch, which ignores it.
                         AppState.Device.Close();
@@ -62,7 +62,7 @@ namespace TELDETRO
                         {
                             FileName = "COM_Visualisation.exe",
                             WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                            Arguments = AppState.TempFolder + " " + LanguageStrings.camera_天
+                            Arguments = AppState.TempFolder + " " + LanguageStrings.CameraArguments
                         };
                         Process.Start(start);
                         AppState.IsRetryEnabled = false;
@@ -73,7 +73,7 @@ namespace TELDETRO
                 }
                 catch
                 {
-                    MessageBox.Show(LanguageStrings.camera_ADAS_camera, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show(LanguageStrings.CameraLaunchFailed, LanguageStrings.ErrorCaption, MessageBoxButton.OK, MessageBoxImage.Hand);
                     Selection_ECU selection_ECU = new Selection_ECU(true);
                     NavigationService.Navigate(selection_ECU);
                 }
@@ -102,13 +102,13 @@ namespace TELDETRO
                         break;
                     case Interface.GODIAG_J2534:
                         Thread.Sleep(500);
-                        AppState.AppendLog(LanguageStrings.camera_ramping_up, false);
+                        AppState.AppendLog(LanguageStrings.ReleasingInterface, false);
                         try
                         {
                             // A failed close is only logged; the calibration program is still
                             // launched.
                             WrapperGodiagJ2534.CloseDevice(AppState.DeviceId);
-                            AppState.AppendLog(LanguageStrings.camera_starting, false);
+                            AppState.AppendLog(LanguageStrings.InterfaceReleased, false);
                         }
                         catch
                         {
@@ -118,15 +118,15 @@ namespace TELDETRO
                         {
                             FileName = "ADAS_init_loading.exe",
                             WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                            Arguments = AppState.TempFolder + " " + LanguageStrings.radar_及
+                            Arguments = AppState.TempFolder + " " + LanguageStrings.RadarArguments
                         };
-                        // Appended straight after radar_及 with no separator, so Arguments is
+                        // Appended straight after RadarArguments with no separator, so Arguments is
                         // TempFolder, one space, then both strings joined.
-                        start.Arguments += LanguageStrings.radar_视;
+                        start.Arguments += LanguageStrings.RadarGodiagJ2534;
                         break;
                     default:
                         Thread.Sleep(500);
-                        AppState.AppendLog(LanguageStrings.radar_infinite_loop, false);
+                        AppState.AppendLog(LanguageStrings.RadarLaunching, false);
                         // Errors here are swallowed so the launch below still runs.
                         try
                         {
@@ -137,26 +137,26 @@ namespace TELDETRO
                         {
                             FileName = "ADAS_init_loading.exe",
                             WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                            Arguments = AppState.TempFolder + " " + LanguageStrings.radar_及
+                            Arguments = AppState.TempFolder + " " + LanguageStrings.RadarArguments
                         };
                         // Picks the argument suffix per adapter; every interface not listed gets
-                        // radar_infinite_state.
+                        // RadarOtherInterface.
                         switch (AppState.SelectedInterface)
                         {
                             case Interface.ELM_Usb_8bits:
-                                start.Arguments += LanguageStrings.radar;
+                                start.Arguments += LanguageStrings.RadarElmUsb;
                                 break;
                             case Interface.ELM_Bluetooth_8bits:
-                                start.Arguments += LanguageStrings.radar_WIFI;
+                                start.Arguments += LanguageStrings.RadarElmBluetooth;
                                 break;
                             case Interface.STN_Usb_16_bits:
-                                start.Arguments += LanguageStrings.radar_axn_MSCAN;
+                                start.Arguments += LanguageStrings.RadarStnUsb;
                                 break;
                             case Interface.STN_Bluetooth_16bits:
-                                start.Arguments += LanguageStrings.radar_axn_MSCAN_WIFI;
+                                start.Arguments += LanguageStrings.RadarStnBluetooth;
                                 break;
                             default:
-                                start.Arguments += LanguageStrings.radar_infinite_state;
+                                start.Arguments += LanguageStrings.RadarOtherInterface;
                                 break;
                         }
                         break;
@@ -168,8 +168,8 @@ namespace TELDETRO
             }
             catch
             {
-                MessageBox.Show(LanguageStrings.radar_UDP, LanguageStrings.ALL_error, MessageBoxButton.OK, MessageBoxImage.Hand);
-                AppState.AppendLog(LanguageStrings.ALL_error, false);
+                MessageBox.Show(LanguageStrings.RadarLaunchFailed, LanguageStrings.ErrorCaption, MessageBoxButton.OK, MessageBoxImage.Hand);
+                AppState.AppendLog(LanguageStrings.ErrorCaption, false);
                 Selection_ECU selection_ECU = new Selection_ECU(true);
                 NavigationService.Navigate(selection_ECU);
             }

@@ -110,11 +110,11 @@ public static partial class AppState
     /// millisecondes chacune) et s'arrête à la première qui contient answer. Rend vrai dans ce cas;
     /// response garde la dernière réponse lue.
     /// </summary>
-    public static bool SendAndExpect(string request, string answer, int attempts, int answers, uint timeout, out Bookmark response)
+    public static bool SendAndExpect(string request, string answer, int attempts, int answers, uint timeout, out Reply response)
     {
         bool ok = false;
         int i = 0;
-        response = new Bookmark(string.Empty, 0u);
+        response = new Reply(string.Empty, 0u);
         do
         {
             ResetInterface();
@@ -124,8 +124,8 @@ public static partial class AppState
             for (int n = 0; n < answers && !ok; n++)
             {
                 ReadResponseFrame(out response, timeout);
-                ok = response.title.Contains(answer);
-                AppendLog("Résultat de la lecture de la réponse " + ok + " : " + response.title, true);
+                ok = response.text.Contains(answer);
+                AppendLog("Résultat de la lecture de la réponse " + ok + " : " + response.text, true);
             }
         }
         while (!ok && i < attempts);

@@ -167,14 +167,14 @@ public static partial class AppState
     /// <summary>
     /// Lit une réponse; 0 quand une trame est arrivée avant timeout millisecondes, 7 sinon.
     /// </summary>
-    public static uint ReadResponseFrame(out Bookmark response, uint timeout)
+    public static uint ReadResponseFrame(out Reply response, uint timeout)
     {
         if (SelectedInterface != Interface.USBCAN_2A && SelectedInterface != Interface.GODIAG_J2534)
             return Device.ReadByInterface(out response, timeout, SelectedInterface);
-        response = new Bookmark(string.Empty, 0u);
+        response = new Reply(string.Empty, 0u);
         if (canAnswer != null)
         {
-            response.title = canAnswer;
+            response.text = canAnswer;
             canAnswer = null;
             return 0u;
         }
@@ -217,12 +217,12 @@ public static partial class AppState
             received += count;
             if (received >= total)
             {
-                response.title = text.Trim();
+                response.text = text.Trim();
                 response.offset = (uint)(DateTime.Now - start).TotalMilliseconds;
                 return 0u;
             }
         }
-        response.title = text.Trim();
+        response.text = text.Trim();
         return 7u;
     }
 
@@ -308,7 +308,7 @@ public static partial class AppState
     /// </summary>
     public static int DefaultBaudRate = 38400;
 
-    public static Bookmark[] Responses;
+    public static Reply[] Responses;
     public static uint MessageCount;
     public static uint LastError;
     public static uint ShortTimeoutMs = 1000u;

@@ -71,7 +71,7 @@ public static partial class AppState
     /// </summary>
     public static void InitDiagMode(string header, string receive)
     {
-        Bookmark answer;
+        Reply answer;
         OpenInterface();
         if (SelectedInterface != Interface.USBCAN_2A && SelectedInterface != Interface.GODIAG_J2534)
         {
@@ -82,29 +82,29 @@ public static partial class AppState
                 ResetInterface();
                 SendCommand(setup);
                 Device.ReadResponse(out answer, ShortTimeoutMs);
-                AppendLog(setup + " : " + answer.title, true);
+                AppendLog(setup + " : " + answer.text, true);
             }
         }
         ResetInterface();
         SendCommand("ATSH" + header);
         ReadResponseFrame(out answer, ShortTimeoutMs);
-        AppendLog("ATSH" + header + " : " + answer.title, true);
+        AppendLog("ATSH" + header + " : " + answer.text, true);
         ResetInterface();
         SendCommand("ATCRA" + receive);
         ReadResponseFrame(out answer, ShortTimeoutMs);
-        AppendLog("ATCRA" + receive + " : " + answer.title, true);
+        AppendLog("ATCRA" + receive + " : " + answer.text, true);
     }
 
     /// <summary>
     /// Réponse à la dernière requête, attendue ShortTimeoutMs; detail l'écrit aussi au rapport.
-    /// Sans réponse, title garde le texte reçu (souvent vide).
+    /// Sans réponse, text garde le texte reçu (souvent vide).
     /// </summary>
-    public static Bookmark ReadResponse(bool detail)
+    public static Reply ReadResponse(bool detail)
     {
-        Bookmark response;
+        Reply response;
         ReadResponseFrame(out response, ShortTimeoutMs);
         if (detail)
-            AppendLog(response.title, true);
+            AppendLog(response.text, true);
         return response;
     }
     #endregion

@@ -115,11 +115,11 @@ public sealed class SerialCanReader
 
     /// <summary>
     /// count works both ways: it carries the number of lines wanted in and the number actually
-    /// stored out. frames always has eight slots, each preset to an empty Bookmark. Returns 7 when
+    /// stored out. frames always has eight slots, each preset to an empty Reply. Returns 7 when
     /// count is zero. Returns 2 or 3 when lines run short, 2 if the leftover text holds the marker.
     /// Returns 0 when the marker follows the last line and 1 when it never arrives in time.
     /// </summary>
-    public uint ReadFrames(out Bookmark[] frames, ref uint count, uint timeout)
+    public uint ReadFrames(out Reply[] frames, ref uint count, uint timeout)
     {
         long startTicks = DateTime.Now.Ticks;
         string text = string.Empty;
@@ -127,10 +127,10 @@ public sealed class SerialCanReader
         uint elapsed;
         uint received = 0u;
         uint result;
-        frames = new Bookmark[8];
+        frames = new Reply[8];
         for (int i = 0; i < 8; i++)
         {
-            frames[i] = new Bookmark(string.Empty, 0u);
+            frames[i] = new Reply(string.Empty, 0u);
         }
         if (count < 1)
         {
@@ -181,7 +181,7 @@ public sealed class SerialCanReader
             text = text.Replace('\n', ' ');
             text = text.Replace('>', ' ');
             text = text.Trim();
-            frames[(int)received] = new Bookmark(text, sinceReset);
+            frames[(int)received] = new Reply(text, sinceReset);
             received++;
             if (received == count)
             {
@@ -216,17 +216,17 @@ public sealed class SerialCanReader
     }
 
     /// <summary>
-    /// Reads one line and returns 7 on timeout, with any leftover text in title. A line without the
+    /// Reads one line and returns 7 on timeout, the leftover text as the reply. A line without the
     /// separator is split into two-character groups, so "7E0341" becomes "7E", "03" and "41" joined
     /// by it. With an odd length the last character is dropped. A one-character line throws inside
     /// Substring and returns 7.
     /// </summary>
-    public uint ReadResponse(out Bookmark response, uint timeout)
+    public uint ReadResponse(out Reply response, uint timeout)
     {
         long startTicks = DateTime.Now.Ticks;
         string text = string.Empty;
         string spaced = string.Empty;
-        response = new Bookmark(string.Empty, 0u);
+        response = new Reply(string.Empty, 0u);
         while (true)
         {
             text = string.Empty;
@@ -252,7 +252,7 @@ public sealed class SerialCanReader
                 catch
                 {
                 }
-                response.title = text;
+                response.text = text;
                 return 7u;
             }
             break;
@@ -274,13 +274,13 @@ public sealed class SerialCanReader
             catch
             {
                 AppState.AppendLog(StringTable.lo(-1675296035) + spaced, false);
-                response.title = text;
+                response.text = text;
                 return 7u;
             }
             AppState.AppendLog(StringTable.lo(-1675296124) + spaced, true);
             text = spaced;
         }
-        response.title = text;
+        response.text = text;
         return 0u;
     }
 
@@ -290,7 +290,7 @@ public sealed class SerialCanReader
     /// For other adapters a header line carrying the byte count comes first, followed by numbered
     /// lines.
     /// </summary>
-    public uint ReadByInterface(out Bookmark response, uint timeout, Interface adapter)
+    public uint ReadByInterface(out Reply response, uint timeout, Interface adapter)
     {
         int totalLength = 0;
         int receivedLength = 0;
@@ -299,7 +299,7 @@ public sealed class SerialCanReader
         string text = string.Empty;
         string spaced = string.Empty;
         uint result = 7u;
-        response = new Bookmark(string.Empty, 0u);
+        response = new Reply(string.Empty, 0u);
         if (adapter == Interface.MPM_COM_Usb || adapter == Interface.BTM_Bluetooth)
         {
             int lineNumber = 0;
@@ -329,7 +329,7 @@ public sealed class SerialCanReader
                     catch
                     {
                     }
-                    // A timeout in this branch returns 9, not 7, and title keeps the bytes
+                    // A timeout in this branch returns 9, not 7, and text keeps the bytes
                     // collected so far, untrimmed.
                     return 9u;
                 }
@@ -358,7 +358,7 @@ public sealed class SerialCanReader
                     catch
                     {
                         AppState.AppendLog(StringTable.lo(-1675296035) + spaced, false);
-                        response.title = response.title.Trim();
+                        response.text = response.text.Trim();
                         return 7u;
                     }
                     AppState.AppendLog(StringTable.lo(-1675296124) + spaced, true);
@@ -366,7 +366,7 @@ public sealed class SerialCanReader
                 }
                 if (parts[0].Length < 3)
                 {
-                    response.title = response.title.Trim();
+                    response.text = response.text.Trim();
                     return 7u;
                 }
                 int frameControl = AppState.ParseHexByte(parts[1]);
@@ -381,9 +381,9 @@ public sealed class SerialCanReader
                             int length = frameControl & 0xF;
                             for (int i = 0; i < length; i++)
                             {
-                                response.title = response.title + parts[2 + i] + StringTable.lo(-1675255690);
+                                response.text = response.text + parts[2 + i] + StringTable.lo(-1675255690);
                             }
-                            response.title = response.title.Trim();
+                            response.text = response.text.Trim();
                             return 0u;
                         }
                     case 16:
@@ -391,7 +391,7 @@ public sealed class SerialCanReader
                             totalLength = AppState.ParseHexByte(parts[2]);
                             for (int i = 0; i < 6; i++)
                             {
-                                response.title = response.title + parts[3 + i] + StringTable.lo(-1675255690);
+                                response.text = response.text + parts[3 + i] + StringTable.lo(-1675255690);
                             }
                             receivedLength = 6;
                             // Six bytes are taken; keep reading consecutive frames.
@@ -403,20 +403,20 @@ public sealed class SerialCanReader
                             do
                             {
                                 receivedLength++;
-                                response.title = response.title + parts[2 + i] + StringTable.lo(-1675255690);
+                                response.text = response.text + parts[2 + i] + StringTable.lo(-1675255690);
                                 i++;
                             }
                             while (i < 7 && receivedLength != totalLength);
                             if (receivedLength == totalLength)
                             {
-                                response.title = response.title.Trim();
+                                response.text = response.text.Trim();
                                 return 0u;
                             }
                             continue;
                         }
                     default:
                         {
-                            response.title = response.title.Trim();
+                            response.text = response.text.Trim();
                             return 7u;
                         }
                 }
@@ -452,7 +452,7 @@ public sealed class SerialCanReader
                 catch
                 {
                 }
-                response.title = text;
+                response.text = text;
                 result = 7u;
                 AppState.AppendLog(StringTable.lo(-1675295910), false);
                 return result;
@@ -461,7 +461,7 @@ public sealed class SerialCanReader
         }
         if (text.Length != 3)
         {
-            response.title = text;
+            response.text = text;
             result = 0u;
             AppState.AppendLog(StringTable.lo(-1675295895), false);
             return result;
@@ -472,7 +472,7 @@ public sealed class SerialCanReader
         int byteCount = AppState.ParseHexByte(text.Substring(1, 2));
         if (byteCount < 7)
         {
-            response.title = text;
+            response.text = text;
             result = 7u;
             AppState.AppendLog(StringTable.lo(-1675295880), false);
             return result;
@@ -484,7 +484,7 @@ public sealed class SerialCanReader
         int lineCount = 1 + fullLines + Convert.ToInt32(remainder > 0);
         string[] lines = new string[lineCount];
         int lineIndex = 0;
-        response.title = text;
+        response.text = text;
         while (true)
         {
             text = string.Empty;
@@ -511,23 +511,23 @@ public sealed class SerialCanReader
                 catch
                 {
                 }
-                response.title += text;
+                response.text += text;
                 // Returns 255 when the partial text passes HasFrameHeader, and 7 otherwise.
-                result = (HasFrameHeader(response.title) ? 255u : 7u);
+                result = (HasFrameHeader(response.text) ? 255u : 7u);
                 AppState.AppendLog(StringTable.lo(-1675295993), false);
                 return result;
             }
             lines[lineIndex] = text;
-            response.title += text;
+            response.text += text;
             lineIndex++;
             if (lineIndex >= lineCount)
             {
                 break;
             }
         }
-        // The header line gathered above is dropped, and title is rebuilt from the numbered lines
+        // The header line gathered above is dropped, and text is rebuilt from the numbered lines
         // only.
-        response.title = string.Empty;
+        response.text = string.Empty;
         string line = string.Empty;
         for (int index = 0; index < lineCount; index++)
         {
@@ -545,9 +545,9 @@ public sealed class SerialCanReader
                 AppState.AppendLog(StringTable.lo(-1675295781), false);
                 return result;
             }
-            response.title += line.Substring(expectedPrefix.Length);
+            response.text += line.Substring(expectedPrefix.Length);
         }
-        response.title = response.title.Trim();
+        response.text = response.text.Trim();
         AppState.AppendLog(StringTable.lo(-1675295766), false);
         return 0u;
     }
@@ -587,11 +587,11 @@ public sealed class SerialCanReader
     /// Follows the same layout as the non-USB branch of ReadByInterface, without logging. Every
     /// failure returns 7.
     /// </summary>
-    public uint ReadFrameResponse(out Bookmark response, uint timeout)
+    public uint ReadFrameResponse(out Reply response, uint timeout)
     {
         long startTicks = DateTime.Now.Ticks;
         string text = string.Empty;
-        response = new Bookmark(string.Empty, 0u);
+        response = new Reply(string.Empty, 0u);
         while (true)
         {
             text = string.Empty;
@@ -617,7 +617,7 @@ public sealed class SerialCanReader
                 catch
                 {
                 }
-                response.title = text;
+                response.text = text;
                 return 7u;
             }
             break;
@@ -626,7 +626,7 @@ public sealed class SerialCanReader
         // trimming.
         if (text.Length != 4)
         {
-            response.title = text;
+            response.text = text;
             return 7u;
         }
         text = text.Replace('\r', ' ');
@@ -634,7 +634,7 @@ public sealed class SerialCanReader
         int byteCount = AppState.ParseHexByte(text.Substring(1, 2));
         if (byteCount < 7)
         {
-            response.title = text;
+            response.text = text;
             return 7u;
         }
         int fullLines = (byteCount - 6) / 7;
@@ -642,7 +642,7 @@ public sealed class SerialCanReader
         int lineCount = 1 + fullLines + Convert.ToInt32(remainder > 0);
         string[] lines = new string[lineCount];
         int lineIndex = 0;
-        response.title = text;
+        response.text = text;
         while (true)
         {
             text = string.Empty;
@@ -668,18 +668,18 @@ public sealed class SerialCanReader
                 catch
                 {
                 }
-                response.title += text;
+                response.text += text;
                 return 7u;
             }
             lines[lineIndex] = text;
-            response.title += text;
+            response.text += text;
             lineIndex++;
             if (lineIndex >= lineCount)
             {
                 break;
             }
         }
-        response.title = string.Empty;
+        response.text = string.Empty;
         string line = string.Empty;
         for (int i = 0; i < lineCount; i++)
         {
@@ -693,9 +693,9 @@ public sealed class SerialCanReader
                 Console.WriteLine(StringTable.lo(-1675295949));
                 return 7u;
             }
-            response.title += line.Substring(expectedPrefix.Length);
+            response.text += line.Substring(expectedPrefix.Length);
         }
-        response.title = response.title.Trim();
+        response.text = response.text.Trim();
         return 0u;
     }
 
@@ -704,11 +704,11 @@ public sealed class SerialCanReader
     /// text when the line has fewer than two tokens. For a first frame, offset ends up as the time
     /// of the last line read.
     /// </summary>
-    public uint ReadCommandResponse(out Bookmark response, uint timeout)
+    public uint ReadCommandResponse(out Reply response, uint timeout)
     {
         long startTicks = DateTime.Now.Ticks;
         string text = string.Empty;
-        response = new Bookmark(string.Empty, 0u);
+        response = new Reply(string.Empty, 0u);
         uint sinceReset;
         uint elapsed;
         while (true)
@@ -731,7 +731,7 @@ public sealed class SerialCanReader
                     continue;
                 }
                 text = StringTable.lo(-1675295821);
-                response.title = text;
+                response.text = text;
                 response.offset = sinceReset;
                 return 9u;
             }
@@ -748,7 +748,7 @@ public sealed class SerialCanReader
         if (parts.Length < 2)
         {
             text = StringTable.lo(-1675296695);
-            response.title = text;
+            response.text = text;
             return 7u;
         }
         int frameControl = AppState.ParseHexByte(parts[1]);
@@ -759,9 +759,9 @@ public sealed class SerialCanReader
                     response.offset = sinceReset;
                     for (int j = 2; j < 2 + frameControl; j++)
                     {
-                        response.title = response.title + parts[j] + StringTable.lo(-1675255690);
+                        response.text = response.text + parts[j] + StringTable.lo(-1675255690);
                     }
-                    response.title = response.title.Trim();
+                    response.text = response.text.Trim();
                     return 0u;
                 }
             case 16:
@@ -771,7 +771,7 @@ public sealed class SerialCanReader
                     int receivedLength = 6;
                     for (int i = 3; i < 9; i++)
                     {
-                        response.title = response.title + parts[i] + StringTable.lo(-1675255690);
+                        response.text = response.text + parts[i] + StringTable.lo(-1675255690);
                     }
                     while (true)
                     {
@@ -793,13 +793,13 @@ public sealed class SerialCanReader
                                 continue;
                             }
                             // A timeout mid-message returns 9 and leaves the partial bytes in
-                            // title, untrimmed.
+                            // text, untrimmed.
                             return 9u;
                         }
                         parts = text.Trim().Split(separator, options);
                         for (int k = 0; k < 7; k++)
                         {
-                            response.title = response.title + parts[k + 2] + StringTable.lo(-1675255690);
+                            response.text = response.text + parts[k + 2] + StringTable.lo(-1675255690);
                             receivedLength++;
                             if (receivedLength == totalLength)
                             {
@@ -812,11 +812,11 @@ public sealed class SerialCanReader
                         }
                     }
                     response.offset = sinceReset;
-                    response.title = response.title.Trim();
+                    response.text = response.text.Trim();
                     return 0u;
                 }
             default:
-                response.title = response.title.Trim();
+                response.text = response.text.Trim();
                 return 0u;
         }
     }

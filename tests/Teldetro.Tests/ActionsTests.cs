@@ -171,11 +171,11 @@ public class ActionsTests : IDisposable
             AppState.SelectedInterface = Interface.STN_Usb_16_bits;
             AppState.TempFolder = link;
             AppState.InitDiagMode("7E0", string.Empty);
-            Bookmark answer;
+            Reply answer;
             // The engine's address on the stand-in answers service 01 with "41 0D xx" and refuses
             // any other with "7F <service> 11".
             Assert.True(AppState.SendAndExpect("01 0D", "0D", 3, 1, 1000u, out answer), File.ReadAllText(AppState.ErrorReportPath));
-            Assert.StartsWith("41 0D", answer.title);
+            Assert.StartsWith("41 0D", answer.text);
             Assert.False(AppState.SendAndExpect("10 C0", "50 C0", 2, 1, 1000u, out answer));
             string report = File.ReadAllText(AppState.ErrorReportPath);
             Assert.Contains("Envoi nbr d'essais : 1 : 01 0D", report);

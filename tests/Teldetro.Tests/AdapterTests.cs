@@ -52,10 +52,10 @@ public class AdapterTests : IDisposable
         AppState.InitDiagMode("752", string.Empty);
         AppState.ResetInterface();
         AppState.SendCommand("21 80");
-        Bookmark reply;
+        Reply reply;
         Assert.Equal(0u, AppState.ReadResponseFrame(out reply, 1000u));
         // The bytes are the BSI's positive answer; MPM COM's reassembly joins them with a hidden string.
-        Assert.Equal(new[] { "61", "80" }, reply.title.Split(new[] { " ", StringTable.lo(-1675255690) }, StringSplitOptions.RemoveEmptyEntries));
+        Assert.Equal(new[] { "61", "80" }, reply.text.Split(new[] { " ", StringTable.lo(-1675255690) }, StringSplitOptions.RemoveEmptyEntries));
         // Nothing more was asked: the read gives up with 7 (9 on MPM COM) once its timeout has run out.
         Assert.NotEqual(0u, AppState.ReadResponseFrame(out reply, 300u));
     }
@@ -69,9 +69,9 @@ public class AdapterTests : IDisposable
 
     /// <summary>
     /// Gives read, on a SerialCanReader opened on a pseudo-terminal, the lines an adapter sends,
-    /// and returns read's title split into its bytes.
+    /// and returns read's text split into its bytes.
     /// </summary>
-    static string[] ReadReply(string lines, Func<SerialCanReader, Bookmark> read)
+    static string[] ReadReply(string lines, Func<SerialCanReader, Reply> read)
     {
         int master = posix_openpt(0x102);   // O_RDWR | O_NOCTTY
         grantpt(master);
@@ -82,7 +82,7 @@ public class AdapterTests : IDisposable
             reader.Open(Marshal.PtrToStringAnsi(ptsname(master)), 38400);
             byte[] bytes = Encoding.ASCII.GetBytes(lines + "\r");
             write(master, bytes, (IntPtr)bytes.Length);
-            return read(reader).title.Split(new[] { " ", StringTable.lo(-1675255690) }, StringSplitOptions.RemoveEmptyEntries);
+            return read(reader).text.Split(new[] { " ", StringTable.lo(-1675255690) }, StringSplitOptions.RemoveEmptyEntries);
         }
         finally
         {
@@ -98,7 +98,7 @@ public class AdapterTests : IDisposable
     {
         Assert.Equal(bytes.Split(' '), ReadReply(lines, r =>
         {
-            Bookmark reply;
+            Reply reply;
             Assert.Equal(0u, r.ReadCommandResponse(out reply, 1000u));
             return reply;
         }));
@@ -116,7 +116,7 @@ public class AdapterTests : IDisposable
             lines += "\r\n" + line + StringTable.lo(-1675260974) + " " + string.Join(" ", bytes.Skip(line == 0 ? 0 : 7 * line - 1).Take(line == 0 ? 6 : 7));
         Assert.Equal(bytes, ReadReply(lines, r =>
         {
-            Bookmark reply;
+            Reply reply;
             Assert.Equal(0u, byInterface ? r.ReadByInterface(out reply, 1000u, Interface.STN_Usb_16_bits) : r.ReadFrameResponse(out reply, 1000u));
             return reply;
         }));
@@ -129,9 +129,9 @@ public class AdapterTests : IDisposable
         AppState.InitDiagMode("7E0", "7E8");
         AppState.ResetInterface();
         AppState.SendCommand("01 0D");
-        Bookmark reply;
+        Reply reply;
         Assert.Equal(0u, AppState.ReadResponseFrame(out reply, 1000u));
-        Assert.StartsWith("41 0D ", reply.title);
+        Assert.StartsWith("41 0D ", reply.text);
     }
 
     [Fact]

@@ -215,7 +215,7 @@ namespace EcuCommunication
                     AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, false);
                     for (int i = 0; i < AppState.MessageCount; i++)
                     {
-                        AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].title, true);
+                        AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].text, true);
                     }
                     if (AppState.LastError == 0)
                     {
@@ -282,11 +282,11 @@ namespace EcuCommunication
             AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, false);
             for (int i = 0; i < AppState.MessageCount; i++)
             {
-                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].title, true);
+                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].text, true);
                 // Replies are checked in a fixed order. A match in the first read selects
                 // STN_Usb_16_bits, one in the second read selects MPM_COM_Usb, and anything else
                 // falls back to ELM_Usb_8bits.
-                if (AppState.Responses[i].title.Contains("92 76 16"))
+                if (AppState.Responses[i].text.Contains("92 76 16"))
                 {
                     AppState.WriteBoxedLine("UniPro_32.dll");
                     AppState.SelectedInterface = Interface.STN_Usb_16_bits;
@@ -309,8 +309,8 @@ namespace EcuCommunication
             AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, false);
             for (int j = 0; j < AppState.MessageCount; j++)
             {
-                AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].offset + ", msgdata = " + AppState.Responses[j].title, true);
-                if (AppState.Responses[j].title.Contains("92 16 16 26"))
+                AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].offset + ", msgdata = " + AppState.Responses[j].text, true);
+                if (AppState.Responses[j].text.Contains("92 16 16 26"))
                 {
                     AppState.WriteBoxedLine("UniPro_32.dll");
                     AppState.SelectedInterface = Interface.MPM_COM_Usb;
@@ -352,8 +352,8 @@ namespace EcuCommunication
             AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, true);
             for (int i = 0; i < AppState.MessageCount; i++)
             {
-                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].title, true);
-                if (!AppState.Responses[i].title.Contains("92 76 16"))
+                AppState.AppendLog("\n Msg[" + i + "], RxStatus = " + AppState.Responses[i].offset + ", msgdata = " + AppState.Responses[i].text, true);
+                if (!AppState.Responses[i].text.Contains("92 76 16"))
                 {
                     continue;
                 }
@@ -369,7 +369,7 @@ namespace EcuCommunication
                 // so the outer loop does not go on over the first batch.
                 for (i = 0; i < AppState.MessageCount; i++)
                 {
-                    if (AppState.Responses[i].title.Contains("00 94"))
+                    if (AppState.Responses[i].text.Contains("00 94"))
                     {
                         AppState.IsKeepAlive = true;
                     }
@@ -397,8 +397,8 @@ namespace EcuCommunication
                 AppState.AppendLog("\n number of message(s) received = " + AppState.MessageCount, true);
                 for (int j = 0; j < AppState.MessageCount; j++)
                 {
-                    AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].offset + ", msgdata = " + AppState.Responses[j].title, true);
-                    if (AppState.Responses[j].title.Contains("92 16 16 26"))
+                    AppState.AppendLog("\n Msg[" + j + "], RxStatus = " + AppState.Responses[j].offset + ", msgdata = " + AppState.Responses[j].text, true);
+                    if (AppState.Responses[j].text.Contains("92 16 16 26"))
                     {
                         AppState.AppendLog("\n ******************", false);
                         AppState.AppendLog("\n Car Check USB COM", false);

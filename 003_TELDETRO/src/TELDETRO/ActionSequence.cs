@@ -17,7 +17,7 @@ namespace TELDETRO
         /// </summary>
         public static bool Open()
         {
-            Bookmark t;
+            Reply t;
             MaClasse_Select_Menu_Actions_ListView action = AppState.action;
             AppState.OpenInterface();
             if (action.Init_session != Strings.LANG_NULL_STR)
@@ -33,7 +33,7 @@ namespace TELDETRO
         /// </summary>
         public static bool Run(string request)
         {
-            Bookmark t;
+            Reply t;
             MaClasse_Select_Menu_Actions_ListView action = AppState.action;
             if (action.Tempo > 0)
                 Thread.Sleep(action.Tempo);
@@ -55,7 +55,7 @@ namespace TELDETRO
         /// </summary>
         public static void KeepAlive()
         {
-            Bookmark t;
+            Reply t;
             AppState.SendAndExpect(AppState.action.Tester_present, AppState.action.Tester_present_answer, 1, 1, 1000u, out t);
         }
 
@@ -64,7 +64,7 @@ namespace TELDETRO
         /// </summary>
         public static void Close()
         {
-            Bookmark t;
+            Reply t;
             AppState.SendAndExpect(AppState.action.Close, AppState.action.Close_answer, 5, 1, 1000u, out t);
             AppState.Device.Close();
         }

@@ -42,7 +42,7 @@ namespace TELDETRO
 
         private void Lecture_DoWork(object sender, DoWorkEventArgs e)
         {
-            Bookmark reply;
+            Reply reply;
             AppState.InitDiagMode(AppState.EcuAddress, AppState.TesterAddress);
             int i = 0;
             do
@@ -51,7 +51,7 @@ namespace TELDETRO
                 i++;
                 AppState.SendCommand(AppState.LastCommand);
                 AppState.ReadResponseFrame(out reply, 1000u);
-                answer = reply.title;
+                answer = reply.text;
                 isOk = answer.Contains(AppState.LastResponse);
                 AppState.AppendLog("VIN " + i.ToString() + " : " + AppState.LastCommand + " => " + answer, true);
             } while (!isOk && i < 5);

@@ -58,7 +58,7 @@ namespace TELDETRO
                 int service = AppState.ParseHexByte(request.Substring(0, 2));
                 string positive = (service + 0x40).ToString("X2");
                 AppState.InitDiagMode(ecu.ECU_ECU_Address, string.Empty);
-                Bookmark reply;
+                Reply reply;
                 int i = 0;
                 do
                 {
@@ -66,8 +66,8 @@ namespace TELDETRO
                     i++;
                     AppState.SendCommand(request);
                     AppState.ReadResponseFrame(out reply, AppState.ShortTimeoutMs);
-                    ecu.ECU_ECU_Position_OK = reply.title.Contains(positive);
-                    AppState.AppendLog(ecu.ECU_ECU_Name + " " + i.ToString() + " : " + request + " => " + reply.title, true);
+                    ecu.ECU_ECU_Position_OK = reply.text.Contains(positive);
+                    AppState.AppendLog(ecu.ECU_ECU_Name + " " + i.ToString() + " : " + request + " => " + reply.text, true);
                 } while (!ecu.ECU_ECU_Position_OK && i < 3);
                 results.Add(ecu.ECU_ECU_Name + " (" + ecu.ECU_ECU_Address + ") : " + (ecu.ECU_ECU_Position_OK ? "présent" : "absent"));
                 if (ecu.ECU_ECU_Position_OK)

@@ -166,7 +166,7 @@ namespace TELDETRO
         /// </summary>
         private void on_Entretien(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            Bookmark response;
+            Reply response;
             LabelSetter labelSetter = new LabelSetter(UIupdate);
 
             // Invoke blocks until the UI thread has set the label.
@@ -268,15 +268,15 @@ namespace TELDETRO
                             {
                                 AppState.AppendLog("Erreur dans la requête WELRATIX format Hexa", false);
                             }
-                            // Substring match anywhere in the response title; a request that could
+                            // Substring match anywhere in the response text; a request that could
                             // not be parsed has no expected answer and matches nothing.
-                            Is_reponse = s_Hexa_Answer_WELRATIX != string.Empty && response.title.Contains(s_Hexa_Answer_WELRATIX);
+                            Is_reponse = s_Hexa_Answer_WELRATIX != string.Empty && response.text.Contains(s_Hexa_Answer_WELRATIX);
                         }
                         else
                         {
-                            Is_reponse = response.title.Contains(Action_Can);
+                            Is_reponse = response.text.Contains(Action_Can);
                         }
-                        AppState.AppendLog("calc_status = " + Is_reponse.ToString() + " - " + response.title, true);
+                        AppState.AppendLog("calc_status = " + Is_reponse.ToString() + " - " + response.text, true);
                     }
                     while (!Is_reponse & s_Retry < 3 & calc_status & !(CaN_fail));
                     // Only for these two reads: when one form got no match, the other form is
@@ -305,8 +305,8 @@ namespace TELDETRO
                             AppState.AppendLog("TENTATIVE: " + s_Retry.ToString() + " - " + s_Replace_Req, true);
                             AppState.SendCommand(s_Replace_Req.Trim());
                             AppState.ReadResponseFrame(out response, 1000u);
-                            Is_reponse = response.title.Contains(s_Replace_Answer);
-                            AppState.AppendLog("calc_status = " + Is_reponse.ToString() + " - " + response.title, true);
+                            Is_reponse = response.text.Contains(s_Replace_Answer);
+                            AppState.AppendLog("calc_status = " + Is_reponse.ToString() + " - " + response.text, true);
                         }
                         while (!Is_reponse & s_Retry < 3);
                     }
@@ -327,7 +327,7 @@ namespace TELDETRO
                         AppState.AppendLog("Réveil du calculateur ID " + Action_Result, false);
                         if (Action_Result == "action_ok")
                         {
-                            SysName(response.title);
+                            SysName(response.text);
                         }
                     }
                 }

@@ -185,7 +185,7 @@ namespace TELDETRO
                 this.Dispatcher.Invoke(d, new object[] { statusLabel, (testEcu.GetDeviceName() + " en cours d'envoi de messages...") });
                 this.Dispatcher.Invoke(d2, new object[] { statusTextBox, (testEcu.GetDeviceName() + " en cours d'envoi de messages...") });
                 bool Is_reponse;
-                Bookmark t;
+                Reply t;
 
           
                 i = 0;
@@ -198,9 +198,9 @@ namespace TELDETRO
                     AppState.SendCommand(AppState.this_test.Open);
                     AppState.ReadResponseFrame(out t, 500);
                     // Contains, so the reply passes if the expected text appears anywhere in the
-                    // frame title.
-                    Is_reponse = (t.title.Contains(AppState.this_test.Open_answer));
-                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t.title, true);
+                    // frame text.
+                    Is_reponse = (t.text.Contains(AppState.this_test.Open_answer));
+                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t.text, true);
                 }
                 while ((Is_reponse == false) & (i < 5));
 
@@ -237,8 +237,8 @@ namespace TELDETRO
                         AppState.AppendLog("—-Demande d'ouverture de diagnostic 2 nbr d'essais : " + i.ToString() + " : " + txenv2, true);
                         AppState.SendCommand(txenv2.Trim());
                         AppState.ReadResponseFrame(out t, 1000);
-                        Is_reponse = (t.title.Contains(txenvattendu));
-                        AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t.title, true);
+                        Is_reponse = (t.text.Contains(txenvattendu));
+                        AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t.text, true);
 
                     } while (!Is_reponse & (i < 3));
                 }
@@ -338,10 +338,10 @@ namespace TELDETRO
                         AppState.AppendLog("Envoi tester présent :" + AppState.this_test.Tester_present, true);
                         AppState.SendCommand(AppState.this_test.Tester_present);
                         bool Is_reponse = false;
-                        Bookmark t2;
+                        Reply t2;
                         AppState.ReadResponseFrame(out t2, 1000);
-                        Is_reponse = (t2.title.Contains(AppState.this_test.Tester_present_answer));
-                        AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t2.title, true);
+                        Is_reponse = (t2.text.Contains(AppState.this_test.Tester_present_answer));
+                        AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse.ToString() + " : " + t2.text, true);
                         this.isBusy = false; // libère le verou 
                     }
                     catch (Exception ex)
@@ -392,7 +392,7 @@ namespace TELDETRO
                 i=0;
                 bool Is_reponse;
                 
-                Bookmark t;
+                Reply t;
                 do
                 {
                     AppState.ResetInterface();
@@ -401,8 +401,8 @@ namespace TELDETRO
                     AppState.SendCommand(AppState.this_test.Message2);
                     AppState.ReadResponseFrame(out t, 500);
 
-                    Is_reponse = (t.title.Contains(AppState.this_test.Message2_answer));
-                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
+                    Is_reponse = (t.text.Contains(AppState.this_test.Message2_answer));
+                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.text, true);
                 } while ((Is_reponse == false) & (i < 5));
 
                 this.Dispatcher.Invoke(d, new object[] { statusLabel, (testEcu.GetDeviceName() + " Test terminé") });
@@ -417,8 +417,8 @@ namespace TELDETRO
                     AppState.AppendLog("Envoi demande de sortie de com nbr d'essais : " + i.ToString() + " : " + AppState.this_test.Close, true);
                     AppState.SendCommand(AppState.this_test.Close);
                     AppState.ReadResponseFrame(out t, 1000);
-                    Is_reponse = (t.title.Contains(AppState.this_test.Close_answer));
-                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
+                    Is_reponse = (t.text.Contains(AppState.this_test.Close_answer));
+                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.text, true);
                 } while ((Is_reponse == false) & (i < 5));
                 AppState.Device.Close();
 
@@ -613,7 +613,7 @@ namespace TELDETRO
             
                 int i = 0;
                 bool Is_reponse;
-                Bookmark t;
+                Reply t;
                 SetLabelTextDelegate d = SetText;
                 AppendTextDelegate d2 = SetTextBox;
 
@@ -630,8 +630,8 @@ namespace TELDETRO
                     AppState.SendCommand(AppState.this_test.Message);
                     AppState.ReadResponseFrame(out t, 500);
 
-                    Is_reponse = (t.title.Contains(AppState.this_test.Message_answer));
-                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
+                    Is_reponse = (t.text.Contains(AppState.this_test.Message_answer));
+                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.text, true);
                 } while ((Is_reponse == false) & (i < 5) & (Is_arret_demande == false));
                 // Read by message_ON_termine on the UI thread after this worker completes.
                 Is_test_OK = Is_reponse;
@@ -647,8 +647,8 @@ namespace TELDETRO
                         AppState.AppendLog("Envoi demande d'hold on " + i + " : " + AppState.this_test.HoldOnMessage, true);
                         AppState.SendCommand(AppState.this_test.HoldOnMessage);
                         AppState.ReadResponseFrame(out t, 250);
-                        AppState.AppendLog("Résultat " + t.title, true);
-                        Is_reponse = (t.title.Contains(AppState.this_test.HoldOnMessage_answer));
+                        AppState.AppendLog("Résultat " + t.text, true);
+                        Is_reponse = (t.text.Contains(AppState.this_test.HoldOnMessage_answer));
                     } while (Is_reponse & (Is_arret_demande == false));
                 }
                 
@@ -686,7 +686,7 @@ namespace TELDETRO
             AppState.AppendLog("Tache thread init controle auto des sorties débutée", false);
             int i = 0;
             bool Is_reponse;
-            Bookmark t;
+            Reply t;
             SetLabelTextDelegate d = SetText;
             AppendTextDelegate d2 = SetTextBox;
 
@@ -707,8 +707,8 @@ namespace TELDETRO
                     AppState.SendCommand(AppState.this_test.Message2);
                     AppState.ReadResponseFrame(out t, 1000);
 
-                    Is_reponse = (t.title.Contains(AppState.this_test.Message2_answer));
-                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.title, true);
+                    Is_reponse = (t.text.Contains(AppState.this_test.Message2_answer));
+                    AppState.AppendLog("Résultat de la lecture de la réponse " + Is_reponse + " : " + t.text, true);
                 } while ((Is_reponse == false) & (i < 5) & (Is_arret_demande == false));
                 Is_test_OK = Is_reponse;
 

@@ -136,7 +136,7 @@ namespace TELDETRO
             object o,
             DoWorkEventArgs e)
         {
-            Bookmark Reponse;
+            Reply Reponse;
 
             Affichage_label method = new Affichage_label(Affiche_Label);
             // DoWork runs off the UI thread, so every label update goes through the Dispatcher.
@@ -163,7 +163,7 @@ namespace TELDETRO
                 AppState.SendCommand(ey);
                 AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
 
-                string RST_UDS = AppState.ReadResponse(false).title;
+                string RST_UDS = AppState.ReadResponse(false).text;
                 Reponse_ok = RST_UDS.Contains(ez);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
@@ -180,13 +180,13 @@ namespace TELDETRO
                 AppState.AppendLog("I1: " + I1.ToString() + " // " + fc, true);
 
                 uint RST_UDS1 = AppState.ReadResponseFrame(out Reponse, 1000u);
-                Reponse_ok = Reponse.title.Contains(fd);
-                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.title, true);
+                Reponse_ok = Reponse.text.Contains(fd);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.text, true);
 
                 if (Reponse_ok)
                 {
                     eg = string.Empty;
-                    string[] DataReception = Reponse.title.Split(' ');
+                    string[] DataReception = Reponse.text.Split(' ');
                     // The first two space-separated tokens are skipped and the rest are joined
                     // without separators.
                     for (int j = 2; j < DataReception.Length; j++)
@@ -216,7 +216,7 @@ namespace TELDETRO
                 AppState.SendCommand(fk);
                 AppState.AppendLog("I1: " + I1.ToString() + " // " + fk, true);
 
-                string RST_UDS = AppState.ReadResponse(false).title;
+                string RST_UDS = AppState.ReadResponse(false).text;
                 Reponse_ok = RST_UDS.Contains(fl);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
@@ -233,7 +233,7 @@ namespace TELDETRO
                 AppState.SendCommand(ey);
                 AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
 
-                string RST_UDS = AppState.ReadResponse(false).title;
+                string RST_UDS = AppState.ReadResponse(false).text;
                 Reponse_ok = RST_UDS.Contains(ez);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
@@ -253,13 +253,13 @@ namespace TELDETRO
 
                 uint RST_UDS1 = AppState.ReadResponseFrame(out Reponse, 1000u);
 
-                Reponse_ok = Reponse.title.Contains(ez);
-                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.title, true);
+                Reponse_ok = Reponse.text.Contains(ez);
+                AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.text, true);
 
                 if (Reponse_ok)
                 {
                     AppState.AppendLog("@ ====", false);
-                    AppState.AppendLog("----" + Reponse.title, false);
+                    AppState.AppendLog("----" + Reponse.text, false);
                     AppState.AppendLog("@ ====", false);
                 }
 
@@ -267,7 +267,7 @@ namespace TELDETRO
             bool lu = Reponse_ok;
             // This parses the reply from the last attempt even when none of the five attempts
             // matched ez.
-            Analyse_DTC(Reponse.title, out Mise_en_defaut, out Nombre_DTC, out Liste_DTC);
+            Analyse_DTC(Reponse.text, out Mise_en_defaut, out Nombre_DTC, out Liste_DTC);
             this.Dispatcher.Invoke(method, SL1, "Changement de session diagnostique");
 
             I1 = 0;
@@ -279,7 +279,7 @@ namespace TELDETRO
                 AppState.SendCommand(fk);
                 AppState.AppendLog("I1: " + I1.ToString() + " // " + fk, true);
 
-                string RST_UDS = AppState.ReadResponse(false).title;
+                string RST_UDS = AppState.ReadResponse(false).text;
                 Reponse_ok = RST_UDS.Contains(fl);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
@@ -573,7 +573,7 @@ namespace TELDETRO
                 AppState.SendCommand(fg);
                 AppState.AppendLog("I1: " + I1.ToString() + " // " + fg, true);
 
-                string R1 = AppState.ReadResponse(false).title;
+                string R1 = AppState.ReadResponse(false).text;
                 Reponse_ok = R1.Contains(fh);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + R1, true);
             } while (!(Reponse_ok | I1 >= 5));

@@ -98,7 +98,7 @@ namespace TELDETRO
         private void DoWork(object sender, DoWorkEventArgs e)
         {
             UpdateUIDelegate updateLabel = new UpdateUIDelegate(UpdateUIElement);
-            Bookmark canResponse;
+            Reply canResponse;
             string sAnswer;
 
             // DoWork runs off the UI thread, so label updates go through the Dispatcher. Invoke
@@ -118,7 +118,7 @@ namespace TELDETRO
                 count++;
                 AppState.SendCommand(UBAT_Width);
                 AppState.AppendLog("Attempt " + count.ToString() + " - " + UBAT_Width, true);
-                sAnswer = AppState.ReadResponse(false).title;
+                sAnswer = AppState.ReadResponse(false).text;
                 boResponseOK = sAnswer.Contains(UBAT_Width_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
@@ -135,13 +135,13 @@ namespace TELDETRO
                 AppState.SendCommand(EOL_Allowed_Cmd);
                 AppState.AppendLog("Attempt " + count.ToString() + " - " + EOL_Allowed_Cmd, true);
                 AppState.ReadResponseFrame(out canResponse, 1000u);
-                boResponseOK = canResponse.title.Contains(EOL_Allowed_OK);
-                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.title, true);
+                boResponseOK = canResponse.text.Contains(EOL_Allowed_OK);
+                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.text, true);
                 if (boResponseOK)
                 {
                     // Concateno i byte della risposta a partire dal terzo valore
                     EOL_Data = string.Empty;
-                    string[] sValues = canResponse.title.Split(new char[] { ' ' });
+                    string[] sValues = canResponse.text.Split(new char[] { ' ' });
                     // Tokens from the third one on are joined with no separator. For example, "A B
                     // C D" gives "CD".
                     for (int i = 2; i < sValues.Length; i++)
@@ -174,7 +174,7 @@ namespace TELDETRO
                 count++;
                 AppState.SendCommand(UBAT_Width);
                 AppState.AppendLog("Attempt " + count.ToString() + " - " + UBAT_Width, true);
-                sAnswer = AppState.ReadResponse(false).title;
+                sAnswer = AppState.ReadResponse(false).text;
                 boResponseOK = sAnswer.Contains(UBAT_Width_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);
@@ -192,12 +192,12 @@ namespace TELDETRO
                 AppState.SendCommand(Leggi_Memoria_Cmd);
                 AppState.AppendLog("Read DTC attempt " + count.ToString() + " - " + Leggi_Memoria_Cmd, true);
                 AppState.ReadResponseFrame(out canResponse, 1000u);
-                boResponseOK = canResponse.title.Contains(Leggi_Memoria_OK);
-                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.title, true);
+                boResponseOK = canResponse.text.Contains(Leggi_Memoria_OK);
+                AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + canResponse.text, true);
                 if (boResponseOK)
                 {
                     AppState.AppendLog("------------------------------", false);
-                    AppState.AppendLog("DTC response: " + canResponse.title, false);
+                    AppState.AppendLog("DTC response: " + canResponse.text, false);
                     AppState.AppendLog("------------------------------", false);
                 }
             } while (!boResponseOK & count < 5);
@@ -205,7 +205,7 @@ namespace TELDETRO
             // canResponse holds the reply to the last attempt, so it is parsed even when no
             // attempt matched the expected reply. In that case boResponseOK stays false and
             // RunWorkerCompleted shows the command error instead of these results.
-            VerifyValidity(canResponse.title, out boFaultFound, out FaultCount, out DTCList);
+            VerifyValidity(canResponse.text, out boFaultFound, out FaultCount, out DTCList);
         }
 
 
@@ -530,7 +530,7 @@ namespace TELDETRO
                 count++;
                 AppState.SendCommand(Pulisci_Fault_Cmd);
                 AppState.AppendLog("Clear attempt " + count.ToString() + " - " + Pulisci_Fault_Cmd, true);
-                sAnswer = AppState.ReadResponse(false).title;
+                sAnswer = AppState.ReadResponse(false).text;
                 boResponseOK = sAnswer.Contains(Pulisci_Fault_OK);
                 AppState.AppendLog("Result " + boResponseOK.ToString() + " - " + sAnswer, true);
             } while (!boResponseOK & count < 5);

@@ -179,7 +179,7 @@ namespace TELDETRO
 
         private void bg_read_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            Bookmark resultcmdInBytes;
+            Reply resultcmdInBytes;
             Object Control = label_StatusBar;
             dg_ControlTool_Update delUpdate = new dg_ControlTool_Update(LabelControlUpdate);
             // Controls belong to the UI thread, so status text goes through Dispatcher.Invoke,
@@ -209,9 +209,9 @@ namespace TELDETRO
                 AppState.SendCommand(qh);
                 AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + qh, true);
                 resultcmdInBytes = AppState.ReadResponse(false);
-                rccm_ok = resultcmdInBytes.title.Contains(qh_sid);
+                rccm_ok = resultcmdInBytes.text.Contains(qh_sid);
 
-                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.text, true);
 
             } while (!rccm_ok & count < 5);
 
@@ -229,8 +229,8 @@ namespace TELDETRO
                 // This loop reads the answer with ReadResponseFrame and a 1000u timeout instead of
                 // ReadResponse.
                 AppState.ReadResponseFrame(out resultcmdInBytes, 1000u);
-                rccm_ok = resultcmdInBytes.title.Contains(ex_c800_read_sid);
-                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
+                rccm_ok = resultcmdInBytes.text.Contains(ex_c800_read_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.text, true);
 
                 if (rccm_ok)
                 {
@@ -238,7 +238,7 @@ namespace TELDETRO
                     cmd_result = string.Empty;
                     // Drops the first two space-separated tokens and joins the rest without
                     // separators. Example: "AA BB 12 34" gives "1234".
-                    string[] tab_str_bytes = resultcmdInBytes.title.Split(new char[] { ' ' });
+                    string[] tab_str_bytes = resultcmdInBytes.text.Split(new char[] { ' ' });
                     for (int index = 2; index < tab_str_bytes.Length; index++)
                     {
                         cmd_result += tab_str_bytes[index];
@@ -252,7 +252,7 @@ namespace TELDETRO
 
             // Parses the last answer of the loop above even when all five tries missed the sid.
             // Its return value is not used; the page relies on int_dtc_count and bsi_dtc.
-            format_dtc_read_ok(resultcmdInBytes.title, out defautPresent, out int_dtc_count, out bsi_dtc);
+            format_dtc_read_ok(resultcmdInBytes.text, out defautPresent, out int_dtc_count, out bsi_dtc);
             // Keeps the DTC read outcome before the later loops reuse rccm_ok.
             dtc_ok = rccm_ok;
 
@@ -282,8 +282,8 @@ namespace TELDETRO
                 AppState.SendCommand(qh);
                 AppState.AppendLog("P3_B  ReqDTC essai " + count.ToString() + " : " + qh, true);
                 resultcmdInBytes = AppState.ReadResponse(false);
-                rccm_ok = resultcmdInBytes.title.Contains(qh_sid);
-                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
+                rccm_ok = resultcmdInBytes.text.Contains(qh_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.text, true);
 
             } while (!rccm_ok & count < 5);
 
@@ -300,13 +300,13 @@ namespace TELDETRO
                 AppState.SendCommand(ex_c900_write);
                 AppState.AppendLog("P3_F  Param ECU essai " + count.ToString() + " : " + ex_c900_write, true);
                 AppState.ReadResponseFrame(out resultcmdInBytes, 1000u);
-                rccm_ok = resultcmdInBytes.title.Contains(ex_c900_write_sid);
-                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
+                rccm_ok = resultcmdInBytes.text.Contains(ex_c900_write_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.text, true);
 
                 if (rccm_ok)
                 {
                     AppState.AppendLog("----------------------------------------", false);
-                    AppState.AppendLog("Etat DTC : " + resultcmdInBytes.title, false);
+                    AppState.AppendLog("Etat DTC : " + resultcmdInBytes.text, false);
                     AppState.AppendLog("----------------------------------------", false);
                 }
 
@@ -326,8 +326,8 @@ namespace TELDETRO
                 AppState.SendCommand(ex_c901_set);
                 AppState.AppendLog("P3_G  Param ECU essai " + count.ToString() + " : " + ex_c901_set, true);
                 resultcmdInBytes = AppState.ReadResponse(false);
-                rccm_ok = resultcmdInBytes.title.Contains(ex_c901_set_sid);
-                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.title, true);
+                rccm_ok = resultcmdInBytes.text.Contains(ex_c901_set_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + resultcmdInBytes.text, true);
 
             } while (!rccm_ok & count < 5);      
 
@@ -657,7 +657,7 @@ namespace TELDETRO
 
             AppState.ResetInterface();
             AppState.SendCommand(ex_c800_clear);
-            AppState.AppendLog("P3_C  Effacement : " + ex_c800_clear + " : " + AppState.ReadResponse(false).title, true);
+            AppState.AppendLog("P3_C  Effacement : " + ex_c800_clear + " : " + AppState.ReadResponse(false).text, true);
             count = 0;
             do
             {
@@ -666,8 +666,8 @@ namespace TELDETRO
                 AppState.SendCommand(ex_c902_stop);
                 AppState.AppendLog("P3_H  Fin session essai " + count.ToString() + " : " + ex_c902_stop, true);
                 var defaut = AppState.ReadResponse(false);
-                rccm_ok = defaut.title.Contains(ex_c902_stop_sid);
-                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + defaut.title, true);
+                rccm_ok = defaut.text.Contains(ex_c902_stop_sid);
+                AppState.AppendLog("R3  REP=" + rccm_ok.ToString() + " : " + defaut.text, true);
 
             } while (!rccm_ok & count < 5);
 

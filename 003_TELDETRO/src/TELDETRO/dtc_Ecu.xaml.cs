@@ -125,7 +125,7 @@ namespace TELDETRO
             uint timeOut = 1000;
             LabelDelegate dele = new LabelDelegate(setLabelContent);
             int i = 0;
-            Bookmark reply;
+            Reply reply;
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Start Diagnostic session HS" });
 
             //Init diag mode
@@ -141,7 +141,7 @@ namespace TELDETRO
                 i++;
                 AppState.SendCommand(security_init);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + security_init, true);
-                response = AppState.ReadResponse(false).title;
+                response = AppState.ReadResponse(false).text;
                 isOk = response.Contains(security_access);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, true);
             } while (!isOk & i < 5);
@@ -155,7 +155,7 @@ namespace TELDETRO
                 i++;
                 AppState.SendCommand(security_init);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + security_init, true);
-                response = AppState.ReadResponse(false).title;
+                response = AppState.ReadResponse(false).text;
                 isOk = response.Contains(security_access);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, true);
             } while (!isOk & i < 5);
@@ -170,18 +170,18 @@ namespace TELDETRO
                 AppState.SendCommand(command_read_fault_HS);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_HS, true);
                 timeOut = AppState.ReadResponseFrame(out reply, 1000);
-                isOk = reply.title.Contains(response_read_fault_hs);
-                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, true);
+                isOk = reply.text.Contains(response_read_fault_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, true);
                 if (isOk)
                 {
                     AppState.AppendLog("Réponse Ok sans Preamble (AD ED 92 PR SID)", false);
-                    AppState.AppendLog("Réponse lecture => " + reply.title, false);
+                    AppState.AppendLog("Réponse lecture => " + reply.text, false);
                     AppState.AppendLog("Réponse Ok sans Preamble (AD ED 92 PR SID)", false);
                 }
             } while (!isOk & i < 5);
             // Parsing runs on the last reply even when all 5 read attempts failed. The completed
             // handler decides what to show from isOk of this read loop, not from the parse result.
-            diagnosis_session(reply.title, out status_received, out errorCount, out Result);
+            diagnosis_session(reply.text, out status_received, out errorCount, out Result);
         }
         private void MyBackgroundWorker(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -484,7 +484,7 @@ namespace TELDETRO
             LabelDelegate dele = new LabelDelegate(setLabelContent);
             int i = 0;
             uint timeOut;
-            Bookmark reply;
+            Reply reply;
 
             // Clear ECU faults
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Start Diagnostic session HS" });
@@ -496,8 +496,8 @@ namespace TELDETRO
                 AppState.SendCommand(command_clear_fault_hs);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + command_clear_fault_hs, false);
                 timeOut = AppState.ReadResponseFrame(out reply, 1000);
-                isOk = reply.title.Contains(response_clear_fault_hs);
-                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
+                isOk = reply.text.Contains(response_clear_fault_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -519,8 +519,8 @@ namespace TELDETRO
                 AppState.SendCommand(command_step_2);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + command_step_2, false);
                 timeOut = AppState.ReadResponseFrame(out reply, 1000);
-                isOk = reply.title.Contains(response_step_2);
-                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
+                isOk = reply.text.Contains(response_step_2);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -541,8 +541,8 @@ namespace TELDETRO
                 AppState.SendCommand(command_read_fault_HS);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_HS, false);
                 timeOut = AppState.ReadResponseFrame(out reply, 1000);
-                isOk = reply.title.Contains(response_read_fault_hs);
-                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
+                isOk = reply.text.Contains(response_read_fault_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -563,8 +563,8 @@ namespace TELDETRO
                 AppState.SendCommand(service);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + service, false);
                 timeOut = AppState.ReadResponseFrame(out reply, 1000);
-                isOk = reply.title.Contains(security_unlocked);
-                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
+                isOk = reply.text.Contains(security_unlocked);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -585,8 +585,8 @@ namespace TELDETRO
                 AppState.SendCommand(req_session_mode_hs);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + req_session_mode_hs, false);
                 timeOut = AppState.ReadResponseFrame(out reply, 1000);
-                isOk = reply.title.Contains(response_session_mode_hs);
-                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
+                isOk = reply.text.Contains(response_session_mode_hs);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
             if (isOk)
             {
@@ -608,7 +608,7 @@ namespace TELDETRO
                 // step's outcome.
                 AppState.SendCommand(req_session_mode_nofault);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + req_session_mode_nofault, false);
-                response = AppState.ReadResponse(false).title;
+                response = AppState.ReadResponse(false).text;
                 isOk = response.Contains(nofault_response);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, false);
             } while (!isOk & i < 5);
@@ -623,8 +623,8 @@ namespace TELDETRO
                 AppState.SendCommand(service);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + service, false);
                 timeOut = AppState.ReadResponseFrame(out reply, 1000);
-                isOk = reply.title.Contains(security_unlocked);
-                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.title, false);
+                isOk = reply.text.Contains(security_unlocked);
+                AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
             if (isOk)
             {

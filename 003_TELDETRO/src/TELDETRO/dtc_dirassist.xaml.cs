@@ -143,7 +143,7 @@ namespace TELDETRO
         void bworker1_DoWork(object sender, DoWorkEventArgs e)
         {
             uint uiresult = 0;
-            Bookmark getTesterPresent;
+            Reply getTesterPresent;
             delegate_view_country deleg = new delegate_view_country(view);
 
             // The worker thread must not touch controls directly, so status text goes through
@@ -169,7 +169,7 @@ namespace TELDETRO
                 AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_echg_dgse_session, false);
                 getTesterPresent = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.title;
+                _strResponse = getTesterPresent.text;
                 _Réponse_TRUE = _strResponse.Contains(rep_echg_dgse_session);
                 AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
@@ -185,15 +185,15 @@ namespace TELDETRO
                 AppState.SendCommand(frame_request_dtc);
                 AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_request_dtc, false);
                 uiresult = AppState.ReadResponseFrame(out getTesterPresent, 1000);
-                _Réponse_TRUE = getTesterPresent.title.Contains(rep_request_dtc);
-                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.title, false);
+                _Réponse_TRUE = getTesterPresent.text.Contains(rep_request_dtc);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.text, false);
 
                 if (_Réponse_TRUE)
                 {
                     szRequest_Default = string.Empty;
                     // The first two space-separated tokens are dropped and the rest are
                     // concatenated without separators. For example, "A B C D" gives "CD".
-                    String[] tempdefault = getTesterPresent.title.Split(' ');
+                    String[] tempdefault = getTesterPresent.text.Split(' ');
                     for (I = 2; I < tempdefault.Length; I++)
                     {
                         szRequest_Default += tempdefault[I];
@@ -204,7 +204,7 @@ namespace TELDETRO
                 }
             }
             while ((!_Réponse_TRUE) && (j < 5));
-            decode_request_dtc(getTesterPresent.title, out _defautPresent, out _nbrdefaut, out _dtcelt);
+            decode_request_dtc(getTesterPresent.text, out _defautPresent, out _nbrdefaut, out _dtcelt);
             bool lectureOk = _Réponse_TRUE;
 
             // j is the number of attempts used, from 1 to 5. The restore and stop loops that
@@ -230,7 +230,7 @@ namespace TELDETRO
                 AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_echg_dgse_session, false);
                 getTesterPresent = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.title;
+                _strResponse = getTesterPresent.text;
                 _Réponse_TRUE = _strResponse.Contains(rep_echg_dgse_session);
                 AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
@@ -245,13 +245,13 @@ namespace TELDETRO
                 AppState.SendCommand(frame_stop);
                 AppState.AppendLog("Global Stop " + j.ToString() + "=>" + frame_stop, false);
                 uiresult = AppState.ReadResponseFrame(out getTesterPresent, 1000);
-                _Réponse_TRUE = getTesterPresent.title.Contains(rep_stop);
-                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.title, false);
+                _Réponse_TRUE = getTesterPresent.text.Contains(rep_stop);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.text, false);
 
                 if (_Réponse_TRUE)
                 {
                     AppState.AppendLog("----------------------------------------------------", false);
-                    AppState.AppendLog("Stop Response = " + getTesterPresent.title, false);
+                    AppState.AppendLog("Stop Response = " + getTesterPresent.text, false);
                     AppState.AppendLog("----------------------------------------------------", false);
                 }
             } while ((!_Réponse_TRUE) && (j < 5));
@@ -542,7 +542,7 @@ namespace TELDETRO
 
         private void bworker2_DoWork(object sender, DoWorkEventArgs e)
         {
-            Bookmark getTesterPresent;
+            Reply getTesterPresent;
 
             delegate_view_country deleg = new delegate_view_country(view);
             int j = 0;
@@ -562,7 +562,7 @@ namespace TELDETRO
                 AppState.AppendLog("request clear dtc " + j.ToString() + "=>" + frame_request_clear_dtc, false);
                 getTesterPresent = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.title;
+                _strResponse = getTesterPresent.text;
                 _Réponse_TRUE = _strResponse.Contains(frame_request_clear_dtc_response);
                 AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));

@@ -3,14 +3,14 @@
 /// l'ouverture ou la dernière purge du port (SerialCanReader). Les pages qui la nommaient k,
 /// CANResponse, myDiag_cmd, EcuResponse ou Class_SerialPort_fct_return lisent ce type.
 /// </summary>
-public struct Bookmark
+public struct Reply
 {
-    public string title;
+    public string text;
     public uint offset;
 
-    public Bookmark(string title, uint offset)
+    public Reply(string text, uint offset)
     {
-        this.title = title;
+        this.text = text;
         this.offset = offset;
     }
 }

@@ -68,7 +68,7 @@ public static partial class AppState
     /// <summary>
     /// Carburant du véhicule choisi dans les mots des tables d'actions et de tests.
     /// </summary>
-    public static FuelSelection Config = new FuelSelection();
+    public static FuelSelection Fuel = new FuelSelection();
 
     public sealed class FuelSelection
     {
@@ -91,7 +91,7 @@ public static partial class AppState
         /// <summary>
         /// Carburants pour lesquels les actions sont ouvertes : celui du véhicule.
         /// </summary>
-        public List<string> interfaces_selection_list
+        public List<string> enabled_fuels
         {
             get
             {

@@ -11,7 +11,7 @@ public static partial class AppState
     #region Interface
     /// <summary>
     /// Lecteur de l'adaptateur série ELM/STN : ouvert par UsbEtape4 (SwitchGroupIso sur le port
-    /// TempFolder au débit du groupe essayé), libéré par Close avant le lancement des programmes de
+    /// AdapterPort au débit du groupe essayé), libéré par Close avant le lancement des programmes de
     /// calibration.
     /// </summary>
     public static SerialCanReader Device = new SerialCanReader();
@@ -24,17 +24,17 @@ public static partial class AppState
     /// <summary>
     /// Nom du port COM de l'adaptateur (dernier port apparu, UsbEtape1).
     /// </summary>
-    public static string TempFolder = string.Empty;
+    public static string AdapterPort = string.Empty;
 
     /// <summary>
     /// Page à ouvrir quand l'assistant d'interface se termine (UsbEtape4).
     /// </summary>
-    public static object LastResult;
+    public static object PendingPage;
 
     /// <summary>
     /// Vrai quand le menu doit passer par ChoixTechno avant d'ouvrir sa page.
     /// </summary>
-    public static bool IsAutoDetect = true;
+    public static bool MustConnectInterface = true;
 
     /// <summary>
     /// Appareil J2534 ouvert par OpenInterface pour GODIAG_J2534.
@@ -81,7 +81,7 @@ public static partial class AppState
                 return isCanOpen;
             default:
                 if (Device.Port == null || !Device.Port.IsOpen)
-                    Device.Open(TempFolder, DefaultBaudRate);
+                    Device.Open(AdapterPort, DefaultBaudRate);
                 return true;
         }
     }
@@ -382,8 +382,8 @@ public static partial class AppState
     /// <summary>
     /// Ports série avant le branchement de l'adaptateur (UsbEtape0), puis après (UsbEtape1).
     /// </summary>
-    public static string[] PortNames = new string[0];
-    public static string[] InterfaceNames = new string[0];
+    public static string[] EarlierPortNames = new string[0];
+    public static string[] CurrentPortNames = new string[0];
 
     /// <summary>
     /// Instant où UsbEtape1 a trouvé le port de l'adaptateur.
@@ -393,6 +393,6 @@ public static partial class AppState
     /// <summary>
     /// Etape du câble atteinte dans l'assistant (UsbEtape2, UsbEtape2MPMCOM).
     /// </summary>
-    public static CableState ReportStyleSetting;
+    public static CableState WizardCableStep;
     #endregion
 }

@@ -14,7 +14,7 @@ public static partial class AppState
     /// Vrai quand DetectionECU a trouvé au moins un calculateur qui répond : le menu ouvre alors la
     /// liste des calculateurs, les tests et les actions sans refaire la détection.
     /// </summary>
-    public static bool IsSimulation;
+    public static bool EcusDetected;
 
     /// <summary>
     /// Clé du calculateur choisi (DTC_Generic) dans la table que lit sa page de défauts :

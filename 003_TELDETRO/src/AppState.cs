@@ -97,7 +97,7 @@ public static partial class AppState
     /// <summary>
     /// Vrai quand la requête de test de Page_Accueil a réussi.
     /// </summary>
-    public static bool IsUpdating;
+    public static bool IsDatabaseOk;
     #endregion
 
     #region Journal
@@ -157,7 +157,7 @@ public static partial class AppState
     /// <summary>
     /// Programme et prix choisis (Selection_Vehicule).
     /// </summary>
-    public static UserSelection Users = new UserSelection();
+    public static UserSelection UserChoice = new UserSelection();
 
     /// <summary>
     /// Calculateurs du modèle choisi, remplis par Selection_Vehicle_Step2.

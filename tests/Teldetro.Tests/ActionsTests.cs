@@ -148,13 +148,13 @@ public class ActionsTests : IDisposable
     public void FuelOfTheVehicle_OpensOnlyTheActionsAndTestsOfThatFuel()
     {
         AppState.Vehicle.FuelAlias = "Diesel";
-        Assert.Equal(new[] { Strings.LANG_DIESEL_STR }, AppState.Config.interfaces_selection_list);
-        Assert.Equal("Diesel", AppState.Config.car_type);
+        Assert.Equal(new[] { Strings.LANG_DIESEL_STR }, AppState.Fuel.enabled_fuels);
+        Assert.Equal("Diesel", AppState.Fuel.car_type);
         AppState.Vehicle.FuelAlias = "Sans Plomb";
-        Assert.Equal(new[] { Strings.LANG_ESSENCE_STR }, AppState.Config.interfaces_selection_list);
-        Assert.Contains("Petrol", AppState.Config.car_type);
+        Assert.Equal(new[] { Strings.LANG_ESSENCE_STR }, AppState.Fuel.enabled_fuels);
+        Assert.Contains("Petrol", AppState.Fuel.car_type);
         AppState.Vehicle.FuelAlias = "Electrique";
-        Assert.Empty(AppState.Config.interfaces_selection_list);
+        Assert.Empty(AppState.Fuel.enabled_fuels);
     }
 
     [Fact]
@@ -169,7 +169,7 @@ public class ActionsTests : IDisposable
             for (int i = 0; i < 100 && !File.Exists(link); i++)
                 Thread.Sleep(50);
             AppState.SelectedInterface = Interface.STN_Usb_16_bits;
-            AppState.TempFolder = link;
+            AppState.AdapterPort = link;
             AppState.InitDiagMode("7E0", string.Empty);
             Reply answer;
             // The engine's address on the stand-in answers service 01 with "41 0D xx" and refuses

@@ -46,7 +46,7 @@ public class AdapterTests : IDisposable
     {
         StartAdapter();
         AppState.SelectedInterface = adapter;
-        AppState.TempFolder = link;
+        AppState.AdapterPort = link;
         AppState.DefaultBaudRate = 38400;
         // As a page does before its exchanges: addressed to the BSI of the sample model.
         AppState.InitDiagMode("752", string.Empty);

@@ -136,12 +136,12 @@ namespace EcuCommunication
             {
                 new Info8Bits().ShowDialog();
             }
-            // With IsLogging set, navigation returns to LastResult. Otherwise the Registration
+            // With IsLogging set, navigation returns to PendingPage. Otherwise the Registration
             // window opens and ECU selection starts with true.
             if (AppState.IsLogging)
             {
-                AppState.IsAutoDetect = false;
-                NavigationService.Navigate(AppState.LastResult);
+                AppState.MustConnectInterface = false;
+                NavigationService.Navigate(AppState.PendingPage);
                 return;
             }
             MessageBox.Show("Car Check Non Present.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -176,7 +176,7 @@ namespace EcuCommunication
             AppState.DefaultBaudRate = groupe;
             try
             {
-                AppState.Device.SwitchGroupIso(AppState.TempFolder, groupe);
+                AppState.Device.SwitchGroupIso(AppState.AdapterPort, groupe);
             }
             catch (Exception ex)
             {

@@ -21,9 +21,9 @@ namespace TELDETRO
             // The VIN page reads the detected BSI's addressing and request, as the main menu's BSI
             // button copies them.
             AppState.Ecus.Find(c => c.GetDeviceName() == Global.BsiDeviceName).SaveState();
-            // When IsAutoDetect is false the chosen page opens at once; otherwise the connection
+            // When MustConnectInterface is false the chosen page opens at once; otherwise the connection
             // technology is asked for first.
-            if (!AppState.IsAutoDetect)
+            if (!AppState.MustConnectInterface)
             {
 
                 BSI_Lecture_Vin wBSI_Lecture_VIN = new BSI_Lecture_Vin(false);
@@ -35,10 +35,10 @@ namespace TELDETRO
                 
 
                 BSI_Lecture_Vin wBSI_Lecture_VIN = new BSI_Lecture_Vin(true);
-                // The chosen page is stored in AppState.LastResult before navigating, so the
+                // The chosen page is stored in AppState.PendingPage before navigating, so the
                 // interface wizard can open it once the user picks a connection. It must be set before
                 // ChoixTechno is shown.
-                AppState.LastResult = wBSI_Lecture_VIN;
+                AppState.PendingPage = wBSI_Lecture_VIN;
                 ChoixTechno choixTechno = new ChoixTechno();
                 this.NavigationService.Navigate(choixTechno);
             }
@@ -47,7 +47,7 @@ namespace TELDETRO
 		{
             AppState.SetStatus("StepPasFixe", false);
             AppState.SetStatus("LaunchMaintenance", false);
-            if (!AppState.IsAutoDetect)
+            if (!AppState.MustConnectInterface)
             {
                 DTC_Generic dTC_Generic = new DTC_Generic(false, "BSI_menu");
                 this.NavigationService.Navigate(dTC_Generic);
@@ -58,7 +58,7 @@ namespace TELDETRO
                 DTC_Generic dTC_Generic = new DTC_Generic(true, "BSI_menu");
                 // The same AppState field holds whichever page is waiting to open, here the
                 // fault-code page.
-                AppState.LastResult = dTC_Generic;
+                AppState.PendingPage = dTC_Generic;
                 ChoixTechno choixTechno = new ChoixTechno();
                 this.NavigationService.Navigate(choixTechno);
             }

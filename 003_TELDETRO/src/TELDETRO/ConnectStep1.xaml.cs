@@ -19,10 +19,10 @@ namespace TELDETRO
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            AppState.InterfaceNames = System.IO.Ports.SerialPort.GetPortNames();
-            portComboBox.ItemsSource = AppState.InterfaceNames;
+            AppState.CurrentPortNames = System.IO.Ports.SerialPort.GetPortNames();
+            portComboBox.ItemsSource = AppState.CurrentPortNames;
             // The last port listed is proposed, as UsbEtape1 takes it for a new device.
-            portComboBox.SelectedIndex = AppState.InterfaceNames.Length - 1;
+            portComboBox.SelectedIndex = AppState.CurrentPortNames.Length - 1;
         }
         #region //////////////////////////////////Programmation evenements boutons//////////////////////
         private void Cliquer(object sender, RoutedEventArgs e)
@@ -34,8 +34,8 @@ namespace TELDETRO
                 dialog.ShowDialog();
                 return;
             }
-            AppState.TempFolder = (string)portComboBox.SelectedItem;
-            AppState.AppendLog("Device connected on" + " " + AppState.TempFolder, false);
+            AppState.AdapterPort = (string)portComboBox.SelectedItem;
+            AppState.AppendLog("Device connected on" + " " + AppState.AdapterPort, false);
             AppState.StartTicks = DateTime.Now.Ticks;
             UsbEtape4 nextPage = new UsbEtape4();
             NavigationService.Navigate(nextPage);

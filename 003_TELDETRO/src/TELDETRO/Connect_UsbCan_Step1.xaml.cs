@@ -46,8 +46,8 @@ namespace TELDETRO
             // Same licence gate as the end of UsbEtape4.
             if (AppState.IsLogging)
             {
-                AppState.IsAutoDetect = false;
-                NavigationService.Navigate(AppState.LastResult);
+                AppState.MustConnectInterface = false;
+                NavigationService.Navigate(AppState.PendingPage);
                 return;
             }
             MessageBox.Show("Car Check Non Present.", "Interface.", MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -96,7 +96,7 @@ namespace TELDETRO
             else
                 found = (List<EcuController>)e.Result;
             AppState.Ecus = found;
-            AppState.IsSimulation = found.Count > 0;
+            AppState.EcusDetected = found.Count > 0;
             foreach (string line in results)
                 lb_ecus.Items.Add(line);
             lb_status.Content = found.Count.ToString() + " calculateur(s) détecté(s)";

@@ -418,7 +418,7 @@ namespace TELDETRO
                 // The flag is set before the checks run. If any exception is thrown afterwards,
                 // the catch block resets it to false and the completed handler then shows the
                 // error page.
-                AppState.IsUpdating = true;
+                AppState.IsDatabaseOk = true;
                 foreach (var action in ma_liste_actions_brute)
                 {
                     //Recuperation des actions applicables au calculateur selectionne
@@ -460,7 +460,7 @@ namespace TELDETRO
                                 switch (action.Carburant)
                                 {
                                     case Strings.LANG_DIESEL_STR:
-                                        if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_DIESEL_STR))
+                                        if (AppState.Fuel.enabled_fuels.Contains(Strings.LANG_DIESEL_STR))
                                         {
                                             action.IsEnabled = true;
                                             AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_1, false);
@@ -475,7 +475,7 @@ namespace TELDETRO
                                         break;
 
                                     case Strings.LANG_ESSENCE_STR:
-                                        if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_ESSENCE_STR))
+                                        if (AppState.Fuel.enabled_fuels.Contains(Strings.LANG_ESSENCE_STR))
                                         {
                                             action.IsEnabled = true;
                                             AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_9_4, false);
@@ -510,7 +510,7 @@ namespace TELDETRO
                                 switch (action.Carburant)
                                 {
                                     case Strings.LANG_DIESEL_STR:
-                                        if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_DIESEL_STR))
+                                        if (AppState.Fuel.enabled_fuels.Contains(Strings.LANG_DIESEL_STR))
                                         {
                                             action.IsEnabled = true;
                                             AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_1, false);
@@ -525,7 +525,7 @@ namespace TELDETRO
                                         break;
 
                                     case Strings.LANG_ESSENCE_STR:
-                                        if (AppState.Config.interfaces_selection_list.Contains(Strings.LANG_ESSENCE_STR))
+                                        if (AppState.Fuel.enabled_fuels.Contains(Strings.LANG_ESSENCE_STR))
                                         {
                                             action.IsEnabled = true;
                                             AppState.AppendLog(Strings.LANG_ADD_PENDING_ACTION + action.Designation + Strings.LANG_PENDING_ACTIONS_13 + action.Calculateur + Strings.LANG_PENDING_ACTIONS_8_4, false);
@@ -560,7 +560,7 @@ namespace TELDETRO
             catch
             {
                 AppState.AppendLog(Strings.LANG_LOAD_PENDING_ACTION, false);
-                AppState.IsUpdating = false;
+                AppState.IsDatabaseOk = false;
             }
         }
 
@@ -574,7 +574,7 @@ namespace TELDETRO
             string path_Image = string.Empty;
 
             //En cas d'erreur moteur ace
-            if (!AppState.IsUpdating)
+            if (!AppState.IsDatabaseOk)
             {
                 try { AppState.DbConnection.Close(); }catch { };
                 ErreurMoteurAce tacheerreurmoteur = new ErreurMoteurAce();

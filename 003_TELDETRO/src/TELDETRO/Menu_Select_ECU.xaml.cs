@@ -160,16 +160,16 @@ namespace TELDETRO
 			AppState.idEquipementsOption = AppState.CarModelEcu[ii-1].get_pEquipementOption();
 			AppState.listeIDPerfCode = AppState.CarModelEcu[ii-1].getlisteIDPerfCode();
 
-			if (AppState.IsAutoDetect == false)
+			if (AppState.MustConnectInterface == false)
 			{
 				DTC_Generic DTC_view = new DTC_Generic(true, this.value_selected_ECU.Name);
 				NavigationService.Navigate(DTC_view);
 			}
 			else
 			{
-				// In this mode the fault-code page is built now and kept in AppState.LastResult,
+				// In this mode the fault-code page is built now and kept in AppState.PendingPage,
 				// which the interface wizard opens once the technology is chosen.
-				AppState.LastResult = new DTC_Generic(true, this.value_selected_ECU.Name);
+				AppState.PendingPage = new DTC_Generic(true, this.value_selected_ECU.Name);
 				ChoixTechno Choix = new ChoixTechno();
 				this.NavigationService.Navigate(Choix);
 			}

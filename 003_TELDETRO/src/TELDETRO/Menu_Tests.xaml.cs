@@ -195,7 +195,7 @@ namespace TELDETRO
                 AppState.DbReader.Close();
 
                 //On déclare l'IHM connectée pour autoriser l'activation conditionnelle
-                AppState.IsUpdating = true;
+                AppState.IsDatabaseOk = true;
 
                 //On récupère les ECU sur le réseau
                 foreach (MaClasse_Select_Menu_Actions_ListView test in ma_liste_tests_brute)
@@ -244,7 +244,7 @@ namespace TELDETRO
                                 {
                                     case "Petrol":
                                         {
-                                            if (AppState.Config.car_type.Contains("Petrol"))
+                                            if (AppState.Fuel.car_type.Contains("Petrol"))
                                             {
                                                 test.IsEnabled = true;
 
@@ -263,7 +263,7 @@ namespace TELDETRO
                                         }
                                     case "Diesel":
                                         {
-                                            if (AppState.Config.car_type.Contains("Diesel"))
+                                            if (AppState.Fuel.car_type.Contains("Diesel"))
                                             {
                                                 test.IsEnabled = true;
 
@@ -306,7 +306,7 @@ namespace TELDETRO
                                 {
                                     case "Petrol":
                                         {
-                                            if (AppState.Config.car_type.Contains("Petrol"))
+                                            if (AppState.Fuel.car_type.Contains("Petrol"))
                                             {
                                                 test.IsEnabled = true;
 
@@ -325,7 +325,7 @@ namespace TELDETRO
                                         }
                                     case "Diesel":
                                         {
-                                            if (AppState.Config.car_type.Contains("Diesel"))
+                                            if (AppState.Fuel.car_type.Contains("Diesel"))
                                             {
                                                 test.IsEnabled = true;
 
@@ -368,7 +368,7 @@ namespace TELDETRO
             {
                 //On déclare l'IHM hors connexion
                 AppState.AppendLog(Langue.getString("Cnx_Lost"), false);
-                AppState.IsUpdating = false;
+                AppState.IsDatabaseOk = false;
             }
         }
 
@@ -379,9 +379,9 @@ namespace TELDETRO
             // ECU.
             string path_Image = string.Empty;
 
-            // IsUpdating is false only if the worker hit an exception, and the lists may then
+            // IsDatabaseOk is false only if the worker hit an exception, and the lists may then
             // be partly filled.
-            if(! AppState.IsUpdating)
+            if(! AppState.IsDatabaseOk)
             {
                 ErreurMoteurAce tacheerreurmoteur = new ErreurMoteurAce();
                 NavigationService.Navigate(tacheerreurmoteur);

@@ -153,40 +153,40 @@ namespace TELDETRO
                 {
                     case "Can2 WELRATIX MSCAN":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_WELRATIX_Can2_MSCAN");
-                        AppState.Users.data_program = "MelnoRo eSolutions";
+                        AppState.UserChoice.data_program = "MelnoRo eSolutions";
                         break;
                     case "Can2 WELRATIX Fullbus":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_WELRATIX_Can2_Fullbus");
-                        AppState.Users.data_program = "MelnoRo Full";
+                        AppState.UserChoice.data_program = "MelnoRo Full";
                         break;
                     case "HS Can Toutes Vitesses":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_HS_Can_Toutes_Vitesses");
-                        AppState.Users.data_program = "MelnoRo Green Living";
+                        AppState.UserChoice.data_program = "MelnoRo Green Living";
                         break;
                     case "Gateway":
                         AppState.DbCommand.CommandText = LocRM.GetString("LocTran_Requete_DB_Gateway");
-                        AppState.Users.data_program = "MelnoRo Business";
+                        AppState.UserChoice.data_program = "MelnoRo Business";
                         break;
                 }
                 AppState.DbCommand.Connection = AppState.DbConnection;
                 // Fonction permettant la connexion et la lecture de la DB
                 AppState.DbConnection.Open();
                 AppState.DbReader = AppState.DbCommand.ExecuteReader();
-                AppState.IsUpdating = true;
+                AppState.IsDatabaseOk = true;
                 AppState.DbReader.Close();
                 AppState.DbConnection.Close();
             }
             catch (Exception excep_db)
             {
                 AppState.AppendLog(excep_db.ToString(), true);
-                AppState.IsUpdating = false;
+                AppState.IsDatabaseOk = false;
             }
         }
 
         private void myBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Test Crash DB
-            if (AppState.IsUpdating == true)
+            if (AppState.IsDatabaseOk == true)
             {
                 AppState.AppendLog(LocRM.GetString("LocTran_MAJ_DB_Ok"), true);
                 AppState.AppendLog(LocRM.GetString("LocTran_Accueil_Redirection_Vehic"), false);

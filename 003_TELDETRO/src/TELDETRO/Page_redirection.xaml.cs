@@ -62,7 +62,7 @@ namespace TELDETRO
                         {
                             FileName = "COM_Visualisation.exe",
                             WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                            Arguments = AppState.TempFolder + " " + LanguageStrings.CameraArguments
+                            Arguments = AppState.AdapterPort + " " + LanguageStrings.CameraArguments
                         };
                         Process.Start(start);
                         AppState.IsRetryEnabled = false;
@@ -118,10 +118,10 @@ namespace TELDETRO
                         {
                             FileName = "ADAS_init_loading.exe",
                             WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                            Arguments = AppState.TempFolder + " " + LanguageStrings.RadarArguments
+                            Arguments = AppState.AdapterPort + " " + LanguageStrings.RadarArguments
                         };
                         // Appended straight after RadarArguments with no separator, so Arguments is
-                        // TempFolder, one space, then both strings joined.
+                        // AdapterPort, one space, then both strings joined.
                         start.Arguments += LanguageStrings.RadarGodiagJ2534;
                         break;
                     default:
@@ -137,7 +137,7 @@ namespace TELDETRO
                         {
                             FileName = "ADAS_init_loading.exe",
                             WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                            Arguments = AppState.TempFolder + " " + LanguageStrings.RadarArguments
+                            Arguments = AppState.AdapterPort + " " + LanguageStrings.RadarArguments
                         };
                         // Picks the argument suffix per adapter; every interface not listed gets
                         // RadarOtherInterface.

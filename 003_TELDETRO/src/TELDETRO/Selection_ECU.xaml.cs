@@ -96,7 +96,7 @@ namespace TELDETRO
 			AppState.AppendLog(Global.CameraCalibrationSeparator, false);
 
 
-			if( AppState.IsAutoDetect == false )
+			if( AppState.MustConnectInterface == false )
 			{
 				Page_redirection redirection = new Page_redirection(false, Global.CameraCalibration);
 				this.NavigationService.Navigate(redirection);
@@ -105,7 +105,7 @@ namespace TELDETRO
 			else
 			{
 				Page_redirection redirection = new Page_redirection(true,Global.CameraCalibration);
-				AppState.LastResult      = redirection;
+				AppState.PendingPage      = redirection;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
 			}
@@ -118,7 +118,7 @@ namespace TELDETRO
 			AppState.AppendLog(Global.RadarCalibrationSeparator, false);
 
 
-			if( AppState.IsAutoDetect == false )
+			if( AppState.MustConnectInterface == false )
 			{
 				Page_redirection redirection = new Page_redirection(false,Global.RadarCalibration);
 				this.NavigationService.Navigate(redirection);
@@ -127,7 +127,7 @@ namespace TELDETRO
 			else
 			{
 				Page_redirection redirection = new Page_redirection(true, Global.RadarCalibration);
-				AppState.LastResult        = redirection;
+				AppState.PendingPage        = redirection;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
 			}
@@ -156,7 +156,7 @@ namespace TELDETRO
 			AppState.ProtocolLabel= AppState.Ecus[i].GetMode();
 			AppState.ResponseBuffer= AppState.Ecus[i].GetTag();
 
-			if( AppState.IsAutoDetect == false )
+			if( AppState.MustConnectInterface == false )
 			{
 				Entretien entretien = new Entretien(false);
 				this.NavigationService.Navigate(entretien);
@@ -165,7 +165,7 @@ namespace TELDETRO
 			else
 			{
 				Entretien entretien = new Entretien(true);
-				AppState.LastResult = entretien;
+				AppState.PendingPage = entretien;
 				ChoixTechno F = new ChoixTechno();
 				this.NavigationService.Navigate(F);
 			}
@@ -174,7 +174,7 @@ namespace TELDETRO
 
 		private void cmdScanner_Click(object sender, RoutedEventArgs e)
 		{
-			if( AppState.IsSimulation == false )
+			if( AppState.EcusDetected == false )
 			{
 				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
@@ -188,7 +188,7 @@ namespace TELDETRO
 			}
 			else
 			{
-				if( AppState.IsAutoDetect == false )
+				if( AppState.MustConnectInterface == false )
 				{
 					Menu_Select_ECU F = new Menu_Select_ECU(false);
 					this.NavigationService.Navigate(F);
@@ -196,7 +196,7 @@ namespace TELDETRO
 				else
 				{
 					Menu_Select_ECU F = new Menu_Select_ECU(true);
-					AppState.LastResult = F;
+					AppState.PendingPage = F;
 					ChoixTechno G = new ChoixTechno();
 					this.NavigationService.Navigate(G);
 				}
@@ -233,7 +233,7 @@ namespace TELDETRO
 			AppState.AppendLog(Global.BsiReadingSeparator, false);
 
 
-			if( AppState.IsAutoDetect == false )
+			if( AppState.MustConnectInterface == false )
 			{
 				BSI_Lecture_Vin F = new BSI_Lecture_Vin(false);
 				this.NavigationService.Navigate(F);
@@ -241,7 +241,7 @@ namespace TELDETRO
 			else
 			{
 				BSI_Lecture_Vin F = new BSI_Lecture_Vin(true);
-				AppState.LastResult = F;
+				AppState.PendingPage = F;
 				ChoixTechno G = new ChoixTechno();
 				this.NavigationService.Navigate(G);
 			}
@@ -249,7 +249,7 @@ namespace TELDETRO
 
 		private void cmdDetection_Click(object sender, RoutedEventArgs e)
 		{
-			if( AppState.IsSimulation == false )
+			if( AppState.EcusDetected == false )
 			{
 				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
@@ -287,7 +287,7 @@ namespace TELDETRO
 			AppState.AppendLog(Global.DetectionTitle, false);
 			AppState.AppendLog(Global.DetectionSeparator, false);
 
-			if( AppState.IsAutoDetect == false )
+			if( AppState.MustConnectInterface == false )
 			{
 				DetectionECU F = new DetectionECU(false);
 				this.NavigationService.Navigate(F);
@@ -295,7 +295,7 @@ namespace TELDETRO
 			else
 			{
 				DetectionECU F = new DetectionECU(true);
-				AppState.LastResult = F;
+				AppState.PendingPage = F;
 				ChoixTechno G = new ChoixTechno();
 				this.NavigationService.Navigate(G);
 			}
@@ -303,7 +303,7 @@ namespace TELDETRO
 
 		private void cmdTestFonctionnel_Click(object sender, RoutedEventArgs e)
 		{
-			if( AppState.IsSimulation == false )
+			if( AppState.EcusDetected == false )
 			{
 				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
@@ -317,7 +317,7 @@ namespace TELDETRO
 			}
 			else
 			{
-				if( AppState.IsAutoDetect == false )
+				if( AppState.MustConnectInterface == false )
 				{
 					Menu_Tests F = new Menu_Tests(false);
 					this.NavigationService.Navigate(F);
@@ -325,7 +325,7 @@ namespace TELDETRO
 				else
 				{
 					Menu_Tests F = new Menu_Tests(true);
-					AppState.LastResult = F;
+					AppState.PendingPage = F;
 					ChoixTechno G = new ChoixTechno();
 					this.NavigationService.Navigate(G);
 				}
@@ -334,7 +334,7 @@ namespace TELDETRO
 
 		private void cmdActionsCommendees_Click(object sender, RoutedEventArgs e)
 		{
-			if( AppState.IsSimulation == false )
+			if( AppState.EcusDetected == false )
 			{
 				MessageBoxResult answer = MessageBox.Show(Global.DetectionQuestion, Global.WarningCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
 
@@ -348,7 +348,7 @@ namespace TELDETRO
 			}
 			else
 			{
-				if( AppState.IsAutoDetect == false )
+				if( AppState.MustConnectInterface == false )
 				{
 					Menu_Actions F = new Menu_Actions(false);
 					this.NavigationService.Navigate(F);
@@ -356,7 +356,7 @@ namespace TELDETRO
 				else
 				{
 					Menu_Actions F = new Menu_Actions(true);
-					AppState.LastResult = F;
+					AppState.PendingPage = F;
 					ChoixTechno G = new ChoixTechno();
 					this.NavigationService.Navigate(G);
 				}

@@ -27,22 +27,22 @@ public sealed partial class Selection_Vehicule : Page
         AppState.DbCommand = new SQLiteCommand();
         // An unrecognised program name leaves CommandText empty, so ExecuteReader below runs with
         // no query.
-        if (AppState.Users.data_program == "MelnoRo Full")
+        if (AppState.UserChoice.data_program == "MelnoRo Full")
         {
             AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 4 AND Validite_Vehicule_F2 = 1 ORDER BY ModeleVehicule";
         }
-        else if (AppState.Users.data_program == "MelnoRo eSolutions")
+        else if (AppState.UserChoice.data_program == "MelnoRo eSolutions")
         {
             AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 5 AND Validite_Vehicule_F2S = 1 ORDER BY ModeleVehicule";
         }
-        else if (AppState.Users.data_program == "MelnoRo Green Living")
+        else if (AppState.UserChoice.data_program == "MelnoRo Green Living")
         {
             AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 6 AND Validite_Vehicule_F2GL = 1 ORDER BY ModeleVehicule";
         }
-        else if (AppState.Users.data_program == "MelnoRo Business")
+        else if (AppState.UserChoice.data_program == "MelnoRo Business")
         {
             AppState.DbCommand.CommandText =
                 "SELECT * FROM DetailPromo WHERE Promo_ID = 7 AND Validite_Vehicule_F2B = 1 ORDER BY ModeleVehicule";
@@ -56,17 +56,17 @@ public sealed partial class Selection_Vehicule : Page
         VehicleList.Items.Clear();
         // Cleared so a model or price from an earlier visit is not kept when no row is selected.
         AppState.Vehicle.Alias = string.Empty;
-        AppState.Users.data_price_step2 = 0;
+        AppState.UserChoice.data_price_step2 = 0;
         NextButton.IsEnabled = false;
 
         // Définition du visuel de promo
-        if (AppState.Users.data_program == "MelnoRo Full")
+        if (AppState.UserChoice.data_program == "MelnoRo Full")
             ImageFileName = @"Ressources_12_50\Image02.gif";
-        else if (AppState.Users.data_program == "MelnoRo eSolutions")
+        else if (AppState.UserChoice.data_program == "MelnoRo eSolutions")
             ImageFileName = @"Ressources_12_50\Image03.gif";
-        else if (AppState.Users.data_program == "MelnoRo Green Living")
+        else if (AppState.UserChoice.data_program == "MelnoRo Green Living")
             ImageFileName = @"Ressources_12_50\Image04.gif";
-        else if (AppState.Users.data_program == "MelnoRo Business")
+        else if (AppState.UserChoice.data_program == "MelnoRo Business")
             ImageFileName = @"Ressources_12_50\Image05.gif";
 
         // Pictures are resolved against the current working directory, not the executable folder,
@@ -78,7 +78,7 @@ public sealed partial class Selection_Vehicule : Page
             VehicleImage.Source = bitmap;
         }
         catch { }
-        TypeLabel.Content = AppState.Users.data_program;
+        TypeLabel.Content = AppState.UserChoice.data_program;
 
         // Chargement des véhicules
         ArrayList array = new ArrayList();
@@ -143,19 +143,19 @@ public sealed partial class Selection_Vehicule : Page
             // SelectedItem is null when the selection is cleared; the exception is swallowed and
             // Vehicle.Alias keeps its previous value.
             AppState.Vehicle.Alias = VehicleList.SelectedItem.ToString();
-            StatusLabel.Content = "LA " + AppState.Users.data_program + " : " + VehicleList.SelectedItem.ToString();
+            StatusLabel.Content = "LA " + AppState.UserChoice.data_program + " : " + VehicleList.SelectedItem.ToString();
         }
         catch { }
 
         // Récupération des détails du véhicule
         string sql = AppState.DbCommand.CommandText;
-        if (AppState.Users.data_program == "MelnoRo Full")
+        if (AppState.UserChoice.data_program == "MelnoRo Full")
             sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 4 AND ModeleVehicule = @modele LIMIT 1";
-        else if (AppState.Users.data_program == "MelnoRo eSolutions")
+        else if (AppState.UserChoice.data_program == "MelnoRo eSolutions")
             sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 5 AND ModeleVehicule = @modele LIMIT 1";
-        else if (AppState.Users.data_program == "MelnoRo Green Living")
+        else if (AppState.UserChoice.data_program == "MelnoRo Green Living")
             sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 6 AND ModeleVehicule = @modele LIMIT 1";
-        else if (AppState.Users.data_program == "MelnoRo Business")
+        else if (AppState.UserChoice.data_program == "MelnoRo Business")
             sql = "SELECT * FROM DetailPromo WHERE Promo_ID = 7 AND ModeleVehicule = @modele LIMIT 1";
 
         // This overwrites the shared list query on the command, so the list cannot be reloaded
@@ -169,7 +169,7 @@ public sealed partial class Selection_Vehicule : Page
         AppState.DbReader.Read();
         AppState.Vehicle.ImageFile = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Photo"));
         AppState.Vehicle.FuelAlias = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Carburant"));
-        AppState.Users.data_price_step2 = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("PrixHT"));
+        AppState.UserChoice.data_price_step2 = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("PrixHT"));
         // The next button follows the row's Affichage_Pro flag, so it only becomes usable after a
         // vehicle has been chosen.
         NextButton.IsEnabled = AppState.DbReader.GetBoolean(AppState.DbReader.GetOrdinal("Affichage_Pro"));

@@ -77,7 +77,7 @@ namespace TELDETRO
             
             // Snapshot of the serial port names taken before moving on. It is taken even if the
             // device check above failed.
-            AppState.PortNames = System.IO.Ports.SerialPort.GetPortNames();// memorise les ports avant l'installtion du peack
+            AppState.EarlierPortNames = System.IO.Ports.SerialPort.GetPortNames();// memorise les ports avant l'installtion du peack
 
             UsbEtape1 nextPage = new UsbEtape1();
             NavigationService.Navigate(nextPage);

@@ -17,11 +17,11 @@ namespace TELDETRO
 
 		private void Btn_Next_On_Click(Object sender, RoutedEventArgs e)
 		{
-			AppState.InterfaceNames = System.IO.Ports.SerialPort.GetPortNames();
+			AppState.CurrentPortNames = System.IO.Ports.SerialPort.GetPortNames();
 
-			// Detection compares counts only: with no more ports than the earlier PortNames
+			// Detection compares counts only: with no more ports than EarlierPortNames
 			// snapshot, the wizard returns.
-			if (AppState.PortNames.Length >= AppState.InterfaceNames.Length)
+			if (AppState.EarlierPortNames.Length >= AppState.CurrentPortNames.Length)
 			{
 				MessageBox.Show("No new port found", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 				this.NavigationService.GoBack();
@@ -29,9 +29,9 @@ namespace TELDETRO
 			}
 			// The port name that the earlier snapshot did not list is the new device's port (the
 			// list comes in no set order).
-			AppState.TempFolder = Array.Find(AppState.InterfaceNames, port => Array.IndexOf(AppState.PortNames, port) < 0);
-			AppState.AppendLog("Device connected on" + " " + AppState.TempFolder, false);
-			selectedPortLabel.Content = "Device connected on" + " " + AppState.TempFolder;
+			AppState.AdapterPort = Array.Find(AppState.CurrentPortNames, port => Array.IndexOf(AppState.EarlierPortNames, port) < 0);
+			AppState.AppendLog("Device connected on" + " " + AppState.AdapterPort, false);
+			selectedPortLabel.Content = "Device connected on" + " " + AppState.AdapterPort;
 			AppState.StartTicks = DateTime.Now.Ticks;
 
 			switch (AppState.SelectedInterface)

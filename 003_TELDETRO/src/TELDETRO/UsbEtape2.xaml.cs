@@ -17,7 +17,7 @@ namespace TELDETRO
         private void Cliquer(object sender, RoutedEventArgs e)
         {
             // Set on every click, before UsbEtape3 is created.
-            AppState.ReportStyleSetting = CableState.Installation;
+            AppState.WizardCableStep = CableState.Installation;
             UsbEtape3 nextPage = new UsbEtape3();
             NavigationService.Navigate(nextPage);
         }

@@ -22,7 +22,7 @@ namespace TELDETRO
 
         private void Cliquer(object sender, RoutedEventArgs e)
         {
-            AppState.ReportStyleSetting = CableState.Installation;
+            AppState.WizardCableStep = CableState.Installation;
             UsbEtape3 nextPage = new UsbEtape3();
             NavigationService.Navigate(nextPage);
         }

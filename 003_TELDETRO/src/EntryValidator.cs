@@ -9,20 +9,20 @@ public sealed partial class EntryValidator : HashAlgorithm
 
     private ulong currentValue;
 
-    private FileEntry parameters;
+    private CrcModel parameters;
 
     public sealed class HashContext
     {
-        private FileEntry parameters;
+        private CrcModel parameters;
 
         private ulong[] table;
     }
 
     public override bool CanTransformMultipleBlocks => base.CanTransformMultipleBlocks;
 
-    public override int HashSize => ek().apy();
+    public override int HashSize => ek().GetWidth();
 
-    public EntryValidator(FileEntry model)
+    public EntryValidator(CrcModel model)
     {
         if (model == null)
         {
@@ -32,12 +32,12 @@ public sealed partial class EntryValidator : HashAlgorithm
         // This mask keeps the low HashSize bits. A width of 16 gives 0xFFFF, and a width of 64
         // shifts by zero and keeps every bit.
         widthMask = ulong.MaxValue >> 64 - HashSize;
-        apa();
+        BuildLookupTable();
     }
 
     public override void Initialize()
     {
-        currentValue = (ek().aqa() ? BitUtil.ReverseBits(ek().ob(), HashSize) : ek().ob());
+        currentValue = (ek().GetRefIn() ? BitUtil.ReverseBits(ek().GetInit(), HashSize) : ek().GetInit());
     }
 
     protected override void HashCore(byte[] array, int ibStart, int cbSize)
@@ -49,7 +49,7 @@ public sealed partial class EntryValidator : HashAlgorithm
     {
         // GetBytes yields eight bytes, low byte first on the little-endian machines the program
         // runs on; the digest keeps the (HashSize + 7) / 8 that hold the width's bits.
-        byte[] digest = BitConverter.GetBytes(currentValue ^ ek().od());
+        byte[] digest = BitConverter.GetBytes(currentValue ^ ek().GetXorOut());
         Array.Resize(ref digest, (HashSize + 7) / 8);
         return digest;
     }

@@ -152,7 +152,7 @@ public static partial class AppState
     /// <summary>
     /// Type d'analyse (Page_Accueil) et véhicule choisi (Selection_Vehicule, Selection_Vehicle_Step2).
     /// </summary>
-    public static ResettableRecord Vehicle = new ResettableRecord();
+    public static VehicleSelection Vehicle = new VehicleSelection();
 
     /// <summary>
     /// Programme et prix choisis (Selection_Vehicule).

@@ -4,19 +4,19 @@
 /// </summary>
 public sealed class StringTriple
 {
-    private readonly string first;
-    private readonly string second;
-    private readonly string third;
+    private readonly string caption;
+    private readonly string name;
+    private readonly string description;
 
-    public StringTriple(string first, string second, string third)
+    public StringTriple(string caption, string name, string description)
     {
-        this.first = first;
-        this.second = second;
-        this.third = third;
+        this.caption = caption;
+        this.name = name;
+        this.description = description;
     }
 
-    public string GetThird()
+    public string GetDescription()
     {
-        return third;
+        return description;
     }
 }

@@ -95,10 +95,10 @@ namespace EcuCommunication
 			public uint NumOfParams;
 			public uint ConfigPtr;
 
-			public SCONFIG_LIST(uint parameter, IntPtr value)
+			public SCONFIG_LIST(uint numOfParams, IntPtr configPtr)
 			{
-				NumOfParams = parameter;
-				ConfigPtr = (uint)(int)value;
+				NumOfParams = numOfParams;
+				ConfigPtr = (uint)(int)configPtr;
 			}
 		}
 
@@ -515,12 +515,12 @@ namespace EcuCommunication
 		/// Ioctl 3 writes the battery voltage as a uint in millivolts. For example, 12600 means
 		/// 12.6 V.
 		/// </summary>
-		public static unsafe uint ReadBatteryVoltage(uint ChannelID, out uint ConfigParam)
+		public static unsafe uint ReadBatteryVoltage(uint ChannelID, out uint MilliVolts)
 		{
 			IntPtr input = new IntPtr(null);
 			IntPtr valuePtr = Marshal.AllocHGlobal(4);
 			uint result = PassThruIoctl(ChannelID, 3u, (uint)(int)input, (uint)(int)valuePtr);
-			ConfigParam = (uint)Marshal.PtrToStructure(valuePtr, typeof(uint));
+			MilliVolts = (uint)Marshal.PtrToStructure(valuePtr, typeof(uint));
 			Marshal.FreeHGlobal(valuePtr);
 			Marshal.FreeHGlobal(input);
 			return result;

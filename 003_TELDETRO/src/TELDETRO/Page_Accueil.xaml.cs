@@ -36,7 +36,7 @@ namespace TELDETRO
             hsCanButton.Background = brush_unselected;
             gatewayButton.Background = brush_unselected;
             // Init Variables globales
-            AppState.Vehicle = new ResettableRecord();
+            AppState.Vehicle = new VehicleSelection();
             versionLabel.Content = LocRM.GetString("LocTran_Accueil_Version") 
                 + Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }

@@ -64,7 +64,7 @@ namespace TELDETRO
                 {
                     // One matching description anywhere in the list is enough to raise the warning
                     // below.
-                    Is_connected = Is_connected | (element.GetThird() != null && element.GetThird().Contains("PCAN"));
+                    Is_connected = Is_connected | (element.GetDescription() != null && element.GetDescription().Contains("PCAN"));
                 }
                 if (Is_connected)
                 {

@@ -1,7 +1,7 @@
 /// <summary>
 /// Type d'analyse et véhicule choisis; Page_Accueil en crée un neuf à chaque passage.
 /// </summary>
-public sealed class ResettableRecord
+public sealed class VehicleSelection
 {
     /// <summary>
     /// Type d'analyse (Page_Accueil).

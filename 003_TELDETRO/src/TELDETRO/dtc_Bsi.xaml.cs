@@ -11,7 +11,7 @@ namespace TELDETRO
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
     using WpfAnimatedGif;
-    using resx = TELDETRO.Resources.resx;
+    using resx = TELDETRO.Properties.Settings;
     /// <summary>
     /// Logique d'interaction pour dtc_Bsi.xaml
     /// </summary>

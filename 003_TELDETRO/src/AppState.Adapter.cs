@@ -81,7 +81,7 @@ public static partial class AppState
                 return isCanOpen;
             default:
                 if (Device.Port == null || !Device.Port.IsOpen)
-                    Device.Open(AdapterPort, DefaultBaudRate);
+                    Device.Open(AdapterPort, BaudRate);
                 return true;
         }
     }
@@ -306,7 +306,7 @@ public static partial class AppState
     /// <summary>
     /// Groupe en cours d'essai, puis celui qui a répondu.
     /// </summary>
-    public static int DefaultBaudRate = 38400;
+    public static int BaudRate = 38400;
 
     public static Reply[] Responses;
     public static uint MessageCount;
@@ -359,7 +359,7 @@ public static partial class AppState
     /// Clé HKCU où l'adaptateur choisi est gardé par son nom (Interface_choisie), relue par
     /// ChoixTechno et Page_Choix_J2534_ELM.
     /// </summary>
-    public static string m_CleRegistreu = "Software\\ReproTeldeTro";
+    public static string InterfaceKeyPath = "Software\\ReproTeldeTro";
 
     /// <summary>
     /// Enregistre SelectedInterface par son nom; faux quand le registre refuse l'écriture.
@@ -368,7 +368,7 @@ public static partial class AppState
     {
         try
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(m_CleRegistreu))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(InterfaceKeyPath))
                 key.SetValue("Interface_choisie", SelectedInterface.ToString());
             return true;
         }

@@ -104,7 +104,7 @@ public static partial class AppState
     /// <summary>
     /// Journal des étapes (lignes false), envoyé au démarrage suivant par Page_Accueil.
     /// </summary>
-    public static string FallbackLogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TELDETRO", "journal.log");
+    public static string JournalPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TELDETRO", "journal.log");
 
     /// <summary>
     /// Rapport détaillé (lignes true : trames, erreurs), envoyé au démarrage suivant par
@@ -120,7 +120,7 @@ public static partial class AppState
     {
         try
         {
-            string file = detail ? ErrorReportPath : FallbackLogPath;
+            string file = detail ? ErrorReportPath : JournalPath;
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.AppendAllText(file, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + text + Environment.NewLine);
         }

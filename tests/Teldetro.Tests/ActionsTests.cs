@@ -20,7 +20,7 @@ public class ActionsTests : IDisposable
     {
         AppState.SelectedDatabasePath = Path.Combine(folder, "TELDETRO.db");
         AppState.DatabaseScriptPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TELDETRO.sql");
-        AppState.FallbackLogPath = Path.Combine(folder, "journal.log");
+        AppState.JournalPath = Path.Combine(folder, "journal.log");
         AppState.ErrorReportPath = Path.Combine(folder, "rapport.log");
         Assert.Equal(0, AppState.SelectDatabase());
         AppState.DbConnection = new SQLiteConnection("Data Source=" + AppState.SelectedDatabasePath);

@@ -47,7 +47,7 @@ public class AdapterTests : IDisposable
         StartAdapter();
         AppState.SelectedInterface = adapter;
         AppState.AdapterPort = link;
-        AppState.DefaultBaudRate = 38400;
+        AppState.BaudRate = 38400;
         // As a page does before its exchanges: addressed to the BSI of the sample model.
         AppState.InitDiagMode("752", string.Empty);
         AppState.ResetInterface();
@@ -150,7 +150,7 @@ public class AdapterTests : IDisposable
     [Fact]
     public void Camera_arguments_follow_the_monitor_numbering()
     {
-        AppState.DefaultBaudRate = 38400;
+        AppState.BaudRate = 38400;
         AppState.SelectedInterface = Interface.STN_Usb_16_bits;
         Assert.Equal("38400 6 4", LanguageStrings.CameraArguments);
         // The monitor has no BTM_Bluetooth: it is started as MPM_COM_Bluetooth.

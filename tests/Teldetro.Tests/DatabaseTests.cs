@@ -13,7 +13,7 @@ public class DatabaseTests : IDisposable
     {
         AppState.SelectedDatabasePath = Path.Combine(folder, "TELDETRO.db");
         AppState.DatabaseScriptPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TELDETRO.sql");
-        AppState.FallbackLogPath = Path.Combine(folder, "journal.log");
+        AppState.JournalPath = Path.Combine(folder, "journal.log");
         AppState.ErrorReportPath = Path.Combine(folder, "rapport.log");
     }
 
@@ -70,7 +70,7 @@ public class DatabaseTests : IDisposable
     {
         AppState.AppendLog("étape", false);
         AppState.AppendLog("trame 7E8 03 7F 19 11", true);
-        Assert.EndsWith(" étape" + Environment.NewLine, File.ReadAllText(AppState.FallbackLogPath));
+        Assert.EndsWith(" étape" + Environment.NewLine, File.ReadAllText(AppState.JournalPath));
         Assert.EndsWith(" trame 7E8 03 7F 19 11" + Environment.NewLine, File.ReadAllText(AppState.ErrorReportPath));
     }
 

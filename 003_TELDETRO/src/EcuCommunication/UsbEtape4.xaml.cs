@@ -96,10 +96,10 @@ namespace EcuCommunication
                     groupFound = true;
                     AppState.AppendLog("Changement Groupe " + AppState.BaudRates[i] + ".", false);
                     base.Dispatcher.Invoke(method, statusLabel, "Changement Groupe " + AppState.BaudRates[i] + ".");
-                    // SwitchGroup has just set DefaultBaudRate to BaudRates[i], so this stores the group
+                    // SwitchGroup has just set BaudRate to BaudRates[i], so this stores the group
                     // that answered.
-                    WriteStoredGroup(AppState.DefaultBaudRate);
-                    AppState.AppendLog("\nGroupe enregistre : " + AppState.DefaultBaudRate, false);
+                    WriteStoredGroup(AppState.BaudRate);
+                    AppState.AppendLog("\nGroupe enregistre : " + AppState.BaudRate, false);
                     return;
                 }
                 AppState.AppendLog("\nErreur Technologie Non reconnue.", false);
@@ -171,9 +171,9 @@ namespace EcuCommunication
 
         private void SwitchGroup(int groupe)
         {
-            // DefaultBaudRate is set before the switch, so it names the group being tried even if
+            // BaudRate is set before the switch, so it names the group being tried even if
             // the switch throws. A failed switch shuts the application down.
-            AppState.DefaultBaudRate = groupe;
+            AppState.BaudRate = groupe;
             try
             {
                 AppState.Device.SwitchGroupIso(AppState.AdapterPort, groupe);
@@ -195,7 +195,7 @@ namespace EcuCommunication
             {
                 int attempt = 1;
                 ControlTextUpdater method = ModifyUserInterface;
-                base.Dispatcher.Invoke(method, statusLabel, "Recherche ECU sur le Groupe " + AppState.DefaultBaudRate + ".");
+                base.Dispatcher.Invoke(method, statusLabel, "Recherche ECU sur le Groupe " + AppState.BaudRate + ".");
                 // Each group gets two reads of up to 3000 ms each, so a silent group costs about 6
                 // s. The first read with LastError 0 ends the search and saves the group.
                 do
@@ -219,7 +219,7 @@ namespace EcuCommunication
                     }
                     if (AppState.LastError == 0)
                     {
-                        WriteStoredGroup(AppState.DefaultBaudRate);
+                        WriteStoredGroup(AppState.BaudRate);
                         return true;
                     }
                     attempt++;

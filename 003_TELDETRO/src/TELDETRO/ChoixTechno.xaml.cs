@@ -223,7 +223,7 @@ namespace TELDETRO
                 // missing subkey, a missing value (read as an empty string) or a name with no
                 // matching member throws, and the catch turns every such case into Inconnue. The
                 // subkey is opened writable although only read here.
-                chaineLuRegistre = Convert.ToString(macleU.OpenSubKey(AppState.m_CleRegistreu, true).GetValue("Interface_choisie"));
+                chaineLuRegistre = Convert.ToString(macleU.OpenSubKey(AppState.InterfaceKeyPath, true).GetValue("Interface_choisie"));
                 AppState.SelectedInterface = (Interface)Enum.Parse(typeof(Interface), chaineLuRegistre);
             }
             catch

@@ -30,7 +30,7 @@ namespace TELDETRO
                     monitorInterface = (int)Interface.MPM_COM_Bluetooth;
                 else if (AppState.SelectedInterface > Interface.BTM_Bluetooth)
                     monitorInterface--;
-                return AppState.DefaultBaudRate + " 6 " + monitorInterface;
+                return AppState.BaudRate + " 6 " + monitorInterface;
             }
         }
 
@@ -40,7 +40,7 @@ namespace TELDETRO
         /// </summary>
         public static string RadarArguments
         {
-            get { return AppState.DefaultBaudRate + " 6 "; }
+            get { return AppState.BaudRate + " 6 "; }
         }
 
         public static string RadarElmUsb = "ELM_USB";

@@ -470,7 +470,7 @@ namespace TELDETRO
                 {
                 }
                 // Envoi des logs
-                updatefile = new StreamReader(AppState.FallbackLogPath);
+                updatefile = new StreamReader(AppState.JournalPath);
                 while ((line = updatefile.ReadLine()) != null)
                 {
                     HttpWebRequest request = WebRequest.Create(LocRM.GetString("LocTran_Stats_Fin_Path") + line) as HttpWebRequest;
@@ -490,8 +490,8 @@ namespace TELDETRO
                 updatefile.Close();
                 try
                 {
-                    File.Delete(AppState.FallbackLogPath);
-                    File.CreateText(AppState.FallbackLogPath).Close();
+                    File.Delete(AppState.JournalPath);
+                    File.CreateText(AppState.JournalPath).Close();
                 }
                 catch
                 {

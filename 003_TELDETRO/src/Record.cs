@@ -179,9 +179,9 @@ public sealed class Record
 		SQLiteDataReader sqliteDataReader = sqliteCommand.ExecuteReader();
 		// This pass only checks whether any row exists. The reader is closed and the same query
 		// runs again before any field is read.
-		bool flag = sqliteDataReader != null && sqliteDataReader.HasRows;
+		bool hasRows = sqliteDataReader != null && sqliteDataReader.HasRows;
 		sqliteDataReader.Close();
-		if (!flag)
+		if (!hasRows)
 		{
 			// When there are no rows, Found stays false and Title gets the not-found text.
 			this.Title = StringTable.lo(-1675281279);
@@ -191,7 +191,7 @@ public sealed class Record
 		{
 			try
 			{
-				if (flag)
+				if (hasRows)
 				{
 					sqliteCommand.CommandText = StringTable.lo(-1675281213) + this.Id + StringTable.lo(-1675236530);
 					sqliteDataReader = sqliteCommand.ExecuteReader();

@@ -17,12 +17,12 @@ namespace TELDETRO
         /// </summary>
         public static bool Open()
         {
-            Reply t;
+            Reply reply;
             MaClasse_Select_Menu_Actions_ListView action = AppState.action;
             AppState.OpenInterface();
             if (action.Init_session != Strings.LANG_NULL_STR)
-                AppState.SendAndExpect(action.Init_session, action.Init_session_answer, 3, 1, 1000u, out t);
-            return AppState.SendAndExpect(action.Open, action.Open_answer, 5, 1, 500u, out t);
+                AppState.SendAndExpect(action.Init_session, action.Init_session_answer, 3, 1, 1000u, out reply);
+            return AppState.SendAndExpect(action.Open, action.Open_answer, 5, 1, 500u, out reply);
         }
 
         /// <summary>
@@ -33,18 +33,18 @@ namespace TELDETRO
         /// </summary>
         public static bool Run(string request)
         {
-            Reply t;
+            Reply reply;
             MaClasse_Select_Menu_Actions_ListView action = AppState.action;
             if (action.Tempo > 0)
                 Thread.Sleep(action.Tempo);
-            bool ok = AppState.SendAndExpect(request, action.Message_answer, 5, action.Message_answer_count, 1000u, out t);
+            bool ok = AppState.SendAndExpect(request, action.Message_answer, 5, action.Message_answer_count, 1000u, out reply);
             if (ok && action.IsHoldOn)
             {
-                while (AppState.SendAndExpect(action.HoldOnMessage, action.HoldOnMessage_answer, 1, 1, 1000u, out t))
+                while (AppState.SendAndExpect(action.HoldOnMessage, action.HoldOnMessage_answer, 1, 1, 1000u, out reply))
                     Thread.Sleep(action.Wait_hold_on_ms > 0 ? action.Wait_hold_on_ms : 250);
             }
             if (ok && action.Message2 != Strings.LANG_NULL_STR)
-                ok = AppState.SendAndExpect(action.Message2, action.Message2_answer, 5, 1, 1000u, out t);
+                ok = AppState.SendAndExpect(action.Message2, action.Message2_answer, 5, 1, 1000u, out reply);
             if (action.Tempo_after > 0)
                 Thread.Sleep(action.Tempo_after);
             return ok;
@@ -55,8 +55,8 @@ namespace TELDETRO
         /// </summary>
         public static void KeepAlive()
         {
-            Reply t;
-            AppState.SendAndExpect(AppState.action.Tester_present, AppState.action.Tester_present_answer, 1, 1, 1000u, out t);
+            Reply reply;
+            AppState.SendAndExpect(AppState.action.Tester_present, AppState.action.Tester_present_answer, 1, 1, 1000u, out reply);
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace TELDETRO
         /// </summary>
         public static void Close()
         {
-            Reply t;
-            AppState.SendAndExpect(AppState.action.Close, AppState.action.Close_answer, 5, 1, 1000u, out t);
+            Reply reply;
+            AppState.SendAndExpect(AppState.action.Close, AppState.action.Close_answer, 5, 1, 1000u, out reply);
             AppState.Device.Close();
         }
 

@@ -48,7 +48,7 @@ public sealed class Record
 		this.Code = this.Prefix + StringTable.lo(-1675245258) + flags.ToString(StringTable.lo(-1675255699)) + StringTable.lo(-1675256985);
 		int num = 0;
 		this.Id = string.Empty;
-		num = (int)((first & 192) >> 6);
+		num = (first & 192) >> 6;
 		switch (num)
 		{
 		case 0:
@@ -64,7 +64,7 @@ public sealed class Record
 			this.Id += StringTable.lo(-1675280802);
 			break;
 		}
-		num = (int)((first & 48) >> 4);
+		num = (first & 48) >> 4;
 		switch (num)
 		{
 		case 0:
@@ -80,11 +80,11 @@ public sealed class Record
 			this.Category = StringTable.lo(-1675280835);
 			break;
 		}
-		num = (int)(first & 63);
+		num = first & 63;
 		this.Id += num.ToString(StringTable.lo(-1675255699));
 		this.Id += second.ToString(StringTable.lo(-1675255699));
 		// Bits 7, 6 and 5 of flags each set one boolean on their own.
-		num = (int)((flags & 128) >> 7);
+		num = (flags & 128) >> 7;
 		if (num != 0)
 		{
 			if (num == 1)
@@ -96,7 +96,7 @@ public sealed class Record
 		{
 			this.IsPrimary = false;
 		}
-		num = (int)((flags & 64) >> 6);
+		num = (flags & 64) >> 6;
 		if (num != 0)
 		{
 			if (num == 1)
@@ -108,7 +108,7 @@ public sealed class Record
 		{
 			this.IsSecure = false;
 		}
-		num = (int)((flags & 32) >> 5);
+		num = (flags & 32) >> 5;
 		if (num != 0)
 		{
 			if (num == 1)
@@ -122,7 +122,7 @@ public sealed class Record
 		}
 		// The low five bits give 0..31. Values 0..13 have their own Kind, and 14..31 all share the
 		// default.
-		num = (int)(flags & 31);
+		num = flags & 31;
 		switch (num)
 		{
 		case 0:

@@ -181,7 +181,7 @@ public sealed class SerialCanReader
             text = text.Replace('\n', ' ');
             text = text.Replace('>', ' ');
             text = text.Trim();
-            frames[(int)received] = new Reply(text, sinceReset);
+            frames[received] = new Reply(text, sinceReset);
             received++;
             if (received == count)
             {

@@ -18,7 +18,7 @@ public static partial class AppState
 
     /// <summary>
     /// Valeurs du calculateur en cours, copiées par EcuController.SaveState ou par le menu avant
-    /// Entretien et BSI_Lecture_Vin : ResponseBuffer est le protocole (@protocol d'Entretien).
+    /// Entretien et BSI_Lecture_Vin : ProtocolNumber est le protocole (@protocol d'Entretien).
     /// </summary>
     public static string ConnectionStatus;
     public static string ConnectionMode;
@@ -32,7 +32,7 @@ public static partial class AppState
     public static string LastResponse;
     public static string ProtocolName;
     public static string ProtocolLabel;
-    public static string ResponseBuffer;
+    public static string ProtocolNumber;
     public static string CommandBuffer;
     public static bool IsBusy;
     #endregion

@@ -36,13 +36,13 @@ public class ActionsTests : IDisposable
         try { Directory.Delete(folder, true); } catch { }
     }
 
-    static EcuController Detected(string keyColumn, string name, string protocol, string tag, bool connected)
+    static EcuController Detected(string keyColumn, string name, string protocol, string protocolNumber, bool connected)
     {
         EcuController c = new EcuController();
         c.SetKeyColumn(keyColumn);
         c.SetDeviceName(name);
         c.SetProtocol(protocol);
-        c.SetTag(tag);
+        c.SetProtocolNumber(protocolNumber);
         c.SetIsConnected(connected);
         return c;
     }
@@ -87,9 +87,9 @@ public class ActionsTests : IDisposable
         Run(Strings.LANG_MENU_ACTIONS_SQLLOADER);
         while (AppState.DbReader.Read())
             if (AppState.ReadIntField(Strings.LANG_ID_STR).ToString() == "12000")
-                AppState.ResponseBuffer = AppState.ReadStringField(Strings.LANG_PROTOCOL_STR);
+                AppState.ProtocolNumber = AppState.ReadStringField(Strings.LANG_PROTOCOL_STR);
         AppState.DbReader.Close();
-        Run("SELECT * , ifnull(pending_reason , '--') as pending_reasonP FROM utils_sum_up_tmp WHERE ((Action_Name ='SysNameISO' OR Action_Name ='SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC) AND (baby_hawk_mode =0 OR baby_hawk_mode is NULL)) OR ((Action_Name <>'SysNameISO' AND Action_Name <>'SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC))", "@protocol", AppState.ResponseBuffer);
+        Run("SELECT * , ifnull(pending_reason , '--') as pending_reasonP FROM utils_sum_up_tmp WHERE ((Action_Name ='SysNameISO' OR Action_Name ='SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC) AND (baby_hawk_mode =0 OR baby_hawk_mode is NULL)) OR ((Action_Name <>'SysNameISO' AND Action_Name <>'SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC))", "@protocol", AppState.ProtocolNumber);
         List<string> requests = new List<string>();
         List<bool> forced = new List<bool>();
         while (AppState.DbReader.Read())

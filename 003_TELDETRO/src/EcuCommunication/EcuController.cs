@@ -38,7 +38,7 @@ namespace EcuCommunication
         private string FStatus;
         private string FMode;
         private string FCode;
-        private string FTag;
+        private string FProtocolNumber;
         private bool FIsCompressed;
         private bool FIsSecure;
         private bool FIsTrusted;
@@ -316,14 +316,14 @@ namespace EcuCommunication
             this.FCode = e;
         }
 
-        public string GetTag()
+        public string GetProtocolNumber()
         {
-            return this.FTag;
+            return this.FProtocolNumber;
         }
 
-        public void SetTag(string e)
+        public void SetProtocolNumber(string e)
         {
-            this.FTag = e;
+            this.FProtocolNumber = e;
         }
 
         public bool GetIsCompressed()
@@ -528,7 +528,7 @@ namespace EcuCommunication
             AppState.LastResponse = this.GetPositiveAnswer();
             AppState.ProtocolName = this.GetStatus();
             AppState.ProtocolLabel = this.GetMode();
-            AppState.ResponseBuffer = this.GetTag();
+            AppState.ProtocolNumber = this.GetProtocolNumber();
             AppState.CommandBuffer = this.GetCode();
             AppState.IsBusy = this.GetIsCompressed();
         }

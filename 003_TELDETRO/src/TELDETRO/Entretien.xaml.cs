@@ -91,7 +91,7 @@ namespace TELDETRO
                     Not_Found = 2;
                 }
             } while ('\x2' == Not_Found);
-            // These copies are read later. ResponseBuffer receives the row's Protocol and
+            // These copies are read later. ProtocolNumber receives the row's Protocol and
             // becomes the query's @protocol parameter.
             AppState.TesterAddress = AppState.ActionList[Index].Designation;
             AppState.EcuAddress = AppState.ActionList[Index].Calculateur;
@@ -99,14 +99,14 @@ namespace TELDETRO
             AppState.LastResponse = AppState.ActionList[Index].Table_Name;
             AppState.ProtocolName = AppState.ActionList[Index].Action_Name;
             AppState.ProtocolLabel = AppState.ActionList[Index].Consigne;
-            AppState.ResponseBuffer = AppState.ActionList[Index].Protocol;
+            AppState.ProtocolNumber = AppState.ActionList[Index].Protocol;
             AppState.WriteBoxedLine("SESSION STOPPEE PAR L'UTILISATEUR\r\nInterruption en cours de l'entretien");
             AppState.AppendLog("\r\n" + AppState.Vehicle.CarModelGroup + AppState.Vehicle.CarModel, true);
             AppState.AppendLog("Designation : " + AppState.TesterAddress, true);
             AppState.AppendLog("Calculateur : " + AppState.EcuAddress, true);
             AppState.AppendLog("Carburant : " + AppState.LastCommand, true);
             AppState.AppendLog("Protocol : " + AppState.LastResponse, true);
-            AppState.AppendLog("PROTOCOLE : " + AppState.ResponseBuffer, true);
+            AppState.AppendLog("PROTOCOLE : " + AppState.ProtocolNumber, true);
             AppState.AppendLog("END ACTION", true);
             // Both flags start a run from a failed state.
             Is_entretien_OK = false;
@@ -182,7 +182,7 @@ namespace TELDETRO
                 // parameter compare as a number. ifnull gives '--' as pending_reasonP when
                 // pending_reason is NULL.
                 AppState.DbCommand.CommandText = "SELECT * , ifnull(pending_reason , '--') as pending_reasonP FROM utils_sum_up_tmp WHERE ((Action_Name ='SysNameISO' OR Action_Name ='SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC) AND (baby_hawk_mode =0 OR baby_hawk_mode is NULL)) OR ((Action_Name <>'SysNameISO' AND Action_Name <>'SysNameWELRATIX') AND Protocol = CAST(@protocol AS NUMERIC))";
-                AppState.DbCommand.Parameters.AddWithValue("@protocol", AppState.ResponseBuffer);
+                AppState.DbCommand.Parameters.AddWithValue("@protocol", AppState.ProtocolNumber);
 
                 // The previous reader is closed before it is replaced; errors are ignored.
                 try

@@ -154,7 +154,7 @@ namespace TELDETRO
 			AppState.LastResponse= AppState.Ecus[i].GetPositiveAnswer();
 			AppState.ProtocolName= AppState.Ecus[i].GetStatus();
 			AppState.ProtocolLabel= AppState.Ecus[i].GetMode();
-			AppState.ResponseBuffer= AppState.Ecus[i].GetTag();
+			AppState.ProtocolNumber= AppState.Ecus[i].GetProtocolNumber();
 
 			if( AppState.MustConnectInterface == false )
 			{
@@ -225,7 +225,7 @@ namespace TELDETRO
 			AppState.LastResponse = AppState.Ecus[i].GetPositiveAnswer();
 			AppState.ProtocolName = AppState.Ecus[i].GetStatus();
 			AppState.ProtocolLabel = AppState.Ecus[i].GetMode();
-			AppState.ResponseBuffer = AppState.Ecus[i].GetTag();
+			AppState.ProtocolNumber = AppState.Ecus[i].GetProtocolNumber();
 			AppState.CommandBuffer = AppState.Ecus[i].GetCode();
 
 			AppState.AppendLog(Global.BsiReadingSeparator, false);

@@ -27,16 +27,16 @@ namespace TELDETRO {
         /// Setting DialogResult closes the window, so OK is the only button and ShowDialog returns
         /// true.
         /// </summary>
-        private void b_ok_Click(object e, RoutedEventArgs @as) {
+        private void b_ok_Click(object sender, RoutedEventArgs e) {
             DialogResult = true;
         }
         /// <summary>
         /// Opens the help page in the default browser. Handled stops the click from bubbling
         /// further.
         /// </summary>
-        private void Hyperlink_Click(object e, RoutedEventArgs @as) {
+        private void Hyperlink_Click(object sender, RoutedEventArgs e) {
             Process.Start("https://support.mp3car.com/viewtopic.php?f=10&t=1252");
-            @as.Handled = true;
+            e.Handled = true;
         }
         #endregion
     }

@@ -30,7 +30,7 @@ namespace TELDETRO {
         /// Opens the download page in the default browser. The dialog stays open until OK is
         /// pressed.
         /// </summary>
-        private void Hyperlink_Click(object e, RoutedEventArgs @as) {
+        private void Hyperlink_Click(object sender, RoutedEventArgs e) {
             Process.Start("http://www.download-site.example/index.html#!/c1fwv");
         }
 
@@ -38,7 +38,7 @@ namespace TELDETRO {
         /// OK closes with true. Closing from the title bar leaves DialogResult unset, so ShowDialog
         /// returns false.
         /// </summary>
-        private void button1_Click(object e, RoutedEventArgs @as) {
+        private void button1_Click(object sender, RoutedEventArgs e) {
             this.DialogResult = true;
         }
         #endregion

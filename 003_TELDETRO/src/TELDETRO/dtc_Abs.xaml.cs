@@ -30,9 +30,12 @@ namespace TELDETRO
         private int Indice_DTC;
 
         // Addresses, requests and expected answers of the ABS, read from UDS_ECU and UDS_log on
-        // load; eg holds the battery voltage bytes.
-        private string ej, ek, el, em, ey, ez, fg, fh, fk, fl, fm, fa, fb, fc, fd, fe, ff, eg;
-        private int eu;
+        // load; Tension_batterie holds the battery voltage bytes.
+        private string Starting_session_UDS, Config_reference_UDS;
+        private string Adr_req_UDS_log, Adr_rep_UDS_log, Scan_dtc_req_UDS_log, Scan_dtc_rep_UDS_log, Delete_dtc_req_UDS_log, Delete_dtc_rep_UDS_log;
+        private string Start_test_req_UDS_log, Start_test_rep_UDS_log, Stop_test_req_UDS_log, Tester_present_req_UDS_log, Tester_present_rep_UDS_log;
+        private string Read_battery_volt_req_UDS_log, Read_battery_volt_rep_UDS_log, Read_ReplVolt_req_UDS_log, Read_ReplVolt_rep_UDS_log, Tension_batterie;
+        private int Id_log_UDS;
 
         #endregion
 
@@ -85,38 +88,38 @@ namespace TELDETRO
             Param_ecu.ParameterName = "@Id";
             Param_ecu.Value = AppState.SelectedEcuId;
             AppState.DbCommand.Parameters.Add(Param_ecu);
-            // The reader must be closed before the command runs the next query. That query needs eu,
+            // The reader must be closed before the command runs the next query. That query needs Id_log_UDS,
             // read from this row.
             AppState.DbReader = AppState.DbCommand.ExecuteReader();
             AppState.DbReader.Read();
-            ej = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Starting_session_UDS"));
-            ek = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Config_reference_UDS"));
-            eu = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("Id_log_UDS"));
+            Starting_session_UDS = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Starting_session_UDS"));
+            Config_reference_UDS = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Config_reference_UDS"));
+            Id_log_UDS = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("Id_log_UDS"));
             AppState.DbReader.Close();
 
             AppState.DbCommand.CommandText = "SELECT * FROM [UDS_log] WHERE [Id] = @Id";
             AppState.DbCommand.Parameters.Clear();
             var Param_log = AppState.DbCommand.CreateParameter();
             Param_log.ParameterName = "@Id";
-            Param_log.Value = eu;
+            Param_log.Value = Id_log_UDS;
             AppState.DbCommand.Parameters.Add(Param_log);
             AppState.DbReader = AppState.DbCommand.ExecuteReader();
             AppState.DbReader.Read();
-            el = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Adr_req_UDS_log"));
-            em = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Adr_rep_UDS_log"));
-            ey = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Scan_dtc_req_UDS_log"));
-            ez = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Scan_dtc_rep_UDS_log"));
-            fg = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Delete_dtc_req_UDS_log"));
-            fh = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Delete_dtc_rep_UDS_log"));
-            fk = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Start_test_req_UDS_log"));
-            fl = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Start_test_rep_UDS_log"));
-            fm = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Stop_test_req_UDS_log"));
-            fa = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Tester_present_req_UDS_log"));
-            fb = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Tester_present_rep_UDS_log"));
-            fc = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_battery_volt_req_UDS_log"));
-            fd = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_battery_volt_rep_UDS_log"));
-            fe = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_ReplVolt_req_UDS_log"));
-            ff = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_ReplVolt_rep_UDS_log"));
+            Adr_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Adr_req_UDS_log"));
+            Adr_rep_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Adr_rep_UDS_log"));
+            Scan_dtc_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Scan_dtc_req_UDS_log"));
+            Scan_dtc_rep_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Scan_dtc_rep_UDS_log"));
+            Delete_dtc_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Delete_dtc_req_UDS_log"));
+            Delete_dtc_rep_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Delete_dtc_rep_UDS_log"));
+            Start_test_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Start_test_req_UDS_log"));
+            Start_test_rep_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Start_test_rep_UDS_log"));
+            Stop_test_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Stop_test_req_UDS_log"));
+            Tester_present_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Tester_present_req_UDS_log"));
+            Tester_present_rep_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Tester_present_rep_UDS_log"));
+            Read_battery_volt_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_battery_volt_req_UDS_log"));
+            Read_battery_volt_rep_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_battery_volt_rep_UDS_log"));
+            Read_ReplVolt_req_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_ReplVolt_req_UDS_log"));
+            Read_ReplVolt_rep_UDS_log = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("Read_ReplVolt_rep_UDS_log"));
             AppState.DbReader.Close();
             AppState.DbCommand.Parameters.Clear();
 
@@ -141,16 +144,16 @@ namespace TELDETRO
             Affichage_label method = new Affichage_label(Affiche_Label);
             // DoWork runs off the UI thread, so every label update goes through the Dispatcher.
             // Invoke blocks until the label is set.
-            this.Dispatcher.Invoke(method, SL1, "Préparation du diagnostic");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Préparation du diagnostic");
 
             // Tentatives de demandes de changement de mode diagnostique
-            AppState.InitDiagMode(el, em);
+            AppState.InitDiagMode(Adr_req_UDS_log, Adr_rep_UDS_log);
 
             // ------------------------------------------------------
             // Mise en diagnostique du module
             int I1 = 0;
 
-            this.Dispatcher.Invoke(method, SL1, "Ouverture du mode diagnostique");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Ouverture du mode diagnostique");
             I1 = 0;
             // Each exchange is tried at most five times. The loop stops at the first reply
             // containing the expected text or when I1 reaches 5, and a failure does not stop the
@@ -160,52 +163,52 @@ namespace TELDETRO
                 AppState.ResetInterface();
 
                 I1++;
-                AppState.SendCommand(ey);
-                AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
+                AppState.SendCommand(Scan_dtc_req_UDS_log);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + Scan_dtc_req_UDS_log, true);
 
                 string RST_UDS = AppState.ReadResponse(false).text;
-                Reponse_ok = RST_UDS.Contains(ez);
+                Reponse_ok = RST_UDS.Contains(Scan_dtc_rep_UDS_log);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
 
             // ======================================================
-            this.Dispatcher.Invoke(method, SL1, "Vérification de la tension batterie");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Vérification de la tension batterie");
             I1 = 0;
             do
             {
                 AppState.ResetInterface();
 
                 I1++;
-                AppState.SendCommand(fc);
-                AppState.AppendLog("I1: " + I1.ToString() + " // " + fc, true);
+                AppState.SendCommand(Read_battery_volt_req_UDS_log);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + Read_battery_volt_req_UDS_log, true);
 
-                uint RST_UDS1 = AppState.ReadResponseFrame(out Reponse, 1000u);
-                Reponse_ok = Reponse.text.Contains(fd);
+                AppState.ReadResponseFrame(out Reponse, 1000u);
+                Reponse_ok = Reponse.text.Contains(Read_battery_volt_rep_UDS_log);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.text, true);
 
                 if (Reponse_ok)
                 {
-                    eg = string.Empty;
+                    Tension_batterie = string.Empty;
                     string[] DataReception = Reponse.text.Split(' ');
                     // The first two space-separated tokens are skipped and the rest are joined
                     // without separators.
                     for (int j = 2; j < DataReception.Length; j++)
-                        eg += DataReception[j];
+                        Tension_batterie += DataReception[j];
                     AppState.AppendLog("@ ====", true);
-                    AppState.AppendLog("@    // " + eg, true);
+                    AppState.AppendLog("@    // " + Tension_batterie, true);
                     AppState.AppendLog("@ ====", true);
                 }
                 
             } while (!(Reponse_ok | I1 >= 5));
 
             if (Reponse_ok)
-                this.Dispatcher.Invoke(method, SL1, "Tension batterie vérifiée, tentatives : " + I1.ToString());
+                this.Dispatcher.Invoke(method, LBL_Statut, "Tension batterie vérifiée, tentatives : " + I1.ToString());
             else
-                this.Dispatcher.Invoke(method, SL1, "Echec de la vérification de la tension batterie, tentatives : " + I1.ToString());
+                this.Dispatcher.Invoke(method, LBL_Statut, "Echec de la vérification de la tension batterie, tentatives : " + I1.ToString());
 
 
             // ======================================================
-            this.Dispatcher.Invoke(method, SL1, "Changement de session diagnostique");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Changement de session diagnostique");
 
             I1 = 0;
             do
@@ -213,16 +216,16 @@ namespace TELDETRO
                 AppState.ResetInterface();
 
                 I1++;
-                AppState.SendCommand(fk);
-                AppState.AppendLog("I1: " + I1.ToString() + " // " + fk, true);
+                AppState.SendCommand(Start_test_req_UDS_log);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + Start_test_req_UDS_log, true);
 
                 string RST_UDS = AppState.ReadResponse(false).text;
-                Reponse_ok = RST_UDS.Contains(fl);
+                Reponse_ok = RST_UDS.Contains(Start_test_rep_UDS_log);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
             // ------------------------------------------------------
             // Démarrage de la session diagnostique
-            this.Dispatcher.Invoke(method, SL1, "Démarrage de la session diagnostique");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Démarrage de la session diagnostique");
 
             I1 = 0;
             do
@@ -230,30 +233,30 @@ namespace TELDETRO
                 AppState.ResetInterface();
 
                 I1++;
-                AppState.SendCommand(ey);
-                AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
+                AppState.SendCommand(Scan_dtc_req_UDS_log);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + Scan_dtc_req_UDS_log, true);
 
                 string RST_UDS = AppState.ReadResponse(false).text;
-                Reponse_ok = RST_UDS.Contains(ez);
+                Reponse_ok = RST_UDS.Contains(Scan_dtc_rep_UDS_log);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
 
             // ------------------------------------------------------
             
             I1 = 0;
-            this.Dispatcher.Invoke(method, SL1, "Lecture des codes défaut");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Lecture des codes défaut");
 
             do
             {
                 AppState.ResetInterface();
 
                 I1++;
-                AppState.SendCommand(ey);
-                AppState.AppendLog("I1: " + I1.ToString() + " // " + ey, true);
+                AppState.SendCommand(Scan_dtc_req_UDS_log);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + Scan_dtc_req_UDS_log, true);
 
-                uint RST_UDS1 = AppState.ReadResponseFrame(out Reponse, 1000u);
+                AppState.ReadResponseFrame(out Reponse, 1000u);
 
-                Reponse_ok = Reponse.text.Contains(ez);
+                Reponse_ok = Reponse.text.Contains(Scan_dtc_rep_UDS_log);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + Reponse.text, true);
 
                 if (Reponse_ok)
@@ -264,11 +267,11 @@ namespace TELDETRO
                 }
 
             } while (!(Reponse_ok | I1 >= 5));
-            bool lu = Reponse_ok;
+            bool lecture_ok = Reponse_ok;
             // This parses the reply from the last attempt even when none of the five attempts
-            // matched ez.
+            // matched Scan_dtc_rep_UDS_log.
             Analyse_DTC(Reponse.text, out Mise_en_defaut, out Nombre_DTC, out Liste_DTC);
-            this.Dispatcher.Invoke(method, SL1, "Changement de session diagnostique");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Changement de session diagnostique");
 
             I1 = 0;
             do
@@ -276,14 +279,14 @@ namespace TELDETRO
                 AppState.ResetInterface();
 
                 I1++;
-                AppState.SendCommand(fk);
-                AppState.AppendLog("I1: " + I1.ToString() + " // " + fk, true);
+                AppState.SendCommand(Start_test_req_UDS_log);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + Start_test_req_UDS_log, true);
 
                 string RST_UDS = AppState.ReadResponse(false).text;
-                Reponse_ok = RST_UDS.Contains(fl);
+                Reponse_ok = RST_UDS.Contains(Start_test_rep_UDS_log);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + RST_UDS, true);
             } while (!(Reponse_ok | I1 >= 5));
-            Reponse_ok = lu;
+            Reponse_ok = lecture_ok;
         }
 
         private void Lecture_Completed(
@@ -309,7 +312,7 @@ namespace TELDETRO
             
             LB_DTC.Items.Clear();
             TB_DTC_cobabe_trame.Text = string.Empty;
-            BT_disable_anim.IsEnabled = true;
+            BT_retour.IsEnabled = true;
             // Enabling the buttons only here keeps the erase worker from writing Reponse_ok while
             // the read worker is still running.
             BT_efface_DTC.IsEnabled = true;
@@ -337,7 +340,7 @@ namespace TELDETRO
                     LME_MiseEnDefaut.Content = "Aucune mise en défaut";
                 }
 
-                SL1.Content = "Communication terminée avec succès";
+                LBL_Statut.Content = "Communication terminée avec succès";
 
                 // With no codes, the list shows a single text line, and Liste_DTC is not read.
                 if (Nombre_DTC == 0)
@@ -351,13 +354,13 @@ namespace TELDETRO
                 else
                 {
                     // Exrtaction des DTC
-                    bool test = true;
+                    bool tous_trouves = true;
                     foreach (var present in Liste_DTC)
                     {
                         ListBoxItem lbitem = new ListBoxItem();
                         lbitem.Content = present.Id;
                         LB_DTC.Items.Add(lbitem);
-                        test &= present.Found;
+                        tous_trouves &= present.Found;
                     }
                     // Setting SelectedIndex raises Evenement_LISTBOX_DTC_Change, which already
                     // calls Affiche_DTC(0). Affiche_DTC also replaces the text set on the next
@@ -369,18 +372,18 @@ namespace TELDETRO
                     Affiche_DTC(Indice_DTC);
 
 
-                    // test is false as soon as one entry has Found false. Only those entries are
+                    // tous_trouves is false as soon as one entry has Found false. Only those entries are
                     // passed to the live measurement page.
-                    if (!test)
+                    if (!tous_trouves)
                     {
                         // Boite de dialogue pour renvoyer vers la page de mesure live des ACQ ANA
                         var Resultat = System.Windows.MessageBox.Show("Défaut(s) constant(s) détecté(s). Vous allez etre redirigés vers l'onglet mesure live.", "Information", MessageBoxButton.YesNo, MessageBoxImage.Information);
                         if (Resultat == MessageBoxResult.Yes)
                         {
                             string adresse_1 = "/Lecture_temps_reel_Capteurs/Mesure_live.xaml?";
-                            foreach (Record var in Liste_DTC)
-                                if (!var.Found)
-                                    adresse_1 += var.Id + "&Data=" + var.Code + "&";
+                            foreach (Record dtc in Liste_DTC)
+                                if (!dtc.Found)
+                                    adresse_1 += dtc.Id + "&Data=" + dtc.Code + "&";
 
                             NavigationService.Navigate(new Uri(adresse_1, UriKind.Relative));
                         }
@@ -391,7 +394,7 @@ namespace TELDETRO
             {
                 // The list and the frame box repeat the status text so the failure stays visible
                 // after the status line changes.
-                SL1.Content = "Echec de la communication avec le calculateur";
+                LBL_Statut.Content = "Echec de la communication avec le calculateur";
                 // on affiche l'etat HS
                 Uri_image = new Uri("/Ressource/no.png", UriKind.Relative);
                 Image_etat = new BitmapImage(Uri_image);
@@ -400,9 +403,9 @@ namespace TELDETRO
                 // On vide la listbox des DTC et TB correspondant
                 LB_DTC.Items.Clear();
                 ListBoxItem lbitem = new ListBoxItem();
-                lbitem.Content = SL1.Content;
+                lbitem.Content = LBL_Statut.Content;
                 LB_DTC.Items.Add(lbitem);
-                TB_DTC_cobabe_trame.Text = SL1.Content.ToString();
+                TB_DTC_cobabe_trame.Text = LBL_Statut.Content.ToString();
             }
         }
 
@@ -477,8 +480,8 @@ namespace TELDETRO
                 string[] tableau = Trame_DTC.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 int i = 0;
                 tableau_byte = new byte[tableau.Length];
-                foreach (string var in tableau)
-                    tableau_byte[i++] = (byte)AppState.ParseHexByte(var);
+                foreach (string octet_hex in tableau)
+                    tableau_byte[i++] = (byte)AppState.ParseHexByte(octet_hex);
             }
             catch
             {
@@ -563,22 +566,22 @@ namespace TELDETRO
         {
             Affichage_label method = new Affichage_label(Affiche_Label);
             int I1 = 0;
-            this.Dispatcher.Invoke(method, SL1, "Activation du mode effacement");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Activation du mode effacement");
             I1 = 0;
             do
             {
                 AppState.ResetInterface();
 
                 I1++;
-                AppState.SendCommand(fg);
-                AppState.AppendLog("I1: " + I1.ToString() + " // " + fg, true);
+                AppState.SendCommand(Delete_dtc_req_UDS_log);
+                AppState.AppendLog("I1: " + I1.ToString() + " // " + Delete_dtc_req_UDS_log, true);
 
                 string R1 = AppState.ReadResponse(false).text;
-                Reponse_ok = R1.Contains(fh);
+                Reponse_ok = R1.Contains(Delete_dtc_rep_UDS_log);
                 AppState.AppendLog("@    _P: " + Reponse_ok.ToString() + " // " + R1, true);
             } while (!(Reponse_ok | I1 >= 5));
             // ------------------------------------------------------
-            this.Dispatcher.Invoke(method, SL1, "Fin de l'effacement des codes défaut");
+            this.Dispatcher.Invoke(method, LBL_Statut, "Fin de l'effacement des codes défaut");
         }
 
         private void Effacement_Completed(
@@ -600,7 +603,7 @@ namespace TELDETRO
                 Image_etat = new BitmapImage(Uri_image);
                 IH_DTC_STATE.Source = Image_etat;
                 LME_MiseEnDefaut.Content = "Aucune mise en défaut";
-                SL1.Content = "Codes défaut supprimés avec succès";
+                LBL_Statut.Content = "Codes défaut supprimés avec succès";
                 LB_DTC.Items.Clear();
                 // Aucun dtc trouvé -=> procedure terminée
                 ListBoxItem lbitem = new ListBoxItem();
@@ -614,7 +617,7 @@ namespace TELDETRO
                 Uri_image = new Uri("/Ressource/no.png", UriKind.Relative);
                 Image_etat = new BitmapImage(Uri_image);
                 IH_CALCULATEUR.Source = Image_etat;
-                SL1.Content = "Suppression échouée, réessayez";
+                LBL_Statut.Content = "Suppression échouée, réessayez";
             }
         }
 

@@ -53,7 +53,7 @@ public class DtcTests : IDisposable
         AppState.DbCommand.Parameters.AddWithValue("@protocol", idEcu);
         AppState.DbReader = AppState.DbCommand.ExecuteReader();
         Assert.True(AppState.DbReader.Read());
-        // diagnosis_session takes a reply only when it starts with "8A".
+        // ParseFaultCodes takes a reply only when it starts with "8A".
         Assert.StartsWith("8A", Read("RESPONSE_READ_FAULT_HS"));
         Assert.NotEqual(Read("COMMAND_READ_FAULT_HS"), Read("COMMAND_CLEAR_FAULT_HS"));
         AppState.DbReader.Close();

@@ -12,8 +12,8 @@ namespace TELDETRO
     {
         BitmapImage bitmap;
         Uri uri;
-        BackgroundWorker bw;
-        BackgroundWorker bw_2;
+        BackgroundWorker readWorker;
+        BackgroundWorker clearWorker;
         /// <summary>
         /// Written by the workers on their own threads and read on the UI thread only in the
         /// completed handlers.
@@ -26,17 +26,17 @@ namespace TELDETRO
         /// <summary>
         /// After parsing, this holds at least one entry, which may be a placeholder.
         /// </summary>
-        List<Record> Result; //Requested services list
+        List<Record> faultCodes;
 
         int index;
 
         // Requests and expected answers of the ECU, read from ees_ecus and protocols on load.
-        string write_txt, read_txt;
+        string protocole, id_reception;
         int id_ecu;
-        string start_diag, exit_diag, security_init, security_access, security_unlocked, service;
-        string req_session_mode_hs, response_session_mode_hs, req_session_mode_nofault, response_session_mode_nofault, nofault_response;
+        string diag_initialisation, diag_initialisation_negative_response, security_initialisation, security_access, security_unlocked, security_identifier;
+        string request_session_mode_hs, response_session_mode_hs, request_session_mode_no_fault, response_session_mode_no_fault, no_fault_response;
         string diag_param_1, diag_param_2, command_clear_fault_hs, response_clear_fault_hs, command_step_2, response_step_2;
-        string command_read_fault_HS, response_read_fault_hs;
+        string command_read_fault_hs, response_read_fault_hs;
         private bool previousPage = false;
 
         /// <summary>
@@ -71,8 +71,8 @@ namespace TELDETRO
             // The ECU row must exist. The result of Read is not checked, so a missing row surfaces
             // as an exception from GetString.
             AppState.DbReader.Read();
-            write_txt = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("protocole"));
-            read_txt = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("id_reception"));
+            protocole = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("protocole"));
+            id_reception = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("id_reception"));
             id_ecu = AppState.DbReader.GetInt32(AppState.DbReader.GetOrdinal("id_ecu"));
             AppState.DbReader.Close();
             AppState.DbCommand.Parameters.Clear();
@@ -84,52 +84,51 @@ namespace TELDETRO
             AppState.DbCommand.Parameters.Add(protocolParameter);
             AppState.DbReader = AppState.DbCommand.ExecuteReader();
             AppState.DbReader.Read();
-            start_diag = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_INITIALISATION"));
-            exit_diag = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_INITIALISATION_NEGATIVE_RESPONSE"));
-            security_init = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_INITIALISATION"));
+            diag_initialisation = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_INITIALISATION"));
+            diag_initialisation_negative_response = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_INITIALISATION_NEGATIVE_RESPONSE"));
+            security_initialisation = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_INITIALISATION"));
             security_access = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_ACCESS"));
             security_unlocked = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_UNLOCKED"));
-            service = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_IDENTIFIER"));
-            req_session_mode_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_SESSION_MODE_HS"));
+            security_identifier = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("SECURITY_IDENTIFIER"));
+            request_session_mode_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_SESSION_MODE_HS"));
             response_session_mode_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_SESSION_MODE_HS"));
-            req_session_mode_nofault = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_SESSION_MODE_NO_FAULT"));
-            response_session_mode_nofault = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_SESSION_MODE_NO_FAULT"));
-            nofault_response = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("NO_FAULT_RESPONSE"));
+            request_session_mode_no_fault = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("REQUEST_SESSION_MODE_NO_FAULT"));
+            response_session_mode_no_fault = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_SESSION_MODE_NO_FAULT"));
+            no_fault_response = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("NO_FAULT_RESPONSE"));
             diag_param_1 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_PARAM_1"));
             diag_param_2 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("DIAG_PARAM_2"));
             command_clear_fault_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("COMMAND_CLEAR_FAULT_HS"));
             response_clear_fault_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_CLEAR_FAULT_HS"));
             command_step_2 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("COMMAND_STEP_2"));
             response_step_2 = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_STEP_2"));
-            command_read_fault_HS = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("COMMAND_READ_FAULT_HS"));
+            command_read_fault_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("COMMAND_READ_FAULT_HS"));
             response_read_fault_hs = AppState.DbReader.GetString(AppState.DbReader.GetOrdinal("RESPONSE_READ_FAULT_HS"));
             AppState.DbReader.Close();
             AppState.DbCommand.Parameters.Clear();
             // isOk is shared by both workers and is read by their completed handlers, so it is
             // reset before the load worker starts.
             isOk = false;
-            bw = new BackgroundWorker();
-            bw.DoWork += new DoWorkEventHandler(MyBackgroundWorker);
+            readWorker = new BackgroundWorker();
+            readWorker.DoWork += new DoWorkEventHandler(ReadFaults);
             // The same method name is overloaded, and the delegate type picks the DoWork or the
             // RunWorkerCompleted version.
-            bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(MyBackgroundWorker);
-            bw.RunWorkerAsync();
+            readWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(ReadFaults);
+            readWorker.RunWorkerAsync();
         }
         /// <summary>
         /// This runs on the worker thread. The order is: open the session, open it again, then
         /// read and parse the faults. Label updates go through Dispatcher.Invoke, which blocks
         /// until the UI thread has applied them.
         /// </summary>
-        private void MyBackgroundWorker(object sender, DoWorkEventArgs e)
+        private void ReadFaults(object sender, DoWorkEventArgs e)
         {
-            uint timeOut = 1000;
             LabelDelegate dele = new LabelDelegate(setLabelContent);
             int i = 0;
             Reply reply;
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Start Diagnostic session HS" });
 
             //Init diag mode
-            AppState.InitDiagMode(write_txt, read_txt);
+            AppState.InitDiagMode(protocole, id_reception);
             i = 0;
             
             // Send start diagnostic session command
@@ -139,8 +138,8 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 i++;
-                AppState.SendCommand(security_init);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + security_init, true);
+                AppState.SendCommand(security_initialisation);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + security_initialisation, true);
                 response = AppState.ReadResponse(false).text;
                 isOk = response.Contains(security_access);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, true);
@@ -153,8 +152,8 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 i++;
-                AppState.SendCommand(security_init);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + security_init, true);
+                AppState.SendCommand(security_initialisation);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + security_initialisation, true);
                 response = AppState.ReadResponse(false).text;
                 isOk = response.Contains(security_access);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, true);
@@ -167,9 +166,9 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 i++;
-                AppState.SendCommand(command_read_fault_HS);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_HS, true);
-                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                AppState.SendCommand(command_read_fault_hs);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_hs, true);
+                AppState.ReadResponseFrame(out reply, 1000);
                 isOk = reply.text.Contains(response_read_fault_hs);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, true);
                 if (isOk)
@@ -181,9 +180,9 @@ namespace TELDETRO
             } while (!isOk & i < 5);
             // Parsing runs on the last reply even when all 5 read attempts failed. The completed
             // handler decides what to show from isOk of this read loop, not from the parse result.
-            diagnosis_session(reply.text, out status_received, out errorCount, out Result);
+            ParseFaultCodes(reply.text, out status_received, out errorCount, out faultCodes);
         }
-        private void MyBackgroundWorker(object sender, RunWorkerCompletedEventArgs e)
+        private void ReadFaults(object sender, RunWorkerCompletedEventArgs e)
         {
             // The wait animation is optional, so any failure to load it is swallowed and the
             // results are still shown.
@@ -210,7 +209,7 @@ namespace TELDETRO
                 bitmap = new BitmapImage(uri);
                 i_chrono.Source = bitmap;
                 // This box shows the number of fault codes parsed.
-                textBox_duree.Text = errorCount.ToString();
+                textBox_faultCount.Text = errorCount.ToString();
                 if (errorCount > 0)
                 {
                     uri = new Uri("pack://application:,,,/Images/bug_1.png");
@@ -239,8 +238,8 @@ namespace TELDETRO
                 {
                     bool isOkToCreateCorrespondanceFile = true;
                     // errorCount is greater than 0 only when it equals faultCodes.Count, so
-                    // Result[0] exists here.
-                    foreach (Record dtc in Result)
+                    // faultCodes[0] exists here.
+                    foreach (Record dtc in faultCodes)
                     {
                         ListBoxItem item = new ListBoxItem();
                         item.Content = dtc.Id + " (" + dtc.Kind + ")";
@@ -251,7 +250,7 @@ namespace TELDETRO
                     // LoadErrorDescription for index 0. The call below repeats it and replaces the
                     // code text set just before.
                     lb_codemotor.SelectedIndex = 0;
-                    textBox_descriptor.Text = Result[0].Id;
+                    textBox_descriptor.Text = faultCodes[0].Id;
                     index = 0;
                     LoadErrorDescription(index);
 
@@ -264,7 +263,7 @@ namespace TELDETRO
                             // separates a code from its status and "&&;" ends each entry, as in
                             // "Devtools_corres.xaml?C1&;S1&&;C2&;S2&&;".
                             string stringPageName = "Devtools_corres.xaml?";
-                            foreach (Record dtc in Result)
+                            foreach (Record dtc in faultCodes)
                             {
                                 if (dtc.Found == false) stringPageName += dtc.Id + "&;" + dtc.Kind + "&&;"; //Create string for xaml.cs data pass
                             }
@@ -298,7 +297,7 @@ namespace TELDETRO
         }
 
         // Analysis of the test result
-        bool diagnosis_session(string str, out bool isReadingValid, out int errorCount, out List<Record> faultCodes)
+        bool ParseFaultCodes(string str, out bool isReadingValid, out int errorCount, out List<Record> faultCodes)
         {
             //Init
             isReadingValid = false;
@@ -336,17 +335,17 @@ namespace TELDETRO
                 return false;
             }
             byte[] response;
-            string[] responseByte;
+            string[] responseTokens;
             try
             {
                 // Only the "8A" marker is removed, and empty tokens from repeated spaces are
                 // discarded before conversion.
                 this.response = str.Remove(0, 2);
                 this.response = this.response.Trim();
-                responseByte = this.response.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                responseTokens = this.response.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 int i = 0;
-                response = new byte[responseByte.Length];
-                foreach (string s in responseByte)
+                response = new byte[responseTokens.Length];
+                foreach (string s in responseTokens)
                 {
                     response[i] = (byte)AppState.ParseHexByte(s);
                     i++;
@@ -362,8 +361,8 @@ namespace TELDETRO
             // The first byte after the marker is the number of codes the ECU reports. The input is
             // trimmed, at least 5 characters long and starts with "8A", so at least one token
             // remains here and response[0] always exists.
-            byte responseLenght = response[0]; //Response length
-            if (responseLenght == 0) //If no response
+            byte announcedCount = response[0];
+            if (announcedCount == 0) //If no response
             {
                 isReadingValid = true;
                 errorCount = 0;
@@ -387,7 +386,7 @@ namespace TELDETRO
             }
             // A count mismatch only sets isReadingValid to false. The parsed codes are still
             // returned with errorCount equal to their number, and the method still returns true.
-            if (faultCodes.Count == responseLenght)
+            if (faultCodes.Count == announcedCount)
             {
                 isReadingValid = true;
                 errorCount = faultCodes.Count;
@@ -402,19 +401,19 @@ namespace TELDETRO
 
         /// <summary>
         /// Any exception, including an index of -1 when the selection is cleared or an index past
-        /// the end of Result, fills every field with "???".
+        /// the end of faultCodes, fills every field with "???".
         /// </summary>
         private void LoadErrorDescription(int index)
         {
             try
             {
-                textBox_descriptor.Text = Result[index].Description;
-                textBox_Status_dec.Text = Result[index].Category;
-                textBox_Text_Status.Text = Result[index].Title;
-                tb_error.Text = Result[index].Subtitle;
-                tb_error_code.Text = Result[index].Prefix.ToString();
-                tb_error_lenght.Text = Result[index].IsPrimary.ToString();
-                tb_hex.Text = Result[index].Code.ToString();
+                textBox_descriptor.Text = faultCodes[index].Description;
+                textBox_Status_dec.Text = faultCodes[index].Category;
+                textBox_Text_Status.Text = faultCodes[index].Title;
+                tb_error.Text = faultCodes[index].Subtitle;
+                tb_error_code.Text = faultCodes[index].Prefix.ToString();
+                tb_error_lenght.Text = faultCodes[index].IsPrimary.ToString();
+                tb_hex.Text = faultCodes[index].Code.ToString();
             }
             catch
             {
@@ -461,10 +460,10 @@ namespace TELDETRO
             {
                 MessageBox.Show("Please, don't turn off the Ignition key before the clearing ends", "WELRATIX-COM", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 
-                bw_2 = new BackgroundWorker();
-                bw_2.DoWork += new DoWorkEventHandler(MyBackgroundWorker_2);
-                bw_2.RunWorkerCompleted += new RunWorkerCompletedEventHandler(MyBackgroundWorker_2);
-                bw_2.RunWorkerAsync();
+                clearWorker = new BackgroundWorker();
+                clearWorker.DoWork += new DoWorkEventHandler(ClearFaults);
+                clearWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(ClearFaults);
+                clearWorker.RunWorkerAsync();
             }
             else
             {
@@ -476,14 +475,13 @@ namespace TELDETRO
         /// overwritten by each step and set back to the clear step's result at the end, so the
         /// completed handler shows whether the faults were cleared.
         /// </summary>
-        private void MyBackgroundWorker_2(object sender, DoWorkEventArgs e)
+        private void ClearFaults(object sender, DoWorkEventArgs e)
         {
             AppState.AppendLog("------", false);
             AppState.AppendLog("Cloture de Défaut", false);
             AppState.AppendLog("------", false);
             LabelDelegate dele = new LabelDelegate(setLabelContent);
             int i = 0;
-            uint timeOut;
             Reply reply;
 
             // Clear ECU faults
@@ -495,7 +493,7 @@ namespace TELDETRO
                 i++;
                 AppState.SendCommand(command_clear_fault_hs);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + command_clear_fault_hs, false);
-                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                AppState.ReadResponseFrame(out reply, 1000);
                 isOk = reply.text.Contains(response_clear_fault_hs);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
@@ -518,7 +516,7 @@ namespace TELDETRO
                 i++;
                 AppState.SendCommand(command_step_2);
                 AppState.AppendLog("retry => " + i.ToString() + " : " + command_step_2, false);
-                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                AppState.ReadResponseFrame(out reply, 1000);
                 isOk = reply.text.Contains(response_step_2);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
@@ -538,9 +536,9 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 i++;
-                AppState.SendCommand(command_read_fault_HS);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_HS, false);
-                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                AppState.SendCommand(command_read_fault_hs);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + command_read_fault_hs, false);
+                AppState.ReadResponseFrame(out reply, 1000);
                 isOk = reply.text.Contains(response_read_fault_hs);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
@@ -560,9 +558,9 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 i++;
-                AppState.SendCommand(service);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + service, false);
-                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                AppState.SendCommand(security_identifier);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + security_identifier, false);
+                AppState.ReadResponseFrame(out reply, 1000);
                 isOk = reply.text.Contains(security_unlocked);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
@@ -582,9 +580,9 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 i++;
-                AppState.SendCommand(req_session_mode_hs);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + req_session_mode_hs, false);
-                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                AppState.SendCommand(request_session_mode_hs);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + request_session_mode_hs, false);
+                AppState.ReadResponseFrame(out reply, 1000);
                 isOk = reply.text.Contains(response_session_mode_hs);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
@@ -606,10 +604,10 @@ namespace TELDETRO
                 i++;
                 // Success means the reply contains NO_FAULT_RESPONSE. No status line reports this
                 // step's outcome.
-                AppState.SendCommand(req_session_mode_nofault);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + req_session_mode_nofault, false);
+                AppState.SendCommand(request_session_mode_no_fault);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + request_session_mode_no_fault, false);
                 response = AppState.ReadResponse(false).text;
-                isOk = response.Contains(nofault_response);
+                isOk = response.Contains(no_fault_response);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + response, false);
             } while (!isOk & i < 5);
 
@@ -620,9 +618,9 @@ namespace TELDETRO
             {
                 AppState.ResetInterface();
                 i++;
-                AppState.SendCommand(service);
-                AppState.AppendLog("retry => " + i.ToString() + " : " + service, false);
-                timeOut = AppState.ReadResponseFrame(out reply, 1000);
+                AppState.SendCommand(security_identifier);
+                AppState.AppendLog("retry => " + i.ToString() + " : " + security_identifier, false);
+                AppState.ReadResponseFrame(out reply, 1000);
                 isOk = reply.text.Contains(security_unlocked);
                 AppState.AppendLog("sucess => " + isOk.ToString() + " : " + reply.text, false);
             } while (!isOk & i < 5);
@@ -639,17 +637,17 @@ namespace TELDETRO
             this.Dispatcher.Invoke(dele, new object[] { lb_status, "Clearing finished" });
         }
 
-        private void MyBackgroundWorker_2(object sender, RunWorkerCompletedEventArgs e)
+        private void ClearFaults(object sender, RunWorkerCompletedEventArgs e)
         {
             bt_cloture.IsEnabled = true;
             // On success the list is replaced by a single "No Codes Retrieved" entry without
-            // parsing the last read, and Result by the same placeholder as a read with no code.
+            // parsing the last read, and faultCodes by the same placeholder as a read with no code.
             if (isOk)
             {
                 uri = new Uri("pack://application:,,,/Images/duration_time_icon.png");
                 bitmap = new BitmapImage(uri);
                 i_chrono.Source = bitmap;
-                textBox_duree.Text = "Clear faults successfully";
+                textBox_faultCount.Text = "Clear faults successfully";
                 uri = new Uri("pack://application:,,,/Images/true.png");
                 bitmap = new BitmapImage(uri);
                 i_result.Source = bitmap;
@@ -659,7 +657,7 @@ namespace TELDETRO
                 ListBoxItem item = new ListBoxItem();
                 item.Content = "No Codes Retrieved";
                 lb_codemotor.Items.Add(item);
-                Result = new List<Record> { new Record("No Codes Retrieved") };
+                faultCodes = new List<Record> { new Record("No Codes Retrieved") };
                 textBox_descriptor.Text = "The error code(s) received is/are not integrated into the tool.";
             }
             else

@@ -334,7 +334,7 @@ namespace TELDETRO
                 faultCodes.Add(new Record(("Error code")));
                 return false;
             }
-            byte[] response;
+            byte[] responseBytes;
             string[] responseTokens;
             try
             {
@@ -344,10 +344,10 @@ namespace TELDETRO
                 this.response = this.response.Trim();
                 responseTokens = this.response.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 int i = 0;
-                response = new byte[responseTokens.Length];
+                responseBytes = new byte[responseTokens.Length];
                 foreach (string s in responseTokens)
                 {
-                    response[i] = (byte)AppState.ParseHexByte(s);
+                    responseBytes[i] = (byte)AppState.ParseHexByte(s);
                     i++;
                 }
             }
@@ -360,8 +360,8 @@ namespace TELDETRO
             }
             // The first byte after the marker is the number of codes the ECU reports. The input is
             // trimmed, at least 5 characters long and starts with "8A", so at least one token
-            // remains here and response[0] always exists.
-            byte announcedCount = response[0];
+            // remains here and responseBytes[0] always exists.
+            byte announcedCount = responseBytes[0];
             if (announcedCount == 0) //If no response
             {
                 isReadingValid = true;
@@ -374,13 +374,13 @@ namespace TELDETRO
             // group of fewer than 3 bytes is ignored. Example: "8A 02 12 34 56 00 00 00" gives
             // bytes [02,12,34,56,00,00,00], so the group at 1 is kept, the group at 4 is skipped
             // as empty, and the loop stops at 7. That leaves 1 code against a count of 2.
-            while (j + 2 < response.Length) //Syntax: 3 bytes per DTC
+            while (j + 2 < responseBytes.Length) //Syntax: 3 bytes per DTC
             {
                 // A group whose first two bytes are both zero is treated as an empty slot and is
                 // not listed.
-                if (!(response[j] == 0 & response[j + 1] == 0))
+                if (!(responseBytes[j] == 0 & responseBytes[j + 1] == 0))
                 {
-                    faultCodes.Add(new Record(response[j], response[j + 1], response[j + 2]));
+                    faultCodes.Add(new Record(responseBytes[j], responseBytes[j + 1], responseBytes[j + 2]));
                 }
                 j += 3;
             }

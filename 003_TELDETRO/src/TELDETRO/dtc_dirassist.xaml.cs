@@ -55,13 +55,13 @@ namespace TELDETRO
         /// </summary>
         private int _indexdtcselected;
 
-        delegate void delegate_view_country(Control viewport, string data);
+        delegate void delegate_view(Control viewport, string data);
 
         /// <summary>
         /// This holds the clearJournal argument. When true, the navigation history is emptied on
         /// load.
         /// </summary>
-        private bool ISPERCENT = false;
+        private bool _clearJournal = false;
 
         // The power-steering ECU, its identification and its frames with the reply each expects,
         // read from Equipement_Auto_DataVoiture and Description_Software on load.
@@ -82,7 +82,7 @@ namespace TELDETRO
         public dtc_dirassist(bool clearJournal)
         {
             InitializeComponent();
-            ISPERCENT = clearJournal;
+            _clearJournal = clearJournal;
         }
 
         //***********************************************************
@@ -90,12 +90,10 @@ namespace TELDETRO
         //Function au demarrage de la page
         private void P_Loaded(object sender, RoutedEventArgs e)
         {
-            JournalEntry x;
-
             // With clearJournal set, every back entry is removed. Precedent's GoBack then throws
             // and falls back to a new Selection_ECU.
-            if (ISPERCENT)
-                while ((x = NavigationService.RemoveBackEntry()) != null)
+            if (_clearJournal)
+                while (NavigationService.RemoveBackEntry() != null)
                     ;
             
 
@@ -142,9 +140,8 @@ namespace TELDETRO
 
         void bworker1_DoWork(object sender, DoWorkEventArgs e)
         {
-            uint uiresult = 0;
-            Reply getTesterPresent;
-            delegate_view_country deleg = new delegate_view_country(view);
+            Reply reply;
+            delegate_view deleg = new delegate_view(view);
 
             // The worker thread must not touch controls directly, so status text goes through
             // Dispatcher.Invoke and runs on the UI thread.
@@ -167,9 +164,9 @@ namespace TELDETRO
                 j++;
                 AppState.SendCommand(frame_echg_dgse_session);
                 AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_echg_dgse_session, false);
-                getTesterPresent = AppState.ReadResponse(false);
+                reply = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.text;
+                _strResponse = reply.text;
                 _Réponse_TRUE = _strResponse.Contains(rep_echg_dgse_session);
                 AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
@@ -184,16 +181,16 @@ namespace TELDETRO
                 j++;
                 AppState.SendCommand(frame_request_dtc);
                 AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_request_dtc, false);
-                uiresult = AppState.ReadResponseFrame(out getTesterPresent, 1000);
-                _Réponse_TRUE = getTesterPresent.text.Contains(rep_request_dtc);
-                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.text, false);
+                AppState.ReadResponseFrame(out reply, 1000);
+                _Réponse_TRUE = reply.text.Contains(rep_request_dtc);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + reply.text, false);
 
                 if (_Réponse_TRUE)
                 {
                     szRequest_Default = string.Empty;
                     // The first two space-separated tokens are dropped and the rest are
                     // concatenated without separators. For example, "A B C D" gives "CD".
-                    String[] tempdefault = getTesterPresent.text.Split(' ');
+                    String[] tempdefault = reply.text.Split(' ');
                     for (I = 2; I < tempdefault.Length; I++)
                     {
                         szRequest_Default += tempdefault[I];
@@ -204,7 +201,7 @@ namespace TELDETRO
                 }
             }
             while ((!_Réponse_TRUE) && (j < 5));
-            decode_request_dtc(getTesterPresent.text, out _defautPresent, out _nbrdefaut, out _dtcelt);
+            decode_request_dtc(reply.text, out _defautPresent, out _nbrdefaut, out _dtcelt);
             bool lectureOk = _Réponse_TRUE;
 
             // j is the number of attempts used, from 1 to 5. The restore and stop loops that
@@ -228,9 +225,9 @@ namespace TELDETRO
                 j++;
                 AppState.SendCommand(frame_echg_dgse_session);
                 AppState.AppendLog("TxFunctionnalTimeout " + j.ToString() + "=>" + frame_echg_dgse_session, false);
-                getTesterPresent = AppState.ReadResponse(false);
+                reply = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.text;
+                _strResponse = reply.text;
                 _Réponse_TRUE = _strResponse.Contains(rep_echg_dgse_session);
                 AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
@@ -244,14 +241,14 @@ namespace TELDETRO
                 j++;
                 AppState.SendCommand(frame_stop);
                 AppState.AppendLog("Global Stop " + j.ToString() + "=>" + frame_stop, false);
-                uiresult = AppState.ReadResponseFrame(out getTesterPresent, 1000);
-                _Réponse_TRUE = getTesterPresent.text.Contains(rep_stop);
-                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + getTesterPresent.text, false);
+                AppState.ReadResponseFrame(out reply, 1000);
+                _Réponse_TRUE = reply.text.Contains(rep_stop);
+                AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + reply.text, false);
 
                 if (_Réponse_TRUE)
                 {
                     AppState.AppendLog("----------------------------------------------------", false);
-                    AppState.AppendLog("Stop Response = " + getTesterPresent.text, false);
+                    AppState.AppendLog("Stop Response = " + reply.text, false);
                     AppState.AppendLog("----------------------------------------------------", false);
                 }
             } while ((!_Réponse_TRUE) && (j < 5));
@@ -277,14 +274,14 @@ namespace TELDETRO
             }
 
             //Clear Liste
-            UIDedaultListbox.Items.Clear();
+            UIDefaultListbox.Items.Clear();
             UIText.Text = string.Empty;
 
 
             // Both buttons are enabled whatever the outcome of the read, so a clear can be
             // requested after a failed read.
             UIPrecedent.IsEnabled = true;
-            UIetape2.IsEnabled = true;
+            UIClearDtc.IsEnabled = true;
 
 
             // This flag is the result of the fault read in bworker1_DoWork.
@@ -294,7 +291,7 @@ namespace TELDETRO
 
                 _imageuri = new System.Uri(@"..\res\Image\connect.png", UriKind.Relative);
                 _imgDefaut = new BitmapImage(_imageuri);
-                UIImage2.Source = _imgDefaut;
+                UIConnectImage.Source = _imgDefaut;
                 UInumdefaut.Text = _nbrdefaut.ToString();
 
                 if (_nbrdefaut > 0)
@@ -302,14 +299,14 @@ namespace TELDETRO
                     _imageuri = new System.Uri(@"..\res\Image\error.png", UriKind.Relative);
                     _imgDefaut = new BitmapImage(_imageuri);
                     UIimagedefaut.Source = _imgDefaut;
-                    UIlibùdefaut.Content = "DEFAULTS";
+                    UIlibdefaut.Content = "DEFAULTS";
                 }
                 else
                 {
                     _imageuri = new System.Uri(@"..\res\Image\correct.png", UriKind.Relative);
                     _imgDefaut = new BitmapImage(_imageuri);
                     UIimagedefaut.Source = _imgDefaut;
-                    UIlibùdefaut.Content = "NO DEFECT";
+                    UIlibdefaut.Content = "NO DEFECT";
                 }
 
                 UIOutputStatus.Content = "Displaying Defects...";
@@ -318,7 +315,7 @@ namespace TELDETRO
                 {
                     ListBoxItem itm = new ListBoxItem();
                     itm.Content = "ECU NO DEFECT DTC";
-                    UIDedaultListbox.Items.Add(itm);
+                    UIDefaultListbox.Items.Add(itm);
                     UIText.Text = "NO DEFECT";
                 }
                 else
@@ -330,12 +327,12 @@ namespace TELDETRO
                     {
                         ListBoxItem itm = new ListBoxItem();
                         itm.Content = si.Id + " [" + si.Kind + "]";
-                        UIDedaultListbox.Items.Add(itm);
+                        UIDefaultListbox.Items.Add(itm);
                         // _defaut_ok stays true only if every entry's Found is true. A
                         // single false entry triggers the prompt below.
                         _defaut_ok = _defaut_ok && si.Found;
                     }
-                    UIDedaultListbox.SelectedIndex = 0;
+                    UIDefaultListbox.SelectedIndex = 0;
                     UIText.Text = _dtcelt[0].Id;
                     _indexdtcselected = 0;
                     Affich_Record(_indexdtcselected);
@@ -367,12 +364,12 @@ namespace TELDETRO
 
                 _imageuri = new System.Uri(@"..\res\Image\noconnect.png", UriKind.Relative);
                 _imgDefaut = new BitmapImage(_imageuri);
-                UIImage2.Source = _imgDefaut;
+                UIConnectImage.Source = _imgDefaut;
 
-                UIDedaultListbox.Items.Clear();
+                UIDefaultListbox.Items.Clear();
                 ListBoxItem itm = new ListBoxItem();
                 itm.Content = "PROCESS FAILED, PLEASE RETRY";
-                UIDedaultListbox.Items.Add(itm);
+                UIDefaultListbox.Items.Add(itm);
                 UIText.Text = "PROCESS FAILED, PLEASE RETRY";
             }
 
@@ -392,7 +389,7 @@ namespace TELDETRO
             defautPresent = false;
             nbrdefaut = 0;
             dtcelt = new List<Record>();
-            int isbit;
+            int pos;
             dtcelt.Clear();
 
             //EnlÃ¨ve les caractÃ¨res rajoutÃ© par la fonction readexisting ou '\r'
@@ -433,7 +430,7 @@ namespace TELDETRO
             try
             {
                 // This removes the first two characters, not the first token. The rest is split on
-                // spaces, and every token must pass CharToHex or the whole reply is treated as no
+                // spaces, and every token must pass AppState.ParseHexByte or the whole reply is treated as no
                 // response.
                 _strResponse = strResponse.Remove(0, 2);
                 _strResponse = _strResponse.Trim();
@@ -475,11 +472,11 @@ namespace TELDETRO
             // fewer than three bytes is ignored. A record whose first two bytes are both zero is
             // skipped. For example, the bytes [2, a, b, c, 0, 0, 0] keep one record (a, b, c) and
             // drop the all-zero one.
-            for (isbit = 1; isbit + 2 < chainehex.Length; isbit = isbit + 3)
+            for (pos = 1; pos + 2 < chainehex.Length; pos = pos + 3)
             {
-                if (!((chainehex[isbit] == 0) && (chainehex[(isbit + 1)] == 0)))
+                if (!((chainehex[pos] == 0) && (chainehex[(pos + 1)] == 0)))
                 {
-                    dtcelt.Add(new Record(chainehex[isbit], chainehex[(isbit + 1)], chainehex[(isbit + 2)]));
+                    dtcelt.Add(new Record(chainehex[pos], chainehex[(pos + 1)], chainehex[(pos + 2)]));
                 }
             }
 
@@ -532,7 +529,7 @@ namespace TELDETRO
 
         private void SelectedDefaultChanged(object sender, SelectionChangedEventArgs e)
         {
-            _indexdtcselected = UIDedaultListbox.SelectedIndex;
+            _indexdtcselected = UIDefaultListbox.SelectedIndex;
             // Clearing the list raises this handler with SelectedIndex -1, and _dtcelt is still
             // null before the first read. In both cases Affich_Record falls back to its catch
             // block.
@@ -542,9 +539,9 @@ namespace TELDETRO
 
         private void bworker2_DoWork(object sender, DoWorkEventArgs e)
         {
-            Reply getTesterPresent;
+            Reply reply;
 
-            delegate_view_country deleg = new delegate_view_country(view);
+            delegate_view deleg = new delegate_view(view);
             int j = 0;
 
 
@@ -560,9 +557,9 @@ namespace TELDETRO
                 j++;
                 AppState.SendCommand(frame_request_clear_dtc);
                 AppState.AppendLog("request clear dtc " + j.ToString() + "=>" + frame_request_clear_dtc, false);
-                getTesterPresent = AppState.ReadResponse(false);
+                reply = AppState.ReadResponse(false);
 
-                _strResponse = getTesterPresent.text;
+                _strResponse = reply.text;
                 _Réponse_TRUE = _strResponse.Contains(frame_request_clear_dtc_response);
                 AppState.AppendLog("Response " + _Réponse_TRUE.ToString() + "=>" + _strResponse, false);
             } while ((!_Réponse_TRUE) && (j < 5));
@@ -574,36 +571,36 @@ namespace TELDETRO
         void bworker2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
 
-            UIetape2.IsEnabled = true;
+            UIClearDtc.IsEnabled = true;
 
 
             if (_Réponse_TRUE)
             {
                 _imageuri = new System.Uri(@"..\res\Image\connect.png", UriKind.Relative);
                 _imgDefaut = new BitmapImage(_imageuri);
-                UIImage2.Source = _imgDefaut;
+                UIConnectImage.Source = _imgDefaut;
                 // After a clear, this box shows text instead of a fault count.
                 UInumdefaut.Text = "CLEAR DTC";
 
                 _imageuri = new System.Uri(@"..\res\Image\correct.png", UriKind.Relative);
                 _imgDefaut = new BitmapImage(_imageuri);
                 UIimagedefaut.Source = _imgDefaut;
-                UIlibùdefaut.Content = "NO DEFECT";
+                UIlibdefaut.Content = "NO DEFECT";
 
                                 
                 UIOutputStatus.Content = "RESOLVED";
 
-                UIDedaultListbox.Items.Clear();
+                UIDefaultListbox.Items.Clear();
                 ListBoxItem itm = new ListBoxItem();
                 itm.Content = "ECU NO DEFECT DTC";
-                UIDedaultListbox.Items.Add(itm);
+                UIDefaultListbox.Items.Add(itm);
                 UIText.Text = "NO DEFECT";
             }
             else
             {
                 _imageuri = new System.Uri(@"..\res\Image\noconnect.png", UriKind.Relative);
                 _imgDefaut = new BitmapImage(_imageuri);
-                UIImage2.Source = _imgDefaut;
+                UIConnectImage.Source = _imgDefaut;
 
                 UIOutputStatus.Content = "FAIL";
             }
@@ -637,11 +634,11 @@ namespace TELDETRO
         {
             // The button is disabled before the questions. "No" or bworker2_RunWorkerCompleted
             // sets it enabled again.
-            UIetape2.IsEnabled = false;
+            UIClearDtc.IsEnabled = false;
             MessageBoxResult m = System.Windows.MessageBox.Show("YOU CAN RESOLVE THE DEFECT ?", "CLEAR DTC", MessageBoxButton.YesNo, MessageBoxImage.Information);
             if (m != MessageBoxResult.Yes)
             {
-                UIetape2.IsEnabled = true;
+                UIClearDtc.IsEnabled = true;
                 return;
             }
 

@@ -63,6 +63,15 @@ static void *low_map(size_t len)
     return NULL;
 }
 
+/* A fork taken while another thread holds mu (Mono's Process.Start forks a threaded process)
+ * would leave the child's first malloc waiting forever: mu is held across fork instead. */
+static void lock_mu(void) { pthread_mutex_lock(&mu); }
+static void unlock_mu(void) { pthread_mutex_unlock(&mu); }
+__attribute__((constructor)) static void hold_mu_across_fork(void)
+{
+    pthread_atfork(lock_mu, unlock_mu, unlock_mu);
+}
+
 static size_t page_round(size_t n)
 {
     size_t pg = (size_t)sysconf(_SC_PAGESIZE);
